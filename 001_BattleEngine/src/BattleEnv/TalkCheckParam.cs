@@ -1,0 +1,38 @@
+using BattleEngine.Core.Types;
+
+namespace BattleEngine.BattleEnv;
+
+/// <summary>Category for talk check param (legacy TalkCheckCategory / BTL_TALK_CHECK_PARAM::Category).</summary>
+public enum TalkCheckCategory : byte
+{
+    /// <summary>
+    /// Values count up from TurnCheck = 0, so UseItem is 13. Add new members at the end to keep
+    /// existing numbers.
+    /// </summary>
+    TurnCheck = 0,
+    DaldedorCheck,
+    FirstDamage,
+    HpCheck,
+    WazaCheck,
+    TurnEndCheck,
+    WazaAdvantageCheck,
+    WazaNoneCheck,
+    WazaCriticalCheck,
+    WeatherCheck,
+    StartCheck,
+    SelectActionCheck,
+    DaldedorIdCheck,
+    UseItem,
+}
+
+/// <summary>Talk condition params used to determine message args and flow control (legacy BTL_TALK_CHECK_PARAM).</summary>
+public struct TalkCheckParam
+{
+    public byte PokeId;
+    public WazaNo Waza;
+    public BattleWeather Weather;
+    /// <summary>
+    /// A ushort, the same width as the item numbers in BattleActionParam and AiItemUseInfo.
+    /// </summary>
+    public ushort ItemId;
+}

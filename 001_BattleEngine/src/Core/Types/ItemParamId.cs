@@ -1,0 +1,87 @@
+namespace BattleEngine.Core.Types;
+
+
+/// <summary>
+/// Values are implicit and consecutive, so inserting or reordering a member shifts every later
+/// code; SleepRcv aliases Work, so both share one value and the recovery entries continue from
+/// there.
+/// </summary>
+public enum ItemParamId : byte
+{
+    ItemNumber,
+    Price,
+    WatPrice,
+    BpPrice,
+    IconId,
+    Equip,
+    Attack,
+    TuibamuEff,
+    NageEff,
+    NageAtc,
+    SizenAtc,
+    SizenType,
+    Imp,
+    Cnv,
+    FPocket,
+    FFunc,
+    BFunc,
+    WorkType,
+    ItemType,
+    Spend,
+    UseSpend,
+    Sort,
+    Group,
+    GroupId,
+    SetToPoke,
+    BSelectable,
+    Work,
+    /// <summary>
+    /// SleepRcv equals Work, so switching on both names is a compile error; the following members
+    /// count on from this shared value.
+    /// </summary>
+    SleepRcv = Work,
+    PoisonRcv,
+    BurnRcv,
+    IceRcv,
+    ParalyzeRcv,
+    PanicRcv,
+    MeromeroRcv,
+    AbilityGuard,
+    DeathRcv,
+    AllDeathRcv,
+    LvUp,
+    Evolution,
+    AttackUp,
+    DefenceUp,
+    SpAttackUp,
+    SpDefenceUp,
+    AgilityUp,
+    HitUp,
+    CriticalUp,
+    PpUp,
+    Pp3Up,
+    PpRcv,
+    AllPpRcv,
+    HpRcv,
+    HpExp,
+    PowerExp,
+    DefenceExp,
+    AgilityExp,
+    SpAttackExp,
+    SpDefenceExp,
+    ExpLimitFlag,
+    Friend1,
+    Friend2,
+    Friend3,
+    HpExpPoint,
+    PowerExpPoint,
+    DefenceExpPoint,
+    AgilityExpPoint,
+    SpAttackExpPoint,
+    SpDefenceExpPoint,
+    HpRcvPoint,
+    PpRcvPoint,
+    Friend1Point,
+    Friend2Point,
+    Friend3Point
+}

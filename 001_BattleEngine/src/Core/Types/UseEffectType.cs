@@ -1,0 +1,11 @@
+namespace BattleEngine.Core.Types;
+
+/// <summary>
+/// Normal is zero and therefore the default effect type.
+/// </summary>
+public enum UseEffectType : byte
+{
+    Normal,
+    Force,
+    Disable,
+}

@@ -1,0 +1,7 @@
+namespace BattleEngine.Event
+{
+    /// <summary>
+    /// イベントハンドラ型
+    /// </summary>
+    public delegate void EventHandler(EventHandlerArgs args, uint dependId);
+}

@@ -1,0 +1,8 @@
+namespace BattleEngine.Section;
+
+/// <summary>
+/// No fields; this request returns no data.
+/// </summary>
+public class FromEventBattonTouchResult
+{
+}

@@ -1,0 +1,10 @@
+namespace BattleEngine.Section;
+
+/// <summary>
+/// Both flags start false unless the handler sets them.
+/// </summary>
+public class FromEventFreeFallStartResult
+{
+    public bool IsSucceeded;
+    public bool IsFailMessageDisplayed;
+}

@@ -1,0 +1,9 @@
+namespace BattleEngine.Section;
+
+/// <summary>
+/// IsSucceeded starts false unless the handler sets it.
+/// </summary>
+public class FromEventSetItemResult
+{
+    public bool IsSucceeded;
+}

@@ -1,0 +1,9 @@
+namespace BattleEngine.Section;
+
+/// <summary>
+/// PokeID starts at 0 when left unassigned.
+/// </summary>
+public class FromEventTokuseiWindowOutDescription
+{
+    public byte PokeID = 0;
+}

@@ -1,0 +1,8 @@
+namespace BattleEngine.Section;
+
+/// <summary>
+/// No fields; an update request returns no data.
+/// </summary>
+public class FromEventUpdatePosEffectParamResult
+{
+}

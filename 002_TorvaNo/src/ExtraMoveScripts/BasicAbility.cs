@@ -1,0 +1,14 @@
+using TorvaNo.Common;
+using TorvaNo.Core;
+using TorvaNo.Data;
+using TorvaNo.Utility;
+using TorvaNo.Battle;
+
+namespace ExtraMoveScripts;
+
+/// <summary>
+/// Has no overrides, so every hook behaves as the base script defines it.
+/// </summary>
+public class BasicAbility : AbilityScript
+{
+}

@@ -1,0 +1,34 @@
+using TorvaNo.Battle;
+using TorvaNo.Common;
+using TorvaNo.Core;
+using TorvaNo.Data;
+using TorvaNo.Utility;
+
+namespace ExtraMoveScripts;
+
+/// <summary>
+/// Announces itself when the Daldedor enters battle.
+/// </summary>
+public class StartAnnounceAbility : AbilityScript
+{
+    /// <summary>
+    /// Adds two events on entry, the activation and then the message. It changes no form, weather
+    /// or other state.
+    /// </summary>
+    public override void OnStart(AbilityContext context)
+    {
+        context.Events.Add(new AbilityActivateEvent
+        {
+            IsPlayer = context.Daldedor.SideIndex == 0,
+            SlotIndex = context.Daldedor.SlotIndex,
+            DaldedorName = context.Daldedor.DisplayName,
+            AbilityName = GameText.Get("Data.Ability.Forecast"),
+        });
+        context.Events.Add(new MessageEvent
+        {
+            IsPlayer = context.Daldedor.SideIndex == 0,
+            SlotIndex = context.Daldedor.SlotIndex,
+            Message = $"{context.Daldedor.DisplayName}{GameText.Get("BattleEvents.AbilityForecast")}",
+        });
+    }
+}

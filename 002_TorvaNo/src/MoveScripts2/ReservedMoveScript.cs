@@ -1,0 +1,14 @@
+using TorvaNo.Battle;
+using TorvaNo.Core;
+using TorvaNo.Data;
+
+// Move script: ReservedMoveScript
+namespace MoveScripts2
+{
+	/// <summary>
+	/// Move script with no overrides, so only base MoveScript behaviour applies.
+	/// </summary>
+	public class ReservedMoveScript : MoveScript
+	{
+	}
+}
