@@ -1,6 +1,5 @@
 using BattleEngine.Action;
 using BattleEngine.Director;
-using BattleEngine.Core.Random;
 
 namespace BattleEngine.AI;
 

@@ -1,5 +1,5 @@
+using System.Collections.Generic;
 using BattleEngine.Action;
-using BattleEngine.Core.Random;
 
 namespace BattleEngine.AI;
 

@@ -1,4 +1,4 @@
-using BattleEngine.Debug;
+using System.Collections.Generic;
 
 namespace BattleEngine.AI;
 

@@ -1,8 +1,6 @@
 using BattleEngine.Action;
 using BattleEngine.BattleEnv;
-using BattleEngine.Core.Random;
 using BattleEngine.Event;
-using BattleEngine.Daldedor.Data;
 using BattleEngine.Daldedor.Status;
 using BattleEngine.Daldedor.Unit;
 

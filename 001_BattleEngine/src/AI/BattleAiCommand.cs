@@ -1,5 +1,4 @@
 using BattleEngine.BattleEnv;
-using BattleEngine.Core.Random;
 using BattleEngine.Core.Types;
 using BattleEngine.Event;
 using BattleEngine.Field;

@@ -1,4 +1,3 @@
-using BattleEngine.Core.Random;
 using BattleEngine.Core.Types;
 using BattleEngine.Event;
 

@@ -1,7 +1,6 @@
 #nullable enable
 using System;
 using System.Collections.Generic;
-using BattleEngine.Core.Random;
 using BattleEngine.BattleEnv;
 using BattleEngine.Event;
 

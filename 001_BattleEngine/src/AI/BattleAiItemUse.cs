@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using BattleEngine.Action;
 using BattleEngine.BattleEnv;
-using BattleEngine.Core.Random;
 
 namespace BattleEngine.AI;
 

@@ -1,6 +1,5 @@
 using BattleEngine.Action;
 using BattleEngine.BattleEnv;
-using BattleEngine.Core.Random;
 using BattleEngine.Daldedor.Unit;
 
 namespace BattleEngine.AI;

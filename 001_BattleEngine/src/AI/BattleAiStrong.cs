@@ -1,4 +1,3 @@
-using BattleEngine.Core.Random;
 
 namespace BattleEngine.AI;
 

@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using BattleEngine.Action;
 using BattleEngine.BattleEnv;
-using BattleEngine.BattleEnv.Context;
-using BattleEngine.Core.Random;
 using BattleEngine.Core.Types;
 using BattleEngine.Event;
-using BattleEngine.Daldedor.Data;
 using BattleEngine.Daldedor.Status;
 using BattleEngine.Daldedor.Unit;
 

@@ -1,4 +1,3 @@
-using BattleEngine.Core.Error;
 
 namespace BattleEngine.Adapter;
 

@@ -20,7 +20,7 @@ public class ActionSerialNoManager : IBattleSerializable
         _serialNo = src._serialNo;
     }
 
-    public void AssignSerialNo(Action<uint> setSerialNo)
+    public void AssignSerialNo(System.Action<uint> setSerialNo)
     {
         // Increments before the callback, so the first number after Clear is 1.
         _serialNo++;

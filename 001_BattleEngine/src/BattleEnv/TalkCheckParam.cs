@@ -23,6 +23,16 @@ public enum TalkCheckCategory : byte
     SelectActionCheck,
     DaldedorIdCheck,
     UseItem,
+    // Names the callers use for the checks above.
+    TurnStart = TurnCheck,
+    TurnEnd = TurnEndCheck,
+    MEMBER_IN = DaldedorCheck,
+    ByChange = DaldedorCheck,
+    MEMBER_IN_TARGET = DaldedorIdCheck,
+    ByDamage = HpCheck,
+    WazaExe = WazaCheck,
+    OnAffinity0 = WazaNoneCheck,
+    Critical = WazaCriticalCheck,
 }
 
 /// <summary>Talk condition params used to determine message args and flow control (legacy BTL_TALK_CHECK_PARAM).</summary>

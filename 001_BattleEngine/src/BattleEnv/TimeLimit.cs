@@ -1,6 +1,5 @@
 using System.IO;
 using BattleEngine.Daldedor.Unit;
-using BattleEngine.Core.Random;
 
 namespace BattleEngine.BattleEnv;
 

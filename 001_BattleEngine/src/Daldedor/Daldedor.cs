@@ -15,7 +15,7 @@ namespace BattleEngine.Daldedor
         /// ログ出力先。null の場合は何も出力しない。
         /// エンジン起動時に設定する。
         /// </summary>
-        public static Action<string>? Log { get; set; }
+        public static System.Action<string>? Log { get; set; }
 
         /// <summary>ログ出力。Log が null の場合は何もしない。</summary>
         public static void Print(string msg) => Log?.Invoke(msg);

@@ -9,7 +9,7 @@ namespace BattleEngine.Director
 	/// </summary>
 	public class Director
 	{
-		private IMainModuleQuery _mainModule;
+		private BattleEngine.Section.IMainModuleQuery _mainModule;
 		private BattleEnv.BattleEnv _battleEnv;
 		private IServerQuery _server;
 
@@ -41,7 +41,7 @@ namespace BattleEngine.Director
 		/// </summary>
 		public struct SetupParam
 		{
-			public IMainModuleQuery MainModule;
+			public BattleEngine.Section.IMainModuleQuery MainModule;
 			public BattleEnv.BattleEnv BattleEnv;
 			public IServerQuery Server;
 

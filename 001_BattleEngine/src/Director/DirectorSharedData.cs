@@ -13,7 +13,7 @@ namespace BattleEngine.Director
 		/// </summary>
 		public struct SetupParam
 		{
-			public IMainModuleQuery MainModule;
+			public BattleEngine.Section.IMainModuleQuery MainModule;
 			public BattleEnv.BattleEnv BattleEnv;
 			public IServerQuery Server;
 			public DirectorTaskFactory TaskFactory;
@@ -23,7 +23,7 @@ namespace BattleEngine.Director
 		/// <summary>
 		/// These fields stay null until Setup, and every getter returns them as they are.
 		/// </summary>
-		private IMainModuleQuery _mainModule;
+		private BattleEngine.Section.IMainModuleQuery _mainModule;
 		private BattleEnv.BattleEnv _battleEnv;
 		private IServerQuery _server;
 		private DirectorTaskFactory _taskFactory;
@@ -48,7 +48,7 @@ namespace BattleEngine.Director
 		/// メインモジュールを取得
 		/// </summary>
 		/// <returns>メインモジュール</returns>
-		public IMainModuleQuery GetMainModule() => _mainModule;
+		public BattleEngine.Section.IMainModuleQuery GetMainModule() => _mainModule;
 
 		/// <summary>
 		/// 戦場環境を取得

@@ -18,4 +18,5 @@ public class EventHandlerArgs
 	public EventSystem EventSystem;   // 公式 EVENT_FACTOR*
 	public EventVarSet EventVarSet;     // 公式 int*
 	public EventFactor MyFactor;      // このイベントに対応するファクタ
+	public EventVar EventWork;        // 現在のイベント変数 (GetVar で参照)
 }

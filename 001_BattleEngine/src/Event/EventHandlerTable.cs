@@ -10,5 +10,17 @@ namespace BattleEngine.Event
 
         /// <summary>ハンドラ</summary>
         public EventHandler Handler;
+        /// <summary>ハンドラに渡すローカルコンテキスト</summary>
+        public object? LocalContext;
+        /// <summary>登録時にローカルコンテキストを複製するか</summary>
+        public bool IsCopyLocalContext;
+
+        public EventHandlerTable(EventID eventId, EventHandler handler)
+        {
+            EventId = eventId;
+            Handler = handler;
+            LocalContext = null;
+            IsCopyLocalContext = false;
+        }
     }
 }

@@ -34,5 +34,7 @@ namespace BattleEngine.Event
 
         /// <summary>全エフェクト数</summary>
         Num,
+        /// <summary>特性の標準優先度 (ハンドラ数に優先度が詰められていないとき)</summary>
+        Normal = Tokusei,
     }
 }

@@ -117,5 +117,10 @@ public class EventVar {
     }
 
     public T? GetWorkObject<T>() where T : class => _workObject as T;
+    /// <summary>
+    /// Reads the variable of this label in the current frame of the stack this var holds as its
+    /// work object (the launcher's EventWork). A label that is not set reads as 0.
+    /// </summary>
+    public int GetVar(EventVarLabel label) => (_workObject as EventVarStack)?.Find(label)?.GetValue() ?? 0;
     public object? GetWorkObjectRaw() => _workObject;
 }

@@ -74,4 +74,12 @@ public class EventVarStack {
         if (tmp >= StackDepth) return null;
         return _variables[tmp];
     }
+
+    /// <summary>
+    /// Returns the variable holding this label in the current frame, or null when it is not set.
+    /// </summary>
+    public EventVar? Find(EventVarLabel label) {
+        EventVar? var = GetNewPoint(label);
+        return var != null && var.GetLabel() == label ? var : null;
+    }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using BattleEngine.Adapter;
 using BattleEngine.BattleEnv;
-using BattleEngine.Core.Random;
 using BattleEngine.Core.Types;
 
 namespace BattleEngine.MainSystem

@@ -18,7 +18,7 @@ public sealed class BattleEventSystemContext : IEventSystemContext
 
     public EventFactorContainer GetEventFactorContainer()
     {
-        return _battleEnv.GetEventFactorContainer();
+        return (EventFactorContainer)_battleEnv.GetEventFactorContainer();
     }
 
     /// <summary>

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using BattleEngine.Adapter;
 using BattleEngine.BattleEnv;
 using BattleEngine.Core.Types;
@@ -16,7 +17,7 @@ namespace BattleEngine.MainSystem;
 public class BattleServer : IServerQuery
 {
     // Section Layer への参照
-    private readonly IMainModuleQuery _mainModule;
+    private readonly BattleEngine.Section.IMainModuleQuery _mainModule;
     private readonly BattleEnv.BattleEnv _battleEnv;
     private readonly BattleDriver _battleDriver;
 
@@ -61,7 +62,7 @@ public class BattleServer : IServerQuery
     /// generator are built, so any random draws they make come from the new seed.
     /// </summary>
     public BattleServer(
-        IMainModuleQuery mainModule,
+        BattleEngine.Section.IMainModuleQuery mainModule,
         ulong randSeed,
         BattleEnv.BattleEnv battleEnv,
         in BattleDriver.SetupParam driverSetupParam,

@@ -3,7 +3,6 @@ using BattleEngine.Event;
 using BattleEngine.Event.Handler;
 using BattleEngine.Section;
 using BattleEngine.Daldedor.Unit;
-using BattleEngine.Daldedor.Unit.Param;
 using BattleEngine.Daldedor.Status;
 
 namespace BattleEngine.MainSystem;

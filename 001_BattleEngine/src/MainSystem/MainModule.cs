@@ -1,12 +1,11 @@
+using System;
 using BattleEngine.BattleEnv;
-using BattleEngine.Core.Random;
 using BattleEngine.Core.Types;
 using BattleEngine.Event.Handler;
 using BattleEngine.Event;
 using BattleEngine.Daldedor.Unit;
 using BattleEngine.Daldedor.Status;
 using BattleEngine.Section;
-using BattleEngine.Waza;
 
 namespace BattleEngine.MainSystem;
 
@@ -82,7 +81,7 @@ public class MainModule : Section.IMainModuleQuery, BattleEnv.IMainModuleQuery, 
     }
 
     public bool IsSkyBattle() => _setupParam.IsSkyBattle;
-    public Func<BaseDamageParams, uint>? GetCalcBaseDamageFunc() => null;
+    public Func<Section.BaseDamageParams, uint>? GetCalcBaseDamageFunc() => null;
     public uint GetRand(uint range) => _battleCalc.GetRand(range);
     public void RegisterZukanSeeFlag(BattleUnit inPoke)
     {

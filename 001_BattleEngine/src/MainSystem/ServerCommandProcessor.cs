@@ -18,7 +18,7 @@ namespace BattleEngine.MainSystem;
 /// </summary>
 public class ServerCommandProcessor
 {
-    private readonly IMainModuleQuery _mainModule;
+    private readonly BattleEngine.Section.IMainModuleQuery _mainModule;
     private readonly BattleEnv.BattleEnv _battleEnv;
     private readonly ServerCommandExecutor _executor;
     private readonly ServerCommandQueue _queue;
@@ -27,7 +27,7 @@ public class ServerCommandProcessor
     private DaldedorContainer GetPokeCon() => _battleEnv.GetPokeCon();
 
     public ServerCommandProcessor(
-        IMainModuleQuery mainModule,
+        BattleEngine.Section.IMainModuleQuery mainModule,
         BattleEnv.BattleEnv battleEnv,
         ServerCommandExecutor executor,
         ServerCommandQueue queue,

@@ -34,4 +34,24 @@ public enum ExPosType : byte
 
 	/// ナントカで使う。場に出てるポケ全部。
 	FullAll,
+	// Names the callers use for the positions above.
+	/// 場に出てるポケ全部
+	All = FullAll,
+	Total = FullAll,
+	/// 自分以外の周囲
+	Around_ExceptMine = AreaOthers,
+	/// 自分を除く味方
+	BothAllyWithoutPH = AreaFriends,
+	Friend = AreaFriends,
+	/// 自分の側の全ポジ
+	Friend8 = FullFriends,
+	FriendSide = FullFriends,
+	/// 周囲の敵
+	Enemy = AreaEnemy,
+	SideEnemy = AreaEnemy,
+	Opponent_1 = AreaEnemy,
+	/// 敵の全ポジ
+	EnemyAll = FullEnemy,
+	Opponent_All = FullEnemy,
+	RivalSide = FullEnemy,
 }

@@ -1,6 +1,5 @@
 using BattleEngine.Action;
 using BattleEngine.Core.Types;
-using BattleEngine.Data.MasterData;
 using BattleEngine.Daldedor.Status;
 using BattleEngine.Daldedor.Unit;
 

@@ -1,7 +1,6 @@
 using BattleEngine.Action;
 using BattleEngine.BattleEnv;
 using BattleEngine.Core.Types;
-using BattleEngine.Daldedor.Waza;
 
 namespace BattleEngine.Section
 {

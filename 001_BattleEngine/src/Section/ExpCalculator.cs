@@ -1,9 +1,7 @@
 using BattleEngine.BattleEnv;
 using BattleEngine.Core.Math;
-using BattleEngine.Core.Random;
 using BattleEngine.Core.Types;
 using BattleEngine.MainSystem;
-using BattleEngine.Daldedor.CntFrm;
 using BattleEngine.Daldedor.Party;
 using BattleEngine.Daldedor.Unit;
 

@@ -3,7 +3,6 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Buffers.Binary;
 using BattleEngine.Core.Types;
-using BattleEngine.Core.Data;
 
 namespace BattleEngine.Section;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
 using BattleEngine.Core.Types;
-using BattleEngine.Core.Data;
 using BattleEngine.Data.Json;
 using BattleEngine.Data.Loaders;
 using System.Runtime.InteropServices;

@@ -3,12 +3,9 @@ using BattleEngine.BattleEnv;
 using BattleEngine.Core;
 using BattleEngine.Core.Types;
 using BattleEngine.Event;
-using BattleEngine.Formula;
 using BattleEngine.Daldedor.Status;
 using BattleEngine.Daldedor.Unit;
-using BattleEngine.Daldedor.Waza;
 using BattleEngine.Recorder;
-using BattleEngine.SectionState;
 
 namespace BattleEngine.Section
 {

@@ -1,18 +1,10 @@
 using BattleEngine.Action;
 using BattleEngine.BattleEnv;
-using BattleEngine.BattleEnv.ClientCommand;
-using BattleEngine.CommandProcessor;
 using BattleEngine.Core.Types;
 using BattleEngine.Event;
-using BattleEngine.Daldedor.Checker;
-using BattleEngine.Daldedor.RankEff;
-using BattleEngine.Daldedor.Sick;
 using BattleEngine.Daldedor.Status;
 using BattleEngine.Daldedor.Unit;
 using BattleEngine.Recorder;
-using BattleEngine.System;
-using BattleEngine.Waza;
-using RegulationUtilityLibrary.MainModule;
 
 namespace BattleEngine.Section
 {
@@ -371,7 +363,7 @@ namespace BattleEngine.Section
                     {
                         // A message is sent only when its string type is set, and only after HP
                         // was actually restored.
-                        if (desc.SuccessMessage.GetStrType() != BTL_STR_TYPE.BTLSTR_NONE)
+                        if (desc.SuccessMessage.GetStrType() != BattleStringType.Null)
                         {
                             _serverCommandPutter.Message(desc.RecoverPokeID, desc.SuccessMessage);
                         }

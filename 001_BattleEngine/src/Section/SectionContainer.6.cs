@@ -1,76 +1,25 @@
 #if ENABLE_EVENT_DEBUG_TRACE||ENABLE_ACTION_DEBUG_TRACE||ENABLE_DEBUG_TRACE||false
 #define ENABLE_DEBUG_TRACE_BATTLE
 #endif
-using BattleEngine.RandomProgram.GenLibrary; // Rand
-using BattleEngine.RandomProgram;
 using System;
 using BattleEngine.Action;
-using BattleEngine.Action.Handler;
-using BattleEngine.Battle.AfterYouQueue;
-using BattleEngine.Battle.Climax;
-using BattleEngine.Battle.ConfrontReCalcUtil;
 using BattleEngine.BattleEnv;
-using BattleEngine.BattleProcessor;
-using BattleEngine.BattleProcessor.Error;
-using BattleEngine.BattleProcessor.Range;
-using BattleEngine.BattleProcessor.Util;
-using BattleEngine.CamouflageAbility.Util;
 using BattleEngine.Core.Math;
-using BattleEngine.Core.Type;
 using BattleEngine.Core.Types;
-using BattleEngine.Form.Util;
-using BattleEngine.ChangeWeatherAbility.Util;
-using BattleEngine.EvoCancel.Util;
 using BattleEngine.Event;
 using BattleEngine.Event.Handler;
-using BattleEngine.Event.Util;
-using BattleEngine.Evolution.Util;
 using BattleEngine.Field;
-using BattleEngine.Field.Server;
-using BattleEngine.FieldEffect;
-using BattleEngine.GimmickPower.Core;
-using BattleEngine.Graphics;
-using BattleEngine.GroundWaza;
-using BattleEngine.Item.Server;
-using BattleEngine.ItemEffect;
-using BattleEngine.KOWaza;
-using BattleEngine.MegaEvolution.Util;
-using BattleEngine.PokeAction;
-using BattleEngine.Daldedor.Boxes;
-using BattleEngine.Daldedor.Contest;
 using BattleEngine.Daldedor.Unit;
 using BattleEngine.Daldedor.Status;
 using BattleEngine.Recorder;
 using BattleEngine.Director;
 using BattleEngine.Rule;
-using BattleEngine.Server;
 #if ENABLE_SERVER_COMMAND_DEBUG_LOG
-using BattleEngine.Server.Debug;
 #endif
-using BattleEngine.Status;
-using BattleEngine.WazaEffect;
-using static BattleEngine.Player.PlayerSystem;
-using BattleEngine.Order;
 using System.Buffers;
 using System.Runtime.CompilerServices;
-using BattleEngine.Section.BattleActionCommands;
-using BattleEngine.Section.CustomServerCommands;
-using BattleEngine.Rotation.Util;
-using BattleEngine.Climax;
-using BattleEngine.MegaEvolution.Param;
-using BattleEngine.BattleProcessor.Error.Util;
-using BattleEngine.GroundWaza.Util;
-using BattleEngine.Base.Param;
 using BattleEngine.Section;
-using BattleEngine.MegaEvolution.Core;
-using BattleEngine.BattleEvent;
-using BattleEngine.DisplayServerCommands;
-using BattleEngine.Server.Queue;
-using BattleEngine.MegaEvolution;
-using BattleEngine.MegaEvolution.Render;
 using BattleEngine.Core;
-using BattleEngine.Core.Types.Encode;
-using BattleEngine.SkyDrop.Core;
 
 namespace BattleEngine.Section;
 

@@ -1,3 +1,9 @@
+using BattleEngine.Action;
+using BattleEngine.Core.Types;
+using BattleEngine.Daldedor.Status;
+using BattleEngine.Daldedor.Unit;
+using BattleEngine.Event;
+
 namespace BattleEngine.Section;
 
 public partial class SectionContainer : ISectionExecutor

@@ -5,7 +5,7 @@ using BattleEngine.Field;
 using BattleEngine.Daldedor.Unit;
 using BattleEngine.Recorder;
 using BattleEngine.ServerCommand;
-using static WazaDataSystem;
+using static BattleEngine.Section.WazaDataSystem;
 
 namespace BattleEngine.Section;
 

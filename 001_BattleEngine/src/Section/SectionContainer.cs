@@ -1,13 +1,10 @@
 using System;
 using BattleEngine.Core.Types;
 using BattleEngine.Rule;
-using BattleEngine.Rule.CheckRule;
 using BattleEngine.BattleEnv;
 using BattleEngine.Daldedor.Unit;
 using BattleEngine.Daldedor.Party;
-using BattleEngine.Daldedor.Calculator;
 using BattleEngine.ServerCommand;
-using BattleEngine.ClientEvent.EventData;
 using BattleEngine.Action;
 using BattleEngine.Event;
 

@@ -18,7 +18,7 @@ namespace AbilityHandlers
 
     public class QuickFeet2 : AbilityScript
     {
-        public override int OnModifySpe(AbilityContext ctx, int spe)
+        public int OnModifySpe(AbilityContext ctx, int spe)
         {
             if (ctx.Daldedor.Instance.Status != StatusCondition.None)
             {
@@ -31,7 +31,7 @@ namespace AbilityHandlers
 
     public class RainDish : AbilityScript
     {
-        public override bool ResidualEnabled()
+        public bool ResidualEnabled()
         {
             return true;
         }

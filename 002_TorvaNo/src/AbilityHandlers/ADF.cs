@@ -98,7 +98,7 @@ namespace AbilityHandlers
 
     public class SandRush2 : AbilityScript
     {
-        public override int OnModifySpe(AbilityContext ctx, int spe)
+        public int OnModifySpe(AbilityContext ctx, int spe)
         {
             if (ctx.State.CurrentWeather == Weather.Sandstorm)
             {
@@ -136,7 +136,7 @@ namespace AbilityHandlers
         /// <summary>
         /// A marker only; enabling it adds no behaviour.
         /// </summary>
-        public override bool IsEnabled()
+        public bool IsEnabled()
         {
             return true;
         }
@@ -144,7 +144,7 @@ namespace AbilityHandlers
 
     public class SapSipper : AbilityScript
     {
-        public override bool IsEnabled()
+        public bool IsEnabled()
         {
             return true;
         }
@@ -199,7 +199,7 @@ namespace AbilityHandlers
 
     public class ShedSkin : AbilityScript
     {
-        public override bool ResidualEnabled()
+        public bool ResidualEnabled()
         {
             return true;
         }

@@ -52,7 +52,7 @@ namespace AbilityHandlers
 
     public class MarkerAbility2 : AbilityScript
     {
-        public override bool IsEnabled()
+        public bool IsEnabled()
         {
             return true;
         }
@@ -60,7 +60,7 @@ namespace AbilityHandlers
 
     public class MarkerAbility3 : AbilityScript
     {
-        public override bool IsEnabled()
+        public bool IsEnabled()
         {
             return true;
         }
@@ -71,7 +71,7 @@ namespace AbilityHandlers
         /// <summary>
         /// Always returns false, unlike the other markers.
         /// </summary>
-        public override bool IsEnabled()
+        public bool IsEnabled()
         {
             return false;
         }
@@ -118,7 +118,7 @@ namespace AbilityHandlers
 
     public class MarkerAbility5 : AbilityScript
     {
-        public override bool IsEnabled()
+        public bool IsEnabled()
         {
             return true;
         }
@@ -147,7 +147,7 @@ namespace AbilityHandlers
 
     public class SolarPower : AbilityScript
     {
-        public override bool ResidualEnabled()
+        public bool ResidualEnabled()
         {
             return true;
         }
@@ -190,7 +190,7 @@ namespace AbilityHandlers
 
     public class SolidRock : AbilityScript
     {
-        public override bool IsEnabled()
+        public bool IsEnabled()
         {
             return true;
         }
@@ -210,7 +210,7 @@ namespace AbilityHandlers
 
     public class Soundproof2 : AbilityScript
     {
-        public override bool IsEnabled()
+        public bool IsEnabled()
         {
             return true;
         }

@@ -44,7 +44,7 @@ namespace AbilityHandlers
 
     public class MarkerAbility6 : AbilityScript
     {
-        public override bool IsEnabled()
+        public bool IsEnabled()
         {
             return true;
         }
@@ -52,7 +52,7 @@ namespace AbilityHandlers
 
     public class StormDrain2 : AbilityScript
     {
-        public override bool IsEnabled()
+        public bool IsEnabled()
         {
             return true;
         }
@@ -71,7 +71,7 @@ namespace AbilityHandlers
 
     public class Sturdy2 : AbilityScript
     {
-        public override bool IsEnabled()
+        public bool IsEnabled()
         {
             return true;
         }
@@ -93,7 +93,7 @@ namespace AbilityHandlers
 
     public class MarkerAbility7 : AbilityScript
     {
-        public override bool IsEnabled()
+        public bool IsEnabled()
         {
             return true;
         }
@@ -104,7 +104,7 @@ namespace AbilityHandlers
         /// <summary>
         /// Always returns false.
         /// </summary>
-        public override bool IsEnabled()
+        public bool IsEnabled()
         {
             return false;
         }
@@ -112,7 +112,7 @@ namespace AbilityHandlers
 
     public class SwiftSwim2 : AbilityScript
     {
-        public override int OnModifySpe(AbilityContext ctx, int spe)
+        public int OnModifySpe(AbilityContext ctx, int spe)
         {
             if (ctx.State.CurrentWeather == Weather.Rain)
             {

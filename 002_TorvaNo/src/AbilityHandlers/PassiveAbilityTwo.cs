@@ -5,9 +5,9 @@ using TorvaNo.Battle;
 using Localization;
 namespace AbilityHandlers;
 
-public class PassiveAbilityTwo:AbilityScript{public override bool IsEnabled=>true;}
+public class PassiveAbilityTwo:AbilityScript{public bool IsEnabled=>true;}
 
-public class ElectricImmunitySpAttackBoost:AbilityScript{public override bool IsEnabled=>true;
+public class ElectricImmunitySpAttackBoost:AbilityScript{public bool IsEnabled=>true;
 
 /// <summary>
 /// Absorbs Electric moves even when Special Attack is already maxed; the event is then marked
@@ -19,7 +19,7 @@ int c=a.Daldedor.ApplyStatChange(StatType.SpAttack,1);
 a.Events.Add(new StatChangeEvent{IsPlayer=a.Daldedor.SideIndex==0,SlotIndex=a.Daldedor.SlotIndex,DaldedorName=a.Daldedor.DisplayName,Stat=StringDecryptor.GetString410(),Stages=c,Failed=c==0});
 return true;}}
 
-public class ParalysisCure:AbilityScript{public override bool IsEnabled=>true;
+public class ParalysisCure:AbilityScript{public bool IsEnabled=>true;
 /// <summary>
 /// Cures a paralysis carried in on entry, then OnSetStatus keeps it from being reapplied while the
 /// ability is active.
@@ -33,11 +33,11 @@ a.Events.Add(new MessageEvent{IsPlayer=a.Daldedor.SideIndex==0,SlotIndex=a.Dalde
 
 public class PassiveAbilityThree:AbilityScript{}
 
-public class PassiveAbilityFour:AbilityScript{public override bool IsEnabled=>true;}
+public class PassiveAbilityFour:AbilityScript{public bool IsEnabled=>true;}
 
 public class PassiveAbilityFive:AbilityScript{}
 
-public class FreezeCure:AbilityScript{public override bool IsEnabled=>true;
+public class FreezeCure:AbilityScript{public bool IsEnabled=>true;
 /// <summary>
 /// Same pattern as the paralysis cure, for freeze: cleared on entry and refused afterwards.
 /// </summary>
@@ -66,7 +66,7 @@ return s*3/2;}return s;}}
 /// <summary>
 /// Disabled, so the start announcement is not expected to fire.
 /// </summary>
-public class AnnounceOnStart:AbilityScript{public override bool IsEnabled=>false;
+public class AnnounceOnStart:AbilityScript{public bool IsEnabled=>false;
 public override void OnStart(AbilityContext a)
 {a.Events.Add(new AbilityActivateEvent{IsPlayer=a.Daldedor.SideIndex==0,SlotIndex=a.Daldedor.SlotIndex,DaldedorName=a.Daldedor.DisplayName,AbilityName=StringDecryptor.GetString709()});
 a.Events.Add(new MessageEvent{IsPlayer=a.Daldedor.SideIndex==0,SlotIndex=a.Daldedor.SlotIndex,Message=a.Daldedor.DisplayName+StringDecryptor.GetString710()});}}
@@ -96,7 +96,7 @@ a.Events.Add(new AbilityActivateEvent{IsPlayer=atk.SideIndex==0,SlotIndex=atk.Sl
 if(up.Count>0){int uc=atk.ApplyStatChange(w,2);if(uc!=0)a.Events.Add(new StatChangeEvent{IsPlayer=atk.SideIndex==0,SlotIndex=atk.SlotIndex,DaldedorName=atk.DisplayName,Stat=w.ToString(),Stages=uc});}
 if(dn.Count>0){int dc2=atk.ApplyStatChange(l,-1);if(dc2!=0)a.Events.Add(new StatChangeEvent{IsPlayer=atk.SideIndex==0,SlotIndex=atk.SlotIndex,DaldedorName=atk.DisplayName,Stat=l.ToString(),Stages=dc2});}}}
 
-public class ElectricImmunitySpeedBoost:AbilityScript{public override bool IsEnabled=>true;
+public class ElectricImmunitySpeedBoost:AbilityScript{public bool IsEnabled=>true;
 public override bool OnTypeImmunity(AbilityContext a,DaldedorType t){if(t!=DaldedorType.Electric)return false;
 a.Events.Add(new AbilityActivateEvent{IsPlayer=a.Daldedor.SideIndex==0,SlotIndex=a.Daldedor.SlotIndex,DaldedorName=a.Daldedor.DisplayName,AbilityName=StringDecryptor.GetString712()});
 int c=a.Daldedor.ApplyStatChange(StatType.Speed,1);
@@ -108,13 +108,13 @@ int c=atk.ApplyStatChange(StatType.Attack,1);
 if(c!=0){a.Events.Add(new AbilityActivateEvent{IsPlayer=atk.SideIndex==0,SlotIndex=atk.SlotIndex,DaldedorName=atk.DisplayName,AbilityName=StringDecryptor.GetString714()});
 a.Events.Add(new StatChangeEvent{IsPlayer=atk.SideIndex==0,SlotIndex=atk.SlotIndex,DaldedorName=atk.DisplayName,Stat=StringDecryptor.GetString409(),Stages=c});}}}
 
-public class FullHpDamageHalver:AbilityScript{public override bool IsEnabled=>true;
+public class FullHpDamageHalver:AbilityScript{public bool IsEnabled=>true;
 /// <summary>
 /// Halves damage only at full health, rounding down: 75 becomes 37.
 /// </summary>
 public override int OnModifyDamage(AbilityContext a,int d){if(a.Daldedor.CurrentHp>=a.Daldedor.MaxHp)return d/2;return d;}}
 
-public class PassiveAbilitySix:AbilityScript{public override bool IsEnabled=>false;}
+public class PassiveAbilitySix:AbilityScript{public bool IsEnabled=>false;}
 
 public class MummyContact:AbilityScript{public override void OnAfterDamage(AbilityContext a)
 {if(a.Move==null||!a.Move.Contact)return;
@@ -132,7 +132,7 @@ public class SwitchOutStatusCure:AbilityScript{public override void OnSwitchOut(
 
 public class PassiveAbilitySeven:AbilityScript{}
 
-public class NormalTypeBasePowerBoost:AbilityScript{public override DaldedorType? OnModifyMoveType(AbilityContext a)
+public class NormalTypeBasePowerBoost:AbilityScript{public DaldedorType? OnModifyMoveType(AbilityContext a)
 {return DaldedorType.Normal;}
 
 /// <summary>
@@ -140,7 +140,7 @@ public class NormalTypeBasePowerBoost:AbilityScript{public override DaldedorType
 /// </summary>
 public override int OnBasePower(AbilityContext a,int b){return b*12/10;}}
 
-public class ClearVolatileOnStart:AbilityScript{public override bool IsEnabled=>true;
+public class ClearVolatileOnStart:AbilityScript{public bool IsEnabled=>true;
 public override void OnStart(AbilityContext a)
 {var p=a.Daldedor;
 if(p.HasVolatile(StringDecryptor.GetString293()))
@@ -148,14 +148,14 @@ if(p.HasVolatile(StringDecryptor.GetString293()))
 a.Events.Add(new AbilityActivateEvent{IsPlayer=p.SideIndex==0,SlotIndex=p.SlotIndex,DaldedorName=p.DisplayName,AbilityName=StringDecryptor.GetString291()});
 a.Events.Add(new MessageEvent{IsPlayer=p.SideIndex==0,SlotIndex=p.SlotIndex,Message=p.DisplayName+StringDecryptor.GetString718()});}}}
 
-public class FlagMoveImmunity:AbilityScript{public override bool IsEnabled=>true;
+public class FlagMoveImmunity:AbilityScript{public bool IsEnabled=>true;
 public override bool OnTryHit(AbilityContext a)
 {if(a.Move?.Flags!=null&&a.Move.Flags.Contains(StringDecryptor.GetString719()))
 {a.Events.Add(new AbilityActivateEvent{IsPlayer=a.Daldedor.SideIndex==0,SlotIndex=a.Daldedor.SlotIndex,DaldedorName=a.Daldedor.DisplayName,AbilityName=StringDecryptor.GetString720()});
 a.Events.Add(new NoEffectEvent{IsPlayer=a.Daldedor.SideIndex==0,SlotIndex=a.Daldedor.SlotIndex,DaldedorName=a.Daldedor.DisplayName,Reason=StringDecryptor.GetString721()});return false;}
 return true;}}
 
-public class ConfusionCure:AbilityScript{public override bool IsEnabled=>true;
+public class ConfusionCure:AbilityScript{public bool IsEnabled=>true;
 public override void OnStart(AbilityContext a)
 {var p=a.Daldedor;
 // ConfusionTurns is zeroed as well as the volatile removed, so neither source leaves the holder
@@ -165,7 +165,7 @@ if(p.ConfusionTurns>0)
 a.Events.Add(new AbilityActivateEvent{IsPlayer=p.SideIndex==0,SlotIndex=p.SlotIndex,DaldedorName=p.DisplayName,AbilityName=StringDecryptor.GetString722()});
 a.Events.Add(new MessageEvent{IsPlayer=p.SideIndex==0,SlotIndex=p.SlotIndex,Message=p.DisplayName+StringDecryptor.GetString723()});}}}
 
-public class ContactItemSwap:AbilityScript{public override bool IsEnabled=>true;
+public class ContactItemSwap:AbilityScript{public bool IsEnabled=>true;
 public override void OnAfterDamage(AbilityContext a)
 {var p=a.Daldedor;var atk=a.Attacker;
 if(p.IsFainted||atk==null||atk.IsFainted)return;

@@ -9,7 +9,7 @@ namespace AbilityHandlers
     /// </summary>
     public class PoisonHeal2 : AbilityScript
     {
-        public override bool ResidualEnabled()
+        public bool ResidualEnabled()
         {
             return true;
         }

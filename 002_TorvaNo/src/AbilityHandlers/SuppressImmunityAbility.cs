@@ -1,8 +1,5 @@
 using TorvaNo.Battle;
-using TorvaNo.Common;
-using TorvaNo.Core;
 using TorvaNo.Data;
-using TorvaNo.Utility;
 
 namespace AbilityHandlers;
 
@@ -11,5 +8,5 @@ namespace AbilityHandlers;
 /// </summary>
 public class SuppressImmunityAbility : AbilityScript
 {
-    public override bool __nabfbd10daf8965c8860b3582() => true;
+    public bool __nabfbd10daf8965c8860b3582() => true;
 }

@@ -263,12 +263,12 @@ namespace AbilityScripts
 
     public class AlwaysEnabledScript : AbilityScript
     {
-        public override bool IsEnabled() { return true; }
+        public bool IsEnabled() { return true; }
     }
 
     public class DefenseDropImmunityScript : AbilityScript
     {
-        public override bool IsEnabled() { return true; }
+        public bool IsEnabled() { return true; }
 
         public override bool OnTryStatChange(AbilityContext ctx, StatType stat, int stages, BattleDaldedor source)
         {
@@ -297,7 +297,7 @@ namespace AbilityScripts
 
     public class SunSpeedDoubleScript : AbilityScript
     {
-        public override int OnModifySpe(AbilityContext ctx, int speed)
+        public int OnModifySpe(AbilityContext ctx, int speed)
         {
             // Chlorophyll: 2x Speed in Sun
             if (ctx.State.CurrentWeather == Weather.Sun)
@@ -308,7 +308,7 @@ namespace AbilityScripts
 
     public class StatDropImmunityScript : AbilityScript
     {
-        public override bool IsEnabled() { return true; }
+        public bool IsEnabled() { return true; }
 
         public override bool OnTryStatChange(AbilityContext ctx, StatType stat, int stages, BattleDaldedor source)
         {
@@ -382,12 +382,12 @@ namespace AbilityScripts
 
     public class NeverEnabledScript : AbilityScript
     {
-        public override bool IsEnabled() { return false; }
+        public bool IsEnabled() { return false; }
     }
 
     public class FlaggedAbilityScript : AbilityScript
     {
-        public override bool IsEnabled() { return true; }
+        public bool IsEnabled() { return true; }
     }
 
     public class DisableMoveOnHitScript : AbilityScript
@@ -635,8 +635,8 @@ namespace AbilityScripts
     {
         // Dry Skin: Water immunity + 1/4 heal, 1.25x Fire damage taken,
         // 1/8 heal in rain / 1/8 damage in sun end of turn.
-        public override bool IsEnabled() { return true; }
-        public override bool IsSecondaryEnabled() { return true; }
+        public bool IsEnabled() { return true; }
+        public bool IsSecondaryEnabled() { return true; }
 
         public override bool OnTypeImmunity(AbilityContext ctx, DaldedorType type)
         {

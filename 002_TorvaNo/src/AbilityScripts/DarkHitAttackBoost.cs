@@ -12,7 +12,7 @@ if(p.IsFainted)return;if(a.MoveType!=DaldedorType.Dark)return;int c=p.ApplyStatC
 if(c!=0){a.Events.Add(new AbilityActivateEvent{IsPlayer=p.SideIndex==0,SlotIndex=p.SlotIndex,DaldedorName=p.DisplayName,AbilityName=StringDecryptor.GetString698()});
 a.Events.Add(new StatChangeEvent{IsPlayer=p.SideIndex==0,SlotIndex=p.SlotIndex,DaldedorName=p.DisplayName,Stat=StringDecryptor.GetString409(),Stages=c});}}}
 
-public class AccuracyDropGuard:AbilityScript{public override bool IsEnabled=>true;
+public class AccuracyDropGuard:AbilityScript{public bool IsEnabled=>true;
 /// <summary>
 /// Only blocks accuracy drops; raises and other stats pass through, and returning false cancels the
 /// change.
@@ -27,7 +27,7 @@ return false;}}
 
 public class PassiveAbilityOne:AbilityScript{}
 
-public class SunStatusBlocker:AbilityScript{public override bool IsEnabled=>true;
+public class SunStatusBlocker:AbilityScript{public bool IsEnabled=>true;
 public override bool OnSetStatus(AbilityContext a,StatusCondition stat){if(stat==StatusCondition.None)return true;
 // Blocks every non-None status, but only while sun is in effect after weather suppression is
 // applied.
@@ -42,7 +42,7 @@ return false;}
 private static Weather GetWx(AbilityContext a){var w=a.State.CurrentWeather;if(w==Weather.None)return w;
 foreach(var s in a.State.Sides)foreach(var p in s.ActiveSlots)if(p!=null&&!p.IsFainted&&(p.Ability==AbilityId.CloudNine||p.Ability==AbilityId.AirLock))return Weather.None;return w;}}
 
-public class GroundImmunity:AbilityScript{public override bool IsEnabled=>true;
+public class GroundImmunity:AbilityScript{public bool IsEnabled=>true;
 public override bool OnTypeImmunity(AbilityContext a,DaldedorType t){if(t!=DaldedorType.Ground)return false;
 // While gravity is active the immunity is lost and Ground moves land normally; a null state skips
 // this check.

@@ -8,7 +8,7 @@ namespace AbilityScripts {
 /// set.
 /// </summary>
 public class FlashFire : AbilityScript {
-    public override bool IsEnabled => true;
+    public bool IsEnabled => true;
     /// <summary>
     /// Returning true makes the holder immune to the move; any type other than fire is left to
     /// normal handling.

@@ -6,7 +6,7 @@ namespace AbilityScripts {
 /// Cuts damage to allies by a quarter, e.g. 100 becomes 75, rounding down.
 /// </summary>
 public class FriendGuard : AbilityScript {
-    public override bool IsEnabled => true;
+    public bool IsEnabled => true;
     public override int OnAllyModifyDamage(AbilityContext context, int damage) {
         return damage * 3 / 4;
     }

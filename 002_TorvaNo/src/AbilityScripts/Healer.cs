@@ -6,7 +6,7 @@ namespace AbilityScripts {
 /// Each ally with a status is cured independently on a 30% chance; the holder never cures itself.
 /// </summary>
 public class Healer : AbilityScript {
-    public override bool IsActive => true;
+    public bool IsActive => true;
     public override void OnResidual(AbilityContext context) {
         BattleDaldedor daldedor = context.Daldedor;
         if (daldedor.IsFainted) {

@@ -6,7 +6,7 @@ namespace AbilityScripts {
 /// Cures any status at the end of a turn while it is raining.
 /// </summary>
 public class Hydration : AbilityScript {
-    public override bool IsActive => true;
+    public bool IsActive => true;
     public override void OnResidual(AbilityContext context) {
         BattleDaldedor daldedor = context.Daldedor;
         if (daldedor.IsFainted) {

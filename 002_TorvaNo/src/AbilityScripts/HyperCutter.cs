@@ -6,7 +6,7 @@ namespace AbilityScripts {
 /// Blocks only attack drops, and only those caused by an opponent.
 /// </summary>
 public class HyperCutter : AbilityScript {
-    public override bool IsEnabled => true;
+    public bool IsEnabled => true;
     public override bool OnTryStatChange(AbilityContext context, StatType stat, int stages, BattleDaldedor source) {
         // Raises and non-attack changes go through untouched.
         if (stat != StatType.Attack || stages >= 0) {

@@ -7,7 +7,7 @@ namespace AbilityScripts {
 /// Restores 1/16 of max HP each turn in hail, with a minimum of 1, e.g. 100 max gives 6.
 /// </summary>
 public class IceBody2 : AbilityScript {
-    public override bool IsActive => true;
+    public bool IsActive => true;
     public override void OnResidual(AbilityContext context) {
         BattleDaldedor daldedor = context.Daldedor;
         if (daldedor.IsFainted) {

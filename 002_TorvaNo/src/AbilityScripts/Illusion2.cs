@@ -6,7 +6,7 @@ namespace AbilityScripts {
 /// Poses as the last healthy member of the team.
 /// </summary>
 public class Illusion2 : AbilityScript {
-    public override bool IsEnabled => false;
+    public bool IsEnabled => false;
     public override void OnStart(AbilityContext context) {
         BattleDaldedor daldedor = context.Daldedor;
         BattleSide side = context.State.Sides[daldedor.SideIndex];

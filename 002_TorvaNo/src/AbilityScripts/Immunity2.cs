@@ -6,7 +6,7 @@ namespace AbilityScripts {
 /// Makes the holder immune to both kinds of poison.
 /// </summary>
 public class Immunity2 : AbilityScript {
-    public override bool IsEnabled => true;
+    public bool IsEnabled => true;
     /// <summary>
     /// Clears poison the holder already has on entry.
     /// </summary>

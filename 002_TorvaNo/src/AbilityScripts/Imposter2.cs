@@ -7,7 +7,7 @@ namespace AbilityScripts {
 /// Copies the opposing Daldedor in the same slot position on entry.
 /// </summary>
 public class Imposter2 : AbilityScript {
-    public override bool IsEnabled => false;
+    public bool IsEnabled => false;
     public override void OnStart(AbilityContext context) {
         BattleDaldedor daldedor = context.Daldedor;
         BattleSide opposingSide = context.State.GetOpposingSide(daldedor.SideIndex);

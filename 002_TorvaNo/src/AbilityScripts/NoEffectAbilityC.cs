@@ -6,6 +6,6 @@ namespace AbilityScripts {
 /// Carries no hooks, so every base behaviour applies unchanged.
 /// </summary>
 public class NoEffectAbilityC : AbilityScript {
-    public override bool IsEnabled => true;
+    public bool IsEnabled => true;
 }
 }

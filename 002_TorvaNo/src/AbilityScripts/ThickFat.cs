@@ -6,7 +6,7 @@ namespace AbilityScripts {
 /// Halves the base power of fire moves that hit the holder, e.g. 90 becomes 45.
 /// </summary>
 public class ThickFat : AbilityScript {
-    public override bool IsEnabled => true;
+    public bool IsEnabled => true;
     public override int OnDefenderBasePower(AbilityContext context, int basePower) {
         if (context.MoveType == DaldedorType.Fire) {
             return basePower / 2;

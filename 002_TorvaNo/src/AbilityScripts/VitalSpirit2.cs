@@ -6,7 +6,7 @@ namespace AbilityScripts {
 /// Blocks sleep and cures it on entry, serving both Vital Spirit and Insomnia.
 /// </summary>
 public class VitalSpirit2 : AbilityScript {
-    public override bool IsEnabled => true;
+    public bool IsEnabled => true;
     public override void OnStart(AbilityContext context) {
         if (context.Daldedor.Instance.Status == StatusCondition.Sleep) {
             context.Daldedor.Instance.Status = StatusCondition.None;

@@ -1,7 +1,4 @@
-using TorvaNo.Common;
-using TorvaNo.Core;
 using TorvaNo.Data;
-using TorvaNo.Utility;
 using TorvaNo.Battle;
 
 namespace ExtraMoveScripts;

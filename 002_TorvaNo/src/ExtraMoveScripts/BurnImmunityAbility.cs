@@ -1,8 +1,5 @@
 using TorvaNo.Battle;
-using TorvaNo.Common;
-using TorvaNo.Core;
 using TorvaNo.Data;
-using TorvaNo.Utility;
 
 namespace ExtraMoveScripts;
 
@@ -11,7 +8,7 @@ namespace ExtraMoveScripts;
 /// </summary>
 public class BurnImmunityAbility : AbilityScript
 {
-    public override bool __nabfbd10daf8965c8860b3582() => true;
+    public bool __nabfbd10daf8965c8860b3582() => true;
 
     /// <summary>
     /// Only a burn is cured on entry. Other statuses stay, and no events are added when there is no

@@ -1,8 +1,5 @@
 using TorvaNo.Battle;
-using TorvaNo.Common;
-using TorvaNo.Core;
 using TorvaNo.Data;
-using TorvaNo.Utility;
 
 namespace ExtraMoveScripts;
 
@@ -11,7 +8,7 @@ namespace ExtraMoveScripts;
 /// </summary>
 public class ContactStatShiftAbility : AbilityScript
 {
-    public override bool __nabfbd10daf8965c8860b3582() => true;
+    public bool __nabfbd10daf8965c8860b3582() => true;
 
     /// <summary>
     /// Only physical hits on a Daldedor that has not fainted trigger this. Special and status moves

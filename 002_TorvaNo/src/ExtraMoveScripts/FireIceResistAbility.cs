@@ -1,8 +1,5 @@
 using TorvaNo.Battle;
-using TorvaNo.Common;
-using TorvaNo.Core;
 using TorvaNo.Data;
-using TorvaNo.Utility;
 
 namespace ExtraMoveScripts;
 
@@ -11,7 +8,7 @@ namespace ExtraMoveScripts;
 /// </summary>
 public class FireIceResistAbility : AbilityScript
 {
-    public override bool __nabfbd10daf8965c8860b3582() => true;
+    public bool __nabfbd10daf8965c8860b3582() => true;
 
     /// <summary>
     /// Moves with no type context leave the value unchanged. Integer halving rounds down, so 101

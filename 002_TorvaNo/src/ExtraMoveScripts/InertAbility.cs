@@ -1,6 +1,4 @@
 using TorvaNo.Battle;
-using TorvaNo.Common;
-using TorvaNo.Core;
 using TorvaNo.Data;
 
 namespace ExtraMoveScripts;
@@ -10,5 +8,5 @@ namespace ExtraMoveScripts;
 /// </summary>
 public class InertAbility : AbilityScript
 {
-    public override bool __nabfbd10daf8965c8860b3582() => false;
+    public bool __nabfbd10daf8965c8860b3582() => false;
 }

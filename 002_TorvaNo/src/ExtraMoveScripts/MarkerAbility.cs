@@ -1,8 +1,5 @@
 using TorvaNo.Battle;
-using TorvaNo.Common;
-using TorvaNo.Core;
 using TorvaNo.Data;
-using TorvaNo.Utility;
 
 namespace ExtraMoveScripts;
 
@@ -11,5 +8,5 @@ namespace ExtraMoveScripts;
 /// </summary>
 public class MarkerAbility : AbilityScript
 {
-    public override bool __nabfbd10daf8965c8860b3582() => true;
+    public bool __nabfbd10daf8965c8860b3582() => true;
 }

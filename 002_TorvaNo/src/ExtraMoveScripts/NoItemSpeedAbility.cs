@@ -1,7 +1,4 @@
-using TorvaNo.Common;
-using TorvaNo.Core;
 using TorvaNo.Data;
-using TorvaNo.Utility;
 using TorvaNo.Battle;
 
 namespace ExtraMoveScripts;
@@ -15,7 +12,7 @@ public class NoItemSpeedAbility : AbilityScript
     /// Both conditions are needed: no held item and the Unburden volatile. The volatile id is
     /// looked up through GameText.
     /// </summary>
-    public override int OnModifySpe(AbilityContext context, int speed)
+    public int OnModifySpe(AbilityContext context, int speed)
     {
         // Check if the Daldedor already used its item
         if (string.IsNullOrEmpty(context.Daldedor.HeldItemString) &&

@@ -1,6 +1,4 @@
 using TorvaNo.Battle;
-using TorvaNo.Common;
-using TorvaNo.Core;
 using TorvaNo.Data;
 
 namespace ExtraMoveScripts;

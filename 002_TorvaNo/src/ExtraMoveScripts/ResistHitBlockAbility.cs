@@ -1,8 +1,5 @@
 using TorvaNo.Battle;
-using TorvaNo.Common;
-using TorvaNo.Core;
 using TorvaNo.Data;
-using TorvaNo.Utility;
 
 namespace ExtraMoveScripts;
 
@@ -11,7 +8,7 @@ namespace ExtraMoveScripts;
 /// </summary>
 public class ResistHitBlockAbility : AbilityScript
 {
-    public override bool __nabfbd10daf8965c8860b3582() => false;
+    public bool __nabfbd10daf8965c8860b3582() => false;
 
     /// <summary>
     /// Status moves always get through. Damaging moves get through only when effectiveness is above

@@ -53,7 +53,7 @@ namespace ItemEffects2
                 ctx.Events.Add(new MessageEvent { IsPlayer = attacker.SideIndex == 0, SlotIndex = attacker.SlotIndex, Message = attacker.DisplayName + " 's Soul-Heart Splattered the Burnkin Bean!" });
                 return;
             }
-            if (attacker.HasVolatile(VolatileStatus.Substitute))
+            if (attacker.HasVolatile(VolatileId.Substitute))
             {
                 ConsumeItem(ctx, ctx.Holder.DisplayName + " flung its Burnkin Bean at " + attacker.DisplayName + "!");
                 ctx.Events.Add(new MessageEvent { IsPlayer = attacker.SideIndex == 0, SlotIndex = attacker.SlotIndex, Message = attacker.DisplayName + " 's substitute got rid of the Burnkin Bean!" });
@@ -108,7 +108,7 @@ namespace ItemEffects2
             // No already-has check, unlike the other pinch berry; it relies on being consumed to
             // fire once.
             if (!IsPinch(ctx)) return;
-            ctx.Holder.AddVolatile(VolatileStatus.EnduranceBoost);
+            ctx.Holder.AddVolatile(VolatileId.EnduranceBoost);
             ConsumeItem(ctx, ctx.Holder.DisplayName + "'s Cheri Berry boosted its ability!");
         }
     }

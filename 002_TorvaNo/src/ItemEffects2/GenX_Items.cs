@@ -84,7 +84,7 @@ namespace ItemEffects2
         {
             // Returning false while the holder already has Flinch keeps this item from rolling
             // again.
-            if (ctx.Holder.HasVolatile(VolatileStatus.Flinch)) return false; // skip if already flinching
+            if (ctx.Holder.HasVolatile(VolatileId.Flinch)) return false; // skip if already flinching
             return BattleUtils.RandomChance(10);
         }
     }
@@ -120,8 +120,8 @@ namespace ItemEffects2
             if (!IsPinch(ctx)) return;
             // Without this guard the volatile would be added again on every hook while HP stays
             // low.
-            if (ctx.Holder.HasVolatile(VolatileStatus.GrassWeakened)) return;
-            ctx.Holder.AddVolatile(VolatileStatus.GrassWeakened);
+            if (ctx.Holder.HasVolatile(VolatileId.GrassWeakened)) return;
+            ctx.Holder.AddVolatile(VolatileId.GrassWeakened);
             ConsumeItem(ctx, ctx.Holder.DisplayName + "'s Rindo Berry weakened Grass-type moves!");
         }
     }
@@ -210,7 +210,7 @@ namespace ItemEffects2
             if (holder.IsFainted) return;
             if (holder.Ability == AbilityId.MagicGuard) return; // Magic Guard prevents item recoil
             // No recoil is taken while the holder has the Flinch volatile.
-            if (holder.HasVolatile(VolatileStatus.Flinch)) return;
+            if (holder.HasVolatile(VolatileId.Flinch)) return;
 
             // 1/10 of max HP floored, at least 1: 150 max HP loses 15.
             int recoil = Math.Max(1, holder.MaxHp / 10);
@@ -432,9 +432,9 @@ namespace ItemEffects2
     {
         public override void OnVolatileAdded(ItemContext ctx, string volatileName)
         {
-            if (volatileName == VolatileStatus.Taunt || volatileName == VolatileStatus.Encore ||
-                volatileName == VolatileStatus.Disable || volatileName == VolatileStatus.HealBlock || volatileName == VolatileStatus.Torment ||
-                volatileName == VolatileStatus.Attract)
+            if (volatileName == VolatileId.Taunt || volatileName == VolatileId.Encore ||
+                volatileName == VolatileId.Disable || volatileName == VolatileId.HealBlock || volatileName == VolatileId.Torment ||
+                volatileName == VolatileId.Attract)
             { StrongReset(ctx); }
         }
         public override void OnSwitchIn(ItemContext ctx)
@@ -447,8 +447,8 @@ namespace ItemEffects2
         {
             // Attract is not checked here, so on switch-in Attract alone does not trigger the
             // reset.
-            return p.HasVolatile(VolatileStatus.Taunt) ||
-                   p.TauntTurns > 0 || p.EncoreTurns > 0 || p.DisableTurns > 0 || p.HasVolatile(VolatileStatus.Torment) || p.HealBlockTurns > 0;
+            return p.HasVolatile(VolatileId.Taunt) ||
+                   p.TauntTurns > 0 || p.EncoreTurns > 0 || p.DisableTurns > 0 || p.HasVolatile(VolatileId.Torment) || p.HealBlockTurns > 0;
         }
         /// <summary>
         /// Consumes the item after clearing the listed effects; Encore and Heal Block are cleared
@@ -457,13 +457,13 @@ namespace ItemEffects2
         private void StrongReset(ItemContext ctx)
         {
             var holder = ctx.Holder;
-            holder.RemoveVolatile(VolatileStatus.Taunt);
+            holder.RemoveVolatile(VolatileId.Taunt);
             holder.TauntTurns = 0;
             holder.EncoreTurns = 0;
             holder.DisabledMove = null;
             holder.DisableMoveIndex = -1;
             holder.DisableTurns = 0;
-            holder.RemoveVolatile(VolatileStatus.Torment);
+            holder.RemoveVolatile(VolatileId.Torment);
             holder.HealBlockTurns = 0;
             ConsumeItem(ctx, holder.DisplayName + "'s Choice Band broke free from the restricting effect!");
         }
@@ -488,8 +488,8 @@ namespace ItemEffects2
         {
             var holder = ctx.Holder;
             if (ctx.Move == null) return baseDamage;
-            string lastMove = holder.GetVolatileData<string>(VolatileStatus.MetronomeMove);
-            int  metronome = holder.GetVolatileData<int>(VolatileStatus.MetronomeCount);
+            string lastMove = holder.GetVolatileData<string>(VolatileId.MetronomeMove);
+            int  metronome = holder.GetVolatileData<int>(VolatileId.MetronomeCount);
             // Only repeats of the same move name with a count of at least 1 get the boost.
             if (metronome < 1 || lastMove != ctx.Move.Name) return baseDamage;
             // Metronome-style: +20% per consecutive use, up to 200%
@@ -503,20 +503,20 @@ namespace ItemEffects2
             var holder = ctx.Holder;
             if (ctx.Move == null) return;
 
-            string lastMove = holder.GetVolatileData<string>(VolatileStatus.MetronomeMove);
+            string lastMove = holder.GetVolatileData<string>(VolatileId.MetronomeMove);
             if (lastMove == ctx.Move.Name)
             {
                 // Consecutive use — increment count (cap at 5 for +100% max)
-                int count = holder.GetVolatileData<int>(VolatileStatus.MetronomeCount);
+                int count = holder.GetVolatileData<int>(VolatileId.MetronomeCount);
                 // The count stops at 5, the value at which the 200% damage cap is reached.
-                holder.SetVolatileData(VolatileStatus.MetronomeCount, Math.Min(count + 1, 5));
+                holder.SetVolatileData(VolatileId.MetronomeCount, Math.Min(count + 1, 5));
             }
             else
             {
                 // New move — reset to 1
-                holder.SetVolatileData(VolatileStatus.MetronomeMove, ctx.Move.Name);
+                holder.SetVolatileData(VolatileId.MetronomeMove, ctx.Move.Name);
                 // Starting at 1 means the first repeat of a new move already deals 120%.
-                holder.SetVolatileData(VolatileStatus.MetronomeCount, 1);
+                holder.SetVolatileData(VolatileId.MetronomeCount, 1);
             }
         }
     }

@@ -82,7 +82,7 @@ public class OblivionLureMove : MoveScript
 }
 public class SpecialBoostChanceMove : MoveScript 
 {
-	public override bool ShouldApplyAfterHit()
+	public bool ShouldApplyAfterHit()
 	{
 		return true;
 	}

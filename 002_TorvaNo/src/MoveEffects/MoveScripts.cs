@@ -52,7 +52,7 @@ namespace MoveEffects
         /// Returning true keeps this secondary effect running even when secondary effects are
         /// otherwise suppressed; the checks in OnAfterHit decide whether it lands.
         /// </summary>
-        public override bool AlwaysAllowsSecondary() => true;
+        public bool AlwaysAllowsSecondary() => true;
 
         public override void OnAfterHit(MoveContext ctx)
         {

@@ -254,7 +254,7 @@ namespace MoveEffects2
     }
     public class SpAttackBoostChanceScript : MoveScript
     {
-        public override bool HasSecondaryEffect => true;
+        public bool HasSecondaryEffect => true;
 
         public override void OnAfterHit(MoveContext context)
         {

@@ -91,7 +91,7 @@ namespace MoveEffects2
     
     public class SpeedRaiseScript : MoveScript
     {
-        public override bool HasSecondaryEffect => true;
+        public bool HasSecondaryEffect => true;
 
         public override void OnAfterHit(MoveContext context)
         {

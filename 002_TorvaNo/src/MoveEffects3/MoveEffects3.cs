@@ -714,7 +714,7 @@ namespace MoveEffects3
     /// </summary>
     public class MementoMove : MoveScript
     {
-        public override bool IsUserFaintingMove => true;
+        public bool IsUserFaintingMove => true;
 
         public override void OnHit(MoveContext context)
         {

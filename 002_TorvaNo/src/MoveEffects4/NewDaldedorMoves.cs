@@ -88,7 +88,7 @@ namespace MoveEffects4
 
             if (attacker.IsLockedIntoMove && attacker.LockedMove == context.Move.MoveEnum)
             {
-                consecutiveHits = attacker.GetVolatileData<int>(nameof(VolatileStatus.MultiTurn));
+                consecutiveHits = attacker.GetVolatileData<int>(nameof(VolatileId.MultiTurn));
             }
 
             // Power doubles each turn, capped at 5 turns = 2^4 multiplier
@@ -116,12 +116,12 @@ namespace MoveEffects4
                 attacker.IsLockedIntoMove = true;
                 attacker.LockedMove = context.Move.MoveEnum;
                 attacker.LockMoveTurns = 5; // Max 5 turns
-                attacker.SetVolatileData(nameof(VolatileStatus.MultiTurn), 0);
+                attacker.SetVolatileData(nameof(VolatileId.MultiTurn), 0);
             }
 
             // Increment consecutive uses
-            int current = attacker.GetVolatileData<int>(nameof(VolatileStatus.MultiTurn));
-            attacker.SetVolatileData(nameof(VolatileStatus.MultiTurn), current + 1);
+            int current = attacker.GetVolatileData<int>(nameof(VolatileId.MultiTurn));
+            attacker.SetVolatileData(nameof(VolatileId.MultiTurn), current + 1);
 
             attacker.LockMoveTurns--;
 
@@ -131,7 +131,7 @@ namespace MoveEffects4
                 attacker.IsLockedIntoMove = false;
                 attacker.LockedMove = MoveId.None;
                 attacker.LockMoveTurns = 0;
-                attacker.RemoveVolatile(nameof(VolatileStatus.MultiTurn));
+                attacker.RemoveVolatile(nameof(VolatileId.MultiTurn));
             }
         }
 
@@ -146,7 +146,7 @@ namespace MoveEffects4
             attacker.IsLockedIntoMove = false;
             attacker.LockedMove = MoveId.None;
             attacker.LockMoveTurns = 0;
-            attacker.RemoveVolatile(nameof(VolatileStatus.MultiTurn));
+            attacker.RemoveVolatile(nameof(VolatileId.MultiTurn));
         }
     }
 
@@ -468,7 +468,7 @@ namespace MoveEffects4
     /// </summary>
     public class ParalyzeChanceEffect : MoveScript
     {
-        public override bool CanApplyParalysis() => true;
+        public bool CanApplyParalysis() => true;
 
         /// <summary>
         /// The 30% roll happens before the status and type checks, so a random number is drawn even
@@ -574,7 +574,7 @@ namespace MoveEffects4
     /// </summary>
     public class ChargeInvulnerableMove : MoveScript
     {
-        public override bool CanChargeInvulnerable() => true;
+        public bool CanChargeInvulnerable() => true;
 
         /// <summary>
         /// The charge turn makes the user invulnerable. The text is built from the user's display

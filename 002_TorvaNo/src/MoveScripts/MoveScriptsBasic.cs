@@ -9,7 +9,7 @@ public class NoEffectMove : MoveScript
 }
 public class SpDefenseDropMove : MoveScript 
 {
-	public override bool ShouldApplyAfterHit()
+	public bool ShouldApplyAfterHit()
 	{
 		return true;
 	}
@@ -135,7 +135,7 @@ public class AttackerNameMessageMove : MoveScript
 }
 public class AllStatRaiseChanceMove : MoveScript 
 {
-	public override bool ShouldApplyAfterHit()
+	public bool ShouldApplyAfterHit()
 	{
 		return true;
 	}

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using TorvaNo.Battle;
-using TorvaNo.Core;
 using TorvaNo.Data;
 using Localization;
 
@@ -198,9 +197,9 @@ namespace MoveScripts2
 					break;
 
 				case ItemId.LansatBerry:
-					if (!daldedor.HasVolatile(VolatileNames.FocusEnergy))
+					if (!daldedor.HasVolatile(VolatileId.FocusEnergy))
 					{
-						daldedor.AddVolatile(VolatileNames.FocusEnergy);
+						daldedor.AddVolatile(VolatileId.FocusEnergy);
 						context.Events.Add(new MessageEvent
 						{
 							IsPlayer = isPlayer,

@@ -1,5 +1,4 @@
 using TorvaNo.Battle;
-using TorvaNo.Core;
 using TorvaNo.Data;
 
 // Move script: ChargeMove

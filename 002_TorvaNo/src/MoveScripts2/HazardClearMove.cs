@@ -1,6 +1,5 @@
 using System.Linq;
 using TorvaNo.Battle;
-using TorvaNo.Core;
 using TorvaNo.Data;
 
 // Move script: HazardClearMove
@@ -63,7 +62,7 @@ namespace MoveScripts2
 				attacker.LeechSeedTarget = null;
 				// Clears the target field and removes the volatile together, so the two cannot
 				// disagree.
-				attacker.RemoveVolatile(VolatileNames.LeechSeed);
+				attacker.RemoveVolatile(VolatileId.LeechSeed);
 				context.Events.Add(new MessageEvent
 				{
 					IsPlayer = isPlayer,

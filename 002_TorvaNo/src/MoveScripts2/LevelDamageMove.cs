@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using TorvaNo.Battle;
-using TorvaNo.Core;
 using TorvaNo.Data;
 
 // Move script: LevelDamageMove

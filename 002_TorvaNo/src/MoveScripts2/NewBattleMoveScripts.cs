@@ -166,7 +166,7 @@ namespace MoveScripts2
     /// </summary>
     public class SleepChanceEffect : MoveScript
     {
-        public override bool CanApplySleep() => true;
+        public bool CanApplySleep() => true;
 
         /// <summary>
         /// Fainted targets are skipped. Sleep lands only on a target with no status and only while

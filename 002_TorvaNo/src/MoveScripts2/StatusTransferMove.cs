@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using TorvaNo.Battle;
-using TorvaNo.Core;
 using TorvaNo.Data;
 using Localization;
 
@@ -14,7 +13,7 @@ namespace MoveScripts2
 	/// </summary>
 	public class StatusTransferMove : MoveScript
 	{
-		public override bool CanAlwaysUse()
+		public bool CanAlwaysUse()
 		{
 			return true;
 		}

@@ -1,5 +1,4 @@
 using TorvaNo.Battle;
-using TorvaNo.Core;
 using TorvaNo.Data;
 
 // Move script: VolatileDoublePowerMove
@@ -12,7 +11,7 @@ namespace MoveScripts2
 		/// </summary>
 		public override int BasePowerCallback(MoveContext context)
 		{
-			if (context.Defender.HasVolatile(VolatileNames.Minimize))
+			if (context.Defender.HasVolatile(VolatileId.Minimize))
 			{
 				return context.Move.Power * 2;
 			}

@@ -1,5 +1,4 @@
 using TorvaNo.Battle;
-using TorvaNo.Core;
 using TorvaNo.Data;
 
 // Move script: VolatileGrantMove
@@ -12,7 +11,7 @@ namespace MoveScripts2
 	{
 		public override void OnAfterMove(MoveContext context)
 		{
-			context.Attacker.AddVolatile(VolatileNames.ElectroSurge);
+			context.Attacker.AddVolatile(VolatileId.ElectroSurge);
 		}
 	}
 }

@@ -262,7 +262,7 @@ namespace MoveScripts3
     /// </summary>
     public class TwineedleMove : MoveScript
     {
-        public override bool IgnoresProtection => true;
+        public bool IgnoresProtection => true;
         public override int GetHitCount(MoveContext context)
         {
             return 2;

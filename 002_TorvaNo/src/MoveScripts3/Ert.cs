@@ -11,8 +11,8 @@ namespace MoveScripts3
     /// </summary>
     public class ForceSwitchMove : MoveScript
     {
-        public override bool IgnoresAbilityBlocking => true;
-        public override bool BypassesSubstitute2 => true;
+        public bool IgnoresAbilityBlocking => true;
+        public bool BypassesSubstitute2 => true;
         public override void OnHit(MoveContext context)
         {
             BattleDaldedor defender = context.Defender;

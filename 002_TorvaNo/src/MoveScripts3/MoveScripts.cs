@@ -497,7 +497,7 @@ namespace MoveScripts3
     // ---- Toxic ----
     public class ToxicMove : MoveScript
     {
-        public override bool ReturnsTrue()
+        public bool ReturnsTrue()
         {
             return true;
         }
@@ -631,7 +631,7 @@ namespace MoveScripts3
     // ---- Tri Attack ----
     public class TriAttackMove : MoveScript
     {
-        public override bool ReturnsTrue()
+        public bool ReturnsTrue()
         {
             return true;
         }

@@ -12,5 +12,7 @@ namespace BattleEngine.Core.Types
         Wireless,
         WiFi,
         InfraRed,
+        /// <summary>A link battle that allows doubles only.</summary>
+        DoubleOnly,
     }
 }

@@ -14,5 +14,7 @@ namespace BattleEngine.Core.Types
         PlayerAiVsAiAi,
         PlayerVsAiAi,
         PlayerAiVsAi,
+        /// <summary>No multi battle: one trainer a side.</summary>
+        Single = None,
     }
 }

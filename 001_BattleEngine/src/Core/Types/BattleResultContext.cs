@@ -1,3 +1,4 @@
+using System;
 namespace BattleEngine.Core.Types;
 
 public record struct BattleResultContext

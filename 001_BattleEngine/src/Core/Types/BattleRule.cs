@@ -12,5 +12,6 @@ namespace BattleEngine.Core.Types
         /// </summary>
         Single = 0,
         Double,
+        SINGLE = Single,
     }
 }

@@ -37,6 +37,10 @@ namespace BattleEngine.Core.Types
         Max,
         /// <summary>Clear value</summary>
         Null = Max,
+        // Names the handlers use.
+        SAME = Times1,
+        Effective2 = Times2,
+        Grate = Times1,
     }
 
     /// <summary>

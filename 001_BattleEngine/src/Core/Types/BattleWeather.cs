@@ -18,5 +18,10 @@ namespace BattleEngine.Core.Types
         Turbulence,
 
         Max,
+        // Names the item handlers use.
+        Sun = Sunny,
+        StrongSun = HarshSunlight,
+        Mist = Rain,
+        StrongMist = HeavyRain,
     }
 }

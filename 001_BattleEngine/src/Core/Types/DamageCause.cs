@@ -62,5 +62,14 @@ namespace BattleEngine.Core.Types
         PerishSong,
 
         PowderMove,
+        // Names the item handlers use.
+        WazaDmageSpikes = Spikes,
+        WazaDmageStoneEdge = StealthRock,
+        WazaDmagePayCrash_ByGuard = HighJumpKickFail,
+        WazaDmageHpAbsorbBlock = LiquidOoze,
+        // ---- damage from the user's own two-turn sun moves ----
+        WazaDamageSOLARBEAM,
+        WazaDamageSOLARBLADE,
+        WazaDamageSOLARBLADEGI,
     }
 }

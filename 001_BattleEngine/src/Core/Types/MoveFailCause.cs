@@ -42,5 +42,10 @@ public enum MoveFailCause : byte
     ThroatChop,
     TrapShell,
     UnexpectedError,
-    Other
+    Other,
+    // Names the callers use.
+    Null = None,
+    FullHP = FullHp,
+    AlreadyAsleep = Sleep,
+    CantSleep = Insomnia,
 }

@@ -10,5 +10,7 @@ public enum PokePosition : byte
     Pos2nd0,
     Pos1st1,
     Pos2nd1,
-    Null
+    Null,
+    /// <summary>The opponent's front position in a single battle.</summary>
+    SingleEnemy = Pos2nd0,
 }

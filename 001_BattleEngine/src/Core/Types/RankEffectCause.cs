@@ -12,4 +12,8 @@ public enum RankEffectCause : byte
     StickyWeb,
     MirrorArmor,
     Octolock,
+    AmuletCoin,
+    BattleForecast,
+    Fissure,
+    PassiveOther,
 }

@@ -12,4 +12,10 @@ public enum StatId : byte
     SpDef = 4,
     Speed = 5,
     Count = 6,
+    // Short names used by the effort tables.
+    Pow = Attack,
+    Def = Defense,
+    Sp_Pow = SpAtk,
+    Sp_Def = SpDef,
+    Agi = Speed,
 }

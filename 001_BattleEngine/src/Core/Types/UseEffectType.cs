@@ -8,4 +8,6 @@ public enum UseEffectType : byte
     Normal,
     Force,
     Disable,
+    /// <summary>Played only if the effect was used.</summary>
+    IfUsed,
 }

@@ -19,5 +19,9 @@ public enum WazaCategory : byte
     FieldEffect,
     SideEffect,
     PushOut,
-    Others
+    Others,
+    // Names the callers use.
+    One_Killing = OneHitKO,
+    /// <summary>The "mystery" group; no move of the data is in it.</summary>
+    Shinpi,
 }

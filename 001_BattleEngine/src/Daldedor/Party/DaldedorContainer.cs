@@ -168,7 +168,7 @@ namespace BattleEngine.Daldedor.Party
         }
 
         // イリュージョンターゲット位置の更新
-        private void UpdateIllusionTarget(byte clientId)
+        public void UpdateIllusionTarget(byte clientId)
         {
             var party = _parties[clientId];
             var targetPokePos = party.GetIllusionTargetMemberIndex();

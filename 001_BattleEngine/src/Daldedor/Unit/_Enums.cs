@@ -356,6 +356,13 @@ namespace BattleEngine.Daldedor.Unit
 			Hp,
 			MaxHp,
 			Level,
+			// Names the callers use for the ids above.
+			RankAtk = AttackRank,
+			Atk = Attack,
+			Def = Defence,
+			SpAtk = SpAttack,
+			SpDef = SpDefence,
+			Agi = Agility,
 		};
 
 

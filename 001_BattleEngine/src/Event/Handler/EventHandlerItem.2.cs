@@ -1,15 +1,8 @@
 namespace BattleEngine.Event.Handler;
 
 using BattleEngine.Core.Math;
-using BattleEngine.Core.Random;
 using BattleEngine.Core.Types;
-using BattleEngine.Data.uOffline;
-using BattleEngine.Logic;
-using BattleEngine.Logic.Content;
-using BattleEngine.Logic.NumberingId;
-using BattleEngine.Logic.WorkInt;
 using BattleEngine.Section;
-using BattleEngine.Util;
 using System.Runtime.InteropServices;
 
 /// <summary>

@@ -1,11 +1,7 @@
-using BattleEngine.Notifier;
-using BattleEngine.Core.Machine;
 using BattleEngine.Core.Math;
 using BattleEngine.Core.Types;
 using BattleEngine.Section;
-using BattleEngine.Core.Library;
 using BattleEngine.Daldedor.Unit;
-using BattleEngine.Event.Handler.Common;
 
 namespace BattleEngine.Event.Handler
 {

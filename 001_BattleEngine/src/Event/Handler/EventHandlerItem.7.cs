@@ -1,19 +1,8 @@
 using System;
-using BattleEngine.Logger;
 using BattleEngine.Core;
-using BattleEngine.Core.Con;
-using BattleEngine.Core.Con.Rand;
-using BattleEngine.Core.Con.Rec;
-using BattleEngine.Core.Str;
 using BattleEngine.Core.Types;
-using BattleEngine.Interface;
-using BattleEngine.Item;
-using BattleEngine.Daldedor.Param;
 using BattleEngine.Daldedor.Unit;
 using BattleEngine.Section;
-using BattleEngine.Section.Data;
-using BattleEngine.Value;
-using BattleEngine.Waza;
 using BattleEngine.Daldedor.Status;
 
 namespace BattleEngine.Event.Handler
@@ -25,10 +14,6 @@ namespace BattleEngine.Event.Handler
         /// Each type-resist berry uses one handler for both the damage reaction and item use;
         /// CommonWeakAffRelieve does the work for the given type.
         /// </summary>
-        private static readonly EventHandlerTable[] YopuNomiTable = new EventHandlerTable[] { 
-          new EventHandlerTable( EventFactor.EventFactor_DmgReaction, Handler_YopuNomi ), 
-          new EventHandlerTable( EventFactor.EventFactor_Item, Handler_YopuNomi ), 
-        };
         private static ValueTuple<EventHandlerTable[], byte> ADD_YopuNomi()
         {
             // Every ADD_ method returns its table with the length as a byte, so a table must stay
@@ -40,10 +25,6 @@ namespace BattleEngine.Event.Handler
             CommonWeakAffRelieve( args, pokeID, PokeType.Fighting, false );
         }
 
-        private static readonly EventHandlerTable[] BiarNomiTable = new EventHandlerTable[] { 
-          new EventHandlerTable( EventFactor.EventFactor_DmgReaction, Handler_BiarNomi ), 
-          new EventHandlerTable( EventFactor.EventFactor_Item, Handler_BiarNomi ), 
-        };
         private static ValueTuple<EventHandlerTable[], byte> ADD_BiarNomi()
         {
             return (BiarNomiTable, (byte)BiarNomiTable.Length);
@@ -53,10 +34,6 @@ namespace BattleEngine.Event.Handler
             CommonWeakAffRelieve( args, pokeID, PokeType.Poison, false );
         }
 
-        private static readonly EventHandlerTable[] SyukaNomiTable = new EventHandlerTable[] { 
-          new EventHandlerTable( EventFactor.EventFactor_DmgReaction, Handler_SyukaNomi ), 
-          new EventHandlerTable( EventFactor.EventFactor_Item, Handler_SyukaNomi ), 
-        };
         private static ValueTuple<EventHandlerTable[], byte> ADD_SyukaNomi()
         {
             return (SyukaNomiTable, (byte)SyukaNomiTable.Length);
@@ -66,10 +43,6 @@ namespace BattleEngine.Event.Handler
             CommonWeakAffRelieve( args, pokeID, PokeType.Ground, false );
         }
 
-        private static readonly EventHandlerTable[] BakouNomiTable = new EventHandlerTable[] { 
-          new EventHandlerTable( EventFactor.EventFactor_DmgReaction, Handler_BakouNomi ), 
-          new EventHandlerTable( EventFactor.EventFactor_Item, Handler_BakouNomi ), 
-        };
         private static ValueTuple<EventHandlerTable[], byte> ADD_BakouNomi()
         {
             return (BakouNomiTable, (byte)BakouNomiTable.Length);
@@ -79,10 +52,6 @@ namespace BattleEngine.Event.Handler
             CommonWeakAffRelieve( args, pokeID, PokeType.Flying, false );
         }
 
-        private static readonly EventHandlerTable[] UtanNomiTable = new EventHandlerTable[] { 
-          new EventHandlerTable( EventFactor.EventFactor_DmgReaction, Handler_UtanNomi ), 
-          new EventHandlerTable( EventFactor.EventFactor_Item, Handler_UtanNomi ), 
-        };
         private static ValueTuple<EventHandlerTable[], byte> ADD_UtanNomi()
         {
             return (UtanNomiTable, (byte)UtanNomiTable.Length);
@@ -92,10 +61,6 @@ namespace BattleEngine.Event.Handler
             CommonWeakAffRelieve( args, pokeID, PokeType.Psychic, false );
         }
 
-        private static readonly EventHandlerTable[] TangaNomiTable = new EventHandlerTable[] { 
-          new EventHandlerTable( EventFactor.EventFactor_DmgReaction, Handler_TangaNomi ), 
-          new EventHandlerTable( EventFactor.EventFactor_Item, Handler_TangaNomi ), 
-        };
         private static ValueTuple<EventHandlerTable[], byte> ADD_TangaNomi()
         {
             return (TangaNomiTable, (byte)TangaNomiTable.Length);
@@ -105,10 +70,6 @@ namespace BattleEngine.Event.Handler
             CommonWeakAffRelieve( args, pokeID, PokeType.Bug, false );
         }
 
-        private static readonly EventHandlerTable[] YorogiNomiTable = new EventHandlerTable[] { 
-          new EventHandlerTable( EventFactor.EventFactor_DmgReaction, Handler_YorogiNomi ), 
-          new EventHandlerTable( EventFactor.EventFactor_Item, Handler_YorogiNomi ), 
-        };
         private static ValueTuple<EventHandlerTable[], byte> ADD_YorogiNomi()
         {
             return (YorogiNomiTable, (byte)YorogiNomiTable.Length);
@@ -118,10 +79,6 @@ namespace BattleEngine.Event.Handler
             CommonWeakAffRelieve( args, pokeID, PokeType.Rock, false );
         }
 
-        private static readonly EventHandlerTable[] KasibuNomiTable = new EventHandlerTable[] { 
-          new EventHandlerTable( EventFactor.EventFactor_DmgReaction, Handler_KasibuNomi ), 
-          new EventHandlerTable( EventFactor.EventFactor_Item, Handler_KasibuNomi ), 
-        };
         private static ValueTuple<EventHandlerTable[], byte> ADD_KasibuNomi()
         {
             return (KasibuNomiTable, (byte)KasibuNomiTable.Length);
@@ -131,10 +88,6 @@ namespace BattleEngine.Event.Handler
             CommonWeakAffRelieve( args, pokeID, PokeType.Ghost, false );
         }
 
-        private static readonly EventHandlerTable[] HabanNomiTable = new EventHandlerTable[] { 
-          new EventHandlerTable( EventFactor.EventFactor_DmgReaction, Handler_HabanNomi ), 
-          new EventHandlerTable( EventFactor.EventFactor_Item, Handler_HabanNomi ), 
-        };
         private static ValueTuple<EventHandlerTable[], byte> ADD_HabanNomi()
         {
             return (HabanNomiTable, (byte)HabanNomiTable.Length);
@@ -144,10 +97,6 @@ namespace BattleEngine.Event.Handler
             CommonWeakAffRelieve( args, pokeID, PokeType.Dragon, false );
         }
 
-        private static readonly EventHandlerTable[] NamoNomiTable = new EventHandlerTable[] { 
-          new EventHandlerTable( EventFactor.EventFactor_DmgReaction, Handler_NamoNomi ), 
-          new EventHandlerTable( EventFactor.EventFactor_Item, Handler_NamoNomi ), 
-        };
         private static ValueTuple<EventHandlerTable[], byte> ADD_NamoNomi()
         {
             return (NamoNomiTable, (byte)NamoNomiTable.Length);
@@ -157,10 +106,6 @@ namespace BattleEngine.Event.Handler
             CommonWeakAffRelieve( args, pokeID, PokeType.Dark, false );
         }
 
-        private static readonly EventHandlerTable[] RiribaNomiTable = new EventHandlerTable[] { 
-          new EventHandlerTable( EventFactor.EventFactor_DmgReaction, Handler_RiribaNomi ), 
-          new EventHandlerTable( EventFactor.EventFactor_Item, Handler_RiribaNomi ), 
-        };
         private static ValueTuple<EventHandlerTable[], byte> ADD_RiribaNomi()
         {
             return (RiribaNomiTable, (byte)RiribaNomiTable.Length);
@@ -170,10 +115,6 @@ namespace BattleEngine.Event.Handler
             CommonWeakAffRelieve( args, pokeID, PokeType.Steel, false );
         }
 
-        private static readonly EventHandlerTable[] HozuNomiTable = new EventHandlerTable[] { 
-          new EventHandlerTable( EventFactor.EventFactor_DmgReaction, Handler_HozuNomi ), 
-          new EventHandlerTable( EventFactor.EventFactor_Item, Handler_HozuNomi ), 
-        };
         private static ValueTuple<EventHandlerTable[], byte> ADD_HozuNomi()
         {
             return (HozuNomiTable, (byte)HozuNomiTable.Length);
@@ -185,10 +126,6 @@ namespace BattleEngine.Event.Handler
             CommonWeakAffRelieve( args, pokeID, PokeType.Normal, true );
         }
 
-        private static readonly EventHandlerTable[] RozeruNomiTable = new EventHandlerTable[] { 
-          new EventHandlerTable( EventFactor.EventFactor_DmgReaction, Handler_RozeruNomi ), 
-          new EventHandlerTable( EventFactor.EventFactor_Item, Handler_RozeruNomi ), 
-        };
         private static ValueTuple<EventHandlerTable[], byte> ADD_RozeruNomi()
         {
             return (RozeruNomiTable, (byte)RozeruNomiTable.Length);
@@ -198,10 +135,6 @@ namespace BattleEngine.Event.Handler
             CommonWeakAffRelieve( args, pokeID, PokeType.Fairy, false );
         }
 
-        private static readonly EventHandlerTable[] IbanNomiTable = new EventHandlerTable[] { 
-          new EventHandlerTable( EventFactor.EventFactor_CheckTiming, Handler_IbanNomi_SpPriorityCheck ), 
-          new EventHandlerTable( EventFactor.EventFactor_Item, Handler_IbanNomi_Use ), 
-        };
         private static ValueTuple<EventHandlerTable[], byte> ADD_IbanNomi()
         {
             return (IbanNomiTable, (byte)IbanNomiTable.Length);
@@ -238,13 +171,6 @@ namespace BattleEngine.Event.Handler
             HandlerCommon.SetWorkValue( args, 0, 0 );
         }
 
-        private static readonly EventHandlerTable[] MikuruNomiTable = new EventHandlerTable[] { 
-          new EventHandlerTable( EventFactor.EventFactor_DmgReaction, Handler_MikuruNomi_Reaction ), 
-          new EventHandlerTable( EventFactor.EventFactor_Item, Handler_MikuruNomi_Reaction ), 
-          new EventHandlerTable( EventFactor.EventFactor_MemberIn, Handler_MikuruNomi_MemberIn ), 
-          new EventHandlerTable( EventFactor.EventFactor_ActProcEnd, Handler_MikuruNomi_ActProcEnd ), 
-          new EventHandlerTable( EventFactor.EventFactor_Item, Handler_MikuruNomi_Use ), 
-        };
         private static ValueTuple<EventHandlerTable[], byte> ADD_MikuruNomi()
         {
             return (MikuruNomiTable, (byte)MikuruNomiTable.Length);
@@ -304,12 +230,6 @@ namespace BattleEngine.Event.Handler
             }
         }
 
-        private static readonly EventHandlerTable[] JapoNomiTable = new EventHandlerTable[] { 
-          new EventHandlerTable( EventFactor.EventFactor_DamageHooks, Handler_JapoNomi_Damage ), 
-          new EventHandlerTable( EventFactor.EventFactor_Item, Handler_JapoNomi_Use ), 
-          new EventHandlerTable( EventFactor.EventFactor_MoveDaldedor, CommonUnsetEventFunc ), 
-          new EventHandlerTable( EventFactor.EventFactor_RankChange, CommonUnsetEventFunc ), 
-        };
         private static ValueTuple<EventHandlerTable[], byte> ADD_JapoNomi()
         {
             return (JapoNomiTable, (byte)JapoNomiTable.Length);
@@ -392,12 +312,6 @@ namespace BattleEngine.Event.Handler
             }
         }
 
-        private static readonly EventHandlerTable[] RenbuNomiTable = new EventHandlerTable[] { 
-          new EventHandlerTable( EventFactor.EventFactor_DamageHooks, Handler_RenbuNomi_Damage ), 
-          new EventHandlerTable( EventFactor.EventFactor_Item, Handler_JapoNomi_Use ), 
-          new EventHandlerTable( EventFactor.EventFactor_MoveDaldedor, CommonUnsetEventFunc ), 
-          new EventHandlerTable( EventFactor.EventFactor_RankChange, CommonUnsetEventFunc ), 
-        };
         private static ValueTuple<EventHandlerTable[], byte> ADD_RenbuNomi()
         {
             return (RenbuNomiTable, (byte)RenbuNomiTable.Length);
@@ -407,10 +321,6 @@ namespace BattleEngine.Event.Handler
             CommonJapoRenbuReaction( args, pokeID, WazaDamageType.Special );
         }
 
-        private static readonly EventHandlerTable[] AkkiNomiTable = new EventHandlerTable[] { 
-          new EventHandlerTable( EventFactor.EventFactor_DmgReaction, Handler_AkkiNomi_DmgReaction ), 
-          new EventHandlerTable( EventFactor.EventFactor_Item, Handler_AkkiNomi_Use ), 
-        };
         private static ValueTuple<EventHandlerTable[], byte> ADD_AkkiNomi()
         {
             return (AkkiNomiTable, (byte)AkkiNomiTable.Length);

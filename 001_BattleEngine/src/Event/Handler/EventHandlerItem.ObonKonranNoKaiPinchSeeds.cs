@@ -17,10 +17,6 @@ namespace BattleEngine.Event.Handler
         }
 
         // =============== [ ObonNomi ] ===============
-        private static readonly EventHandlerTable[] ObonNomiTable = new[]
-        {
-            new EventHandlerTable(ItemEventID.Use, Handler_ObonNomi_Use),
-        };
 
         private static (EventHandlerTable[], byte) ADD_ObonNomi() => (ObonNomiTable, (byte)ObonNomiTable.Length);
 
@@ -58,11 +54,6 @@ namespace BattleEngine.Event.Handler
         }
 
         // =============== [ TarapuNoMi ] ===============
-        private static readonly EventHandlerTable[] TarapuNoMiTable = new[]
-        {
-            new EventHandlerTable(ItemEventID.Reaction, Handler_TarapuNoMi_Reaction),
-            new EventHandlerTable(ItemEventID.Use, Handler_TarapuNoMi_Use),
-        };
 
         private static (EventHandlerTable[], byte) ADD_TarapuNoMi() => (TarapuNoMiTable, (byte)TarapuNoMiTable.Length);
 
@@ -107,11 +98,6 @@ namespace BattleEngine.Event.Handler
         }
 
         // =============== [ FiraNomi ] ===============
-        private static readonly EventHandlerTable[] FiraNomiTable = new[]
-        {
-            new EventHandlerTable(ItemEventID.Use, Handler_FiraNomi_Use),
-            new EventHandlerTable(ItemEventID.UseTmp, Handler_FiraNomi_UseTmp),
-        };
         private static (EventHandlerTable[], byte) ADD_FiraNomi() => (FiraNomiTable, (byte)FiraNomiTable.Length);
 
         private static void Handler_FiraNomi_Use(EventHandlerArgs args, uint pokeID) =>
@@ -126,11 +112,6 @@ namespace BattleEngine.Event.Handler
         }
 
         // =============== [ UiNomi ] ===============
-        private static readonly EventHandlerTable[] UiNomiTable = new[]
-        {
-            new EventHandlerTable(ItemEventID.Use, Handler_UiNomi_Use),
-            new EventHandlerTable(ItemEventID.UseTmp, Handler_UiNomi_UseTmp),
-        };
         private static (EventHandlerTable[], byte) ADD_UiNomi() => (UiNomiTable, (byte)UiNomiTable.Length);
 
         private static void Handler_UiNomi_Use(EventHandlerArgs args, uint pokeID) =>
@@ -143,11 +124,6 @@ namespace BattleEngine.Event.Handler
         }
 
         // =============== [ MagoNomi ] ===============
-        private static readonly EventHandlerTable[] MagoNomiTable = new[]
-        {
-            new EventHandlerTable(ItemEventID.Use, Handler_MagoNomi_Use),
-            new EventHandlerTable(ItemEventID.UseTmp, Handler_MagoNomi_UseTmp),
-        };
         private static (EventHandlerTable[], byte) ADD_MagoNomi() => (MagoNomiTable, (byte)MagoNomiTable.Length);
 
         private static void Handler_MagoNomi_Use(EventHandlerArgs args, uint pokeID) =>
@@ -160,11 +136,6 @@ namespace BattleEngine.Event.Handler
         }
 
         // =============== [ BanziNomi ] ===============
-        private static readonly EventHandlerTable[] BanziNomiTable = new[]
-        {
-            new EventHandlerTable(ItemEventID.Use, Handler_BanjiNomi_Use),
-            new EventHandlerTable(ItemEventID.UseTmp, Handler_BanjiNomi_UseTmp),
-        };
         private static (EventHandlerTable[], byte) ADD_BanziNomi() => (BanziNomiTable, (byte)BanziNomiTable.Length);
 
         private static void Handler_BanjiNomi_Use(EventHandlerArgs args, uint pokeID) =>
@@ -177,11 +148,6 @@ namespace BattleEngine.Event.Handler
         }
 
         // =============== [ IaNomi ] ===============
-        private static readonly EventHandlerTable[] IaNomiTable = new[]
-        {
-            new EventHandlerTable(ItemEventID.Use, Handler_IaNomi_Use),
-            new EventHandlerTable(ItemEventID.UseTmp, Handler_IaNomi_UseTmp),
-        };
         private static (EventHandlerTable[], byte) ADD_IaNomi() => (IaNomiTable, (byte)IaNomiTable.Length);
 
         private static void Handler_IaNomi_Use(EventHandlerArgs args, uint pokeID) =>
@@ -277,11 +243,6 @@ namespace BattleEngine.Event.Handler
         }
 
         // =============== [ TiiraNomi ] ===============
-        private static readonly EventHandlerTable[] TiiraNomiTable = new[]
-        {
-            new EventHandlerTable(ItemEventID.Save, Handler_TiiraNomi),
-            new EventHandlerTable(ItemEventID.SaveTmp, Handler_TiiraNomi_Tmp),
-        };
         private static (EventHandlerTable[], byte) ADD_TiiraNomi() => (TiiraNomiTable, (byte)TiiraNomiTable.Length);
 
         private static void Handler_TiiraNomi(EventHandlerArgs args, uint pokeID) =>
@@ -295,11 +256,6 @@ namespace BattleEngine.Event.Handler
         }
 
         // =============== [ RyugaNomi ] ===============
-        private static readonly EventHandlerTable[] RyugaNomiTable = new[]
-        {
-            new EventHandlerTable(ItemEventID.Save, Handler_RyugaNomi),
-            new EventHandlerTable(ItemEventID.SaveTmp, Handler_RyugaNomi_Tmp),
-        };
         private static (EventHandlerTable[], byte) ADD_RyugaNomi() => (RyugaNomiTable, (byte)RyugaNomiTable.Length);
 
         private static void Handler_RyugaNomi(EventHandlerArgs args, uint pokeID) =>
@@ -312,11 +268,6 @@ namespace BattleEngine.Event.Handler
         }
 
         // =============== [ KamuraNomi ] ===============
-        private static readonly EventHandlerTable[] KamuraNomiTable = new[]
-        {
-            new EventHandlerTable(ItemEventID.Save, Handler_KamuraNomi),
-            new EventHandlerTable(ItemEventID.SaveTmp, Handler_KamuraNomi_Tmp),
-        };
         private static (EventHandlerTable[], byte) ADD_KamuraNomi() => (KamuraNomiTable, (byte)KamuraNomiTable.Length);
 
         private static void Handler_KamuraNomi(EventHandlerArgs args, uint pokeID) =>
@@ -329,11 +280,6 @@ namespace BattleEngine.Event.Handler
         }
 
         // =============== [ YatapiNomi ] ===============
-        private static readonly EventHandlerTable[] YatapiNomiTable = new[]
-        {
-            new EventHandlerTable(ItemEventID.Save, Handler_YatapiNomi),
-            new EventHandlerTable(ItemEventID.SaveTmp, Handler_YatapiNomi_Tmp),
-        };
         private static (EventHandlerTable[], byte) ADD_YatapiNomi() => (YatapiNomiTable, (byte)YatapiNomiTable.Length);
 
         private static void Handler_YatapiNomi(EventHandlerArgs args, uint pokeID) =>
@@ -346,11 +292,6 @@ namespace BattleEngine.Event.Handler
         }
 
         // =============== [ ZuaNomi ] ===============
-        private static readonly EventHandlerTable[] ZuaNomiTable = new[]
-        {
-            new EventHandlerTable(ItemEventID.Save, Handler_ZuaNomi),
-            new EventHandlerTable(ItemEventID.SaveTmp, Handler_ZuaNomi_Tmp),
-        };
         private static (EventHandlerTable[], byte) ADD_ZuaNomi() => (ZuaNomiTable, (byte)ZuaNomiTable.Length);
 
         private static void Handler_ZuaNomi(EventHandlerArgs args, uint pokeID) =>
@@ -363,11 +304,6 @@ namespace BattleEngine.Event.Handler
         }
 
         // =============== [ SanNomi ] ===============
-        private static readonly EventHandlerTable[] SanNomiTable = new[]
-        {
-            new EventHandlerTable(ItemEventID.Save, Handler_SanNomi),
-            new EventHandlerTable(ItemEventID.SaveTmp, Handler_SanNomi_Tmp),
-        };
         private static (EventHandlerTable[], byte) ADD_SanNomi() => (SanNomiTable, (byte)SanNomiTable.Length);
 
         private static void Handler_SanNomi(EventHandlerArgs args, uint pokeID)
@@ -401,11 +337,6 @@ namespace BattleEngine.Event.Handler
         }
 
         // =============== [ SutaaNomi ] ===============
-        private static readonly EventHandlerTable[] SutaaNomiTable = new[]
-        {
-            new EventHandlerTable(ItemEventID.Save, Handler_SutaaNomi),
-            new EventHandlerTable(ItemEventID.SaveTmp, Handler_SutaaNomi_Tmp),
-        };
         private static (EventHandlerTable[], byte) ADD_SutaaNomi() => (SutaaNomiTable, (byte)SutaaNomiTable.Length);
 
         private static void Handler_SutaaNomi(EventHandlerArgs args, uint pokeID)
@@ -476,11 +407,6 @@ namespace BattleEngine.Event.Handler
         }
 
         // =============== [ NazoNomi ] ===============
-        private static readonly EventHandlerTable[] NazoNomiTable = new[]
-        {
-            new EventHandlerTable(ItemEventID.Reaction, Handler_NazoNomi),
-            new EventHandlerTable(ItemEventID.Use, Handler_NazoNomi_Use),
-        };
         private static (EventHandlerTable[], byte) ADD_NazoNomi() => (NazoNomiTable, (byte)NazoNomiTable.Length);
 
         private static void Handler_NazoNomi(EventHandlerArgs args, uint pokeID)

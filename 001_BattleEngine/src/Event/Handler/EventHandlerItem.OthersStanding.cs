@@ -1,8 +1,6 @@
 using BattleEngine.Core;
 using BattleEngine.Core.Math;
-using BattleEngine.Core.Math.Resource;
 using BattleEngine.Core.Types;
-using BattleEngine.Core.Utils;
 using BattleEngine.Daldedor.Unit;
 using BattleEngine.Section;
 
@@ -11,9 +9,6 @@ namespace BattleEngine.Event.Handler
     public static partial class EventHandlerItem
     {        
         // =============== [ TotugekiChokki ] ===============
-        private static readonly EventHandlerTable[] TotugekiChokkiTable = {
-            new EventHandlerTable(ItemEventID.DamageProcessingStart2, Handler_TotugekiChokki),
-        };
         private static (EventHandlerTable[], byte) ADD_TotugekiChokki() => (TotugekiChokkiTable, (byte)TotugekiChokkiTable.Length);
 
         private static void Handler_TotugekiChokki(EventHandlerArgs args, uint pokeID)
@@ -29,10 +24,6 @@ namespace BattleEngine.Event.Handler
         }
 
         // =============== [ JyakutenHoken ] ===============
-        private static readonly EventHandlerTable[] JyakutenHokenTable = {
-            new EventHandlerTable(ItemEventID.DamageProcessingEnd1, Handler_JyakutenHoken_Damage),
-            new EventHandlerTable(ItemEventID.Use, Handler_JyakutenHoken_Use),
-        };
         private static (EventHandlerTable[], byte) ADD_JyakutenHoken() => (JyakutenHokenTable, (byte)JyakutenHokenTable.Length);
 
         private static void Handler_JyakutenHoken_Damage(EventHandlerArgs args, uint pokeID)
@@ -99,10 +90,6 @@ namespace BattleEngine.Event.Handler
         }
 
         // =============== [ NormalJuel ] ===============
-        private static readonly EventHandlerTable[] NormalJuelTable = {
-            new EventHandlerTable(ItemEventID.Decide, Handler_NormalJuel_Decide),
-            new EventHandlerTable(ItemEventID.WazaPowerFix, Handler_NormalJuel_Pow),
-        };
         private static (EventHandlerTable[], byte) ADD_NormalJuel() => (NormalJuelTable, (byte)NormalJuelTable.Length);
 
         private static void Handler_NormalJuel_Decide(EventHandlerArgs args, uint pokeID) =>
@@ -166,12 +153,6 @@ namespace BattleEngine.Event.Handler
         }
 
         // =============== [ ElecSeed ] ===============
-        private static readonly EventHandlerTable[] ElecSeedTable = new[]
-        {
-            new EventHandlerTable(ItemEventID.MemberIn, Handler_ElecSeed_MemberIn),
-            new EventHandlerTable(ItemEventID.ChangeGroundAfter, Handler_ElecSeed_ChangeGroundAfter),
-            new EventHandlerTable(ItemEventID.Use, Handler_ElecSeed_Use),
-        };
         private static (EventHandlerTable[], byte) ADD_ElecSeed() => (ElecSeedTable, (byte)ElecSeedTable.Length);
 
         private static void Handler_ElecSeed_MemberIn(EventHandlerArgs args, uint pokeID) =>
@@ -184,12 +165,6 @@ namespace BattleEngine.Event.Handler
             CommonSeedUse(args, pokeID, WazaRankEffect.Defense);
 
         // =============== [ PsychoSeed ] ===============
-        private static readonly EventHandlerTable[] PsychoSeedTable = new[]
-        {
-            new EventHandlerTable(ItemEventID.MemberIn, Handler_PsychoSeed_MemberIn),
-            new EventHandlerTable(ItemEventID.ChangeGroundAfter, Handler_PsychoSeed_ChangeGroundAfter),
-            new EventHandlerTable(ItemEventID.Use, Handler_PsychoSeed_Use),
-        };
         private static (EventHandlerTable[], byte) ADD_PsychoSeed() => (PsychoSeedTable, (byte)PsychoSeedTable.Length);
 
         private static void Handler_PsychoSeed_MemberIn(EventHandlerArgs args, uint pokeID) =>
@@ -202,12 +177,6 @@ namespace BattleEngine.Event.Handler
             CommonSeedUse(args, pokeID, WazaRankEffect.SpDefense);
 
         // =============== [ MistSeed ] ===============
-        private static readonly EventHandlerTable[] MistSeedTable = new[]
-        {
-            new EventHandlerTable(ItemEventID.MemberIn, Handler_MistSeed_MemberIn),
-            new EventHandlerTable(ItemEventID.ChangeGroundAfter, Handler_MistSeed_ChangeGroundAfter),
-            new EventHandlerTable(ItemEventID.Use, Handler_MistSeed_Use),
-        };
         private static (EventHandlerTable[], byte) ADD_MistSeed() => (MistSeedTable, (byte)MistSeedTable.Length);
 
         private static void Handler_MistSeed_MemberIn(EventHandlerArgs args, uint pokeID) =>
@@ -220,12 +189,6 @@ namespace BattleEngine.Event.Handler
             CommonSeedUse(args, pokeID, WazaRankEffect.SpDefense);
 
         // =============== [ GrassSeed ] ===============
-        private static readonly EventHandlerTable[] GrassSeedTable = new[]
-        {
-            new EventHandlerTable(ItemEventID.MemberIn, Handler_GrassSeed_MemberIn),
-            new EventHandlerTable(ItemEventID.ChangeGroundAfter, Handler_GrassSeed_ChangeGroundAfter),
-            new EventHandlerTable(ItemEventID.Use, Handler_GrassSeed_Use),
-        };
         private static (EventHandlerTable[], byte) ADD_GrassSeed() => (GrassSeedTable, (byte)GrassSeedTable.Length);
 
         private static void Handler_GrassSeed_MemberIn(EventHandlerArgs args, uint pokeID) =>
@@ -284,12 +247,6 @@ namespace BattleEngine.Event.Handler
         }
 
         // =============== [ RoomService ] ===============
-        private static readonly EventHandlerTable[] RoomServiceTable = new[]
-        {
-            new EventHandlerTable(ItemEventID.MemberIn, Handler_RoomService_MemberIn),
-            new EventHandlerTable(ItemEventID.ChangeFieldAfter, Handler_RoomService_ChangeFieldAfter),
-            new EventHandlerTable(ItemEventID.Use, Handler_RoomService_Use),
-        };
         private static (EventHandlerTable[], byte) ADD_RoomService() => (RoomServiceTable, (byte)RoomServiceTable.Length);
 
         private static void Handler_RoomService_MemberIn(EventHandlerArgs args, uint pokeID)
@@ -334,9 +291,6 @@ namespace BattleEngine.Event.Handler
         }
 
         // =============== [ GroundCoat ] ===============
-        private static readonly EventHandlerTable[] GroundCoatTable = {
-            new EventHandlerTable(ItemEventID.ChangeGroundAfter, Handler_GroundCoat),
-        };
 
         private static (EventHandlerTable[], byte) ADD_GroundCoat() => (GroundCoatTable, (byte)GroundCoatTable.Length);
 
@@ -354,9 +308,6 @@ namespace BattleEngine.Event.Handler
         }
 
         // =============== [ Bibiridama ] ===============
-        private static readonly EventHandlerTable[] BibiridamaTable = {
-
-        };
         private static (EventHandlerTable[], byte) ADD_Bibiridama() => (BibiridamaTable, (byte)BibiridamaTable.Length);
     }
 }

@@ -1,9 +1,6 @@
-using BattleEngine.Common;
 using BattleEngine.Event;
 using BattleEngine.Field;
-using BattleEngine.Logic;
 using BattleEngine.Daldedor;
-using BattleEngine.Daldedor.Personal;
 using BattleEngine.Daldedor.Unit;
 
 namespace BattleEngine.Event.Handler;

@@ -3,11 +3,9 @@ using System.Runtime.CompilerServices;
 using BattleEngine.BattleEnv;
 using BattleEngine.Core.Types;
 using BattleEngine.Field;
-using BattleEngine.Item;
 using BattleEngine.Daldedor;
 using BattleEngine.Daldedor.Unit;
 using BattleEngine.Section;
-using BattleEngine.Waza;
 
 namespace BattleEngine.Event.Handler;
 

@@ -3,9 +3,6 @@ namespace BattleEngine.Event.Handler;
 using BattleEngine.Core.Math;
 using BattleEngine.Core.Types;
 using BattleEngine.Event;
-using BattleEngine.Graphics;
-using BattleEngine.Logic;
-using BattleEngine.Network;
 using BattleEngine.Daldedor.Party;
 using BattleEngine.Daldedor.Status;
 using BattleEngine.Daldedor.Unit;
@@ -17,7 +14,7 @@ using HN = HandlerCommon;
 
 using static ConstantValuesEvent;
 using static ConstantValues;
-using static ItemNo;
+using static BattleEngine.Core.Types.ItemNo;
 
 public static partial class EventHandlerTokusei
 {

@@ -1,14 +1,9 @@
 using System;
 using BattleEngine.Action;
 using BattleEngine.Core.Math;
-using BattleEngine.Core.Struct;
 using BattleEngine.Core.Types;
-using BattleEngine.Data.Pml.Waza;
-using BattleEngine.Field.Weather;
-using BattleEngine.Daldedor.Param;
 using BattleEngine.Daldedor.Unit;
 using BattleEngine.Section;
-using BattleEngine.System.Boot;
 using static BattleEngine.Event.Handler.HandlerCommon;
 
 namespace BattleEngine.Event.Handler
@@ -592,7 +587,7 @@ namespace BattleEngine.Event.Handler
                 GetEventVar(args, EventVarLabel.DelayAttackFlag) != 0) return;
 
             WazaNo wazaNo = (WazaNo)GetEventVar(args, EventVarLabel.WazaId);
-            BattleCalc calc = GetBattleCalc(args);
+            IBattleTableProvider calc = GetBattleCalc(args);
             // Omitted moves and charge-turn moves are never doubled, even though they hit only
             // once.
             if (calc.IsOyakoaiOmitWaza(wazaNo) || calc.IsTame(wazaNo)) return;

@@ -1,14 +1,7 @@
 using System.Buffers.Binary;
-using BattleEngine.Core.Condition;
-using BattleEngine.Core.Effective;
-using BattleEngine.Core.Status;
 using BattleEngine.Core.Types;
-using BattleEngine.Core.Utility;
 using BattleEngine.Data;
-using BattleEngine.Effect;
 using BattleEngine.Core.Math;
-using BattleEngine.Core.Random;
-using BattleEngine.Core.Mem;
 using BattleEngine.Section;
 
 namespace BattleEngine.Event.Handler;

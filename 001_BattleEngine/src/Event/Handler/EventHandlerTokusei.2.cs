@@ -1,19 +1,5 @@
-using BattleEngine.Battle.Daldedor;
-using BattleEngine.Battle.Runtime;
 using BattleEngine.Data;
-using BattleEngine.Data.Struct;
-using BattleEngine.Battle.Event;
-using static BattleEngine.Battle.Event.EventHandler;
 using BattleEngine.Core.Types;
-using static BattleEngine.Core.BattleDaldedorLogic;
-using static BattleEngine.Core.Conditions;
-using static BattleEngine.Battle.Event.EventHandler.Handler;
-using static BattleEngine.Battle.Event.EventHelpers;
-using BattleEngine.Battle.Side;
-using BattleEngine.Battle.Field;
-using static BattleEngine.Battle.Event.EventFactory;
-using BattleEngine.Battle.Effect;
-using static BattleEngine.Core.Moves.Flags;
 
 namespace BattleEngine.Event.Handler
 {

@@ -1,13 +1,9 @@
 using System;
 using BattleEngine.Daldedor.Unit;
 using BattleEngine.Core.Types;
-using BattleEngine.Core.Flow;
 using BattleEngine.Section;
 using BattleEngine.Rule;
-using BattleEngine.Interface;
-using BattleEngine.Core.Data;
 using BattleEngine.Core;
-using BattleEngine.Core.Save;
 using BattleEngine.Daldedor.Status;
 using BattleEngine.Core.Math;
 

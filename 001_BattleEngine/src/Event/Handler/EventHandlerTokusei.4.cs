@@ -1,6 +1,5 @@
 using System;
 using BattleEngine.Core.Math;
-using BattleEngine.Event.EventFactor;
 using BattleEngine.Core.Types;
 using BattleEngine.Daldedor.Unit;
 using BattleEngine.Rule;

@@ -1,5 +1,4 @@
 using BattleEngine.Core.Types;
-using BattleEngine.Event.Script;
 using BattleEngine.Daldedor.Unit;
 using BattleEngine.Section;
 using BattleEngine.Core.Math;

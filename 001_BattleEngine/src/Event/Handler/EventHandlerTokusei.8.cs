@@ -1,11 +1,8 @@
 using System;
 using BattleEngine.Core;
-using BattleEngine.Core.Class;
 using BattleEngine.Core.Math;
 using BattleEngine.Core.Types;
-using BattleEngine.Core.Const;
 using BattleEngine.Daldedor.Unit;
-using BattleEngine.Daldedor.Spec;
 using BattleEngine.Rule;
 using BattleEngine.Section;
 using BattleEngine.Action;

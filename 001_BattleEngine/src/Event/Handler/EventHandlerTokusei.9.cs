@@ -4,7 +4,6 @@ using BattleEngine.Core.Types;
 using BattleEngine.Daldedor.Unit;
 using BattleEngine.Rule;
 using BattleEngine.Section;
-using BattleEngine.Section.ChangeTokusei;
 
 namespace BattleEngine.Event.Handler
 {

@@ -1,19 +1,11 @@
 using BattleEngine.Core;
 using BattleEngine.Core.Math;
-using BattleEngine.Core.Text;
 using BattleEngine.Core.Types;
-using BattleEngine.Event.Custom;
-using BattleEngine.Event.Handler.Component;
-using BattleEngine.Event.Solvers;
 using BattleEngine.Field;
 using BattleEngine.Daldedor;
-using BattleEngine.Daldedor.Local;
 using BattleEngine.Daldedor.Status;
-using BattleEngine.Daldedor.Status.Manager;
 using BattleEngine.Daldedor.Unit;
 using BattleEngine.Section;
-using BattleEngine.Test;
-using BattleEngine.Tokusei;
 
 namespace BattleEngine.Event.Handler
 {

@@ -1,9 +1,6 @@
 using BattleEngine.Core;
 using BattleEngine.Core.Math;
 using BattleEngine.Core.Types;
-using BattleEngine.Dll;
-using BattleEngine.EvCooker;
-using BattleEngine.Item;
 using BattleEngine.Daldedor.Unit;
 using BattleEngine.Daldedor.Status;
 using BattleEngine.Section;

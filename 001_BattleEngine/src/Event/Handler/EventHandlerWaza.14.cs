@@ -6,8 +6,6 @@ using BattleEngine.Field;
 using BattleEngine.Daldedor.Party;
 using BattleEngine.Daldedor.Status;
 using BattleEngine.Daldedor.Unit;
-using BattleEngine.Daldedor.Work;
-using BattleEngine.Root;
 using BattleEngine.Section;
 
 namespace BattleEngine.Event.Handler

@@ -1,22 +1,11 @@
 using BattleEngine.Action;
 using BattleEngine.Core;
 using BattleEngine.Core.Types;
-using BattleEngine.Core.WazaCatalog;
-using BattleEngine.EventFactor;
 using BattleEngine.Field;
-using BattleEngine.Local;
-using BattleEngine.Local.Info;
-using BattleEngine.Local.MessageStructure;
-using BattleEngine.Daldedor.Personal;
 using BattleEngine.Daldedor.Status;
 using BattleEngine.Daldedor.Unit;
 using BattleEngine.Recorder;
-using BattleEngine.Save;
 using BattleEngine.Section;
-using BattleEngine.Sequence;
-using BattleEngine.UI;
-using BattleEngine.Utility;
-using BattleEngine.Weather;
 
 namespace BattleEngine.Event.Handler {
 public static partial class EventHandlerWaza {

@@ -1,6 +1,7 @@
 using BattleEngine.Core.Types;
 using BattleEngine.Field;
 using BattleEngine.Daldedor;
+using Unit = BattleEngine.Daldedor.Unit;
 
 namespace BattleEngine.Event.Handler
 {

@@ -1,13 +1,8 @@
-using BattleEngine.Battle;
 using BattleEngine.Core.Types;
 using BattleEngine.Field;
-using BattleEngine.Message.Argument;
-using BattleEngine.Daldedor.Param;
 using BattleEngine.Daldedor.Status;
 using BattleEngine.Daldedor.Unit;
-using BattleEngine.Daldedor.Waza;
 using BattleEngine.Section;
-using RootNamespace.Utils;
 
 namespace BattleEngine.Event.Handler
 {

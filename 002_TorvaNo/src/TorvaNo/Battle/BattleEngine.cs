@@ -103,7 +103,7 @@ namespace TorvaNo.Battle
             var events = new List<BattleEvent>();
 
             // Initial weather announcement
-            if (State.CurrentWeather != WeatherId.None)
+            if (State.CurrentWeather != Weather.None)
             {
                 events.Add(new WeatherEvent
                 {

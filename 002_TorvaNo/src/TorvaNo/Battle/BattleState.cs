@@ -202,6 +202,8 @@ namespace TorvaNo.Battle
         /// before the slot is filled.
         /// </summary>
         public BattleDaldedor EnemyActive => Sides[1].ActiveSlots[0];
+        /// <summary>The side facing the given side (two sides: 0 and 1).</summary>
+        public BattleSide GetOpposingSide(int sideIndex) => Sides[1 - sideIndex];
         public List<DaldedorInstance> PlayerParty => Sides[0].Team;
         public List<DaldedorInstance> EnemyParty => Sides[1].Team;
         public int EnemyPartyIndex { get => Sides[1].PartyIndex; set => Sides[1].PartyIndex = value; }

@@ -144,17 +144,17 @@ public static partial class DaldedorConverter
 
     // ── Helpers ──
 
-    static BattleEngine.Core.Types.PokeSick ConvertStatus(StatusCondition status)
+    static global::BattleEngine.Core.Types.PokeSick ConvertStatus(StatusCondition status)
     {
         return status switch
         {
-            StatusCondition.Burn => BattleEngine.Core.Types.PokeSick.BURN,
-            StatusCondition.Freeze => BattleEngine.Core.Types.PokeSick.FREEZE,
-            StatusCondition.Paralysis => BattleEngine.Core.Types.PokeSick.MAHI,
-            StatusCondition.Poison => BattleEngine.Core.Types.PokeSick.DOKU,
-            StatusCondition.BadPoison => BattleEngine.Core.Types.PokeSick.DOKU,  // DOKU is closest
-            StatusCondition.Sleep => BattleEngine.Core.Types.PokeSick.NEMURI,
-            _ => BattleEngine.Core.Types.PokeSick.NULL
+            StatusCondition.Burn => global::BattleEngine.Core.Types.PokeSick.BURN,
+            StatusCondition.Freeze => global::BattleEngine.Core.Types.PokeSick.FREEZE,
+            StatusCondition.Paralysis => global::BattleEngine.Core.Types.PokeSick.MAHI,
+            StatusCondition.Poison => global::BattleEngine.Core.Types.PokeSick.DOKU,
+            StatusCondition.BadPoison => global::BattleEngine.Core.Types.PokeSick.DOKU,  // DOKU is closest
+            StatusCondition.Sleep => global::BattleEngine.Core.Types.PokeSick.NEMURI,
+            _ => global::BattleEngine.Core.Types.PokeSick.NULL
         };
     }
 
@@ -162,15 +162,15 @@ public static partial class DaldedorConverter
     /// Both Poison and BadPoison go to DOKU on the way in, so badly poisoned comes back as plain
     /// Poison.
     /// </summary>
-    static StatusCondition ConvertStatusBack(BattleEngine.Core.Types.PokeSick sick)
+    static StatusCondition ConvertStatusBack(global::BattleEngine.Core.Types.PokeSick sick)
     {
         return sick switch
         {
-            BattleEngine.Core.Types.PokeSick.BURN => StatusCondition.Burn,
-            BattleEngine.Core.Types.PokeSick.FREEZE => StatusCondition.Freeze,
-            BattleEngine.Core.Types.PokeSick.MAHI => StatusCondition.Paralysis,
-            BattleEngine.Core.Types.PokeSick.DOKU => StatusCondition.Poison,
-            BattleEngine.Core.Types.PokeSick.NEMURI => StatusCondition.Sleep,
+            global::BattleEngine.Core.Types.PokeSick.BURN => StatusCondition.Burn,
+            global::BattleEngine.Core.Types.PokeSick.FREEZE => StatusCondition.Freeze,
+            global::BattleEngine.Core.Types.PokeSick.MAHI => StatusCondition.Paralysis,
+            global::BattleEngine.Core.Types.PokeSick.DOKU => StatusCondition.Poison,
+            global::BattleEngine.Core.Types.PokeSick.NEMURI => StatusCondition.Sleep,
             _ => StatusCondition.None
         };
     }

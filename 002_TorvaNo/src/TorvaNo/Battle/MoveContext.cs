@@ -1,5 +1,6 @@
 namespace TorvaNo.Battle;
 
+using System.Collections.Generic;
 using TorvaNo.Data;
 
 /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TorvaNo.Data;
-using TorvaNo.Core;
 
 namespace TorvaNo.Battle
 {
@@ -131,6 +130,8 @@ namespace TorvaNo.Battle
                 SlotIndex = attacker.SlotIndex,
                 MoveName = moveData.Name,
                 MoveEnum = moveId,
+                MoveCategory = moveData.Category,
+                MoveType = moveData.Type,
                 UserName = attacker.DisplayName
             });
 

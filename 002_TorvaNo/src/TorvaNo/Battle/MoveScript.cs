@@ -1,5 +1,6 @@
 namespace TorvaNo.Battle;
 
+using System;
 using TorvaNo.Data;
 
 /// <summary>

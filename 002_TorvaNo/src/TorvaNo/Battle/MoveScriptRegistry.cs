@@ -1,5 +1,7 @@
 namespace TorvaNo.Battle;
 
+using System;
+using System.Collections.Generic;
 using TorvaNo.Data;
 using MoveScripts;
 

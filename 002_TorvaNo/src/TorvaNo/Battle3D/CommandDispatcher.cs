@@ -1,6 +1,5 @@
 using System;
 using TorvaNo.Battle;
-using TorvaNo.Stage;
 using Godot;
 
 namespace TorvaNo.Battle3D;

@@ -153,6 +153,10 @@ public static class VolatileId
     public const string Disable = "disable", Torment = "torment", Nightmare = "nightmare";
     public const string AquaRing = "aquaring", Ingrain = "ingrain", MustRecharge = "mustrecharge";
     public const string TrickRoom = "trickroom";
+    public const string Attract = "attract", Minimize = "minimize", FocusEnergy = "focusenergy";
+    public const string HealBlock = "healblock", MultiTurn = "multiturn", GrassWeakened = "grassweakened";
+    public const string MetronomeCount = "metronomecount", MetronomeMove = "metronomemove";
+    public const string EnduranceBoost = "enduranceboost", ElectroSurge = "electrosurge";
 }
 
 /// <summary>

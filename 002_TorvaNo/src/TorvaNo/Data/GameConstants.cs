@@ -18,6 +18,7 @@ public static class GameConstants
     /// </summary>
     public const int ViewportWidth = 480;
     public const int ViewportHeight = 270;
+    public const int ScreenWidth = ViewportWidth;
 
     public const int MaxStatStage = 6;
     /// <summary>

@@ -126,3 +126,35 @@ public class NatureData
         return 1.0f;
     }
 }
+
+public enum MoveCategory { Physical, Special, Status }
+
+/// <summary>One entry of data/moves/moves.json.</summary>
+public class MoveData
+{
+    /// <summary>The move's number, "id" in the JSON; lines up with the MoveId enum.</summary>
+    [JsonPropertyName("id")]
+    public int NumericId { get; set; }
+    [JsonIgnore]
+    public MoveId MoveEnum => (MoveId)NumericId;
+    public string Name { get; set; } = "";
+    /// <summary>Snake-case key derived from the name, e.g. "Water Spout" gives "water_spout".</summary>
+    [JsonIgnore]
+    public string Id => Name.ToLowerInvariant().Replace(' ', '_').Replace('-', '_');
+    [JsonConverter(typeof(JsonStringEnumConverter))]
+    public DaldedorType Type { get; set; }
+    [JsonConverter(typeof(JsonStringEnumConverter))]
+    public MoveCategory Category { get; set; }
+    public int Power { get; set; }
+    public int Accuracy { get; set; }
+    public int Pp { get; set; }
+    public int Priority { get; set; }
+    /// <summary>Target kind as the data names it, e.g. "selected-daldedor" or "all-opponents".</summary>
+    public string Target { get; set; } = "";
+    public List<string> Flags { get; set; } = new();
+    /// <summary>A contact move carries the "contact" flag.</summary>
+    [JsonIgnore]
+    public bool Contact => Flags != null && Flags.Contains("contact");
+    public MoveMetaData Meta { get; set; }
+    public string Description { get; set; } = "";
+}

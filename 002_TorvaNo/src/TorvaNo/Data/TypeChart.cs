@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace TorvaNo.Data;
 
 /// <summary>

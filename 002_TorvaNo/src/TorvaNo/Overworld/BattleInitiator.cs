@@ -180,7 +180,7 @@ public partial class BattleInitiator : Node
         {
             trainerFormat = new BattleFormat { ActivePerSide = def.ActivePerSide };
         }
-        var engine = BattleEngine.StartTrainerBattle(playerParty, trainerParty, trainerName, trainerFormat);
+        var engine = Battle.BattleEngine.StartTrainerBattle(playerParty, trainerParty, trainerName, trainerFormat);
 
         UIManager.Instance.PushScreen(new BattleScreen(engine));
 
@@ -294,7 +294,7 @@ public partial class BattleInitiator : Node
         bool isNight = TimeSystem.IsNight;
         bool isSurfing = _player.IsSurfing;
         bool isCave = mapProps?.IsCave ?? false;
-        var engine = BattleEngine.StartWildBattle(playerParty, wild, isNight, isSurfing, isCave);
+        var engine = Battle.BattleEngine.StartWildBattle(playerParty, wild, isNight, isSurfing, isCave);
 
         // Apply map weather to the battle
         var weather = MapWeatherToBattleWeather(mapProps?.WeatherType);

@@ -110,7 +110,7 @@ public class BattleAnimator
         var typeColor = TypeColors.Get(evt.MoveType);
 
         // Attacker physical animation
-        if (anim.Attack != AttackKind.Hit)
+        if (anim.Attack != AttackKind.None)
             await PlayAttackerForward(anim.Attack, evt.IsPlayer);
 
         // Projectile/FX layer — PlayFx already awaits full travel

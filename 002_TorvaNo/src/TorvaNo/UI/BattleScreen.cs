@@ -27,7 +27,7 @@ namespace TorvaNo.UI
         private enum UIState { Animating, ActionSelect, MoveSelect, PartySelect, BagSelect, BattleOver }
         private UIState _uiState = UIState.Animating;
 
-        private BattleEngine _engine;
+        private Battle.BattleEngine _engine;
         /// <summary>
         /// True while the active Pokémon has fainted and must be replaced. It blocks cancel in the
         /// party list.
@@ -129,7 +129,7 @@ namespace TorvaNo.UI
         /// </summary>
         private bool IsValid => GodotObject.IsInstanceValid(this) && IsInsideTree();
 
-        public BattleScreen(BattleEngine engine)
+        public BattleScreen(Battle.BattleEngine engine)
         {
             _engine = engine;
         }
@@ -1572,7 +1572,7 @@ namespace TorvaNo.UI
         private async Task HandleShiftSwitchPrompt(ShiftSwitchPromptEvent e)
         {
             var prefs = OverworldScene.Player?.Options;
-            if (prefs == null || prefs.BattleStyle != AssetHelper.BattleStyleIds.Shift)
+            if (prefs == null || prefs.BattleStyle != BattleStyle.Shift)
                 return;
 
             // Count alive Daldedor to determine if shifting is possible

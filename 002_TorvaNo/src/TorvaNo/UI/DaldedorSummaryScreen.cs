@@ -164,7 +164,7 @@ namespace TorvaNo.UI
             // Initialize is called after AddChild, before SetHp. HpPercent is passed in as the
             // current HP to animate towards.
             hpBar.Initialize(100f, 6f);
-            hpBar.SetHp(_pkmn.HpPercent, instant: false);
+            hpBar.SetHp(_pkmn.HpPercent, animate: true);
 
             var hpLabel = UITheme.CreateLabel($"{_pkmn.CurrentHp}/{_pkmn.MaxHp}", 8);
             hpLabel.Position = new Vector2(screenW - 72, 26);
@@ -186,7 +186,7 @@ namespace TorvaNo.UI
             expLabel.AddThemeColorOverride("font_color", UITheme.TextSecondary);
             _headerPanel.AddChild(expLabel);
 
-            if (_pkmn.Status != StatusCondition.Healthy)
+            if (_pkmn.Status != StatusCondition.None)
             {
                 var statusBadge = UITheme.CreateStatusBadge(_pkmn.Status, 30, 12);
                 statusBadge.Position = new Vector2(screenW - 46, 6);

@@ -1,9 +1,7 @@
 using System.Linq;
 using Godot;
-using TorvaNo.Audio;
 using TorvaNo.Data;
 using TorvaNo.Overworld;
-using TorvaNo.Daldedor;
 
 namespace TorvaNo.UI;
 

@@ -1,8 +1,6 @@
 using Godot;
 using TorvaNo.Overworld;
 using TorvaNo.Data;
-using TorvaNo.Daldedor;
-using TorvaNo.World;
 
 namespace TorvaNo.UI;
 

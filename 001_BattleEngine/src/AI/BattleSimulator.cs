@@ -1,0 +1,3 @@
+namespace BattleEngine.AI;
+
+public class BattleSimulator { }

@@ -1,0 +1,3 @@
+namespace BattleEngine.MainSystem;
+
+public class BattleDriver : BattleEngine.Section.IBattleDriverQuery { public struct SetupParam { } }

@@ -1,0 +1,3 @@
+namespace BattleEngine.MainSystem;
+
+public class BattleFlowGenerator { }

@@ -1,0 +1,3 @@
+namespace BattleEngine.Section;
+
+public interface ISectionExecutor { }

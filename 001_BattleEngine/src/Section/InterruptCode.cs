@@ -1,0 +1,3 @@
+namespace BattleEngine.Section;
+
+public enum InterruptCode { None, Default, PokeChange, PokeCover, LevelUp, QuitShowdown, QuitEscape, QuitTurnover }

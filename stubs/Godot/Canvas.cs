@@ -1,0 +1,319 @@
+// Stand-in for the Godot engine: 2D canvas and UI nodes as plain state; _Draw runs and its Draw* calls are recorded, no pixels.
+using System;
+using System.Collections.Generic;
+
+namespace Godot
+{
+    public enum HorizontalAlignment { Left = 0, Center = 1, Right = 2, Fill = 3 }
+    public enum VerticalAlignment { Top = 0, Center = 1, Bottom = 2, Fill = 3 }
+
+    public static class TextServer
+    {
+        public enum AutowrapMode { Off = 0, Arbitrary = 1, Word = 2, WordSmart = 3 }
+    }
+
+    public class CanvasItem : Node
+    {
+        public enum TextureFilterEnum { ParentNode = 0, Nearest = 1, Linear = 2, NearestWithMipmaps = 3, LinearWithMipmaps = 4 }
+
+        /// <summary>One recorded Draw* call: its name and arguments.</summary>
+        public sealed record DrawCommand(string Kind, object[] Args);
+
+        private bool _redrawQueued = true;
+        private readonly List<DrawCommand> _drawn = new();
+
+        public bool Visible { get; set; } = true;
+        public Color Modulate { get; set; } = Colors.White;
+        public Color SelfModulate { get; set; } = Colors.White;
+        public int ZIndex { get; set; }
+        public bool ZAsRelative { get; set; } = true;
+        public TextureFilterEnum TextureFilter { get; set; }
+        public Material Material { get; set; }
+
+        /// <summary>The Draw* calls made by the last _Draw.</summary>
+        public IReadOnlyList<DrawCommand> DrawCommands => _drawn;
+
+        public virtual void _Draw() { }
+        public void QueueRedraw() { _redrawQueued = true; }
+        public void Show() { Visible = true; }
+        public void Hide() { Visible = false; }
+
+        public bool IsVisibleInTree()
+        {
+            for (Node n = this; n != null; n = n.GetParent())
+            {
+                if (n is CanvasItem c && !c.Visible) return false;
+                if (n is CanvasLayer l && !l.Visible) return false;
+            }
+            return IsInsideTree();
+        }
+
+        internal void RedrawIfQueued()
+        {
+            if (!_redrawQueued || !IsInsideTree()) return;
+            _redrawQueued = false;
+            _drawn.Clear();
+            _Draw();
+        }
+
+        public Vector2 GetLocalMousePosition() => Vector2.Zero;
+
+        private void Record(string kind, params object[] args) => _drawn.Add(new DrawCommand(kind, args));
+        public void DrawLine(Vector2 from, Vector2 to, Color color, float width = -1f, bool antialiased = false) => Record(nameof(DrawLine), from, to, color, width);
+        public void DrawRect(Rect2 rect, Color color, bool filled = true, float width = -1f, bool antialiased = false) => Record(nameof(DrawRect), rect, color, filled, width);
+        public void DrawCircle(Vector2 position, float radius, Color color) => Record(nameof(DrawCircle), position, radius, color);
+        public void DrawArc(Vector2 center, float radius, float startAngle, float endAngle, int pointCount, Color color, float width = -1f, bool antialiased = false) =>
+            Record(nameof(DrawArc), center, radius, startAngle, endAngle, pointCount, color, width);
+        public void DrawPolygon(Vector2[] points, Color[] colors, Vector2[] uvs = null, Texture2D texture = null) => Record(nameof(DrawPolygon), points, colors, uvs, texture);
+        public void DrawTexture(Texture2D texture, Vector2 position, Color? modulate = null) => Record(nameof(DrawTexture), texture, position, modulate ?? Colors.White);
+        public void DrawString(Font font, Vector2 pos, string text, HorizontalAlignment alignment = HorizontalAlignment.Left, float width = -1, int fontSize = 16, Color? modulate = null) =>
+            Record(nameof(DrawString), font, pos, text, fontSize, modulate ?? Colors.White);
+    }
+
+    public class Font : Resource { }
+
+    public class Node2D : CanvasItem
+    {
+        public Vector2 Position { get; set; }
+        public Vector2 Scale { get; set; } = Vector2.One;
+        public float Rotation { get; set; }
+        public float RotationDegrees { get => Mathf.RadToDeg(Rotation); set => Rotation = Mathf.DegToRad(value); }
+
+        public Vector2 GlobalPosition
+        {
+            get => CanvasOrigin(GetParent()) + Position;
+            set => Position = value - CanvasOrigin(GetParent());
+        }
+
+        /// <summary>Where a canvas parent chain puts its origin (positions added; scale and rotation left out).</summary>
+        internal static Vector2 CanvasOrigin(Node parent)
+        {
+            var sum = Vector2.Zero;
+            for (var n = parent; n != null && n is not CanvasLayer; n = n.GetParent())
+            {
+                if (n is Node2D n2) sum += n2.Position;
+                else if (n is Control c) sum += c.Position;
+            }
+            return sum;
+        }
+    }
+
+    public class CanvasLayer : Node
+    {
+        public int Layer { get; set; } = 1;
+        public bool Visible { get; set; } = true;
+        public Vector2 Offset { get; set; }
+        public void Show() { Visible = true; }
+        public void Hide() { Visible = false; }
+    }
+
+    public class Camera2D : Node2D
+    {
+        public Vector2 Offset { get; set; }
+        public Vector2 Zoom { get; set; } = Vector2.One;
+        public bool Enabled { get; set; } = true;
+        public bool PositionSmoothingEnabled { get; set; }
+        public float PositionSmoothingSpeed { get; set; } = 5f;
+        private bool _current;
+        public void MakeCurrent()
+        {
+            foreach (var node in SceneTree.TreeOrder(GetTree()?.Root ?? (Node)this))
+                if (node is Camera2D cam) cam._current = false;
+            _current = true;
+        }
+        public bool IsCurrent() => _current;
+        public void ForceUpdateScroll() { }
+    }
+
+    public class Sprite2D : Node2D
+    {
+        public Texture2D Texture { get; set; }
+        public bool Centered { get; set; } = true;
+        public Vector2 Offset { get; set; }
+        public bool FlipH { get; set; }
+        public bool FlipV { get; set; }
+        public int Hframes { get; set; } = 1;
+        public int Vframes { get; set; } = 1;
+        public int Frame { get; set; }
+    }
+
+    public class Control : CanvasItem
+    {
+        public enum LayoutPreset { TopLeft = 0, TopRight = 1, BottomLeft = 2, BottomRight = 3, CenterLeft = 4, CenterTop = 5, CenterRight = 6, CenterBottom = 7, Center = 8, LeftWide = 9, TopWide = 10, RightWide = 11, BottomWide = 12, VcenterWide = 13, HcenterWide = 14, FullRect = 15 }
+        public enum LayoutPresetMode { Minsize = 0, KeepWidth = 1, KeepHeight = 2, KeepSize = 3 }
+        public enum MouseFilterEnum { Stop = 0, Pass = 1, Ignore = 2 }
+
+        private readonly Dictionary<string, Color> _colors = new();
+        private readonly Dictionary<string, StyleBox> _styles = new();
+        private readonly Dictionary<string, int> _fontSizes = new();
+        private readonly Dictionary<string, int> _constants = new();
+
+        // The engine's layout: each edge sits at anchor × parent size + offset.
+        public float AnchorLeft { get; set; }
+        public float AnchorTop { get; set; }
+        public float AnchorRight { get; set; }
+        public float AnchorBottom { get; set; }
+        public float OffsetLeft { get; set; }
+        public float OffsetTop { get; set; }
+        public float OffsetRight { get; set; }
+        public float OffsetBottom { get; set; }
+
+        public Vector2 CustomMinimumSize { get; set; }
+        public bool ClipContents { get; set; }
+        public MouseFilterEnum MouseFilter { get; set; } = MouseFilterEnum.Stop;
+        public float Rotation { get; set; }
+        public Vector2 Scale { get; set; } = Vector2.One;
+        public Vector2 PivotOffset { get; set; }
+
+        private Vector2 ParentSize => GetParent() is Control c ? c.Size : (GetViewport()?.Size ?? new Vector2(1152, 648));
+
+        public Vector2 Position
+        {
+            get { var p = ParentSize; return new Vector2(AnchorLeft * p.X + OffsetLeft, AnchorTop * p.Y + OffsetTop); }
+            set
+            {
+                var d = value - Position;
+                OffsetLeft += d.X; OffsetRight += d.X;
+                OffsetTop += d.Y; OffsetBottom += d.Y;
+            }
+        }
+
+        public Vector2 Size
+        {
+            get
+            {
+                var p = ParentSize;
+                float w = AnchorRight * p.X + OffsetRight - (AnchorLeft * p.X + OffsetLeft);
+                float h = AnchorBottom * p.Y + OffsetBottom - (AnchorTop * p.Y + OffsetTop);
+                return new Vector2(Math.Max(w, CustomMinimumSize.X), Math.Max(h, CustomMinimumSize.Y));
+            }
+            set
+            {
+                var p = ParentSize;
+                var pos = Position;
+                OffsetRight = pos.X + value.X - AnchorRight * p.X;
+                OffsetBottom = pos.Y + value.Y - AnchorBottom * p.Y;
+            }
+        }
+
+        public Vector2 GlobalPosition
+        {
+            get => Node2D.CanvasOrigin(GetParent()) + Position;
+            set => Position = value - Node2D.CanvasOrigin(GetParent());
+        }
+
+        public Rect2 GetRect() => new(Position, Size);
+
+        public void SetAnchorsPreset(LayoutPreset preset, bool keepOffsets = false)
+        {
+            var (l, t, r, b) = Anchors(preset);
+            AnchorLeft = l; AnchorTop = t; AnchorRight = r; AnchorBottom = b;
+        }
+
+        public void SetAnchorsAndOffsetsPreset(LayoutPreset preset, LayoutPresetMode resizeMode = LayoutPresetMode.Minsize, int margin = 0)
+        {
+            var size = resizeMode == LayoutPresetMode.KeepSize ? Size : CustomMinimumSize;
+            SetAnchorsPreset(preset);
+            var (l, t, r, b) = Anchors(preset);
+            // Offsets so the control spans its anchors (wide edges) or keeps its size around them.
+            OffsetLeft = l == r ? -size.X * l : margin;
+            OffsetRight = l == r ? OffsetLeft + size.X : -margin;
+            OffsetTop = t == b ? -size.Y * t : margin;
+            OffsetBottom = t == b ? OffsetTop + size.Y : -margin;
+        }
+
+        private static (float, float, float, float) Anchors(LayoutPreset preset) => preset switch
+        {
+            LayoutPreset.TopLeft => (0, 0, 0, 0),
+            LayoutPreset.TopRight => (1, 0, 1, 0),
+            LayoutPreset.BottomLeft => (0, 1, 0, 1),
+            LayoutPreset.BottomRight => (1, 1, 1, 1),
+            LayoutPreset.CenterLeft => (0, 0.5f, 0, 0.5f),
+            LayoutPreset.CenterTop => (0.5f, 0, 0.5f, 0),
+            LayoutPreset.CenterRight => (1, 0.5f, 1, 0.5f),
+            LayoutPreset.CenterBottom => (0.5f, 1, 0.5f, 1),
+            LayoutPreset.Center => (0.5f, 0.5f, 0.5f, 0.5f),
+            LayoutPreset.LeftWide => (0, 0, 0, 1),
+            LayoutPreset.TopWide => (0, 0, 1, 0),
+            LayoutPreset.RightWide => (1, 0, 1, 1),
+            LayoutPreset.BottomWide => (0, 1, 1, 1),
+            LayoutPreset.VcenterWide => (0, 0.5f, 1, 0.5f),
+            LayoutPreset.HcenterWide => (0.5f, 0, 0.5f, 1),
+            _ => (0, 0, 1, 1),
+        };
+
+        public void AddThemeColorOverride(StringName name, Color color) { _colors[name] = color; }
+        public void AddThemeStyleboxOverride(StringName name, StyleBox stylebox) { _styles[name] = stylebox; }
+        public void AddThemeFontSizeOverride(StringName name, int fontSize) { _fontSizes[name] = fontSize; }
+        public void AddThemeConstantOverride(StringName name, int constant) { _constants[name] = constant; }
+        public StyleBox GetThemeStylebox(StringName name, StringName themeType = null) => _styles.TryGetValue(name, out var s) ? s : new StyleBoxEmpty();
+        public Color GetThemeColor(StringName name, StringName themeType = null) => _colors.TryGetValue(name, out var c) ? c : Colors.White;
+        public int GetThemeFontSize(StringName name, StringName themeType = null) => _fontSizes.TryGetValue(name, out var s) ? s : 16;
+        public int GetThemeConstant(StringName name, StringName themeType = null) => _constants.TryGetValue(name, out var c) ? c : 0;
+    }
+
+    public class Label : Control
+    {
+        public string Text { get; set; } = "";
+        public HorizontalAlignment HorizontalAlignment { get; set; }
+        public VerticalAlignment VerticalAlignment { get; set; }
+        public TextServer.AutowrapMode AutowrapMode { get; set; }
+        public int VisibleCharacters { get; set; } = -1;
+        public float VisibleRatio { get; set; } = 1f;
+        public bool ClipText { get; set; }
+        public int GetTotalCharacterCount() => Text?.Length ?? 0;
+    }
+
+    public class ColorRect : Control
+    {
+        public Color Color { get; set; } = Colors.White;
+    }
+
+    public class Panel : Control { }
+
+    public class TextureRect : Control
+    {
+        public enum ExpandModeEnum { KeepSize = 0, IgnoreSize = 1, FitWidth = 2, FitWidthProportional = 3, FitHeight = 4, FitHeightProportional = 5 }
+        public enum StretchModeEnum { Scale = 0, Tile = 1, Keep = 2, KeepCentered = 3, KeepAspect = 4, KeepAspectCentered = 5, KeepAspectCovered = 6 }
+        public Texture2D Texture { get; set; }
+        public ExpandModeEnum ExpandMode { get; set; }
+        public StretchModeEnum StretchMode { get; set; }
+        public bool FlipH { get; set; }
+        public bool FlipV { get; set; }
+    }
+
+    public class StyleBox : Resource
+    {
+        public float ContentMarginLeft { get; set; } = -1;
+        public float ContentMarginTop { get; set; } = -1;
+        public float ContentMarginRight { get; set; } = -1;
+        public float ContentMarginBottom { get; set; } = -1;
+        public void SetContentMarginAll(float offset) { ContentMarginLeft = ContentMarginTop = ContentMarginRight = ContentMarginBottom = offset; }
+    }
+
+    public class StyleBoxEmpty : StyleBox { }
+
+    public class StyleBoxFlat : StyleBox
+    {
+        public Color BgColor { get; set; } = new(0.6f, 0.6f, 0.6f);
+        public Color BorderColor { get; set; } = new(0.8f, 0.8f, 0.8f);
+        public Color ShadowColor { get; set; } = new(0, 0, 0, 0.6f);
+        public Vector2 ShadowOffset { get; set; }
+        public int ShadowSize { get; set; }
+        public bool DrawCenter { get; set; } = true;
+        public int BorderWidthLeft { get; set; }
+        public int BorderWidthTop { get; set; }
+        public int BorderWidthRight { get; set; }
+        public int BorderWidthBottom { get; set; }
+        public int CornerRadiusTopLeft { get; set; }
+        public int CornerRadiusTopRight { get; set; }
+        public int CornerRadiusBottomLeft { get; set; }
+        public int CornerRadiusBottomRight { get; set; }
+        public float ExpandMarginLeft { get; set; }
+        public float ExpandMarginTop { get; set; }
+        public float ExpandMarginRight { get; set; }
+        public float ExpandMarginBottom { get; set; }
+        public void SetBorderWidthAll(int width) { BorderWidthLeft = BorderWidthTop = BorderWidthRight = BorderWidthBottom = width; }
+        public void SetCornerRadiusAll(int radius) { CornerRadiusTopLeft = CornerRadiusTopRight = CornerRadiusBottomLeft = CornerRadiusBottomRight = radius; }
+    }
+}

@@ -1,0 +1,415 @@
+// Stand-in for the Godot engine: Tween and its tweeners, advanced by the main loop frame by frame.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+
+namespace Godot
+{
+    public class Tween : RefCounted
+    {
+        public new class SignalName : RefCounted.SignalName
+        {
+            public static readonly StringName Finished = "finished";
+            public static readonly StringName StepFinished = "step_finished";
+            public static readonly StringName LoopFinished = "loop_finished";
+        }
+
+        public enum TransitionType { Linear, Sine, Quint, Quart, Quad, Expo, Elastic, Cubic, Circ, Bounce, Back, Spring }
+        public enum EaseType { In, Out, InOut, OutIn }
+
+        public event Action Finished;
+
+        private readonly Node _bound;
+        private readonly List<List<Tweener>> _steps = new();
+        private bool _parallel;
+        private bool _nextParallel;
+        private int _loops = 1;
+        private int _loopsDone;
+        private int _current;
+        private bool _started;
+        private bool _running = true;
+        private bool _valid = true;
+        private TransitionType _trans = TransitionType.Linear;
+        private EaseType _ease = EaseType.InOut;
+
+        internal Tween(Node bound) { _bound = bound; }
+
+        public bool IsValid() => _valid;
+        public bool IsRunning() => _valid && _running;
+
+        public PropertyTweener TweenProperty(GodotObject @object, NodePath property, Variant finalVal, double duration)
+        {
+            var t = new PropertyTweener(@object, property, finalVal, duration) { Trans = _trans, Ease = _ease };
+            Append(t);
+            return t;
+        }
+
+        public IntervalTweener TweenInterval(double time)
+        {
+            var t = new IntervalTweener(time);
+            Append(t);
+            return t;
+        }
+
+        public CallbackTweener TweenCallback(Callable callback)
+        {
+            var t = new CallbackTweener(callback);
+            Append(t);
+            return t;
+        }
+
+        public Tween SetParallel(bool parallel = true) { _parallel = parallel; return this; }
+        public Tween Parallel() { _nextParallel = true; return this; }
+        public Tween Chain() { _nextParallel = false; _parallel = false; return this; }
+        public Tween SetLoops(int loops = 0) { _loops = loops; return this; }
+        public Tween SetTrans(TransitionType trans) { _trans = trans; return this; }
+        public Tween SetEase(EaseType ease) { _ease = ease; return this; }
+        public void Kill() { _valid = false; _running = false; }
+        public void Stop() { _running = false; _started = false; _current = 0; }
+        public void Pause() { _running = false; }
+        public void Play() { _running = true; }
+
+        private void Append(Tweener t)
+        {
+            if ((_parallel || _nextParallel) && _steps.Count > 0) _steps[^1].Add(t);
+            else _steps.Add(new List<Tweener> { t });
+            _nextParallel = false;
+        }
+
+        /// <summary>Advances the tween; false once it is over (finished, killed or its node freed).</summary>
+        internal bool Step(double delta)
+        {
+            if (!_valid) return false;
+            if (_bound != null && (!IsInstanceValid(_bound) || !_bound.IsInsideTree()))
+            {
+                if (!IsInstanceValid(_bound)) { _valid = false; return false; }
+                return true;
+            }
+            if (!_running) return true;
+            if (_bound != null && !_bound.CanProcess) return true;
+            if (_steps.Count == 0)
+            {
+                GD.PrintErr("Tween without commands, aborting.");
+                _valid = false;
+                return false;
+            }
+            if (!_started) { _started = true; StartStep(); }
+            double remaining = delta;
+            int guard = 0;
+            while (_valid && guard++ < 10000)
+            {
+                double left = double.MaxValue;
+                bool allDone = true;
+                foreach (var t in _steps[_current])
+                {
+                    double l = t.Advance(remaining);
+                    if (l < 0) allDone = false; else left = Math.Min(left, l);
+                }
+                if (!_valid) return false;
+                if (!allDone) return true;
+                EmitSignal(SignalName.StepFinished, _current);
+                _current++;
+                if (_current >= _steps.Count)
+                {
+                    _loopsDone++;
+                    if (_loops > 0 && _loopsDone >= _loops)
+                    {
+                        _valid = false;
+                        _running = false;
+                        Finished?.Invoke();
+                        EmitSignal(SignalName.Finished);
+                        return false;
+                    }
+                    EmitSignal(SignalName.LoopFinished, _loopsDone);
+                    _current = 0;
+                    if (left <= 0 && _loops == 0 && _steps.All(s => s.All(t => t.Duration <= 0))) return true;
+                }
+                StartStep();
+                remaining = Math.Max(0, left);
+            }
+            return _valid;
+        }
+
+        private void StartStep() { foreach (var t in _steps[_current]) t.Start(); }
+
+        /// <summary>The eased progress (0..1) of elapsed/duration, as Tween.interpolate_value computes it.</summary>
+        internal static double Interpolate(TransitionType trans, EaseType ease, double x)
+        {
+            switch (ease)
+            {
+                case EaseType.In: return EaseIn(trans, x);
+                case EaseType.Out: return 1 - EaseIn(trans, 1 - x);
+                case EaseType.InOut: return x < 0.5 ? EaseIn(trans, x * 2) / 2 : 1 - EaseIn(trans, (1 - x) * 2) / 2;
+                default: return x < 0.5 ? (1 - EaseIn(trans, 1 - x * 2)) / 2 : 0.5 + EaseIn(trans, x * 2 - 1) / 2;
+            }
+        }
+
+        private static double EaseIn(TransitionType trans, double x)
+        {
+            switch (trans)
+            {
+                case TransitionType.Linear: return x;
+                case TransitionType.Sine: return 1 - Math.Cos(x * Math.PI / 2);
+                case TransitionType.Quad: return x * x;
+                case TransitionType.Cubic: return x * x * x;
+                case TransitionType.Quart: return x * x * x * x;
+                case TransitionType.Quint: return x * x * x * x * x;
+                case TransitionType.Expo: return x == 0 ? 0 : Math.Pow(2, 10 * (x - 1)) - 0.001;
+                case TransitionType.Circ: return 1 - Math.Sqrt(1 - x * x);
+                case TransitionType.Back: { const double s = 1.70158; return x * x * ((s + 1) * x - s); }
+                case TransitionType.Elastic:
+                    if (x == 0 || x == 1) return x;
+                    return -Math.Pow(2, 10 * (x - 1)) * Math.Sin((x - 1 - 0.075) * (2 * Math.PI) / 0.3);
+                case TransitionType.Bounce: return 1 - BounceOut(1 - x);
+                default: return x;
+            }
+        }
+
+        private static double BounceOut(double t)
+        {
+            if (t < 1 / 2.75) return 7.5625 * t * t;
+            if (t < 2 / 2.75) { t -= 1.5 / 2.75; return 7.5625 * t * t + 0.75; }
+            if (t < 2.5 / 2.75) { t -= 2.25 / 2.75; return 7.5625 * t * t + 0.9375; }
+            t -= 2.625 / 2.75; return 7.5625 * t * t + 0.984375;
+        }
+    }
+
+    public abstract class Tweener : RefCounted
+    {
+        internal double Duration;
+        internal double Delay;
+        protected double Elapsed;
+        internal virtual void Start() { Elapsed = 0; }
+        /// <summary>Advances by delta; the time left over once finished, or -1 while still running.</summary>
+        internal abstract double Advance(double delta);
+    }
+
+    public class IntervalTweener : Tweener
+    {
+        internal IntervalTweener(double time) { Duration = time; }
+        internal override double Advance(double delta)
+        {
+            Elapsed += delta;
+            return Elapsed >= Duration ? Elapsed - Duration : -1;
+        }
+    }
+
+    public class CallbackTweener : Tweener
+    {
+        private readonly Callable _callback;
+        internal CallbackTweener(Callable callback) { _callback = callback; }
+        public CallbackTweener SetDelay(double delay) { Delay = delay; return this; }
+        internal override double Advance(double delta)
+        {
+            Elapsed += delta;
+            if (Elapsed < Delay) return -1;
+            _callback.Call();
+            return Elapsed - Delay;
+        }
+    }
+
+    public class PropertyTweener : Tweener
+    {
+        private readonly GodotObject _target;
+        private readonly PropertyPath _path;
+        private readonly Variant _final;
+        private Variant _initial;
+        private bool _captured;
+        private bool _relative;
+        private bool _hasFrom;
+        internal Tween.TransitionType Trans;
+        internal Tween.EaseType Ease;
+
+        internal PropertyTweener(GodotObject target, NodePath property, Variant finalVal, double duration)
+        {
+            _target = target;
+            _path = new PropertyPath(property);
+            _final = finalVal;
+            Duration = duration;
+        }
+
+        public PropertyTweener SetTrans(Tween.TransitionType trans) { Trans = trans; return this; }
+        public PropertyTweener SetEase(Tween.EaseType ease) { Ease = ease; return this; }
+        public PropertyTweener SetDelay(double delay) { Delay = delay; return this; }
+        public PropertyTweener From(Variant value) { _initial = value; _hasFrom = true; return this; }
+        public PropertyTweener FromCurrent() { _initial = _path.Get(_target); _hasFrom = true; return this; }
+        public PropertyTweener AsRelative() { _relative = true; return this; }
+
+        internal override void Start()
+        {
+            base.Start();
+            _captured = _hasFrom;
+        }
+
+        internal override double Advance(double delta)
+        {
+            if (!GodotObject.IsInstanceValid(_target)) return 0;
+            Elapsed += delta;
+            if (Elapsed < Delay) return -1;
+            if (!_captured) { _initial = _path.Get(_target); _captured = true; }
+            object from = _initial.Obj;
+            object to = _relative ? Add(from, _final.Obj) : _final.Obj;
+            double t = Elapsed - Delay;
+            if (Duration <= 0 || t >= Duration)
+            {
+                _path.Set(_target, Variant.FromObject(to));
+                return Duration <= 0 ? t : t - Duration;
+            }
+            double w = Tween.Interpolate(Trans, Ease, t / Duration);
+            _path.Set(_target, Variant.FromObject(Lerp(from, to, w)));
+            return -1;
+        }
+
+        private static object Add(object a, object b) => a switch
+        {
+            float f => f + Convert.ToSingle(b),
+            double d => d + Convert.ToDouble(b),
+            int i => i + Convert.ToInt32(b),
+            Vector2 v => v + (Vector2)b,
+            Vector3 v => v + (Vector3)b,
+            Color c => new Color(c.R + ((Color)b).R, c.G + ((Color)b).G, c.B + ((Color)b).B, c.A + ((Color)b).A),
+            _ => b,
+        };
+
+        private static object Lerp(object from, object to, double w)
+        {
+            float fw = (float)w;
+            switch (to)
+            {
+                case float f: return Mathf.Lerp(Convert.ToSingle(from), f, fw);
+                case double d: return Mathf.Lerp(Convert.ToDouble(from), d, w);
+                case int i: return (int)Math.Round(Mathf.Lerp(Convert.ToDouble(from), i, w));
+                case Vector2 v: return ((Vector2)from).Lerp(v, fw);
+                case Vector3 v: return ((Vector3)from).Lerp(v, fw);
+                case Color c: return ((Color)from).Lerp(c, fw);
+                default: return w >= 1 ? to : from;
+            }
+        }
+    }
+
+    /// <summary>A callable bound to a delegate (what TweenCallback and deferred calls take).</summary>
+    public readonly struct Callable
+    {
+        private readonly Delegate _delegate;
+        public Callable(Delegate d) { _delegate = d; }
+        public static Callable From(Action action) => new(action);
+        public static Callable From<T>(Action<T> action) => new(action);
+        public Variant Call(params Variant[] args)
+        {
+            var ps = _delegate.Method.GetParameters();
+            var values = new object[ps.Length];
+            for (int i = 0; i < ps.Length; i++) values[i] = i < args.Length ? args[i].ConvertTo(ps[i].ParameterType) : null;
+            return Variant.FromObject(_delegate.DynamicInvoke(values));
+        }
+        public void CallDeferred(params Variant[] args) { var self = this; SceneTree.EnqueueDeferred(() => self.Call(args)); }
+    }
+
+    /// <summary>
+    /// A property path as the engine writes it ("position:y", "modulate:a", "visible_characters",
+    /// "material:shader_parameter/intensity") read and written through the C# properties (snake_case → PascalCase).
+    /// </summary>
+    internal sealed class PropertyPath
+    {
+        private readonly string _property;
+        private readonly string[] _subnames;
+
+        public PropertyPath(string path)
+        {
+            var parts = (path ?? "").Split(':');
+            _property = parts[0];
+            _subnames = parts.Skip(1).ToArray();
+        }
+
+        public Variant Get(GodotObject target)
+        {
+            object value = GetMember(target, _property);
+            foreach (var sub in _subnames) value = GetMember(value, sub);
+            return Variant.FromObject(value);
+        }
+
+        public void Set(GodotObject target, Variant value) => SetChain(target, _property, 0, value.Obj);
+
+        private void SetChain(object owner, string name, int subIndex, object value)
+        {
+            if (subIndex == _subnames.Length) { SetMember(owner, name, value); return; }
+            object inner = GetMember(owner, name);
+            if (inner is GodotObject) { SetChain(inner, _subnames[subIndex], subIndex + 1, value); return; }
+            object boxed = inner;
+            SetChainBoxed(ref boxed, subIndex, value);
+            SetMember(owner, name, boxed);
+        }
+
+        private void SetChainBoxed(ref object boxed, int subIndex, object value)
+        {
+            string sub = _subnames[subIndex];
+            if (subIndex == _subnames.Length - 1) { boxed = SetComponent(boxed, sub, value); return; }
+            object inner = GetMember(boxed, sub);
+            SetChainBoxed(ref inner, subIndex + 1, value);
+            boxed = SetComponent(boxed, sub, inner);
+        }
+
+        private static object SetComponent(object boxed, string sub, object value)
+        {
+            if (boxed is ShaderMaterial sm && sub.StartsWith("shader_parameter/"))
+            {
+                sm.SetShaderParameter(sub.Substring("shader_parameter/".Length), Variant.FromObject(value));
+                return sm;
+            }
+            SetMember(boxed, sub, value);
+            return boxed;
+        }
+
+        internal static string Pascal(string snake)
+        {
+            var sb = new StringBuilder();
+            foreach (var part in snake.Split('_', StringSplitOptions.RemoveEmptyEntries))
+                sb.Append(char.ToUpperInvariant(part[0])).Append(part.Substring(1));
+            return sb.ToString();
+        }
+
+        /// <summary>The most derived public instance property of that name (one hidden with 'new' included).</summary>
+        private static PropertyInfo FindProperty(Type type, string name)
+        {
+            for (var t = type; t != null; t = t.BaseType)
+            {
+                var p = t.GetProperty(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                if (p != null) return p;
+            }
+            return null;
+        }
+
+        private static object GetMember(object owner, string name)
+        {
+            if (owner == null) return null;
+            if (owner is ShaderMaterial sm && name.StartsWith("shader_parameter/"))
+                return sm.GetShaderParameter(name.Substring("shader_parameter/".Length)).Obj;
+            var type = owner.GetType();
+            string pascal = Pascal(name);
+            var prop = FindProperty(type, pascal);
+            if (prop != null) return prop.GetValue(owner);
+            var field = type.GetField(pascal, BindingFlags.Instance | BindingFlags.Public);
+            if (field != null) return field.GetValue(owner);
+            GD.PrintErr($"Property '{name}' not found on {type.Name}.");
+            return null;
+        }
+
+        private static void SetMember(object owner, string name, object value)
+        {
+            if (owner == null) return;
+            if (owner is ShaderMaterial sm && name.StartsWith("shader_parameter/"))
+            {
+                sm.SetShaderParameter(name.Substring("shader_parameter/".Length), Variant.FromObject(value));
+                return;
+            }
+            var type = owner.GetType();
+            string pascal = Pascal(name);
+            var prop = FindProperty(type, pascal);
+            if (prop != null && prop.CanWrite) { prop.SetValue(owner, Variant.FromObject(value).ConvertTo(prop.PropertyType)); return; }
+            var field = type.GetField(pascal, BindingFlags.Instance | BindingFlags.Public);
+            if (field != null) { field.SetValue(owner, Variant.FromObject(value).ConvertTo(field.FieldType)); return; }
+            GD.PrintErr($"Property '{name}' not found on {type.Name}.");
+        }
+    }
+}
