@@ -7,15 +7,12 @@ namespace Godot
 {
     public class AudioStream : Resource
     {
+        /// <summary>How long the stream plays, in seconds (read from the file's header; 0 if unknown).</summary>
         internal double LengthSec;
-        public virtual double GetLength() => LengthSec;
 
-        /// <summary>A stream whose length is read from the file's header (WAV, Ogg Vorbis); MP3 files get no length.</summary>
-        internal static AudioStream FromFile(string ext, byte[] bytes) => ext switch
+        internal static AudioStream FromFile(string ext, byte[] bytes) => new()
         {
-            ".wav" => new AudioStreamWav { Data = bytes, LengthSec = WavLength(bytes) },
-            ".ogg" => new AudioStreamOggVorbis { LengthSec = OggLength(bytes) },
-            _ => new AudioStreamMP3 { Data = bytes },
+            LengthSec = ext switch { ".wav" => WavLength(bytes), ".ogg" => OggLength(bytes), _ => 0 },
         };
 
         private static double WavLength(byte[] b)
@@ -46,23 +43,6 @@ namespace Godot
         }
     }
 
-    public class AudioStreamWav : AudioStream
-    {
-        public byte[] Data { get; set; }
-        public bool LoopModeEnabled { get; set; }
-    }
-
-    public class AudioStreamOggVorbis : AudioStream
-    {
-        public bool Loop { get; set; }
-    }
-
-    public class AudioStreamMP3 : AudioStream
-    {
-        public byte[] Data { get; set; }
-        public bool Loop { get; set; }
-    }
-
     public class AudioStreamPlayer : Node
     {
         public new class SignalName : Node.SignalName
@@ -75,11 +55,8 @@ namespace Godot
 
         public AudioStream Stream { get; set; }
         public float VolumeDb { get; set; }
-        public float PitchScale { get; set; } = 1f;
         public StringName Bus { get; set; } = "Master";
-        public bool Autoplay { get; set; }
         public bool Playing { get; private set; }
-        public bool StreamPaused { get; set; }
 
         public void Play(float fromPosition = 0f)
         {
@@ -91,16 +68,12 @@ namespace Godot
         public void Stop() { Playing = false; _position = 0; }
         public float GetPlaybackPosition() => (float)_position;
 
-        internal override void OnEnteredTree() { if (Autoplay) Play(); }
-
+        /// <summary>The simulated clock: the position advances with game time until the stream's end.</summary>
         internal override void InternalProcess(double delta)
         {
-            if (!Playing || StreamPaused || Stream == null) return;
-            _position += delta * PitchScale;
-            double length = Stream.GetLength();
-            if (_position < length) return;
-            bool loops = Stream switch { AudioStreamOggVorbis o => o.Loop, AudioStreamMP3 m => m.Loop, AudioStreamWav w => w.LoopModeEnabled, _ => false };
-            if (loops && length > 0) { _position %= length; return; }
+            if (!Playing || Stream == null) return;
+            _position += delta;
+            if (_position < Stream.LengthSec) return;
             Playing = false;
             _position = 0;
             Finished?.Invoke();
@@ -110,11 +83,10 @@ namespace Godot
 
     public static class AudioServer
     {
-        private sealed class Bus { public string Name; public string Send = ""; public float VolumeDb; public bool Mute; }
+        private sealed class Bus { public string Name; public string Send = ""; }
         private static readonly List<Bus> _buses = new() { new Bus { Name = "Master" } };
 
-        public static int BusCount { get => _buses.Count; set { while (_buses.Count < value) AddBus(); } }
-        public static int GetBusCount() => _buses.Count;
+        public static int BusCount => _buses.Count;
         public static int GetBusIndex(StringName busName) => _buses.FindIndex(b => b.Name == busName);
         public static void AddBus(int atPosition = -1)
         {
@@ -122,11 +94,7 @@ namespace Godot
             if (atPosition < 0 || atPosition >= _buses.Count) _buses.Add(bus); else _buses.Insert(atPosition, bus);
         }
         public static void SetBusName(int busIdx, string name) { if (Valid(busIdx)) _buses[busIdx].Name = name; }
-        public static string GetBusName(int busIdx) => Valid(busIdx) ? _buses[busIdx].Name : "";
         public static void SetBusSend(int busIdx, StringName send) { if (Valid(busIdx)) _buses[busIdx].Send = send; }
-        public static void SetBusVolumeDb(int busIdx, float volumeDb) { if (Valid(busIdx)) _buses[busIdx].VolumeDb = volumeDb; }
-        public static float GetBusVolumeDb(int busIdx) => Valid(busIdx) ? _buses[busIdx].VolumeDb : 0;
-        public static void SetBusMute(int busIdx, bool enable) { if (Valid(busIdx)) _buses[busIdx].Mute = enable; }
         private static bool Valid(int i) => i >= 0 && i < _buses.Count;
     }
 

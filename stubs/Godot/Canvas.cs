@@ -1,6 +1,7 @@
 // Stand-in for the Godot engine: 2D canvas and UI nodes as plain state; _Draw runs and its Draw* calls are recorded, no pixels.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Godot
 {
@@ -14,7 +15,7 @@ namespace Godot
 
     public class CanvasItem : Node
     {
-        public enum TextureFilterEnum { ParentNode = 0, Nearest = 1, Linear = 2, NearestWithMipmaps = 3, LinearWithMipmaps = 4 }
+        public enum TextureFilterEnum { ParentNode = 0, Nearest = 1, Linear = 2 }
 
         /// <summary>One recorded Draw* call: its name and arguments.</summary>
         public sealed record DrawCommand(string Kind, object[] Args);
@@ -24,29 +25,15 @@ namespace Godot
 
         public bool Visible { get; set; } = true;
         public Color Modulate { get; set; } = Colors.White;
-        public Color SelfModulate { get; set; } = Colors.White;
         public int ZIndex { get; set; }
-        public bool ZAsRelative { get; set; } = true;
         public TextureFilterEnum TextureFilter { get; set; }
         public Material Material { get; set; }
 
-        /// <summary>The Draw* calls made by the last _Draw.</summary>
+        /// <summary>The Draw* calls made by the last _Draw (what a renderer would draw).</summary>
         public IReadOnlyList<DrawCommand> DrawCommands => _drawn;
 
         public virtual void _Draw() { }
         public void QueueRedraw() { _redrawQueued = true; }
-        public void Show() { Visible = true; }
-        public void Hide() { Visible = false; }
-
-        public bool IsVisibleInTree()
-        {
-            for (Node n = this; n != null; n = n.GetParent())
-            {
-                if (n is CanvasItem c && !c.Visible) return false;
-                if (n is CanvasLayer l && !l.Visible) return false;
-            }
-            return IsInsideTree();
-        }
 
         internal void RedrawIfQueued()
         {
@@ -56,6 +43,7 @@ namespace Godot
             _Draw();
         }
 
+        /// <summary>No pointer device here: the mouse rests at the origin.</summary>
         public Vector2 GetLocalMousePosition() => Vector2.Zero;
 
         private void Record(string kind, params object[] args) => _drawn.Add(new DrawCommand(kind, args));
@@ -66,30 +54,19 @@ namespace Godot
             Record(nameof(DrawArc), center, radius, startAngle, endAngle, pointCount, color, width);
         public void DrawPolygon(Vector2[] points, Color[] colors, Vector2[] uvs = null, Texture2D texture = null) => Record(nameof(DrawPolygon), points, colors, uvs, texture);
         public void DrawTexture(Texture2D texture, Vector2 position, Color? modulate = null) => Record(nameof(DrawTexture), texture, position, modulate ?? Colors.White);
-        public void DrawString(Font font, Vector2 pos, string text, HorizontalAlignment alignment = HorizontalAlignment.Left, float width = -1, int fontSize = 16, Color? modulate = null) =>
-            Record(nameof(DrawString), font, pos, text, fontSize, modulate ?? Colors.White);
     }
-
-    public class Font : Resource { }
 
     public class Node2D : CanvasItem
     {
         public Vector2 Position { get; set; }
         public Vector2 Scale { get; set; } = Vector2.One;
-        public float Rotation { get; set; }
-        public float RotationDegrees { get => Mathf.RadToDeg(Rotation); set => Rotation = Mathf.DegToRad(value); }
-
-        public Vector2 GlobalPosition
-        {
-            get => CanvasOrigin(GetParent()) + Position;
-            set => Position = value - CanvasOrigin(GetParent());
-        }
+        public float RotationDegrees { get; set; }
 
         /// <summary>Where a canvas parent chain puts its origin (positions added; scale and rotation left out).</summary>
         internal static Vector2 CanvasOrigin(Node parent)
         {
             var sum = Vector2.Zero;
-            for (var n = parent; n != null && n is not CanvasLayer; n = n.GetParent())
+            for (var n = parent; n != null && n is not CanvasLayer; n = n.Parent)
             {
                 if (n is Node2D n2) sum += n2.Position;
                 else if (n is Control c) sum += c.Position;
@@ -101,27 +78,22 @@ namespace Godot
     public class CanvasLayer : Node
     {
         public int Layer { get; set; } = 1;
-        public bool Visible { get; set; } = true;
-        public Vector2 Offset { get; set; }
-        public void Show() { Visible = true; }
-        public void Hide() { Visible = false; }
     }
 
     public class Camera2D : Node2D
     {
         public Vector2 Offset { get; set; }
         public Vector2 Zoom { get; set; } = Vector2.One;
-        public bool Enabled { get; set; } = true;
         public bool PositionSmoothingEnabled { get; set; }
         public float PositionSmoothingSpeed { get; set; } = 5f;
-        private bool _current;
+        internal bool Current;
         public void MakeCurrent()
         {
-            foreach (var node in SceneTree.TreeOrder(GetTree()?.Root ?? (Node)this))
-                if (node is Camera2D cam) cam._current = false;
-            _current = true;
+            if (GetTree() != null)
+                foreach (var cam in SceneTree.TreeOrder(GetTree().Root).OfType<Camera2D>()) cam.Current = false;
+            Current = true;
         }
-        public bool IsCurrent() => _current;
+        /// <summary>Smoothing has nothing to catch up on without a renderer.</summary>
         public void ForceUpdateScroll() { }
     }
 
@@ -130,19 +102,15 @@ namespace Godot
         public Texture2D Texture { get; set; }
         public bool Centered { get; set; } = true;
         public Vector2 Offset { get; set; }
-        public bool FlipH { get; set; }
-        public bool FlipV { get; set; }
-        public int Hframes { get; set; } = 1;
-        public int Vframes { get; set; } = 1;
-        public int Frame { get; set; }
     }
 
     public class Control : CanvasItem
     {
-        public enum LayoutPreset { TopLeft = 0, TopRight = 1, BottomLeft = 2, BottomRight = 3, CenterLeft = 4, CenterTop = 5, CenterRight = 6, CenterBottom = 7, Center = 8, LeftWide = 9, TopWide = 10, RightWide = 11, BottomWide = 12, VcenterWide = 13, HcenterWide = 14, FullRect = 15 }
+        public enum LayoutPreset { TopLeft = 0, FullRect = 15 }
         public enum LayoutPresetMode { Minsize = 0, KeepWidth = 1, KeepHeight = 2, KeepSize = 3 }
         public enum MouseFilterEnum { Stop = 0, Pass = 1, Ignore = 2 }
 
+        // Theme overrides by name; a renderer would draw with them.
         private readonly Dictionary<string, Color> _colors = new();
         private readonly Dictionary<string, StyleBox> _styles = new();
         private readonly Dictionary<string, int> _fontSizes = new();
@@ -165,7 +133,7 @@ namespace Godot
         public Vector2 Scale { get; set; } = Vector2.One;
         public Vector2 PivotOffset { get; set; }
 
-        private Vector2 ParentSize => GetParent() is Control c ? c.Size : (GetViewport()?.Size ?? new Vector2(1152, 648));
+        private Vector2 ParentSize => Parent is Control c ? c.Size : (GetViewport()?.Size ?? new Vector2(1152, 648));
 
         public Vector2 Position
         {
@@ -196,60 +164,32 @@ namespace Godot
             }
         }
 
-        public Vector2 GlobalPosition
-        {
-            get => Node2D.CanvasOrigin(GetParent()) + Position;
-            set => Position = value - Node2D.CanvasOrigin(GetParent());
-        }
-
-        public Rect2 GetRect() => new(Position, Size);
+        public Vector2 GlobalPosition => Node2D.CanvasOrigin(Parent) + Position;
 
         public void SetAnchorsPreset(LayoutPreset preset, bool keepOffsets = false)
         {
-            var (l, t, r, b) = Anchors(preset);
-            AnchorLeft = l; AnchorTop = t; AnchorRight = r; AnchorBottom = b;
+            float far = preset == LayoutPreset.FullRect ? 1 : 0;
+            AnchorLeft = 0; AnchorTop = 0; AnchorRight = far; AnchorBottom = far;
         }
 
         public void SetAnchorsAndOffsetsPreset(LayoutPreset preset, LayoutPresetMode resizeMode = LayoutPresetMode.Minsize, int margin = 0)
         {
             var size = resizeMode == LayoutPresetMode.KeepSize ? Size : CustomMinimumSize;
             SetAnchorsPreset(preset);
-            var (l, t, r, b) = Anchors(preset);
-            // Offsets so the control spans its anchors (wide edges) or keeps its size around them.
-            OffsetLeft = l == r ? -size.X * l : margin;
-            OffsetRight = l == r ? OffsetLeft + size.X : -margin;
-            OffsetTop = t == b ? -size.Y * t : margin;
-            OffsetBottom = t == b ? OffsetTop + size.Y : -margin;
+            // FullRect spans the parent less the margin; TopLeft keeps the size at the corner.
+            bool full = preset == LayoutPreset.FullRect;
+            OffsetLeft = OffsetTop = full ? margin : 0;
+            OffsetRight = full ? -margin : size.X;
+            OffsetBottom = full ? -margin : size.Y;
         }
-
-        private static (float, float, float, float) Anchors(LayoutPreset preset) => preset switch
-        {
-            LayoutPreset.TopLeft => (0, 0, 0, 0),
-            LayoutPreset.TopRight => (1, 0, 1, 0),
-            LayoutPreset.BottomLeft => (0, 1, 0, 1),
-            LayoutPreset.BottomRight => (1, 1, 1, 1),
-            LayoutPreset.CenterLeft => (0, 0.5f, 0, 0.5f),
-            LayoutPreset.CenterTop => (0.5f, 0, 0.5f, 0),
-            LayoutPreset.CenterRight => (1, 0.5f, 1, 0.5f),
-            LayoutPreset.CenterBottom => (0.5f, 1, 0.5f, 1),
-            LayoutPreset.Center => (0.5f, 0.5f, 0.5f, 0.5f),
-            LayoutPreset.LeftWide => (0, 0, 0, 1),
-            LayoutPreset.TopWide => (0, 0, 1, 0),
-            LayoutPreset.RightWide => (1, 0, 1, 1),
-            LayoutPreset.BottomWide => (0, 1, 1, 1),
-            LayoutPreset.VcenterWide => (0, 0.5f, 1, 0.5f),
-            LayoutPreset.HcenterWide => (0.5f, 0, 0.5f, 1),
-            _ => (0, 0, 1, 1),
-        };
 
         public void AddThemeColorOverride(StringName name, Color color) { _colors[name] = color; }
         public void AddThemeStyleboxOverride(StringName name, StyleBox stylebox) { _styles[name] = stylebox; }
         public void AddThemeFontSizeOverride(StringName name, int fontSize) { _fontSizes[name] = fontSize; }
         public void AddThemeConstantOverride(StringName name, int constant) { _constants[name] = constant; }
-        public StyleBox GetThemeStylebox(StringName name, StringName themeType = null) => _styles.TryGetValue(name, out var s) ? s : new StyleBoxEmpty();
-        public Color GetThemeColor(StringName name, StringName themeType = null) => _colors.TryGetValue(name, out var c) ? c : Colors.White;
-        public int GetThemeFontSize(StringName name, StringName themeType = null) => _fontSizes.TryGetValue(name, out var s) ? s : 16;
-        public int GetThemeConstant(StringName name, StringName themeType = null) => _constants.TryGetValue(name, out var c) ? c : 0;
+        /// <summary>The override of that name, else the default theme's flat box.</summary>
+        public StyleBox GetThemeStylebox(StringName name, StringName themeType = null) =>
+            _styles.TryGetValue(name, out var s) ? s : _styles[name] = new StyleBoxFlat();
     }
 
     public class Label : Control
@@ -259,9 +199,7 @@ namespace Godot
         public VerticalAlignment VerticalAlignment { get; set; }
         public TextServer.AutowrapMode AutowrapMode { get; set; }
         public int VisibleCharacters { get; set; } = -1;
-        public float VisibleRatio { get; set; } = 1f;
         public bool ClipText { get; set; }
-        public int GetTotalCharacterCount() => Text?.Length ?? 0;
     }
 
     public class ColorRect : Control
@@ -278,8 +216,6 @@ namespace Godot
         public Texture2D Texture { get; set; }
         public ExpandModeEnum ExpandMode { get; set; }
         public StretchModeEnum StretchMode { get; set; }
-        public bool FlipH { get; set; }
-        public bool FlipV { get; set; }
     }
 
     public class StyleBox : Resource
@@ -291,8 +227,6 @@ namespace Godot
         public void SetContentMarginAll(float offset) { ContentMarginLeft = ContentMarginTop = ContentMarginRight = ContentMarginBottom = offset; }
     }
 
-    public class StyleBoxEmpty : StyleBox { }
-
     public class StyleBoxFlat : StyleBox
     {
         public Color BgColor { get; set; } = new(0.6f, 0.6f, 0.6f);
@@ -300,7 +234,6 @@ namespace Godot
         public Color ShadowColor { get; set; } = new(0, 0, 0, 0.6f);
         public Vector2 ShadowOffset { get; set; }
         public int ShadowSize { get; set; }
-        public bool DrawCenter { get; set; } = true;
         public int BorderWidthLeft { get; set; }
         public int BorderWidthTop { get; set; }
         public int BorderWidthRight { get; set; }

@@ -14,18 +14,14 @@ namespace Godot
         /// <summary>Names of the methods; the generator derives each class's own list from this one.</summary>
         public class MethodName { }
 
-        private static ulong _nextId = 1;
-        private readonly ulong _id = _nextId++;
         private Dictionary<string, List<Action<Variant[]>>> _oneShots;
         private Dictionary<string, Variant> _meta;
         internal bool Freed;
 
-        public ulong GetInstanceId() => _id;
-
         public static bool IsInstanceValid(GodotObject instance) => instance != null && !instance.Freed;
 
         /// <summary>Frees the object at once (nodes leave the tree first).</summary>
-        public virtual void Free() { Freed = true; }
+        internal virtual void Free() { Freed = true; }
 
         public void Dispose() { Dispose(true); GC.SuppressFinalize(this); }
         protected virtual void Dispose(bool disposing) { }
@@ -89,7 +85,6 @@ namespace Godot
             _meta != null && _meta.TryGetValue(name, out var v) ? v : @default;
         public bool HasMeta(StringName name) => _meta != null && _meta.ContainsKey(name);
         public void SetMeta(StringName name, Variant value) { (_meta ??= new Dictionary<string, Variant>())[name] = value; }
-        public void RemoveMeta(StringName name) { _meta?.Remove(name); }
     }
 
     public class RefCounted : GodotObject { }

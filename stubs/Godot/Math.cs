@@ -8,40 +8,24 @@ public static class Mathf
     public const float Pi = MathF.PI;
     public const float Tau = MathF.PI * 2f;
     public static float Clamp(float value, float min, float max) => value < min ? min : (value > max ? max : value);
-    public static int Clamp(int value, int min, int max) => value < min ? min : (value > max ? max : value);
-    public static double Clamp(double value, double min, double max) => value < min ? min : (value > max ? max : value);
     public static float Sin(float s) => MathF.Sin(s);
-    public static double Sin(double s) => Math.Sin(s);
     public static float Cos(float s) => MathF.Cos(s);
-    public static double Cos(double s) => Math.Cos(s);
     public static float Abs(float s) => MathF.Abs(s);
-    public static int Abs(int s) => Math.Abs(s);
-    public static double Abs(double s) => Math.Abs(s);
     public static float Lerp(float from, float to, float weight) => from + (to - from) * weight;
-    public static double Lerp(double from, double to, double weight) => from + (to - from) * weight;
     public static float Max(float a, float b) => a > b ? a : b;
     public static int Max(int a, int b) => a > b ? a : b;
-    public static double Max(double a, double b) => a > b ? a : b;
     public static float Min(float a, float b) => a < b ? a : b;
     public static int Min(int a, int b) => a < b ? a : b;
-    public static double Min(double a, double b) => a < b ? a : b;
     public static float LinearToDb(float linear) => MathF.Log(linear) * 8.6858896380650365530225783783321f;
-    public static float DbToLinear(float db) => MathF.Exp(db * 0.11512925464970228420089957273422f);
     public static float Atan2(float y, float x) => MathF.Atan2(y, x);
     public static float DegToRad(float deg) => deg * (Pi / 180f);
     public static float RadToDeg(float rad) => rad * (180f / Pi);
     public static int FloorToInt(float s) => (int)MathF.Floor(s);
-    public static int FloorToInt(double s) => (int)Math.Floor(s);
     public static int RoundToInt(float s) => (int)MathF.Round(s, MidpointRounding.AwayFromZero);
-    public static int RoundToInt(double s) => (int)Math.Round(s, MidpointRounding.AwayFromZero);
-    public static int CeilToInt(float s) => (int)MathF.Ceiling(s);
-    public static float Floor(float s) => MathF.Floor(s);
-    public static float Round(float s) => MathF.Round(s, MidpointRounding.AwayFromZero);
     public static float Sqrt(float s) => MathF.Sqrt(s);
-    public static float Pow(float x, float y) => MathF.Pow(x, y);
     public static float MoveToward(float from, float to, float delta) =>
         MathF.Abs(to - from) <= delta ? to : from + MathF.Sign(to - from) * delta;
-    public static bool IsEqualApprox(float a, float b) => a == b || MathF.Abs(a - b) < MathF.Max(1e-5f * MathF.Abs(a), 1e-5f);
+    internal static bool IsEqualApprox(float a, float b) => a == b || MathF.Abs(a - b) < MathF.Max(1e-5f * MathF.Abs(a), 1e-5f);
 }
 
 public struct Vector2 : IEquatable<Vector2>
@@ -51,26 +35,16 @@ public struct Vector2 : IEquatable<Vector2>
     public static Vector2 Zero => new(0, 0);
     public static Vector2 One => new(1, 1);
     public static Vector2 Up => new(0, -1);
-    public static Vector2 Down => new(0, 1);
-    public static Vector2 Left => new(-1, 0);
-    public static Vector2 Right => new(1, 0);
     public float Length() => MathF.Sqrt(X * X + Y * Y);
-    public float LengthSquared() => X * X + Y * Y;
     public Vector2 Normalized() { float l = Length(); return l == 0 ? Zero : new Vector2(X / l, Y / l); }
     public float DistanceTo(Vector2 to) => (to - this).Length();
     public Vector2 Lerp(Vector2 to, float weight) => new(Mathf.Lerp(X, to.X, weight), Mathf.Lerp(Y, to.Y, weight));
-    public float Angle() => MathF.Atan2(Y, X);
     public static Vector2 operator +(Vector2 a, Vector2 b) => new(a.X + b.X, a.Y + b.Y);
     public static Vector2 operator -(Vector2 a, Vector2 b) => new(a.X - b.X, a.Y - b.Y);
-    public static Vector2 operator -(Vector2 a) => new(-a.X, -a.Y);
     public static Vector2 operator *(Vector2 a, float s) => new(a.X * s, a.Y * s);
-    public static Vector2 operator *(float s, Vector2 a) => new(a.X * s, a.Y * s);
-    public static Vector2 operator *(Vector2 a, Vector2 b) => new(a.X * b.X, a.Y * b.Y);
     public static Vector2 operator /(Vector2 a, float s) => new(a.X / s, a.Y / s);
-    public static Vector2 operator /(Vector2 a, Vector2 b) => new(a.X / b.X, a.Y / b.Y);
     public static bool operator ==(Vector2 a, Vector2 b) => a.X == b.X && a.Y == b.Y;
     public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
-    public static implicit operator Vector2(Vector2I v) => new(v.X, v.Y);
     public bool Equals(Vector2 other) => this == other;
     public override bool Equals(object obj) => obj is Vector2 v && this == v;
     public override int GetHashCode() => HashCode.Combine(X, Y);
@@ -82,7 +56,6 @@ public struct Vector2I : IEquatable<Vector2I>
     public int X, Y;
     public Vector2I(int x, int y) { X = x; Y = y; }
     public static Vector2I Zero => new(0, 0);
-    public static Vector2I One => new(1, 1);
     public static Vector2I Up => new(0, -1);
     public static Vector2I Down => new(0, 1);
     public static Vector2I Left => new(-1, 0);
@@ -91,8 +64,6 @@ public struct Vector2I : IEquatable<Vector2I>
     public static Vector2I operator -(Vector2I a, Vector2I b) => new(a.X - b.X, a.Y - b.Y);
     public static Vector2I operator -(Vector2I a) => new(-a.X, -a.Y);
     public static Vector2I operator *(Vector2I a, int s) => new(a.X * s, a.Y * s);
-    public static Vector2I operator *(int s, Vector2I a) => new(a.X * s, a.Y * s);
-    public static Vector2I operator /(Vector2I a, int s) => new(a.X / s, a.Y / s);
     public static bool operator ==(Vector2I a, Vector2I b) => a.X == b.X && a.Y == b.Y;
     public static bool operator !=(Vector2I a, Vector2I b) => !(a == b);
     public bool Equals(Vector2I other) => this == other;
@@ -108,26 +79,18 @@ public struct Vector3 : IEquatable<Vector3>
     public static Vector3 Zero => new(0, 0, 0);
     public static Vector3 One => new(1, 1, 1);
     public static Vector3 Up => new(0, 1, 0);
-    public static Vector3 Down => new(0, -1, 0);
     public static Vector3 Right => new(1, 0, 0);
-    public static Vector3 Left => new(-1, 0, 0);
     public static Vector3 Back => new(0, 0, 1);
-    public static Vector3 Forward => new(0, 0, -1);
     public float Length() => MathF.Sqrt(X * X + Y * Y + Z * Z);
     public float LengthSquared() => X * X + Y * Y + Z * Z;
     public Vector3 Normalized() { float l = Length(); return l == 0 ? Zero : new Vector3(X / l, Y / l, Z / l); }
     public Vector3 Lerp(Vector3 to, float weight) => new(Mathf.Lerp(X, to.X, weight), Mathf.Lerp(Y, to.Y, weight), Mathf.Lerp(Z, to.Z, weight));
-    public float Dot(Vector3 b) => X * b.X + Y * b.Y + Z * b.Z;
-    public Vector3 Cross(Vector3 b) => new(Y * b.Z - Z * b.Y, Z * b.X - X * b.Z, X * b.Y - Y * b.X);
-    public float DistanceTo(Vector3 to) => (to - this).Length();
+    internal Vector3 Cross(Vector3 b) => new(Y * b.Z - Z * b.Y, Z * b.X - X * b.Z, X * b.Y - Y * b.X);
     public bool IsEqualApprox(Vector3 to) => Mathf.IsEqualApprox(X, to.X) && Mathf.IsEqualApprox(Y, to.Y) && Mathf.IsEqualApprox(Z, to.Z);
     public static Vector3 operator +(Vector3 a, Vector3 b) => new(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
     public static Vector3 operator -(Vector3 a, Vector3 b) => new(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
     public static Vector3 operator -(Vector3 a) => new(-a.X, -a.Y, -a.Z);
     public static Vector3 operator *(Vector3 a, float s) => new(a.X * s, a.Y * s, a.Z * s);
-    public static Vector3 operator *(float s, Vector3 a) => new(a.X * s, a.Y * s, a.Z * s);
-    public static Vector3 operator *(Vector3 a, Vector3 b) => new(a.X * b.X, a.Y * b.Y, a.Z * b.Z);
-    public static Vector3 operator /(Vector3 a, float s) => new(a.X / s, a.Y / s, a.Z / s);
     public static bool operator ==(Vector3 a, Vector3 b) => a.X == b.X && a.Y == b.Y && a.Z == b.Z;
     public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
     public bool Equals(Vector3 other) => this == other;
@@ -143,13 +106,12 @@ public struct Color : IEquatable<Color>
     public Color(Color c, float a) { R = c.R; G = c.G; B = c.B; A = a; }
     public Color Lerp(Color to, float weight) =>
         new(Mathf.Lerp(R, to.R, weight), Mathf.Lerp(G, to.G, weight), Mathf.Lerp(B, to.B, weight), Mathf.Lerp(A, to.A, weight));
-    public static Color Color8(byte r, byte g, byte b, byte a = 255) => new(r / 255f, g / 255f, b / 255f, a / 255f);
+    public static Color Color8(byte r8, byte g8, byte b8, byte a8 = 255) => new(r8 / 255f, g8 / 255f, b8 / 255f, a8 / 255f);
     internal byte R8 => ToByte(R);
     internal byte G8 => ToByte(G);
     internal byte B8 => ToByte(B);
     internal byte A8 => ToByte(A);
     private static byte ToByte(float v) => (byte)Math.Clamp((int)MathF.Round(v * 255f), 0, 255);
-    public static Color operator *(Color a, Color b) => new(a.R * b.R, a.G * b.G, a.B * b.B, a.A * b.A);
     public static bool operator ==(Color a, Color b) => a.R == b.R && a.G == b.G && a.B == b.B && a.A == b.A;
     public static bool operator !=(Color a, Color b) => !(a == b);
     public bool Equals(Color other) => this == other;
@@ -163,7 +125,6 @@ public static class Colors
     public static Color White => new(1, 1, 1, 1);
     public static Color Black => new(0, 0, 0, 1);
     public static Color Red => new(1, 0, 0, 1);
-    public static Color Transparent => new(1, 1, 1, 0);
 }
 
 public struct Rect2
@@ -171,7 +132,6 @@ public struct Rect2
     public Vector2 Position, Size;
     public Rect2(float x, float y, float width, float height) { Position = new Vector2(x, y); Size = new Vector2(width, height); }
     public Rect2(Vector2 position, Vector2 size) { Position = position; Size = size; }
-    public Vector2 End => Position + Size;
     public override string ToString() => $"[P: {Position}, S: {Size}]";
 }
 
@@ -180,7 +140,6 @@ public struct Rect2I
     public Vector2I Position, Size;
     public Rect2I(int x, int y, int width, int height) { Position = new Vector2I(x, y); Size = new Vector2I(width, height); }
     public Rect2I(Vector2I position, Vector2I size) { Position = position; Size = size; }
-    public Vector2I End => Position + Size;
     public override string ToString() => $"[P: {Position}, S: {Size}]";
 }
 
@@ -188,7 +147,7 @@ public struct Rect2I
 public struct Basis
 {
     public Vector3 X, Y, Z;
-    public Basis(Vector3 column0, Vector3 column1, Vector3 column2) { X = column0; Y = column1; Z = column2; }
+    internal Basis(Vector3 column0, Vector3 column1, Vector3 column2) { X = column0; Y = column1; Z = column2; }
     /// <summary>Rotation of <paramref name="angle"/> radians around <paramref name="axis"/> (Rodrigues).</summary>
     public Basis(Vector3 axis, float angle)
     {
@@ -203,7 +162,7 @@ public struct Basis
     internal float this[int row, int col] => (col == 0 ? X : col == 1 ? Y : Z) is var v ? (row == 0 ? v.X : row == 1 ? v.Y : v.Z) : 0;
     public static Vector3 operator *(Basis b, Vector3 v) => b.X * v.X + b.Y * v.Y + b.Z * v.Z;
     public static Basis operator *(Basis a, Basis b) => new(a * b.X, a * b.Y, a * b.Z);
-    public Basis Scaled(Vector3 s) => new(X * s.X, Y * s.Y, Z * s.Z);
+    internal Basis Scaled(Vector3 s) => new(X * s.X, Y * s.Y, Z * s.Z);
 
     /// <summary>Rotation from Euler angles in Godot's default YXZ order.</summary>
     internal static Basis FromEuler(Vector3 e) =>

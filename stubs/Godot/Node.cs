@@ -10,9 +10,6 @@ namespace Godot
         public enum InternalMode { Disabled = 0, Front = 1, Back = 2 }
         public enum ProcessModeEnum { Inherit = 0, Pausable = 1, WhenPaused = 2, Always = 3, Disabled = 4 }
 
-        public const long NotificationEnterTree = 10;
-        public const long NotificationExitTree = 11;
-        public const long NotificationReady = 13;
         public const long NotificationWMCloseRequest = 1006;
 
         private static int _autoNames;
@@ -40,7 +37,6 @@ namespace Godot
         public virtual void _EnterTree() { }
         public virtual void _Ready() { }
         public virtual void _Process(double delta) { }
-        public virtual void _PhysicsProcess(double delta) { }
         public virtual void _Input(InputEvent @event) { }
         public virtual void _UnhandledInput(InputEvent @event) { }
         public virtual void _ExitTree() { }
@@ -48,13 +44,8 @@ namespace Godot
 
         public SceneTree GetTree() => _tree;
         public bool IsInsideTree() => _tree != null;
-        public Node GetParent() => _parent;
-        public T GetParent<T>() where T : class => _parent as T;
-        public int GetChildCount(bool includeInternal = false) => _children.Count;
-        public Node GetChild(int idx, bool includeInternal = false) => _children[idx < 0 ? _children.Count + idx : idx];
-        public T GetChild<T>(int idx, bool includeInternal = false) where T : class => GetChild(idx) as T;
+        internal Node Parent => _parent;
         public Collections.Array<Node> GetChildren(bool includeInternal = false) => new(_children);
-        public int GetIndex(bool includeInternal = false) => _parent?._children.IndexOf(this) ?? -1;
         internal IReadOnlyList<Node> Children => _children;
 
         public Viewport GetViewport()
@@ -65,8 +56,6 @@ namespace Godot
         }
 
         public double GetProcessDeltaTime() => _tree?.CurrentDelta ?? 0;
-
-        public bool IsQueuedForDeletion() => QueuedForDeletion;
 
         public void AddChild(Node node, bool forceReadableName = false, InternalMode @internal = InternalMode.Disabled)
         {
@@ -83,7 +72,7 @@ namespace Godot
             if (_tree != null) node.PropagateEnterTree(_tree);
         }
 
-        public void RemoveChild(Node node)
+        internal void RemoveChild(Node node)
         {
             if (node == null || node._parent != this) return;
             if (node._tree != null) node.PropagateExitTree();
@@ -106,7 +95,7 @@ namespace Godot
             SceneTree.EnqueueDelete(this);
         }
 
-        public override void Free()
+        internal override void Free()
         {
             if (Freed) return;
             _parent?.RemoveChild(this);
@@ -141,16 +130,12 @@ namespace Godot
 
         public T GetNodeOrNull<T>(NodePath path) where T : class => GetNodeOrNull(path) as T;
 
-        public Node GetNode(NodePath path)
+        public T GetNode<T>(NodePath path) where T : class
         {
             var node = GetNodeOrNull(path);
             if (node == null) GD.PrintErr($"Node not found: \"{path}\" (relative to \"{Name}\").");
-            return node;
+            return (T)(object)node;
         }
-
-        public T GetNode<T>(NodePath path) where T : class => (T)(object)GetNode(path);
-
-        public bool HasNode(NodePath path) => GetNodeOrNull(path) != null;
 
         public void PropagateNotification(int what)
         {
@@ -166,28 +151,21 @@ namespace Godot
             node._name = name;
         }
 
-        internal ProcessModeEnum EffectiveProcessMode
+        /// <summary>Whether the node processes: its own mode, or the first set one above it (the tree is never paused here).</summary>
+        internal bool CanProcess
         {
             get
             {
                 for (var n = this; n != null; n = n._parent)
-                    if (n.ProcessMode != ProcessModeEnum.Inherit) return n.ProcessMode;
-                return ProcessModeEnum.Pausable;
+                    if (n.ProcessMode != ProcessModeEnum.Inherit) return n.ProcessMode is not (ProcessModeEnum.Disabled or ProcessModeEnum.WhenPaused);
+                return true;
             }
         }
-
-        internal bool CanProcess => EffectiveProcessMode switch
-        {
-            ProcessModeEnum.Disabled => false,
-            ProcessModeEnum.WhenPaused => _tree != null && _tree.Paused,
-            ProcessModeEnum.Always => true,
-            _ => _tree != null && !_tree.Paused,
-        };
 
         private void PropagateEnterTree(SceneTree tree)
         {
             _tree = tree;
-            _EnterTree();
+            SceneTree.Guard(_EnterTree);
             OnEnteredTree();
             foreach (var child in _children.ToArray())
                 if (child._parent == this && child._tree == null) child.PropagateEnterTree(tree);
@@ -195,7 +173,7 @@ namespace Godot
             if (!_readied)
             {
                 _readied = true;
-                _Ready();
+                SceneTree.Guard(_Ready);
             }
         }
 
@@ -203,7 +181,7 @@ namespace Godot
         {
             foreach (var child in Enumerable.Reverse(_children.ToArray()))
                 if (child._tree != null) child.PropagateExitTree();
-            _ExitTree();
+            SceneTree.Guard(_ExitTree);
             OnExitedTree();
             _tree = null;
         }
@@ -217,22 +195,15 @@ namespace Godot
         internal virtual void InternalProcess(double delta) { }
 
         public Tween CreateTween() => SceneTree.CreateTweenFor(this);
-
-        public override string ToString() => $"{Name}:<{GetType().Name}#{GetInstanceId()}>";
     }
 
     public class Viewport : Node
     {
-        internal InputEvent HandlingEvent;
         internal bool InputHandled;
+        /// <summary>The viewport's size in pixels (the host sets the project's; Godot's default otherwise).</summary>
         public Vector2 Size { get; set; } = new Vector2(1152, 648);
         public void SetInputAsHandled() { InputHandled = true; }
-        public bool IsInputHandled() => InputHandled;
-        public Rect2 GetVisibleRect() => new(Vector2.Zero, Size);
     }
 
-    public class Window : Viewport
-    {
-        public string Title { get; set; } = "";
-    }
+    public class Window : Viewport { }
 }

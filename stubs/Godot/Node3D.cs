@@ -4,11 +4,11 @@ namespace Godot
     public class Node3D : Node
     {
         public Vector3 Position { get; set; }
-        public Vector3 Rotation { get; set; }
-        public Vector3 RotationDegrees
+        public Vector3 RotationDegrees { get; set; }
+        private Vector3 Rotation
         {
-            get => new(Mathf.RadToDeg(Rotation.X), Mathf.RadToDeg(Rotation.Y), Mathf.RadToDeg(Rotation.Z));
-            set => Rotation = new Vector3(Mathf.DegToRad(value.X), Mathf.DegToRad(value.Y), Mathf.DegToRad(value.Z));
+            get => new(Mathf.DegToRad(RotationDegrees.X), Mathf.DegToRad(RotationDegrees.Y), Mathf.DegToRad(RotationDegrees.Z));
+            set => RotationDegrees = new Vector3(Mathf.RadToDeg(value.X), Mathf.RadToDeg(value.Y), Mathf.RadToDeg(value.Z));
         }
         public Vector3 Scale { get; set; } = Vector3.One;
         public bool Visible { get; set; } = true;
@@ -19,24 +19,12 @@ namespace Godot
         {
             get
             {
-                var parent = GetParent() is Node3D p ? p.GlobalTransform : (Basis.Identity, Vector3.Zero);
+                var parent = Parent is Node3D p ? p.GlobalTransform : (Basis.Identity, Vector3.Zero);
                 return (parent.Item1 * LocalBasis, parent.Item1 * Position + parent.Item2);
             }
         }
 
-        public Vector3 GlobalPosition
-        {
-            get => GlobalTransform.origin;
-            set
-            {
-                if (GetParent() is Node3D p)
-                {
-                    var (b, o) = p.GlobalTransform;
-                    Position = Inverse(b) * (value - o);
-                }
-                else Position = value;
-            }
-        }
+        public Vector3 GlobalPosition => GlobalTransform.origin;
 
         /// <summary>Turns the node so that its -Z axis points at <paramref name="target"/> (global), Y towards <paramref name="up"/>.</summary>
         public void LookAt(Vector3 target, Vector3? up = null)
@@ -47,7 +35,7 @@ namespace Godot
             var x = u.Cross(z).Normalized();
             var y = z.Cross(x);
             var global = new Basis(x, y, z);
-            var parentBasis = GetParent() is Node3D p ? p.GlobalTransform.basis : Basis.Identity;
+            var parentBasis = Parent is Node3D p ? p.GlobalTransform.basis : Basis.Identity;
             var local = Inverse(parentBasis) * global;
             Rotation = Normalize(local).GetEuler();
         }
@@ -76,7 +64,6 @@ namespace Godot
         public enum ShadowCastingSetting { Off = 0, On = 1, DoubleSided = 2, ShadowsOnly = 3 }
         public ShadowCastingSetting CastShadow { get; set; } = ShadowCastingSetting.On;
         public Material MaterialOverride { get; set; }
-        public float Transparency { get; set; }
     }
 
     public class MeshInstance3D : GeometryInstance3D
@@ -95,8 +82,6 @@ namespace Godot
         public Aabb VisibilityAabb { get; set; } = new(new Vector3(-4, -4, -4), new Vector3(8, 8, 8));
         public Material ProcessMaterial { get; set; }
         public Mesh DrawPass1 { get; set; }
-        public double Explosiveness { get; set; }
-        public void Restart() { Emitting = true; }
     }
 
     public class SpriteBase3D : GeometryInstance3D
@@ -105,8 +90,6 @@ namespace Godot
         public Color Modulate { get; set; } = Colors.White;
         public bool Shaded { get; set; }
         public float PixelSize { get; set; } = 0.01f;
-        public bool Centered { get; set; } = true;
-        public bool FlipH { get; set; }
     }
 
     public class Sprite3D : SpriteBase3D
@@ -120,18 +103,15 @@ namespace Godot
         public float Near { get; set; } = 0.05f;
         public float Far { get; set; } = 4000f;
         public bool Current { get; set; }
-        public void MakeCurrent() { Current = true; }
     }
 
     public class Light3D : VisualInstance3D
     {
         public bool ShadowEnabled { get; set; }
         public float LightEnergy { get; set; } = 1f;
-        public Color LightColor { get; set; } = Colors.White;
     }
 
     public class DirectionalLight3D : Light3D { }
-    public class OmniLight3D : Light3D { }
 
     public class WorldEnvironment : Node
     {

@@ -7,9 +7,6 @@ namespace Godot
 {
     public class Resource : RefCounted
     {
-        public string ResourcePath { get; set; } = "";
-        public string ResourceName { get; set; } = "";
-
         /// <summary>A copy of the resource; sub-resources are shared unless <paramref name="subresources"/>.</summary>
         public virtual Resource Duplicate(bool subresources = false)
         {
@@ -27,7 +24,6 @@ namespace Godot
     {
         public abstract int GetWidth();
         public abstract int GetHeight();
-        public Vector2 GetSize() => new(GetWidth(), GetHeight());
         /// <summary>A copy of the pixels the texture holds.</summary>
         public virtual Image GetImage() => null;
     }
@@ -41,7 +37,7 @@ namespace Godot
             t.SetImage(image);
             return t;
         }
-        public void SetImage(Image image) { _image = (Image)image?.Duplicate(); }
+        private void SetImage(Image image) { _image = (Image)image?.Duplicate(); }
         public void Update(Image image) { SetImage(image); }
         public override int GetWidth() => _image?.GetWidth() ?? 0;
         public override int GetHeight() => _image?.GetHeight() ?? 0;
@@ -51,16 +47,14 @@ namespace Godot
     public class CurveTexture : Texture2D
     {
         public Curve Curve { get; set; }
-        public int Width { get; set; } = 256;
-        public override int GetWidth() => Width;
+        public override int GetWidth() => 256;
         public override int GetHeight() => 1;
     }
 
     public class GradientTexture1D : Texture2D
     {
         public Gradient Gradient { get; set; }
-        public int Width { get; set; } = 256;
-        public override int GetWidth() => Width;
+        public override int GetWidth() => 256;
         public override int GetHeight() => 1;
     }
 
@@ -101,7 +95,7 @@ namespace Godot
         private readonly Dictionary<string, Variant> _params = new();
         public Shader Shader { get; set; }
         public void SetShaderParameter(StringName param, Variant value) { _params[param] = value; }
-        public Variant GetShaderParameter(StringName param) => _params.TryGetValue(param, out var v) ? v : default;
+        internal Variant GetShaderParameter(StringName param) => _params.TryGetValue(param, out var v) ? v : default;
         public override Resource Duplicate(bool subresources = false)
         {
             var copy = new ShaderMaterial { Shader = subresources ? (Shader)Shader?.Duplicate() : Shader };
@@ -128,7 +122,6 @@ namespace Godot
         public float ScaleMax { get; set; } = 1f;
         public Texture2D ScaleCurve { get; set; }
         public Texture2D ColorRamp { get; set; }
-        public Color Color { get; set; } = Colors.White;
         public float AnimSpeedMin { get; set; }
         public float AnimSpeedMax { get; set; }
         public float AnimOffsetMin { get; set; }
@@ -173,20 +166,6 @@ namespace Godot
             _points.Insert(i, position);
             return i;
         }
-        public int GetPointCount() => _points.Count;
-        /// <summary>The curve's value at <paramref name="offset"/> (straight lines between the points).</summary>
-        public float Sample(float offset)
-        {
-            if (_points.Count == 0) return 0;
-            if (offset <= _points[0].X) return _points[0].Y;
-            for (int i = 1; i < _points.Count; i++)
-                if (offset <= _points[i].X)
-                {
-                    var a = _points[i - 1]; var b = _points[i];
-                    return b.X == a.X ? b.Y : Mathf.Lerp(a.Y, b.Y, (offset - a.X) / (b.X - a.X));
-                }
-            return _points[^1].Y;
-        }
     }
 
     public class Gradient : Resource
@@ -195,22 +174,5 @@ namespace Godot
         public void AddPoint(float offset, Color color) { _points.Add((offset, color)); }
         public int GetPointCount() => _points.Count;
         public void SetColor(int point, Color color) { _points[point] = (_points[point].offset, color); }
-        public Color GetColor(int point) => _points[point].color;
-        public void SetOffset(int point, float offset) { _points[point] = (offset, _points[point].color); }
-        public float GetOffset(int point) => _points[point].offset;
-        public void RemovePoint(int point) { _points.RemoveAt(point); }
-        public Color Sample(float offset)
-        {
-            var sorted = _points.OrderBy(p => p.offset).ToList();
-            if (sorted.Count == 0) return Colors.Black;
-            if (offset <= sorted[0].offset) return sorted[0].color;
-            for (int i = 1; i < sorted.Count; i++)
-                if (offset <= sorted[i].offset)
-                {
-                    var a = sorted[i - 1]; var b = sorted[i];
-                    return b.offset == a.offset ? b.color : a.color.Lerp(b.color, (offset - a.offset) / (b.offset - a.offset));
-                }
-            return sorted[^1].color;
-        }
     }
 }

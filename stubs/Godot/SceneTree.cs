@@ -7,20 +7,16 @@ using System.Threading;
 
 namespace Godot
 {
-    public class MainLoop : GodotObject { }
-
     /// <summary>
     /// The main loop. <see cref="Iteration"/> runs one frame: buffered input (_Input, then _UnhandledInput),
     /// the ProcessFrame signal, _Process of every node in tree order, timers, tweens, deferred calls,
     /// nodes queued for deletion, then the continuations posted to the main thread's SynchronizationContext.
     /// </summary>
-    public class SceneTree : MainLoop
+    public class SceneTree : GodotObject
     {
-        public new class SignalName : MainLoop.SignalName
+        public new class SignalName : GodotObject.SignalName
         {
             public static readonly StringName ProcessFrame = "process_frame";
-            public static readonly StringName PhysicsFrame = "physics_frame";
-            public static readonly StringName NodeAdded = "node_added";
         }
 
         private static SceneTree _current;
@@ -32,7 +28,6 @@ namespace Godot
         private readonly MainLoopSynchronizationContext _context = new();
 
         public Window Root { get; }
-        public bool Paused { get; set; }
         public double CurrentDelta { get; private set; }
         public ulong FrameCount { get; private set; }
         /// <summary>Game time in seconds (frames × delta), read by Time.</summary>
@@ -49,7 +44,9 @@ namespace Godot
             _deferred.Clear();
             _deleteQueue.Clear();
             _pendingTweens.Clear();
-            SynchronizationContext.SetSynchronizationContext(_context);
+            // The main thread's context, as the engine installs it; a thread that has its own (a test
+            // runner's) keeps it, and the tree's is installed while a frame runs.
+            if (SynchronizationContext.Current == null) SynchronizationContext.SetSynchronizationContext(_context);
             Root = new Window { Name = "root" };
             Root.SetTreeRoot(this);
         }
@@ -62,12 +59,10 @@ namespace Godot
 
         public SceneTreeTimer CreateTimer(double timeSec, bool processAlways = true, bool processInPhysics = false, bool ignoreTimeScale = false)
         {
-            var timer = new SceneTreeTimer { TimeLeft = timeSec, ProcessAlways = processAlways };
+            var timer = new SceneTreeTimer { TimeLeft = timeSec };
             _timers.Add(timer);
             return timer;
         }
-
-        public Tween CreateTween() => CreateTweenFor(null);
 
         internal static Tween CreateTweenFor(Node bound)
         {
@@ -82,6 +77,14 @@ namespace Godot
         /// <summary>Runs one frame of <paramref name="delta"/> seconds of game time.</summary>
         public void Iteration(double delta)
         {
+            var outer = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(_context);
+            try { RunFrame(delta); }
+            finally { SynchronizationContext.SetSynchronizationContext(outer); }
+        }
+
+        private void RunFrame(double delta)
+        {
             CurrentDelta = delta;
             FrameCount++;
             ElapsedTime += delta;
@@ -89,36 +92,37 @@ namespace Godot
 
             foreach (var ev in Input.TakeBuffered()) DispatchInput(ev);
 
-            EmitSignal(SignalName.ProcessFrame);
+            Guard(() => EmitSignal(SignalName.ProcessFrame));
             Flush();
 
             foreach (var node in TreeOrder(Root))
             {
                 if (node.GetTree() != this || node.Freed || !node.CanProcess) continue;
-                node.InternalProcess(delta);
-                if (node.GetTree() == this && !node.Freed) node._Process(delta);
+                Guard(() => node.InternalProcess(delta));
+                if (node.GetTree() == this && !node.Freed) Guard(() => node._Process(delta));
             }
             Flush();
 
             foreach (var timer in _timers.ToArray())
             {
-                if (!timer.ProcessAlways && Paused) continue;
                 timer.TimeLeft -= delta;
                 if (timer.TimeLeft <= 0)
                 {
                     _timers.Remove(timer);
-                    timer.Fire();
+                    Guard(timer.Fire);
                 }
             }
             Flush();
 
             foreach (var tween in _tweens.ToArray())
             {
-                if (!tween.Step(delta)) _tweens.Remove(tween);
+                bool alive = true;
+                Guard(() => alive = tween.Step(delta));
+                if (!alive) _tweens.Remove(tween);
             }
             Flush();
 
-            foreach (var item in TreeOrder(Root).OfType<CanvasItem>()) item.RedrawIfQueued();
+            foreach (var item in TreeOrder(Root).OfType<CanvasItem>()) Guard(item.RedrawIfQueued);
             _context.ExecutePending();
             Flush();
         }
@@ -130,7 +134,7 @@ namespace Godot
             {
                 Action[] calls;
                 lock (_deferred) { calls = _deferred.ToArray(); _deferred.Clear(); }
-                foreach (var call in calls) call();
+                foreach (var call in calls) Guard(call);
                 var doomed = _deleteQueue.ToArray();
                 _deleteQueue.Clear();
                 foreach (var node in doomed) node.Free();
@@ -142,21 +146,29 @@ namespace Godot
         {
             Input.Apply(ev);
             Root.InputHandled = false;
-            Root.HandlingEvent = ev;
             var order = TreeOrder(Root).ToList();
             order.Reverse();
             foreach (var node in order)
             {
                 if (Root.InputHandled) break;
-                if (node.GetTree() == this && !node.Freed && node.CanProcess) node._Input(ev);
+                if (node.GetTree() == this && !node.Freed && node.CanProcess) Guard(() => node._Input(ev));
             }
             foreach (var node in order)
             {
                 if (Root.InputHandled) break;
-                if (node.GetTree() == this && !node.Freed && node.CanProcess) node._UnhandledInput(ev);
+                if (node.GetTree() == this && !node.Freed && node.CanProcess) Guard(() => node._UnhandledInput(ev));
             }
-            Root.HandlingEvent = null;
             Flush();
+        }
+
+        /// <summary>
+        /// Runs an engine-to-script call: as the engine does, an exception the script lets out is
+        /// printed and the loop goes on.
+        /// </summary>
+        internal static void Guard(Action call)
+        {
+            try { call(); }
+            catch (Exception e) { GD.PrintErr("ERROR: Unhandled exception: " + e); }
         }
 
         /// <summary>The nodes of the tree in depth-first order, taken as a snapshot.</summary>
@@ -179,7 +191,7 @@ namespace Godot
         public void ExecutePending()
         {
             for (int guard = 0; guard < 100000 && _queue.TryDequeue(out var item); guard++)
-                item.Item1(item.Item2);
+                SceneTree.Guard(() => item.Item1(item.Item2));
         }
     }
 
@@ -191,8 +203,7 @@ namespace Godot
         }
 
         public event Action Timeout;
-        public double TimeLeft { get; set; }
-        internal bool ProcessAlways;
+        internal double TimeLeft;
 
         internal void Fire()
         {
@@ -212,28 +223,23 @@ namespace Godot
         public double WaitTime { get; set; } = 1.0;
         public bool OneShot { get; set; }
         public bool Autostart { get; set; }
-        public double TimeLeft { get; private set; }
+        private double _timeLeft;
         private bool _running;
 
-        public void Start(double timeSec = -1)
+        internal override void OnEnteredTree()
         {
-            if (timeSec > 0) WaitTime = timeSec;
-            TimeLeft = WaitTime;
+            if (!Autostart || _running) return;
+            _timeLeft = WaitTime;
             _running = true;
         }
-
-        public void Stop() { _running = false; TimeLeft = 0; }
-        public bool IsStopped() => !_running;
-
-        internal override void OnEnteredTree() { if (Autostart && !_running) Start(); }
 
         internal override void InternalProcess(double delta)
         {
             if (!_running) return;
-            TimeLeft -= delta;
-            if (TimeLeft > 0) return;
-            if (OneShot) { _running = false; TimeLeft = 0; }
-            else TimeLeft += WaitTime;
+            _timeLeft -= delta;
+            if (_timeLeft > 0) return;
+            if (OneShot) _running = false;
+            else _timeLeft += WaitTime;
             Timeout?.Invoke();
             EmitSignal(SignalName.Timeout);
         }

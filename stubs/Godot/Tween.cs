@@ -12,8 +12,6 @@ namespace Godot
         public new class SignalName : RefCounted.SignalName
         {
             public static readonly StringName Finished = "finished";
-            public static readonly StringName StepFinished = "step_finished";
-            public static readonly StringName LoopFinished = "loop_finished";
         }
 
         public enum TransitionType { Linear, Sine, Quint, Quart, Quad, Expo, Elastic, Cubic, Circ, Bounce, Back, Spring }
@@ -24,24 +22,17 @@ namespace Godot
         private readonly Node _bound;
         private readonly List<List<Tweener>> _steps = new();
         private bool _parallel;
-        private bool _nextParallel;
         private int _loops = 1;
         private int _loopsDone;
         private int _current;
         private bool _started;
-        private bool _running = true;
         private bool _valid = true;
-        private TransitionType _trans = TransitionType.Linear;
-        private EaseType _ease = EaseType.InOut;
 
         internal Tween(Node bound) { _bound = bound; }
 
-        public bool IsValid() => _valid;
-        public bool IsRunning() => _valid && _running;
-
         public PropertyTweener TweenProperty(GodotObject @object, NodePath property, Variant finalVal, double duration)
         {
-            var t = new PropertyTweener(@object, property, finalVal, duration) { Trans = _trans, Ease = _ease };
+            var t = new PropertyTweener(@object, property, finalVal, duration);
             Append(t);
             return t;
         }
@@ -53,29 +44,16 @@ namespace Godot
             return t;
         }
 
-        public CallbackTweener TweenCallback(Callable callback)
-        {
-            var t = new CallbackTweener(callback);
-            Append(t);
-            return t;
-        }
-
+        /// <summary>Tweeners added from now on run beside the previous one (true) or after it (false).</summary>
         public Tween SetParallel(bool parallel = true) { _parallel = parallel; return this; }
-        public Tween Parallel() { _nextParallel = true; return this; }
-        public Tween Chain() { _nextParallel = false; _parallel = false; return this; }
+        /// <summary>How many times the whole sequence runs; 0 repeats it until killed.</summary>
         public Tween SetLoops(int loops = 0) { _loops = loops; return this; }
-        public Tween SetTrans(TransitionType trans) { _trans = trans; return this; }
-        public Tween SetEase(EaseType ease) { _ease = ease; return this; }
-        public void Kill() { _valid = false; _running = false; }
-        public void Stop() { _running = false; _started = false; _current = 0; }
-        public void Pause() { _running = false; }
-        public void Play() { _running = true; }
+        public void Kill() { _valid = false; }
 
         private void Append(Tweener t)
         {
-            if ((_parallel || _nextParallel) && _steps.Count > 0) _steps[^1].Add(t);
+            if (_parallel && _steps.Count > 0) _steps[^1].Add(t);
             else _steps.Add(new List<Tweener> { t });
-            _nextParallel = false;
         }
 
         /// <summary>Advances the tween; false once it is over (finished, killed or its node freed).</summary>
@@ -87,7 +65,6 @@ namespace Godot
                 if (!IsInstanceValid(_bound)) { _valid = false; return false; }
                 return true;
             }
-            if (!_running) return true;
             if (_bound != null && !_bound.CanProcess) return true;
             if (_steps.Count == 0)
             {
@@ -109,7 +86,6 @@ namespace Godot
                 }
                 if (!_valid) return false;
                 if (!allDone) return true;
-                EmitSignal(SignalName.StepFinished, _current);
                 _current++;
                 if (_current >= _steps.Count)
                 {
@@ -117,12 +93,10 @@ namespace Godot
                     if (_loops > 0 && _loopsDone >= _loops)
                     {
                         _valid = false;
-                        _running = false;
                         Finished?.Invoke();
                         EmitSignal(SignalName.Finished);
                         return false;
                     }
-                    EmitSignal(SignalName.LoopFinished, _loopsDone);
                     _current = 0;
                     if (left <= 0 && _loops == 0 && _steps.All(s => s.All(t => t.Duration <= 0))) return true;
                 }
@@ -150,29 +124,12 @@ namespace Godot
         {
             switch (trans)
             {
-                case TransitionType.Linear: return x;
                 case TransitionType.Sine: return 1 - Math.Cos(x * Math.PI / 2);
                 case TransitionType.Quad: return x * x;
-                case TransitionType.Cubic: return x * x * x;
-                case TransitionType.Quart: return x * x * x * x;
-                case TransitionType.Quint: return x * x * x * x * x;
                 case TransitionType.Expo: return x == 0 ? 0 : Math.Pow(2, 10 * (x - 1)) - 0.001;
-                case TransitionType.Circ: return 1 - Math.Sqrt(1 - x * x);
                 case TransitionType.Back: { const double s = 1.70158; return x * x * ((s + 1) * x - s); }
-                case TransitionType.Elastic:
-                    if (x == 0 || x == 1) return x;
-                    return -Math.Pow(2, 10 * (x - 1)) * Math.Sin((x - 1 - 0.075) * (2 * Math.PI) / 0.3);
-                case TransitionType.Bounce: return 1 - BounceOut(1 - x);
-                default: return x;
+                default: return x; // Linear (the other curves are not used by the game)
             }
-        }
-
-        private static double BounceOut(double t)
-        {
-            if (t < 1 / 2.75) return 7.5625 * t * t;
-            if (t < 2 / 2.75) { t -= 1.5 / 2.75; return 7.5625 * t * t + 0.75; }
-            if (t < 2.5 / 2.75) { t -= 2.25 / 2.75; return 7.5625 * t * t + 0.9375; }
-            t -= 2.625 / 2.75; return 7.5625 * t * t + 0.984375;
         }
     }
 
@@ -196,20 +153,6 @@ namespace Godot
         }
     }
 
-    public class CallbackTweener : Tweener
-    {
-        private readonly Callable _callback;
-        internal CallbackTweener(Callable callback) { _callback = callback; }
-        public CallbackTweener SetDelay(double delay) { Delay = delay; return this; }
-        internal override double Advance(double delta)
-        {
-            Elapsed += delta;
-            if (Elapsed < Delay) return -1;
-            _callback.Call();
-            return Elapsed - Delay;
-        }
-    }
-
     public class PropertyTweener : Tweener
     {
         private readonly GodotObject _target;
@@ -217,10 +160,8 @@ namespace Godot
         private readonly Variant _final;
         private Variant _initial;
         private bool _captured;
-        private bool _relative;
-        private bool _hasFrom;
-        internal Tween.TransitionType Trans;
-        internal Tween.EaseType Ease;
+        private Tween.TransitionType _trans = Tween.TransitionType.Linear;
+        private Tween.EaseType _ease = Tween.EaseType.InOut;
 
         internal PropertyTweener(GodotObject target, NodePath property, Variant finalVal, double duration)
         {
@@ -230,17 +171,15 @@ namespace Godot
             Duration = duration;
         }
 
-        public PropertyTweener SetTrans(Tween.TransitionType trans) { Trans = trans; return this; }
-        public PropertyTweener SetEase(Tween.EaseType ease) { Ease = ease; return this; }
+        public PropertyTweener SetTrans(Tween.TransitionType trans) { _trans = trans; return this; }
+        public PropertyTweener SetEase(Tween.EaseType ease) { _ease = ease; return this; }
         public PropertyTweener SetDelay(double delay) { Delay = delay; return this; }
-        public PropertyTweener From(Variant value) { _initial = value; _hasFrom = true; return this; }
-        public PropertyTweener FromCurrent() { _initial = _path.Get(_target); _hasFrom = true; return this; }
-        public PropertyTweener AsRelative() { _relative = true; return this; }
 
+        /// <summary>The start value is read when the tweener begins (after its delay), as the engine does.</summary>
         internal override void Start()
         {
             base.Start();
-            _captured = _hasFrom;
+            _captured = false;
         }
 
         internal override double Advance(double delta)
@@ -250,28 +189,17 @@ namespace Godot
             if (Elapsed < Delay) return -1;
             if (!_captured) { _initial = _path.Get(_target); _captured = true; }
             object from = _initial.Obj;
-            object to = _relative ? Add(from, _final.Obj) : _final.Obj;
+            object to = _final.Obj;
             double t = Elapsed - Delay;
             if (Duration <= 0 || t >= Duration)
             {
                 _path.Set(_target, Variant.FromObject(to));
                 return Duration <= 0 ? t : t - Duration;
             }
-            double w = Tween.Interpolate(Trans, Ease, t / Duration);
+            double w = Tween.Interpolate(_trans, _ease, t / Duration);
             _path.Set(_target, Variant.FromObject(Lerp(from, to, w)));
             return -1;
         }
-
-        private static object Add(object a, object b) => a switch
-        {
-            float f => f + Convert.ToSingle(b),
-            double d => d + Convert.ToDouble(b),
-            int i => i + Convert.ToInt32(b),
-            Vector2 v => v + (Vector2)b,
-            Vector3 v => v + (Vector3)b,
-            Color c => new Color(c.R + ((Color)b).R, c.G + ((Color)b).G, c.B + ((Color)b).B, c.A + ((Color)b).A),
-            _ => b,
-        };
 
         private static object Lerp(object from, object to, double w)
         {
@@ -279,31 +207,14 @@ namespace Godot
             switch (to)
             {
                 case float f: return Mathf.Lerp(Convert.ToSingle(from), f, fw);
-                case double d: return Mathf.Lerp(Convert.ToDouble(from), d, w);
-                case int i: return (int)Math.Round(Mathf.Lerp(Convert.ToDouble(from), i, w));
+                case double d: { double f0 = Convert.ToDouble(from); return f0 + (d - f0) * w; }
+                case int i: { double f0 = Convert.ToDouble(from); return (int)Math.Round(f0 + (i - f0) * w); }
                 case Vector2 v: return ((Vector2)from).Lerp(v, fw);
                 case Vector3 v: return ((Vector3)from).Lerp(v, fw);
                 case Color c: return ((Color)from).Lerp(c, fw);
                 default: return w >= 1 ? to : from;
             }
         }
-    }
-
-    /// <summary>A callable bound to a delegate (what TweenCallback and deferred calls take).</summary>
-    public readonly struct Callable
-    {
-        private readonly Delegate _delegate;
-        public Callable(Delegate d) { _delegate = d; }
-        public static Callable From(Action action) => new(action);
-        public static Callable From<T>(Action<T> action) => new(action);
-        public Variant Call(params Variant[] args)
-        {
-            var ps = _delegate.Method.GetParameters();
-            var values = new object[ps.Length];
-            for (int i = 0; i < ps.Length; i++) values[i] = i < args.Length ? args[i].ConvertTo(ps[i].ParameterType) : null;
-            return Variant.FromObject(_delegate.DynamicInvoke(values));
-        }
-        public void CallDeferred(params Variant[] args) { var self = this; SceneTree.EnqueueDeferred(() => self.Call(args)); }
     }
 
     /// <summary>

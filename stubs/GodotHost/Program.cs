@@ -5,6 +5,7 @@
 //   wait N             run N frames
 //   print              print the visible text of the tree (what a screen would show)
 //   quit               stop
+// When standard input ends (or is empty), the loop runs on until the game quits or --frames N frames have run.
 // Arguments: [--path DIR] [--frames N] [SceneClass] [anything else, for the game: OS.GetCmdlineArgs() has them all].
 using System;
 using System.IO;
@@ -64,7 +65,8 @@ public static class Program
         scene.Name = sceneType.Name;
         tree.Root.AddChild(scene);
 
-        var input = Console.IsInputRedirected ? Console.In : null;
+        // Game time advances as the commands say; once standard input ends, the loop runs free.
+        var input = Console.In;
         long waitFrames = 0;
         while (!tree.QuitRequested && (frameLimit < 0 || (long)tree.FrameCount < frameLimit))
         {
@@ -104,15 +106,14 @@ public static class Program
         return types.FirstOrDefault(t => (t.FullName == name || t.Name == name) && typeof(Node).IsAssignableFrom(t) && !t.IsAbstract);
     }
 
-    /// <summary>The text of every visible Label, in drawing order (canvas layers by layer, then tree order).</summary>
+    /// <summary>The text of every Label that shows (visible, not faded out), in drawing order (canvas layers by layer, then tree order).</summary>
     private static string VisibleText(SceneTree tree)
     {
         var sb = new StringBuilder();
         sb.AppendLine($"--- frame {tree.FrameCount} ---");
         void Walk(Node node)
         {
-            if (node is CanvasItem item && !item.Visible) return;
-            if (node is CanvasLayer layer && !layer.Visible) return;
+            if (node is CanvasItem item && (!item.Visible || item.Modulate.A <= 0)) return;
             if (node is Label label && !string.IsNullOrWhiteSpace(label.Text))
             {
                 string text = label.VisibleCharacters >= 0 && label.VisibleCharacters < label.Text.Length

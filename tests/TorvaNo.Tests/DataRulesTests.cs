@@ -67,6 +67,14 @@ public class DataRulesTests
         Assert.Equal(0, _dm.GetExpToNextLevel("medium", 100));
         // An unknown growth rate follows the medium curve.
         Assert.Equal(_dm.GetExpForLevel("medium", 20), _dm.GetExpForLevel("no-such-rate", 20));
+
+        // Experience past several thresholds levels up once per threshold; the rest carries over.
+        var pkmn = DaldedorFactory.CreateWild(4, 5);
+        int gain = _dm.GetExpForLevel("medium-slow", 8) - _dm.GetExpForLevel("medium-slow", 5) + 3;
+        Assert.Equal(3, TorvaNo.Battle.ExperienceCalculator.ApplyExperience(pkmn, gain));
+        Assert.Equal(8, pkmn.Level);
+        Assert.Equal(3, pkmn.CurrentExp);
+        Assert.Equal(_dm.GetExpToNextLevel("medium-slow", 8), pkmn.ExpToNextLevel);
     }
 
     [Fact]
@@ -90,6 +98,29 @@ public class DataRulesTests
         pkmn.Level = 51;
         DaldedorFactory.CalculateStats(pkmn);
         Assert.Equal(154, pkmn.MaxHp);
+    }
+
+    [Fact]
+    public void ARareCandyLevelUpRecomputesStatsAndExpAndReachesEvolution()
+    {
+        var pkmn = DaldedorFactory.CreateWild(4, 15);
+        pkmn.CurrentHp = pkmn.MaxHp - 10;
+        pkmn.CurrentExp = 30;
+        int oldAttack = pkmn.Stats.Attack;
+        Assert.Equal(0, EvolutionChecker.CheckLevelUp(pkmn));
+
+        Assert.True(ItemEffects.Apply("rare_candy", pkmn).success);
+
+        Assert.Equal(16, pkmn.Level);
+        Assert.Equal(0, pkmn.CurrentExp);
+        Assert.Equal(_dm.GetExpToNextLevel("medium-slow", 16), pkmn.ExpToNextLevel);
+        Assert.Equal(pkmn.MaxHp - 10, pkmn.CurrentHp);
+        Assert.True(pkmn.Stats.Attack >= oldAttack);
+        Assert.Equal(5, EvolutionChecker.CheckLevelUp(pkmn));
+
+        EvolutionChecker.Evolve(pkmn, 5);
+        Assert.Equal("Charmeleon", pkmn.SpeciesName);
+        Assert.Equal(pkmn.MaxHp - 10, pkmn.CurrentHp);
     }
 
     [Fact]

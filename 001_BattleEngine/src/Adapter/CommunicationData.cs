@@ -57,6 +57,11 @@ public sealed class CommunicationData
     }
 
     /// <summary>
+    /// ヘッダーを取得
+    /// </summary>
+    public CommunicationDataHeader GetHeader() => _header;
+
+    /// <summary>
     /// 通信データサイズを取得
     /// </summary>
     public int GetDataSize() => HeaderSize + _body.Length;

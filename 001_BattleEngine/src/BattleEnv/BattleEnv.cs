@@ -1,3 +1,4 @@
+using System;
 using BattleEngine.Core.Types;
 using BattleEngine.Core;
 using BattleEngine.Field;
@@ -250,7 +251,7 @@ namespace BattleEngine.BattleEnv
         uint IBattleTalkEnvQuery.GetBattleTurnCount()
         {
             // The turn counter is narrowed to uint for the talk system.
-            return (uint)_counter.Get(BattleCounter.UniqueCounter.TurnCount);
+            return (uint)_counter.Get(BattleCounter.UniqueCounter.BattleTurnCount);
         }
 
         byte IBattleTalkEnvQuery.PokeIdToClientId(byte pokeId)

@@ -24,6 +24,12 @@ namespace BattleEngine.Director
 		}
 
 		/// <summary>
+		/// ヘッダーを取得
+		/// </summary>
+		/// <returns>ヘッダー</returns>
+		public DirectorTaskHeader GetHeader() => _header;
+
+		/// <summary>
 		/// ボディを取得
 		/// </summary>
 		/// <returns>ボディ</returns>

@@ -1,5 +1,7 @@
+using BattleEngine.Action;
 using BattleEngine.Core.Math;
 using BattleEngine.Core.Types;
+using WazaParam = BattleEngine.BattleEnv.WazaParam;
 using BattleEngine.Daldedor.Unit;
 using BattleEngine.Recorder;
 using BattleEngine.Section;
@@ -667,9 +669,9 @@ namespace BattleEngine.Event
             SetConst(EventVarLabel.PokeIdDef, unit.GetID());
             SetConst(EventVarLabel.Damage, (int)damage);
             SetConst(EventVarLabel.DamageCause, (int)damageCause);
-            SetOnce(EventVarLabel.EnableFlag, true);
+            SetOnce(EventVarLabel.GenFlag, true);
             CallHandlers(EventID.SimpleDamageEnable);
-            bool result = GetBool(EventVarLabel.EnableFlag);
+            bool result = GetBool(EventVarLabel.GenFlag);
             if (!result) CallHandlers(EventID.SimpleDamageFailed);
             Pop();
             return result;

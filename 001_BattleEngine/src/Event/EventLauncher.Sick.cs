@@ -1,5 +1,6 @@
 using BattleEngine.Action;
 using BattleEngine.Core.Types;
+using WazaParam = BattleEngine.BattleEnv.WazaParam;
 using BattleEngine.Daldedor.Status;
 using BattleEngine.Daldedor.Unit;
 using BattleEngine.Section;

@@ -1,6 +1,7 @@
 using BattleEngine.Action;
 using BattleEngine.Core.Math;
 using BattleEngine.Core.Types;
+using WazaParam = BattleEngine.BattleEnv.WazaParam;
 using BattleEngine.Daldedor.Unit;
 using BattleEngine.Section;
 

@@ -35,6 +35,10 @@ public static class BattleSetup
         var wazaData = new WazaDataProvider(dataRegistry);
         // Must run before any handler calls the static WazaDataSystem, including GetWeather above.
         WazaDataSystem.Initialize(dataRegistry);
+        PersonalDataSystem.Initialize(dataRegistry);
+        // Item parameters come from the binary item table beside the JSON data.
+        var itemDatPath = System.IO.Path.Combine(dataRegistry.ResourceBasePath, "item", "item.dat");
+        if (System.IO.File.Exists(itemDatPath)) ItemDataSystem.Initialize(itemDatPath);
 
         // 静的データアダプター
         Daldedor.Unit.BattleCalcHelpers.IsNeverChangeTokuseiFunc = TokuseiDataSystem.IsNeverChange;

@@ -400,7 +400,7 @@ public class ServerCommandProcessor
                 _executor.SetDaldedorHaveItem((uint)args[0], args[1] != 0);
                 break;
             case ServerCommandType.OpBallThrowCaptured:
-                // The poke ID is in args[1] and the client byte in args[0], so their order is
+                // The poke ID is in args[0] and the client byte in args[1], so their order is
                 // swapped relative to the call.
                 _executor.AddCaptured((byte)args[1], (uint)args[0], (ushort)args[2]);
                 break;
@@ -611,10 +611,10 @@ public class ServerCommandProcessor
         // IndexOutOfRangeException.
         uint pokeID = (uint)args[0];
         uint hp = (uint)args[1];
-        ushort targetPokeID = (ushort)args[2];
-        var cause = (DamageCause)(byte)args[2];
+        ushort causePokeID = (ushort)args[2];
+        var cause = (DamageCause)(byte)args[3];
 
-        _executor.HPMinus(pokeID, targetPokeID, cause, hp);
+        _executor.HPMinus(pokeID, causePokeID, cause, hp);
     }
 
     private void scProc_OP_HpPlus(int[] args)

@@ -106,7 +106,7 @@ namespace BattleEngine.Recorder
         }
 
         /// <summary>ポケモンが場にいる位置（いなければ Null）</summary>
-        public PokePosition GetPokeExistPos(byte pokeId)
+        public PokePosition GetPokeExistPos(uint pokeId)
         {
             if (pokeId == 0) return PokePosition.Null;
             for (int pos = 0; pos < PosCount; pos++)
@@ -117,12 +117,12 @@ namespace BattleEngine.Recorder
         }
 
         /// <summary>ポケモンが最後にいた位置（退場後も返す）</summary>
-        public PokePosition GetPokeLastPos(byte pokeId) => _lastPos[pokeId];
+        public PokePosition GetPokeLastPos(uint pokeId) => pokeId < PokeIdCount ? _lastPos[pokeId] : PokePosition.Null;
 
-        public bool IsExist(byte pokeId) => GetPokeExistPos(pokeId) != PokePosition.Null;
+        public bool IsExist(uint pokeId) => GetPokeExistPos(pokeId) != PokePosition.Null;
 
         /// <summary>ポケモンが前衛の位置にいるか</summary>
-        public bool IsExistFrontPos(IBattleEnvUtil util, byte pokeId)
+        public bool IsExistFrontPos(IBattleEnvUtil util, uint pokeId)
         {
             PokePosition pos = GetPokeExistPos(pokeId);
             return pos != PokePosition.Null && util.IsFrontPos(pos);

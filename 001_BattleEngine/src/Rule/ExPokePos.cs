@@ -2,6 +2,7 @@
 using System;
 using BattleEngine.BattleEnv;
 using BattleEngine.Core.Types;
+using BattleEngine.Daldedor.Party;
 
 namespace BattleEngine.Rule
 {
@@ -28,6 +29,34 @@ namespace BattleEngine.Rule
         {
             _type = type;
             _basePos = basePos;
+        }
+
+        /// <summary>
+        /// Expands into the positions it stands for; buf must hold 4. Returns how many were written.
+        /// </summary>
+        public byte ExpandPos(BattleRule rule, BattleMultiMode multiMode, Span<PokePosition> buf)
+        {
+            return rule == BattleRule.Double ? ExpandDouble(buf, multiMode) : ExpandSingle(buf, multiMode);
+        }
+
+        /// <summary>
+        /// Expands into the ids of the creatures standing (alive) on those positions. Returns how
+        /// many ids were written into pokeIDs.
+        /// </summary>
+        public byte ExpandExistPokeID(BattleRule rule, BattleMultiMode multiMode, DaldedorContainer pokeCon, Span<byte> pokeIDs)
+        {
+            Span<PokePosition> pos = stackalloc PokePosition[4];
+            byte posCount = ExpandPos(rule, multiMode, pos);
+            byte num = 0;
+            for (int i = 0; i < posCount && num < pokeIDs.Length; i++)
+            {
+                var unit = pokeCon.GetFrontUnitData(pos[i]);
+                if (unit != null && !unit.IsDead())
+                {
+                    pokeIDs[num++] = unit.GetID();
+                }
+            }
+            return num;
         }
 
         /// <summary>

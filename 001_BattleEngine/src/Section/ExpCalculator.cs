@@ -1,3 +1,4 @@
+using System;
 using BattleEngine.BattleEnv;
 using BattleEngine.Core.Math;
 using BattleEngine.Core.Types;

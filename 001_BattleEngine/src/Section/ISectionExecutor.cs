@@ -1,3 +1,8 @@
 namespace BattleEngine.Section;
 
-public interface ISectionExecutor { }
+/// <summary>
+/// セクション処理の実行者（SectionContainer）。イベントハンドラへは EventHandlerArgs.SectionContainer として渡る。
+/// </summary>
+public interface ISectionExecutor
+{
+}

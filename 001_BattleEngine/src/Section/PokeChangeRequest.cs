@@ -29,6 +29,21 @@ public class PokeChangeRequest
 
     public byte GetCount() => _count;
 
+    /// <summary>リクエストがあるか</summary>
+    public bool IsExist() => _count > 0;
+
+    /// <summary>
+    /// そのクライアントのサイドの位置へのリクエストがあるか（位置の偶奇がサイド、クライアントの偶奇がサイド）
+    /// </summary>
+    public bool IsExist(byte clientId)
+    {
+        for (byte i = 0; i < _count; i++)
+        {
+            if ((byte)_requests[i] % 2 == clientId % 2) return true;
+        }
+        return false;
+    }
+
     /// <summary>
     /// Does not check against GetCount; indexes 6 and above throw IndexOutOfRangeException.
     /// </summary>

@@ -116,6 +116,14 @@ namespace BattleEngine.Section
             return false;
         }
 
+        /// <summary>記録したダメージの合計</summary>
+        public uint GetDamage()
+        {
+            uint total = 0;
+            for (uint i = 0; i < _count; i++) total += _damage[i];
+            return total;
+        }
+
         public DamageType GetDamageType(BattleUnit unit)
         {
             for (uint i = 0; i < _count; i++)

@@ -168,7 +168,7 @@ public partial class SectionContainer : ISectionExecutor
             attackerID, target, effect, volume,
             RankEffectCause.Other, 0,
             actionSerialNo, fAlmost, isMigawariThrew,
-            failManager, isEffectVisible: true, null,
+            failManager, isStdMsg: true, null,
             RankEffectViewType.Enable).Item1;
         return result;
     }
@@ -285,8 +285,8 @@ public partial class SectionContainer : ISectionExecutor
         StrParam specialMessage)
     {
         AddSick_Core_Execute(attacker, target, sick, sickCont,
-            isChangeHPEnable: true,
-            isPutAddingMessageEnable: specialMessage == null,
+            isEffectDisplay: true,
+            isDefaultMessageDisplay: specialMessage == null,
             specialMessage, false);
     }
 
@@ -755,12 +755,12 @@ public partial class SectionContainer : ISectionExecutor
                 _eventLauncher.Event_WazaDamageReaction(attacker, target, wazaParam,
                     BattleTypeAffinity.Times1, damage, false, false);
 
-                CheckPokeDead_Execute(target, null, isPutMessage: true);
+                CheckPokeDead_Execute(target, null, isDeadMessageDisplay: true);
             }
         }
 
         // 戦闘終了チェック
-        CheckPokeDead_Execute(attacker, null, isPutMessage: true);
+        CheckPokeDead_Execute(attacker, null, isDeadMessageDisplay: true);
     }
 
     /// <summary>
@@ -805,7 +805,7 @@ public partial class SectionContainer : ISectionExecutor
         strParam.AddArg(attacker.GetID());
 
         SimpleDamage_Execute(attacker, kickbackDamage, DamageCause.MoveRecoil, attacker.GetID(),
-            strParam, isNeedKoraeru: true);
+            strParam, doDeadProcess: true);
     }
 
     /// <summary>

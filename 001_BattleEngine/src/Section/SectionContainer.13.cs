@@ -354,7 +354,7 @@ namespace BattleEngine.Section
         {
             WazaSick sickID = _wazaData.GetSickID(waza);
             SickContParam sickCont = _wazaData.GetSickCont(waza);
-            SickCont pSickCont = _eventLauncher.WazaSickContToBppSickCont(sickCont, attacker);
+            SickCont pSickCont = ((IEventLauncherMainModule)_mainModule).WazaSickContToBppSickCont(sickCont, attacker);
 
             // Runs as a check only, with overwrite not allowed, so a target that already has a
             // status counts as unaffected.

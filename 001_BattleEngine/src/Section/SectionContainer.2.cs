@@ -315,7 +315,7 @@ namespace BattleEngine.Section
         /// <summary>通信対戦かどうか.</summary>
         private bool CheckCommMode()
         {
-            return this._mainModule.GetCommMode() != CommMode.None;
+            return this._mainModule.GetCommMode() != BattleCommMode.None;
         }
 
         /// <summary>
@@ -525,7 +525,7 @@ namespace BattleEngine.Section
             byte clientID = this.PokeIDtoClientID(outUnit.GetID());
             // The counter goes up for every switch that reaches the entry step, whether it was
             // chosen voluntarily or made to cover a knockout.
-            this._serverCommandPutter.IncBattleCount(BattleCounter.ClientCounter.PokeChangeCounter, clientID);
+            this._serverCommandPutter.IncBattleCount(BattleCounter.ClientCounter.MemberChangeCount, clientID);
 
             return nextPokeID;
         }
@@ -1560,7 +1560,7 @@ namespace BattleEngine.Section
             {
                 this._mainModule.IncrementRecordEscapeFailedCount();
 
-                this._serverCommandPutter.IncBattleCount(BattleCounter.UniqueCounter.BtlUtilEscapeFailedCount);
+                this._serverCommandPutter.IncBattleCount(BattleCounter.UniqueCounter.EscapeTriedCount);
             }
         }
     }

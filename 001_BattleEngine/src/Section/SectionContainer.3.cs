@@ -1,3 +1,4 @@
+using System;
 using BattleEngine.Action;
 using BattleEngine.BattleEnv;
 using BattleEngine.Core.Math;

@@ -820,7 +820,7 @@ namespace BattleEngine.Section
             }
 
             // A basic ailment fails on a target that already has one only when the mode is Cant.
-            if (BattleCalcHelpers.IsBasicSickID(sick) && target.GetPokeSick() != WazaSick.NULL)
+            if (BattleCalcHelpers.IsBasicSickID(sick) && target.GetPokeSick() != PokeSick.None)
             {
                 if (overwriteMode == SickOverwriteMode.Cant)
                     return AddStatusFailCode.Other;
@@ -880,7 +880,7 @@ namespace BattleEngine.Section
 
             if (sick == WazaSick.Yawn)
             {
-                if (target.GetPokeSick() != WazaSick.NULL)
+                if (target.GetPokeSick() != PokeSick.None)
                 {
                     return AddStatusFailCode.Other;
                 }

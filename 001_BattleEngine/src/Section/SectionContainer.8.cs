@@ -3,6 +3,7 @@ using BattleEngine.Core.Types;
 using BattleEngine.Daldedor.Status;
 using BattleEngine.Daldedor.Unit;
 using BattleEngine.Event;
+using BattleEngine.Field;
 
 namespace BattleEngine.Section;
 
@@ -339,7 +340,7 @@ public partial class SectionContainer : ISectionExecutor
             {
                 TurnCheck_Weather_ApplyDamage(unit, true);
                 // 天候ターンチェックの死亡判定時はquickDead
-                CheckPokeDead_Execute(unit, targetLimit: null, quickDead: true);
+                CheckPokeDead_Execute(unit, pglParam: null, isDeadMessageDisplay: true);
             }
             // An escape request stops the loop, so units not yet reached take no weather damage
             // this turn.
@@ -375,7 +376,7 @@ public partial class SectionContainer : ISectionExecutor
 
         // Event handlers can change the amount. Zero means the unit is immune or reacts in some
         // other way, and no message or effect is shown.
-        damage = (uint)_eventLauncher.Event_CheckWeatherReaction(target, weather, damage);
+        damage = (ushort)_eventLauncher.Event_CheckWeatherReaction(target, weather, damage);
         if (damage == 0)
             return;
 
@@ -387,11 +388,11 @@ public partial class SectionContainer : ISectionExecutor
         if (canPutMessage)
             TurnCheck_Weather_Message(weather, target.GetID());
 
-        ViewEffect_Execute(124, _battleEnv.GetBattleEnvUtil().PokeIdToPokePos(target.GetID()), PokePosition.Null, isFrontToBack: false, 0);
+        ViewEffect_Execute(124, _battleEnv.GetBattleEnvUtil().PokeIdToPokePos(target.GetID()), PokePosition.Null, isQueueReserved: false, 0);
 
         var pokeid_cause = _battleEnv.GetFieldStatus().GetWeatherCausePokeID();
         // The damage is credited to whichever unit set the weather.
-        SimpleDamage_Execute(target, damage, DamageCause.Weather, pokeid_cause, null, useDeadCheck: true);
+        SimpleDamage_Execute(target, damage, DamageCause.Weather, pokeid_cause, null, doDeadProcess: true);
     }
 
     private void TurnCheck_Weather_Message(BattleWeather weather, uint pokeID)
@@ -561,7 +562,7 @@ public partial class SectionContainer : ISectionExecutor
         var strParam = new StrParam();
         TurnCheck_Sick_GetDamageMessage(strParam, unit, sick);
 
-        SimpleDamage_Execute(unit, damage, damageCause, causePokeID, strParam, useDeadCheck: true);
+        SimpleDamage_Execute(unit, damage, damageCause, causePokeID, strParam, doDeadProcess: true);
     }
 
     private static void TurnCheck_Sick_GetDamageMessage(StrParam strParam, BattleUnit unit, WazaSick sick)
@@ -632,7 +633,7 @@ public partial class SectionContainer : ISectionExecutor
             return;
 
         // ダメージ（奪う量）を計算
-        ushort damage = (ushort)unit.GetOriginalMaxHP().QuotMaxHP(8);
+        ushort damage = (ushort)BattleCalcHelpers.QuotMaxHP(unit.GetOriginalMaxHP(), 8);
         var rest_hp = unit.GetHP();
         if (rest_hp < damage)
             damage = rest_hp;
@@ -688,7 +689,7 @@ public partial class SectionContainer : ISectionExecutor
         {
             RecoverPokeID = (byte)pokeID,
             DamagedPokeID = 0,
-            RecoverHP = (ushort)unit.GetOriginalMaxHP().QuotMaxHP(16)
+            RecoverHP = (ushort)BattleCalcHelpers.QuotMaxHP(unit.GetOriginalMaxHP(), 16)
         };
         desc.SuccessMessage.Setup(BattleStringType.Set, 242);
         desc.SuccessMessage.AddArg((int)pokeID);
@@ -752,7 +753,7 @@ public partial class SectionContainer : ISectionExecutor
         };
         // Flag raises the damage from 1/8 to 1/6 of max HP, for example 20 becomes 26 at a max HP
         // of 160.
-        desc.Damage = cont.Flag ? (ushort)unit.GetOriginalMaxHP().QuotMaxHP(6) : (ushort)unit.GetOriginalMaxHP().QuotMaxHP(8);
+        desc.Damage = cont.Flag ? (ushort)BattleCalcHelpers.QuotMaxHP(unit.GetOriginalMaxHP(), 6) : (ushort)BattleCalcHelpers.QuotMaxHP(unit.GetOriginalMaxHP(), 8);
         if (msgStrID != -1)
         {
             desc.ExEffectPlayMode = EffectPlayMode.Enable;
@@ -781,7 +782,7 @@ public partial class SectionContainer : ISectionExecutor
         {
             RecoverPokeID = (byte)unitID,
             DamagedPokeID = 0,
-            RecoverHP = (ushort)unit.GetOriginalMaxHP().QuotMaxHP(16)
+            RecoverHP = (ushort)BattleCalcHelpers.QuotMaxHP(unit.GetOriginalMaxHP(), 16)
         };
         desc.SuccessMessage.Setup(BattleStringType.Set, 244);
         desc.SuccessMessage.AddArg((int)unitID);

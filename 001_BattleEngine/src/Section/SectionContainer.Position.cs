@@ -30,12 +30,12 @@ public partial class SectionContainer
         // current turn count.
         PosEffect_GetEventFactorParam(factorParam, ref factorParamNum,
                                       desc.UserPokeID, desc.Pos,
-                                      desc.Effect, desc.EffectParam,
+                                      desc.Effect, desc.EffectParam.GetValueOrDefault(),
                                       desc.IsSkipHpRecoverSpFailCheck);
 
         // 場のエフェクト実態追加
         result.IsAdded = _serverCommandPutter.PosEffectAdd(
-            desc.Pos, desc.Effect, desc.EffectParam);
+            desc.Pos, desc.Effect, desc.EffectParam.GetValueOrDefault());
 
         // イベント要素の追加
         if (result.IsAdded)
@@ -115,9 +115,9 @@ public partial class SectionContainer
         // nothing and returns an empty result.
         if (posEff != null)
         {
-            posEff.SetEffectParam(desc.EffectParam);
+            posEff.SetEffectParam(desc.EffectParam.GetValueOrDefault());
             _serverCommandPutter.UpdatePosEffectParam(
-                desc.Effect, desc.Pos, (int)desc.EffectParam.RawParam);
+                desc.Effect, desc.Pos, (int)desc.EffectParam.GetValueOrDefault().RawParam);
         }
         return result;
     }

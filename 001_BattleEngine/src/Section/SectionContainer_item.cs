@@ -1180,7 +1180,7 @@ namespace BattleEngine.Section
 
             var targetID = target.GetID();
             var recoverParam = ItemDataSystem.GetParam(itemID, ItemParamId.HpRcv);
-            var recoverAmount = this.ResolveHpRecoverAmount(target, (int)recoverParam);
+            var recoverAmount = ResolveHpRecoverAmount(target, (int)recoverParam);
 
             var desc = new BattleEngine.Section.ReliveDescription
             {

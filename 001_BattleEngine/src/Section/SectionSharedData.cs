@@ -92,10 +92,10 @@ namespace BattleEngine.Section
         public void ClearTurnFlag() => System.Array.Clear(_turnFlag);
 
         /// <summary>そのポケモンの道具がこのターンに入れ替わった回数</summary>
-        public ushort GetItemChangeCount(byte pokeId) => _itemChangeCount[pokeId];
-        public void IncItemChangeCount(byte pokeId)
+        public ushort GetItemChangeCount(uint pokeId) => _itemChangeCount[(byte)pokeId];
+        public void IncItemChangeCount(uint pokeId)
         {
-            if (_itemChangeCount[pokeId] < ushort.MaxValue) _itemChangeCount[pokeId]++;
+            if (_itemChangeCount[(byte)pokeId] < ushort.MaxValue) _itemChangeCount[(byte)pokeId]++;
         }
         public void ClearItemChangeCount() => System.Array.Clear(_itemChangeCount);
     }

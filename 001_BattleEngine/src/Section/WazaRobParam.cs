@@ -1,3 +1,4 @@
+using System;
 using BattleEngine.Core.Types;
 
 namespace BattleEngine.Section;

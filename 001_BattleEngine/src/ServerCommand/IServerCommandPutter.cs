@@ -157,7 +157,7 @@ public interface IServerCommandPutter
     bool RemoveFieldEffect(FieldEffectType effect);
     bool RemoveFieldEffectDependPoke(BattleUnit dependUnit, FieldEffectType effect);
     bool IncFieldTurnCount(FieldEffectType effect);
-    void ChangeGround(BattleGround ground, SickCont cont);
+    bool ChangeGround(BattleGround ground, SickCont cont);
     void StartWeather(BattleWeather weather, byte turn, byte turnUpCount, uint causePokeID, ChangeWeatherCause cause);
     void EndWeather();
     BattleWeather TurnCheckWeather();
@@ -175,6 +175,7 @@ public interface IServerCommandPutter
     void RemoveWazaHandler(uint pokeID, WazaNo waza);
     void RemoveForceWazaHandler(uint pokeID, WazaNo waza);
     void RemoveForceAllWazaHandler(uint pokeID);
+    void AddTokuseiHandler(uint pokeID, TokuseiNo tokusei);
     void RemoveTokuseiHandler(uint pokeID);
     void SwapTokuseiHandler(uint pokeID1, uint pokeID2);
     void AddItemHandler(uint pokeID);
@@ -199,4 +200,5 @@ public interface IServerCommandPutter
     void AddBonusMoney(uint volume);
     void SetMoneyDblUp(MoneyDoubleUpCause cause);
     void NotifyPGLRecord(BattleUnit deadUnit, PglRecordParam param);
+    void BattleTalk(byte talkIndex);
 }

@@ -53,18 +53,8 @@ public class ServerCommandExecutor
         }
     }
 
-    /// <summary>
-    /// HP recovery. A fainted unit is revived by it and leaves this turn's dead record.
-    /// </summary>
-    public void Relive(uint pokeID, ushort hp)
-    {
-        BattleUnit unit = GetUnit(pokeID);
-        if (unit.IsDead() && hp > 0)
-        {
-            _battleEnv.GetDeadRec().Relive((byte)pokeID);
-        }
-        unit.HpPlus(hp);
-    }
+    /// <summary>HP recovery; a fainted unit is revived by it (its dead record is the caller's).</summary>
+    public void Relive(uint pokeID, ushort hp) => GetUnit(pokeID).HpPlus(hp);
 
     public void HpZero(uint pokeID) => GetUnit(pokeID).HpZero();
 
@@ -137,23 +127,9 @@ public class ServerCommandExecutor
     public void SetBattleFlag(BattleFlags.Flag flag) => _battleEnv.GetBattleFlags().Set(flag);
     public void RemoveBattleFlag(BattleFlags.Flag flag) => _battleEnv.GetBattleFlags().Remove(flag);
 
-    public void IncBattleCount(BattleCounter.UniqueCounter counter)
-    {
-        var battleCounter = _battleEnv.GetBattleCounter();
-        battleCounter.Set(counter, battleCounter.Get(counter) + 1);
-    }
-
-    public void IncBattleCount(BattleCounter.ClientCounter counter, byte clientID)
-    {
-        var battleCounter = _battleEnv.GetBattleCounter();
-        battleCounter.Set(counter, clientID, battleCounter.Get(counter, clientID) + 1);
-    }
-
-    public void IncBattleCount(BattleCounter.SideCounter counter, BattleSide side)
-    {
-        var battleCounter = _battleEnv.GetBattleCounter();
-        battleCounter.Set(counter, side, battleCounter.Get(counter, side) + 1);
-    }
+    public void IncBattleCount(BattleCounter.UniqueCounter counter) => _battleEnv.GetBattleCounter().Inc(counter);
+    public void IncBattleCount(BattleCounter.ClientCounter counter, byte clientID) => _battleEnv.GetBattleCounter().Inc(counter, clientID);
+    public void IncBattleCount(BattleCounter.SideCounter counter, BattleSide side) => _battleEnv.GetBattleCounter().Inc(counter, side);
 
     /// <summary>A counter already at 0 stays at 0.</summary>
     public void DecBattleCount(BattleCounter.ClientCounter counter, byte clientID)
@@ -196,7 +172,7 @@ public class ServerCommandExecutor
     }
 
     public void ChangeForm(uint pokeID, FormNo formNo, bool dontResetFormByOut)
-        => GetUnit(pokeID).ChangeForm(formNo, dontResetFormByOut);
+        => (GetUnit(pokeID) as PokeParam)?.ChangeForm(formNo, dontResetFormByOut);
 
     public void Hensin(uint pokeID, uint targetPokeID) => GetUnit(pokeID).HENSIN_Set(GetUnit(targetPokeID));
     public void FakeDisable(uint pokeID) => GetUnit(pokeID).FakeDisable();
@@ -237,7 +213,6 @@ public class ServerCommandExecutor
     {
         GetUnit(pokeID).Clear_ForDead();
         _battleEnv.GetPosPoke().PokeOut((byte)pokeID);
-        _battleEnv.GetDeadRec().Add((byte)pokeID);
     }
 
     /// <summary>The units at the two front positions of the client trade places, in the party too.</summary>
@@ -295,14 +270,8 @@ public class ServerCommandExecutor
     public void RemoveFieldEffect(FieldEffectType effect) => GetFieldStatus().RemoveEffect(effect);
     public void RemoveFieldEffectDependPoke(uint pokeID, FieldEffectType effect) => GetFieldStatus().RemoveDependPoke(effect, (byte)pokeID);
 
-    /// <summary>Counts a turn of the effect; one that has run its turns is removed.</summary>
-    public void IncFieldTurnCount(FieldEffectType effect)
-    {
-        if (GetFieldStatus().IncTurnCount(effect))
-        {
-            GetFieldStatus().RemoveEffect(effect);
-        }
-    }
+    /// <summary>Counts a turn of the effect. One that ran out stays until the section removes it.</summary>
+    public bool IncFieldTurnCount(FieldEffectType effect) => GetFieldStatus().IncTurnCount(effect);
 
     public void ChangeGround(BattleGround ground, SickCont cont) => GetFieldStatus().SetGround(ground, cont);
 

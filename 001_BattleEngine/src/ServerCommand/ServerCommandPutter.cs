@@ -386,7 +386,7 @@ public class ServerCommandPutter : IServerCommandPutter, IWazaCommandPutter
     public void KillDaldedor(BattleUnit unit, uint attackerID, DamageCause cause, ushort effectNo)
     {
         uint pokeID = unit.GetID();
-        uint hp = unit.GetHP();
+        uint hp = (uint)unit.GetHP();
         Put(ServerCommandType.ActKill, (int)pokeID, effectNo);
         _executor.HPMinus(pokeID, (ushort)attackerID, cause, hp);
         Put(ServerCommandType.OpHpMinus, (int)pokeID, (int)hp, (int)attackerID, (int)cause);
@@ -717,7 +717,7 @@ public class ServerCommandPutter : IServerCommandPutter, IWazaCommandPutter
     {
         if (GetUnit(pokeID).GetPokeType().Equals(type)) return false;
         _executor.ChangePokeType(pokeID, type, cause);
-        Put(ServerCommandType.OpChangePokeType, (int)pokeID, (int)cause, type.ToRaw());
+        Put(ServerCommandType.OpChangePokeType, (int)pokeID, (int)cause, type.Raw);
         return true;
     }
 
@@ -894,21 +894,23 @@ public class ServerCommandPutter : IServerCommandPutter, IWazaCommandPutter
         return !fieldStatus.CheckEffect(effect);
     }
 
-    /// <summary>True when the effect ran out this turn and was removed.</summary>
+    /// <summary>True when the effect has run its turns; the caller then removes it.</summary>
     public bool IncFieldTurnCount(FieldEffectType effect)
     {
-        var fieldStatus = _battleEnv.GetFieldStatus();
-        if (!fieldStatus.CheckEffect(effect)) return false;
-        _executor.IncFieldTurnCount(effect);
+        if (!_battleEnv.GetFieldStatus().CheckEffect(effect)) return false;
+        bool isEnded = _executor.IncFieldTurnCount(effect);
         Put(ServerCommandType.OpIncFieldTurn, (int)effect);
-        return !fieldStatus.CheckEffect(effect);
+        return isEnded;
     }
 
-    public void ChangeGround(BattleGround ground, SickCont cont)
+    /// <summary>False when the field has that ground already.</summary>
+    public bool ChangeGround(BattleGround ground, SickCont cont)
     {
+        if (_battleEnv.GetFieldStatus().GetGround() == ground) return false;
         _executor.ChangeGround(ground, cont);
         var (high, low, cause) = SplitCont(cont);
         Put(ServerCommandType.OpChangeGround, (int)ground, high, low, cause);
+        return true;
     }
 
     public void StartWeather(BattleWeather weather, byte turn, byte turnUpCount, uint causePokeID, ChangeWeatherCause cause)
@@ -1173,6 +1175,14 @@ public class ServerCommandPutter : IServerCommandPutter, IWazaCommandPutter
     /// <summary>The record of a unit fainting for the play log; the processor takes nothing from it.</summary>
     public void NotifyPGLRecord(BattleUnit deadUnit, PglRecordParam param)
         => Put(ServerCommandType.OpPglRecord, deadUnit.GetID(), param.Attacker?.GetID() ?? 0, (int)param.WazaID);
+
+    /// <summary>Plays the battle talk event and marks it played, so it is not shown again.</summary>
+    public void BattleTalk(byte talkIndex)
+    {
+        Put(ServerCommandType.ActBattleTalk, talkIndex);
+        _executor.PlayedTalkEvent(talkIndex);
+        Put(ServerCommandType.OpBattleTalkPlayedEvent, talkIndex);
+    }
 
     // ======================================================================
     // IWazaCommandPutter

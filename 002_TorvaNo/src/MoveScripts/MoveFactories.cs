@@ -14,11 +14,11 @@ public static partial class MoveFactories
     /// <summary>
     /// Fills the central registry with one factory per move. Run it once at start-up, before any
     /// battle asks the registry for a script; a move looked up before this runs has no factory yet.
-    /// Each entry stores a lambda, not a finished object, so every call of a factory builds a fresh
+    /// Each entry stores a factory, not a finished object, so every call of a factory builds a fresh
     /// script. State a script keeps during one use of a move is therefore never shared with another
-    /// user of the same move, or with another move that uses the same class. The explicit cast to
-    /// MoveScript gives every lambda the same return type whatever concrete class it builds. Order
-    /// has no meaning here beyond grouping for the reader; each call names its own MoveId.
+    /// user of the same move, or with another move that uses the same class. The factories are the
+    /// entries of ScriptFactories (MoveFactories.2.cs) and then of DelegateSlots (MoveFactories.3.cs),
+    /// taken in the same order as the calls below; each call names its own MoveId.
     /// </summary>
     public static void RegisterMoveScripts()
     {

@@ -290,10 +290,9 @@ namespace MoveScripts3
         public override void OnModifyMove(MoveContext ctx)
         {
             DaldedorType type = GetDriveType(ctx.Attacker.HeldItem);
-            // GetDriveType never returns None; without a matching drive it returns Normal, so the
-            // type override is always set.
-            if (type != DaldedorType.None)
-                ctx.MoveTypeOverride = type;
+            // Without a matching drive GetDriveType returns Normal, so the type override is always
+            // set.
+            ctx.MoveTypeOverride = type;
         }
 
         private static DaldedorType GetDriveType(ItemId item)

@@ -1,3 +1,4 @@
+using System;
 using System.Buffers;
 namespace BattleEngine.Core.Math;
 

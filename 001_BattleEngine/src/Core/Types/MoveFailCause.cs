@@ -43,6 +43,12 @@ public enum MoveFailCause : byte
     TrapShell,
     UnexpectedError,
     Other,
+    // Causes the move handlers give.
+    AuraGuruma,
+    WazaMelt,
+    Kutibasi,
+    IngrainSick,
+    SameTurnAlreadyDone,
     // Names the callers use.
     Null = None,
     FullHP = FullHp,

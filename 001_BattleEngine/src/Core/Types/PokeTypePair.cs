@@ -35,12 +35,19 @@ public readonly struct PokeTypePair : System.IEquatable<PokeTypePair>
     public static PokeTypePair FromRaw(ushort raw) =>
         new PokeTypePair((PokeType)(raw & Mask), (PokeType)((raw >> Bits) & Mask), (PokeType)((raw >> (Bits * 2)) & Mask));
 
+    /// <summary>The pair with every own type equal to from set to to (the added type stays).</summary>
+    public PokeTypePair Replace(PokeType from, PokeType to) =>
+        new PokeTypePair(Type1 == from ? to : Type1, Type2 == from ? to : Type2, TypeEx);
+
     /// <summary>True when the creature has the type, the added type included. Null never matches.</summary>
     public bool IsMatch(PokeType type) =>
         type != PokeType.Null && (Type1 == type || Type2 == type || TypeEx == type);
 
     /// <summary>True for one type only, with no added type.</summary>
-    public bool IsPure() => Type1 == Type2 && TypeEx == PokeType.Null;
+    public bool IsPure() => IsPure(true);
+
+    /// <summary>One own type; withExType false leaves the added type out of the check.</summary>
+    public bool IsPure(bool withExType) => Type1 == Type2 && (!withExType || TypeEx == PokeType.Null);
 
     /// <summary>False once every type is gone (e.g. after Burn Up on a pure Fire type).</summary>
     public bool IsAnyTypeExist() => Type1 != PokeType.Null || Type2 != PokeType.Null || TypeEx != PokeType.Null;

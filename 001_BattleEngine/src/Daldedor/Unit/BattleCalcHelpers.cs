@@ -55,7 +55,7 @@ namespace BattleEngine.Daldedor.Unit
         /// <summary>
         /// HP の (maxHP / denom) を計算（0 の場合は 1 を返す）。
         /// </summary>
-        public static uint QuotMaxHP(uint maxHP, uint denom)
+        public static uint QuotMaxHP(this uint maxHP, uint denom)
         {
             uint val = QuotMaxHP_Zero(maxHP, denom);
             // Keeps a minimum of 1. Example: maxHP 7 with denom 8 gives 0, which is returned as 1;

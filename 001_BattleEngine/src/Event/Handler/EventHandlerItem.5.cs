@@ -122,6 +122,34 @@ namespace BattleEngine.Event.Handler
         #endregion
 
         #region BougoPad(防護パッド)
+        /// <summary>
+        /// Same pattern for status conditions: a condition that a contact ability would give the
+        /// holder is refused.
+        /// </summary>
+        private static void Handler_BougoPad_AddSickCheckFail(EventHandlerArgs args, uint pokeID)
+        {
+            if (!IsPOKEID(args, pokeID))
+                return;
+
+            var datas = new (StatusCause, bool)[]
+            {
+                (StatusCause.AbilityContactCounter, true),
+                (StatusCause.PerishBody, true),
+            };
+            var sickCause = (StatusCause)HandlerCommon.GetEventVar(args, EventVarLabel.SickCause);
+            foreach (var (cause, guard) in datas)
+            {
+                if (cause == sickCause)
+                {
+                    if (HandlerCommon.RewriteEventVar(args, EventVarLabel.FailFlag, true))
+                        BougoPadGuard(args, guard);
+                    break;
+                }
+            }
+        }
+        #endregion
+
+        #region BougoPad(防護パッド)
         private static void Handler_BougoPad_RankEffectLastCheck(EventHandlerArgs args, uint pokeID)
         {
             if (!IsPOKEID(args, pokeID))

@@ -881,7 +881,7 @@ private static bool CommonWeakAffRelieve(EventHandlerArgs args, uint pokeID, Pok
 
   // Unless fIgnoreAffine is set, the berry only acts when the move is more than neutrally
   // effective (above TypeAff._100).
-  if (!fIgnoreAffine && GetTYPEAFF(args) <= TypeAff._100)
+  if (!fIgnoreAffine && GetTYPEAFF(args) <= BattleTypeAffinity.Times1)
   {
     return false;
   }

@@ -1,3 +1,5 @@
+using System;
+
 namespace BattleEngine.Event.Handler;
 
 using BattleEngine.Core.Math;
@@ -605,6 +607,57 @@ public static partial class EventHandlerTokusei
             new() { EventId = EventID.TurncheckEnd, Handler = Handler_Murakke }
         };
         return (HandlerTable, (uint)HandlerTable.Length);
+    }
+
+    /// <summary>
+    /// At turn end one of the five stats rises by 2 and a different one falls by 1. The
+    /// MurakkePatternMax (5 x 4) up/down pairs are drawn at once; stats already at their limit are
+    /// left out of the draw, and when none can rise or fall that half is skipped.
+    /// </summary>
+    private static void Handler_Murakke(EventHandlerArgs args, uint pokeID)
+    {
+        if (!(HN.GetEventVar(args, EventVarLabel.PokeId) == pokeID)) { return; }
+
+        var bup = HN.GetUnitParam(args, pokeID);
+        var stats = new (WazaRankEffect effect, ValueID vid)[MurakkeRankMax]
+        {
+            (WazaRankEffect.Attack, ValueID.AttackRank),
+            (WazaRankEffect.Defense, ValueID.DefenceRank),
+            (WazaRankEffect.SpAttack, ValueID.SpAttackRank),
+            (WazaRankEffect.SpDefense, ValueID.SpDefenceRank),
+            (WazaRankEffect.Speed, ValueID.AgilityRank),
+        };
+
+        var patterns = new System.Collections.Generic.List<(int up, int down)>(MurakkePatternMax);
+        for (int up = 0; up < MurakkeRankMax; up++)
+        {
+            for (int down = 0; down < MurakkeRankMax; down++)
+            {
+                if (up == down) { continue; }
+                bool upValid = bup.IsRankEffectValid(stats[up].vid, 2);
+                bool downValid = bup.IsRankEffectValid(stats[down].vid, -1);
+                if (upValid || downValid) { patterns.Add((upValid ? up : -1, downValid ? down : -1)); }
+            }
+        }
+        if (patterns.Count == 0) { return; }
+
+        var (upIdx, downIdx) = patterns[(int)HN.GetRand(args, (uint)patterns.Count)];
+        HN.TokuseiWindow_In(args, pokeID);
+        if (upIdx >= 0) { Murakke_RankEffect(args, pokeID, stats[upIdx].effect, 2); }
+        if (downIdx >= 0) { Murakke_RankEffect(args, pokeID, stats[downIdx].effect, -1); }
+        HN.TokuseiWindow_Out(args, pokeID);
+    }
+    private static void Murakke_RankEffect(EventHandlerArgs args, uint pokeID, WazaRankEffect effect, sbyte volume)
+    {
+        var desc = new FromEventRankEffectDescription
+        {
+            PokeID = (byte)pokeID,
+            TargetPokeCount = 1,
+            RankType = effect,
+            RankVolume = volume,
+        };
+        desc.TargetPokeID[0] = (byte)pokeID;
+        HN.RankEffect(args, desc);
     }
 
     /// <summary>

@@ -2,6 +2,7 @@ using System;
 using BattleEngine.Core.Math;
 using BattleEngine.Core.Types;
 using BattleEngine.Daldedor.Unit;
+using BattleEngine.Field;
 using BattleEngine.Rule;
 using BattleEngine.Section;
 
@@ -267,9 +268,9 @@ public static partial class EventHandlerTokusei
         // The flag array must be constructed before bits are set so that no other side effect is
         // removed.
         BitFlagArray.Construct(sideEffectRemoveDesc.Flags, (byte)sideEffectRemoveDesc.Flags.Length);
-        BitFlagArray.Set(sideEffectRemoveDesc.Flags, (uint)SideEffect.Hikarinokabe);//光の壁
-        BitFlagArray.Set(sideEffectRemoveDesc.Flags, (uint)SideEffect.Reflector);//リフレクター
-        BitFlagArray.Set(sideEffectRemoveDesc.Flags, (uint)SideEffect.AuroraVeil);//オーロラベール
+        BitFlagArray.Set(sideEffectRemoveDesc.Flags, (uint)BtlSideEffect.LightScreen);//光の壁
+        BitFlagArray.Set(sideEffectRemoveDesc.Flags, (uint)BtlSideEffect.Reflector);//リフレクター
+        BitFlagArray.Set(sideEffectRemoveDesc.Flags, (uint)BtlSideEffect.AuroraVeil);//オーロラベール
         HandlerCommon.SideEffectRemove(args, sideEffectRemoveDesc);
     }
 

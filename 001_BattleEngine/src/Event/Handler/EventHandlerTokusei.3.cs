@@ -674,7 +674,7 @@ namespace BattleEngine.Event.Handler
         private static void Handler_FukutsunoKokoro(EventHandlerArgs args, uint pokeID)
         {
             // Checked first as it is cheaper and filters most failures before the id check.
-            if ((FailCause)HandlerCommon.GetEventVar(args, EventVarLabel.FailCause) != FailCause.Shrink) return;
+            if ((MoveFailCause)HandlerCommon.GetEventVar(args, EventVarLabel.FailCause) != MoveFailCause.Flinch) return;
             if (!IsPOKEID(args, pokeID)) return;
 
             FromEventRankEffectDescription desc = new FromEventRankEffectDescription

@@ -556,7 +556,7 @@ public static partial class EventHandlerTokusei
             return b;
         }
 
-        if (calc.GetWazaCategory(waza) == WazaCategory.One_Killing)
+        if ((WazaCategory)calc.GetWazaCategory(waza) == WazaCategory.One_Killing)
         {
             return 150;
         }
@@ -641,7 +641,7 @@ public static partial class EventHandlerTokusei
         {
             WazaNo wazaNo = unitEnemy.WAZA_GetID(b);
             // One-hit moves count as dangerous regardless of type matchup.
-            if (battleCalc.GetWazaCategory(wazaNo) == WazaCategory.One_Killing)
+            if ((WazaCategory)battleCalc.GetWazaCategory(wazaNo) == WazaCategory.One_Killing)
             {
                 return true;
             }

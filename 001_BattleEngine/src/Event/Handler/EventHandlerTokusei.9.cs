@@ -359,7 +359,7 @@ namespace BattleEngine.Event.Handler
             bool rewrtieResult = HandlerCommon.RewriteEventVar(
                 args,
                 EventVarLabel.ExeStopReason,
-                (int)WAZAFAIL_ID.WAZAFAIL_NETURYOU
+                (int)MoveFailCause.Ability
             );
             // The flag is set only if this handler's stop reason was accepted. In that case
             // ExeFail shows the ability message naming the move.
@@ -506,7 +506,7 @@ namespace BattleEngine.Event.Handler
                 //相手に仕掛けてくる時は特定の技タイプなら加算
                 WazaNo waza = (WazaNo)ev.GetVar(EventVarLabel.WazaId);
                 var calc = HandlerCommon.GetBattleCalc(args);
-                if (calc.GetWazaCategory(waza) == WazaCategory.Shinpi)
+                if ((WazaCategory)calc.GetWazaCategory(waza) == WazaCategory.Shinpi)
                 {
                     result = true;
                 }

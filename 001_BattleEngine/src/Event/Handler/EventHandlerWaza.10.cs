@@ -228,11 +228,11 @@ namespace BattleEngine.Event.Handler
             // conditions reports the ingrain-type failure. Only one failure reason is written.
             if (unit.CheckSick(WazaSick.Ingrain) || unit.CheckSick(WazaSick.GroundLock))
             {
-                HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaExecuteFail, WazaExecuteFail.IngrainSick);
+                HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaExecuteFail, (int)MoveFailCause.IngrainSick);
             }
             else if (HandlerCommon.CheckFieldEffect(args, FieldEffectType.Gravity))
             {
-                HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaExecuteFail, WazaExecuteFail.Gravity);
+                HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaExecuteFail, (int)MoveFailCause.Gravity);
             }
 		}
         static void Handler_DenjiFuyuu(EventHandlerArgs args, uint pokeID)
@@ -270,7 +270,7 @@ namespace BattleEngine.Event.Handler
             // check.
             if (HandlerCommon.CheckActionDoneOnce(args, pokeID))
             {
-                HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaExecuteFail, WazaExecuteFail.SameTurnAlreadyDone);
+                HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaExecuteFail, (int)MoveFailCause.SameTurnAlreadyDone);
             }
 		}
         static EventHandlerTable[] ADD_Deaigasira()
@@ -287,7 +287,7 @@ namespace BattleEngine.Event.Handler
 
             if (HandlerCommon.CheckActionDoneOnce(args, pokeID))
             {
-                HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaExecuteFail, WazaExecuteFail.SameTurnAlreadyDone);
+                HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaExecuteFail, (int)MoveFailCause.SameTurnAlreadyDone);
             }
 		}
         static EventHandlerTable[] ADD_AsaNoHizasi()

@@ -99,6 +99,29 @@ namespace BattleEngine.Event.Handler
             };
         }
 
+        /// <summary>
+        /// Power is 20 plus 20 for every rank the user has raised across its stats.
+        /// </summary>
+        private static void Handler_AsistPower(EventHandlerArgs args, uint pokeID)
+        {
+            if (HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdAtk) != (int)pokeID)
+                return;
+
+            BattleUnit unit = HandlerCommon.GetUnitParam(args, pokeID);
+            ValueID[] ranks =
+            {
+                ValueID.AttackRank, ValueID.DefenceRank, ValueID.SpAttackRank, ValueID.SpDefenceRank,
+                ValueID.AgilityRank, ValueID.HitRatio, ValueID.AvoidRatio,
+            };
+            int upCount = 0;
+            foreach (ValueID rank in ranks)
+            {
+                int value = unit.GetValue(rank);
+                if (value > 0) upCount += value;
+            }
+            HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaPower, 20 + 20 * upCount);
+        }
+
         // =================================================================
         // エレキボールのワザパワー補正
         // =================================================================
@@ -260,7 +283,7 @@ namespace BattleEngine.Event.Handler
         {
             if (HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdAtk) != (int)pokeID) return;
 
-                HandlerCommon.RewriteEventVar(args, EventVarLabel.Vid, (int)Vids.Body); //9
+                HandlerCommon.RewriteEventVar(args, EventVarLabel.Vid, (int)ValueID.Defence); //9
         }
 
         // =================================================================
@@ -484,7 +507,7 @@ namespace BattleEngine.Event.Handler
 
             // The swap count is raised only while the defending side's stat is still in use. For
             // that case, a count going from 0 to 1 changes which stat is read.
-            if (HandlerCommon.GetEventVar(args, EventVarLabel.Vid) == (int)Vids.Opponent)
+            if (HandlerCommon.GetEventVar(args, EventVarLabel.Vid) == (int)ValueID.SpDefence)
             {
                 var volume = HandlerCommon.GetEventVar(args, EventVarLabel.VidSwapCnt);
                 volume++;
@@ -629,7 +652,7 @@ namespace BattleEngine.Event.Handler
             // This takes 1000 off the stored weight, whose unit is 0.1 kg per step, so the cut is
             // 100 kg. The result never goes below 1: a weight of 1500 becomes 500, and anything
             // from 2 to 1001 becomes 1.
-            weight = weight > 1001 ? weight - 1000 : 1;
+            weight = (ushort)(weight > 1001 ? weight - 1000 : 1);
 
             FromEventSetWeightDescription desc = new();
             desc.PokeID = (byte)pokeID;

@@ -72,7 +72,7 @@ namespace BattleEngine.Event.Handler
             // Any other species fails the move.
             if (param.GetHenshinDevNo() != DevNo.Morupeko)
             {
-                HandlerCommon.RewriteEventVar(args, (EventVarLabel)EventVarLabel.FailCause, (int)FailedReason.AuraGuruma);
+                HandlerCommon.RewriteEventVar(args, (EventVarLabel)EventVarLabel.FailCause, (int)MoveFailCause.AuraGuruma);
             }
         }
 
@@ -125,7 +125,7 @@ namespace BattleEngine.Event.Handler
             // Any user that is not this transformed species fails the move.
             if (param.GetHenshinDevNo() != DevNo.Daakurai)
             {
-                HandlerCommon.RewriteEventVar(args, (EventVarLabel)EventVarLabel.FailCause, (int)FailedReason.DarkHole);
+                HandlerCommon.RewriteEventVar(args, (EventVarLabel)EventVarLabel.FailCause, (int)MoveFailCause.DarkVoidNonDarkrai);
             }
         }
 
@@ -253,7 +253,7 @@ namespace BattleEngine.Event.Handler
             BattleUnit unit = HandlerCommon.GetUnitParam(args, pokeID);
             if (unit.CheckSick(WazaSick.HealBlock))
             {
-                HandlerCommon.RewriteEventVar(args, (EventVarLabel)EventVarLabel.FailCause, (int)FailedReason.HealBlock);
+                HandlerCommon.RewriteEventVar(args, (EventVarLabel)EventVarLabel.FailCause, (int)MoveFailCause.HealBlock);
             }
         }
 
@@ -691,7 +691,7 @@ namespace BattleEngine.Event.Handler
             desc.TargetPokeID = (byte)targetID;
             desc.SickID = WazaSick.FocusSharpness;
             // Lasts for 2 turns, and Strong overwrite mode replaces an existing instance.
-            const uint EFFECTIVE_COUNT_TOGISUMASU = 2;
+            const byte EFFECTIVE_COUNT_TOGISUMASU = 2;
             desc.SickCont = SickCont.MakeTurn(pokeID, EFFECTIVE_COUNT_TOGISUMASU);
             desc.OverWriteMode = SickOverwriteMode.Strong;
             desc.SpecialMessage.Setup(BattleStringType.Set, 0);
@@ -796,7 +796,7 @@ namespace BattleEngine.Event.Handler
             BattleUnit unit = HandlerCommon.GetUnitParam(args, pokeID);
             if (!unit.IsMatchType(PokeType.Fire))
             {
-                HandlerCommon.RewriteEventVar(args, (EventVarLabel)EventVarLabel.FailCause, (int)FailedReason.WazaMelt);
+                HandlerCommon.RewriteEventVar(args, (EventVarLabel)EventVarLabel.FailCause, (int)MoveFailCause.WazaMelt);
             }
         }
 

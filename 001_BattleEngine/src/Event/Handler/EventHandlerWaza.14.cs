@@ -42,9 +42,9 @@ namespace BattleEngine.Event.Handler
             {
                 // Do nothing
             }
-            else if ((HandRootParam)HandlerCommon.GetEventVar(args, EventVarLabel.FailCause) == HandRootParam.HAND_ROOT_NO_ERROR)
+            else if ((MoveFailCause)HandlerCommon.GetEventVar(args, EventVarLabel.FailCause) == MoveFailCause.None)
             {
-                HandlerCommon.RewriteEventVar(args, EventVarLabel.FailCause, (int)HandRootParam.HAND_ROOT_ERROR_WAZA_FAIL);
+                HandlerCommon.RewriteEventVar(args, EventVarLabel.FailCause, (int)MoveFailCause.Other);
             }
         }
 
@@ -129,7 +129,7 @@ namespace BattleEngine.Event.Handler
             // Atk. On a tie it keeps its default category.
             if (unitParam.GetAttack() > unitParam.GetSPAttack())
             {
-                HandlerCommon.RewriteEventVar(args, EventVarLabel.PhysEspFlag, (int)BasePowerAttackType.Physical);
+                HandlerCommon.RewriteEventVar(args, EventVarLabel.PhysEspFlag, (int)WazaDamageType.Physic);
             }
         }
 
@@ -253,7 +253,7 @@ namespace BattleEngine.Event.Handler
             // use fail, even after the trap condition itself has been cured.
             if (unitParam.CONTFLAG_Get(ContFlag.HaisuiNoZin))
             {
-                HandlerCommon.RewriteEventVar(args, EventVarLabel.FailCause, (int)HandRootParam.HAND_ROOT_ERROR_WAZA_FAIL);
+                HandlerCommon.RewriteEventVar(args, EventVarLabel.FailCause, (int)MoveFailCause.Other);
             }
         }
 
@@ -481,7 +481,7 @@ namespace BattleEngine.Event.Handler
         private static bool Tedasuke_IsSuccess(EventHandlerArgs args, uint pokeID)
         {
             BattleEnv.BattleEnv battleEnv = (BattleEnv.BattleEnv)args.BattleEnv;
-            BatEnvUtil batEnvUtil = battleEnv.GetBattleEnvUtil();
+            BattleEnvUtil batEnvUtil = battleEnv.GetBattleEnvUtil();
             // This succeeds only when the user's client has more than one front position, which
             // means a doubles-style layout with a possible ally.
             return batEnvUtil.GetFrontPosNum(HandlerCommon.PokeIDtoClientID(args, pokeID)) > 1;
@@ -834,7 +834,7 @@ namespace BattleEngine.Event.Handler
             // For example, with a max HP of 300, an HP of exactly 100 fails.
             if (!(hp > BattleCalcHelpers.QuotMaxHP(myUnit.GetOriginalMaxHP(), 3)))
             {
-                HandlerCommon.RewriteEventVar(args, EventVarLabel.FailCause, (int)HandRootParam.HAND_ROOT_ERROR_WAZA_FAIL);
+                HandlerCommon.RewriteEventVar(args, EventVarLabel.FailCause, (int)MoveFailCause.Other);
             }
         }
 

@@ -27,7 +27,7 @@ public static partial class EventHandlerWaza
         // The move fails when the flag is already set, so it cannot be used twice in a row while
         // the first use is still active.
         if (poke.CONTFLAG_Get(ContFlag.MitiDure))
-            HandlerCommon.RewriteEventVar(args, EventVarLabel.FailCause, (int)WazaFailCause.Other);
+            HandlerCommon.RewriteEventVar(args, EventVarLabel.FailCause, (int)MoveFailCause.Other);
     }
 
     private static void Handler_Michidure_Ready(EventHandlerArgs args, uint pokeID)
@@ -725,7 +725,7 @@ public static partial class EventHandlerWaza
         if (Teleport_IsQuitBattle(args))
         {
             if (!Teleport_CanQuitBattle(args, pokeID))
-                HandlerCommon.RewriteEventVar(args, EventVarLabel.FailCause, (int)WazaFailCause.Other);
+                HandlerCommon.RewriteEventVar(args, EventVarLabel.FailCause, (int)MoveFailCause.Other);
         }
         else
         {
@@ -733,7 +733,7 @@ public static partial class EventHandlerWaza
             // both, the move fails.
             if (!HandlerCommon.IsExistBenchPoke(args, pokeID) ||
                 HandlerCommon.IsExistPokeChangeRequest(args))
-                HandlerCommon.RewriteEventVar(args, EventVarLabel.FailCause, (int)WazaFailCause.Other);
+                HandlerCommon.RewriteEventVar(args, EventVarLabel.FailCause, (int)MoveFailCause.Other);
         }
     }
 

@@ -133,7 +133,7 @@ public static partial class EventHandlerWaza {
     if (itemID == 0 || !HandlerCommon.GetBattleCalc(args).IsNuts(itemID)) {
       // The check stage only records a fail cause, so a user without a berry fails before
       // Handler_Hoobaru_Effective runs.
-      HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaExeFailCause, (int)ExecuteFailCause.Other);
+      HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaExeFailCause, (int)MoveFailCause.Other);
     }
   }
 
@@ -214,7 +214,7 @@ public static partial class EventHandlerWaza {
     if (HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdAtk) != pokeID) { return; }
 
     if (!Nagetukeru_CanUse(args, pokeID)) {
-      HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaExeFailCause, (int)ExecuteFailCause.Other);
+      HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaExeFailCause, (int)MoveFailCause.Other);
     }
   }
 

@@ -387,7 +387,7 @@ namespace BattleEngine.Event.Handler
             {
                 // Without the warm-up this turn (slot 6 is 0), the move fails with the
                 // beak-specific cause.
-                HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaExecuteFailCause, (int)ExeFailCause.Kutibasi);
+                HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaExecuteFailCause, (int)MoveFailCause.Kutibasi);
             }
         }
         #endregion
@@ -471,7 +471,7 @@ namespace BattleEngine.Event.Handler
             //使用できない条件が揃ったら失敗とする（ダメージを受けていない or ターンに発動していない）
             if (!execute || !setting)
             {
-                HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaExecuteFailCause, (int)ExeFailCause.Trapshell);
+                HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaExecuteFailCause, (int)MoveFailCause.TrapShell);
             }
         }
         private static void Handler_TrapShell_WazaSeqEnd(EventHandlerArgs args, uint pokeID)

@@ -427,7 +427,7 @@ namespace BattleEngine.Event.Handler
         {
             if (HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdAtk) != (int)pokeID) return;
 
-            if (HandlerCommon.GetEventVar(args, EventVarLabel.PokeHide) == (int)PokeHide.Diving)
+            if (HandlerCommon.GetEventVar(args, EventVarLabel.PokeHide) == (int)ContFlag.Diving)
             {
                 // A diving target is not hidden from this move, so it can be hit.
                 HandlerCommon.RewriteEventVar(args, EventVarLabel.HideAvoidFlag, false);
@@ -653,7 +653,7 @@ namespace BattleEngine.Event.Handler
             FromEventSetCounterDescription set_desc = new FromEventSetCounterDescription()
             {
                 PokeID = (byte)pokeID,
-                CounterID = Counter.Takuwaeru,
+                CounterID = (byte)Counter.Takuwaeru,
                 Value = (byte)(takuwaeruCnt + 1)
             };
 
@@ -687,7 +687,7 @@ namespace BattleEngine.Event.Handler
                 FromEventSetCounterDescription c2 = new FromEventSetCounterDescription()
                 {
                     PokeID = (byte)pokeID,
-                    CounterID = Counter.TakuwaeruDef,
+                    CounterID = (byte)Counter.TakuwaeruDef,
                     Value = (byte)(poke.COUNTER_Get(Counter.TakuwaeruDef) + 1)
                 };
                 HandlerCommon.SetCounter(args, c2);
@@ -710,7 +710,7 @@ namespace BattleEngine.Event.Handler
                 FromEventSetCounterDescription c3 = new FromEventSetCounterDescription()
                 {
                     PokeID = (byte)pokeID,
-                    CounterID = Counter.TakuwaeruSpDef,
+                    CounterID = (byte)Counter.TakuwaeruSpDef,
                     Value = (byte)(poke.COUNTER_Get(Counter.TakuwaeruSpDef) + 1)
                 };
                 HandlerCommon.SetCounter(args, c3);

@@ -163,6 +163,47 @@ public static partial class EventHandlerWaza
         };
     }
 
+    /// <summary>
+    /// On the first hit the user is locked into the uproar for 3 turns and work slot 6 marks it
+    /// active, which the turn-end, sleep and sick checks below read.
+    /// </summary>
+    private static void Handler_Sawagu(EventHandlerArgs args, uint pokeID)
+    {
+        if (!Common_IsMyEvent(args, EventVarLabel.PokeIdAtk, pokeID)) return;
+        if (HandlerCommon.GetWorkValue(args, 6) != 0) return;
+
+        BattleUnit unit = HandlerCommon.GetUnitParam(args, pokeID);
+        if (unit.CheckSick(WazaSick.MoveLock)) return;
+
+        ushort wazaNo = HandlerCommon.GetSubID(args);
+        var moveLockParam = new AddSickDescription
+        {
+            PokeID = (byte)pokeID,
+            TargetPokeID = (byte)pokeID,
+            SickID = WazaSick.MoveLock,
+            SickCont = SickCont.MakeTurnParam(pokeID, 3, wazaNo),
+            IsFailResultDisplay = false
+        };
+        HandlerCommon.AddSick(args, moveLockParam);
+
+        var uproarParam = new AddSickDescription
+        {
+            PokeID = (byte)pokeID,
+            TargetPokeID = (byte)pokeID,
+            SickID = WazaSick.Uproar,
+            SickCont = SickCont.MakeTurn(pokeID, 3),
+            IsFailResultDisplay = false
+        };
+        HandlerCommon.AddSick(args, uproarParam);
+
+        var msg = new FromEventMessageDescription { PokeID = (byte)pokeID };
+        msg.Message.Setup(BattleStringType.Set, 713);
+        msg.Message.AddArg((int)pokeID);
+        HandlerCommon.Message(args, msg);
+
+        HandlerCommon.SetWorkValue(args, 6, 1);
+    }
+
     private static void Sawagu_CureLock(EventHandlerArgs args, uint pokeID)
     {
         var cureLock = new CureSickDescription { PokeID = (byte)pokeID, Sick = WazaSickExtended.MoveLock, TargetPokeCount = 1 };

@@ -153,7 +153,7 @@ namespace BattleEngine.Event.Handler
 
                 var reactionDesc = new CheckItemReactionDescription {
                     PokeID = (byte)pokeID,
-                    ReactionType = ItemReactionType.CureSick
+                    ReactionType = (byte)ItemReactionBit.Status
                 };
                 HandlerCommon.CheckItemReaction(args, reactionDesc);
                 HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaEffectEnd, true);

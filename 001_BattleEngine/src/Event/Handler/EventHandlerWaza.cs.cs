@@ -320,6 +320,26 @@ public static partial class EventHandlerWaza
     }
 
     /// <summary>
+    /// Protection fails when the user is the last to move this turn, or when a chained use loses the
+    /// roll: each success already in the chain (counter Mamoru) cuts the chance to a third.
+    /// </summary>
+    private static void Handler_Mamoru_ExeCheck(EventHandlerArgs args, uint pokeID)
+    {
+        if (HandlerCommon.GetEventVar(args, EventVarLabel.WazaId) != (int)HandlerCommon.GetSubID(args))
+            return;
+        if (HandlerCommon.GetEventVar(args, EventVarLabel.PokeId) != (int)pokeID)
+            return;
+
+        BattleUnit poke = HandlerCommon.GetUnitParam(args, pokeID);
+        uint range = 1;
+        for (int i = 0; i < poke.COUNTER_Get(Counter.Mamoru) && range < 729; i++)
+            range *= 3;
+
+        if (HandlerCommon.CheckPokeOrderLast(args, pokeID) || HandlerCommon.GetRand(args, range) != 0)
+            HandlerCommon.RewriteEventVar(args, EventVarLabel.FailCause, (int)MoveFailCause.Other);
+    }
+
+    /// <summary>
     /// When the move fails, the chain counter is reset and the handler factor removes itself, so no
     /// protection stays registered.
     /// </summary>

@@ -248,6 +248,7 @@ namespace TorvaNo.Battle
             if (source != null && IsMoldBreaking(source, script)) return true;
 
             var ctx = MakeContext(target, events);
+            ctx.Attacker = source;
             return script.OnSetStatus(ctx, status);
         }
 
@@ -491,6 +492,7 @@ namespace TorvaNo.Battle
         /// </summary>
         private AbilityContext MakeContext(BattleDaldedor daldedor, List<BattleEvent> events)
         {
+            AbilityScript.DispatchState = _state;
             return new AbilityContext
             {
                 Daldedor = daldedor,

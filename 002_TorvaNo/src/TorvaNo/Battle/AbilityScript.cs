@@ -1,5 +1,6 @@
 namespace TorvaNo.Battle;
 
+using System;
 using System.Collections.Generic;
 using TorvaNo.Data;
 
@@ -56,12 +57,18 @@ public class AbilityScript
     public virtual int OnModifySpD(AbilityContext ctx, int spd) => spd;
 
     /// <summary>
+    /// The battle whose AbilityProcessor built the context of the hook now running (set by
+    /// AbilityProcessor); CheckStatusAbility, called from inside such a hook, hands it on.
+    /// </summary>
+    [ThreadStatic] internal static BattleState DispatchState;
+
+    /// <summary>
     /// True when the target's own ability lets the status through; its script may add events.
     /// </summary>
     public static bool CheckStatusAbility(BattleDaldedor target, StatusCondition status, List<BattleEvent> events)
     {
         if (target == null) return false;
         var script = AbilityScriptRegistry.Get(target.Ability);
-        return script == null || script.OnSetStatus(new AbilityContext { Daldedor = target, Events = events }, status);
+        return script == null || script.OnSetStatus(new AbilityContext { Daldedor = target, State = DispatchState, Events = events }, status);
     }
 }

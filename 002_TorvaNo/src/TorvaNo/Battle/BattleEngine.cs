@@ -473,8 +473,6 @@ namespace TorvaNo.Battle
         public List<BattleEvent> ProcessItem(string itemId, int partyIndex)
         {
             var events = new List<BattleEvent>();
-            // The party target is looked up but nothing is applied to it here. The method only
-            // records the message and then gives the enemy its action.
             var target = State.PlayerParty[partyIndex];
 
             events.Add(new MessageEvent
@@ -482,6 +480,9 @@ namespace TorvaNo.Battle
                 IsPlayer = true,
                 Message = $"You used a {FormatItemName(itemId)}!",
             });
+            var (_, itemMessage) = ItemEffects.Apply(itemId, target);
+            if (!string.IsNullOrEmpty(itemMessage))
+                events.Add(new MessageEvent { IsPlayer = true, Message = itemMessage });
 
             if (State.Result == BattleResultType.Ongoing
                 && State.EnemyActive != null && !State.EnemyActive.IsFainted)

@@ -13,9 +13,10 @@ public abstract class BattleEvent { public bool IsPlayer { get; set; } public in
 /// </summary>
 public class MessageEvent : BattleEvent { public string Text { get => Message; set => Message = value; } public string Message { get; set; } = ""; }
 /// <summary>
-/// MoveId is derived from MoveEnum on every read and has no setter; set MoveEnum to change it.
+/// MoveId is derived from MoveName on every read (the move-data id form the animation tables key
+/// on, e.g. "fire_punch") and has no setter; set MoveName to change it.
 /// </summary>
-public class MoveUsedEvent : BattleEvent { public string UserName { get; set; } = ""; public string MoveName { get; set; } = ""; public string MoveId { get => MoveEnum.ToString(); } public MoveId MoveEnum { get; set; } public MoveCategory MoveCategory { get; set; } public DaldedorType MoveType { get; set; } }
+public class MoveUsedEvent : BattleEvent { public string UserName { get; set; } = ""; public string MoveName { get; set; } = ""; public string MoveId { get => MoveName.ToLowerInvariant().Replace(' ', '_').Replace('-', '_'); } public MoveId MoveEnum { get; set; } public MoveCategory MoveCategory { get; set; } public DaldedorType MoveType { get; set; } }
 /// <summary>
 /// Effectiveness defaults to 1 (neutral) so an event built without setting it does not read as
 /// resisted or immune.

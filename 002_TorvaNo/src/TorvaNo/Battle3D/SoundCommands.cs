@@ -24,10 +24,8 @@ public static class SoundCommands
         // Unmapped IDs return null and play nothing.
         if (!string.IsNullOrEmpty(sfxName))
         {
-            // The audio manager is found by absolute path and called by method name. If the node
-            // is missing, the call is skipped.
-            var am = ((Node)arena).GetNodeOrNull("/root/AudioManager");
-            am?.Call("play_sfx", sfxName);
+            // Without an audio manager the call is skipped.
+            TorvaNo.Systems.AudioManager.Instance?.PlaySfx(sfxName);
         }
     }
 
@@ -47,8 +45,7 @@ public static class SoundCommands
         // A dex number of 0 or less plays no cry.
         if (dex > 0)
         {
-            var am = ((Node)arena).GetNodeOrNull("/root/AudioManager");
-            am?.Call("play_cry", dex);
+            TorvaNo.Systems.AudioManager.Instance?.PlayCry(dex);
         }
     }
 

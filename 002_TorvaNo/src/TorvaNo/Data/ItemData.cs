@@ -1,5 +1,3 @@
-using System.Text.Json.Serialization;
-
 namespace TorvaNo.Data;
 
 /// <summary>Bag pocket an item goes into; KeyItems hold no count.</summary>
@@ -13,7 +11,6 @@ public class ItemData
     /// <summary>Item number that ResolveItemId returns; lines up with the ItemId enum.</summary>
     public int NumericId { get; set; }
     public string Name { get; set; } = "";
-    [JsonConverter(typeof(JsonStringEnumConverter))]
     public ItemCategory Category { get; set; }
     public int Price { get; set; }
     public string Description { get; set; } = "";

@@ -141,9 +141,7 @@ public class MoveData
     /// <summary>Snake-case key derived from the name, e.g. "Water Spout" gives "water_spout".</summary>
     [JsonIgnore]
     public string Id => Name.ToLowerInvariant().Replace(' ', '_').Replace('-', '_');
-    [JsonConverter(typeof(JsonStringEnumConverter))]
     public DaldedorType Type { get; set; }
-    [JsonConverter(typeof(JsonStringEnumConverter))]
     public MoveCategory Category { get; set; }
     public int Power { get; set; }
     public int Accuracy { get; set; }

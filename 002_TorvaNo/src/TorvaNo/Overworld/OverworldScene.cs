@@ -143,6 +143,15 @@ namespace TorvaNo.Overworld
                 return;
             }
 
+            StartGame();
+        }
+
+        /// <summary>
+        /// Everything _Ready does once the launch token is accepted: data, save or new game,
+        /// managers and the scene's nodes.
+        /// </summary>
+        private void StartGame()
+        {
             DataManager.Instance.LoadAll();
             DebugSettings.Load();
 
@@ -559,7 +568,7 @@ void fragment() {
             // is shown, whatever has been visited.
             var dests = new List<FlySpotData>(FlyDatabase.All);
             var curChunk = _player.ChunkCoord;
-            var flyMap = new FlyMapScreen(dests, curChunk, showAll: true, hidePointer: false);
+            var flyMap = new FlyMapScreen(dests, curChunk, debugUnlockAll: true, viewOnly: false);
             flyMap.DestinationSelected += OnFlyDestinationSelected;
             UIManager.Instance.PushScreen(flyMap);
         }

@@ -289,7 +289,7 @@ public partial class AudioManager : Node
         // If cryLength is provided, use it; otherwise wait for playback to finish
         if (cryLength > 0)
         {
-            await ToSignal(GetTree().CreateTimer(cryLength), SceneTree.SignalName.Timeout);
+            await ToSignal(GetTree().CreateTimer(cryLength), SceneTreeTimer.SignalName.Timeout);
         }
         else
         {

@@ -382,7 +382,7 @@ public class HMObjectManager
         // Without the cache the sprite is still returned and added, just with no texture.
         if (cache != null)
         {
-            sprite.Texture = cache.GetFrame(spriteId, Direction.Down, 2);
+            sprite.Texture = cache.GetStandingFrame(spriteId, Godot.Vector2I.Down);
             sprite.Scale = new Godot.Vector2(0.45f, 0.45f);
             if (type == HMObjectType.CUT_TREE)
             {

@@ -200,7 +200,7 @@ public static class HMSystem
     /// Returns null unless the badge check passes and a healthy party member knows the move. The
     /// badge check runs twice, once for the log line and once for the decision.
     /// </summary>
-    public static (DaldedorInstance Daldedor, string DisplayName)? CheckAvailable(string moveName, PlayerData player)
+    public static (DaldedorInstance daldedor, string move)? CheckAvailable(string moveName, PlayerData player)
     {
         GD.Print($"Checking availability of HM move '{moveName}' for player in region '{CurrentRegion}'");
         var hasBadge = CanUseInField(moveName, player);

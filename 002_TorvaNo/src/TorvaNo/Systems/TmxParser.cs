@@ -4,6 +4,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Xml;
 using Godot;
+using FileAccess = Godot.FileAccess;
 using TorvaNo.Data;
 
 namespace TorvaNo.Systems;

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using Godot;
+using HttpClient = System.Net.Http.HttpClient;
 
 namespace TorvaNo.Systems;
 

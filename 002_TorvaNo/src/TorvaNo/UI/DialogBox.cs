@@ -80,8 +80,8 @@ public partial class DialogBox : UIScreen
     public override void TransitionIn()
     {
         // Slide up over 6 frames at 60fps = 0.1s
-        const float targetY = UITheme.VIRTUAL_HEIGHT - UITheme.DIALOG_HEIGHT - UITheme.PADDING; // 270 - 52 - 8 = 210
-        const float startY = UITheme.VIRTUAL_HEIGHT; // Off screen below
+        const float targetY = UITheme.ViewportH - UITheme.DialogBoxH - UITheme.DialogPadding; // 270 - 52 - 8 = 210
+        const float startY = UITheme.ViewportH; // Off screen below
 
         // The panel starts just below the visible area and tweens only y. X stays as BuildUI set
         // it.
@@ -94,7 +94,7 @@ public partial class DialogBox : UIScreen
     public override void TransitionOut()
     {
         // Slide down over 5 frames at 60fps = ~0.08s
-        const float endY = UITheme.VIRTUAL_HEIGHT; // Off screen below
+        const float endY = UITheme.ViewportH; // Off screen below
         var tween = CreateTween();
         tween.TweenProperty(_panel, "position:y", endY, 0.08)
             .SetTrans(Tween.TransitionType.Quad).SetEase(Tween.EaseType.In);
@@ -182,10 +182,10 @@ public partial class DialogBox : UIScreen
 
     private void BuildUI()
     {
-        float panelX = UITheme.PADDING;
-        float panelY = UITheme.VIRTUAL_HEIGHT - UITheme.DIALOG_HEIGHT - UITheme.PADDING;
-        float panelW = UITheme.VIRTUAL_WIDTH - UITheme.PADDING * 2;
-        float panelH = UITheme.DIALOG_HEIGHT;
+        float panelX = UITheme.DialogPadding;
+        float panelY = UITheme.ViewportH - UITheme.DialogBoxH - UITheme.DialogPadding;
+        float panelW = UITheme.ViewportW - UITheme.DialogPadding * 2;
+        float panelH = UITheme.DialogBoxH;
 
         // Main panel
         _panel = new Panel();
@@ -201,7 +201,7 @@ public partial class DialogBox : UIScreen
         // Text label
         _textLabel = new Label
         {
-            Position = new Vector2(UITheme.PADDING, 6),
+            Position = new Vector2(UITheme.DialogPadding, 6),
             Size = new Vector2(panelW - 32, panelH - 12),
             AutowrapMode = TextServer.AutowrapMode.WordSmart,
             VerticalAlignment = VerticalAlignment.Top,
@@ -304,7 +304,7 @@ public partial class DialogBox : UIScreen
         // Each choice row is 18px, plus 6px of padding at the top and bottom. Three choices give
         // 3*18+12 = 66px.
         float choiceH = _choices.Length * 18 + 12;
-        float choiceX = _panel.Position.X + _panel.Size.X - choiceW - UITheme.PADDING;
+        float choiceX = _panel.Position.X + _panel.Size.X - choiceW - UITheme.DialogPadding;
         // The choice panel sits 4px above the dialog panel and is right-aligned inside it with
         // PADDING. It is placed from _panel.Position, so it should be built after the slide-in has
         // finished.

@@ -249,7 +249,7 @@ public partial class PokedexScreen : UIScreen
     private void BuildListArea()
     {
         // List panel body
-        _listPanel = CreateContentPanel(contentHeight: RowHeight * VisibleRows + 8f);
+        _listPanel = CreateContentPanel(h: RowHeight * VisibleRows + 8f);
 
         _rowBgs = new SelectionGlow[VisibleRows];
         _rowIcons = new TextureRect[VisibleRows];

@@ -567,7 +567,7 @@ namespace TorvaNo.UI
         {
             ApplyScreenBackground();
 
-            _headerPanel = CreateHeaderBar();
+            _headerPanel = CreateHeaderBar("");
             float headerW = _headerPanel.Size.X;
 
             // "$" icon on right side

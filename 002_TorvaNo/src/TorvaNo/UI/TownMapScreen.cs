@@ -22,9 +22,8 @@ public static class TownMapScreen
         
         // Open town map with the same screen, using player's current position for map selection
         var currentChunkCoord = OverworldScene.CurrentChunkCoord;
-        // skipHMCheck lets the map open without the fly move; townMapMode presumably restricts it
-        // to viewing.
-        var townMap = new FlyMapScreen(allDestinations, currentChunkCoord, skipHMCheck: true, townMapMode: true);
+        // View-only: the map opens without the fly move and flies nowhere.
+        var townMap = new FlyMapScreen(allDestinations, currentChunkCoord, viewOnly: true);
         UIManager.Instance.PushScreen(townMap);
     }
 }
