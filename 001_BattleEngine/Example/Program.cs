@@ -15,9 +15,9 @@ using BattleEngine.MainSystem;
 using BattleEngine.Section;
 using BattleEngine.ServerCommand;
 
-// A single trainer battle run by the engine: the player's side follows a short script (a fight,
-// an item, a switch, an escape attempt, then fights), the enemy's actions come from the engine's
-// AI. Each turn prints the messages the server generated and both sides' HP.
+// A single wild battle run by the engine: the player's side follows a short script (a status
+// move, an item, an escape attempt, a switch, then attacks), the wild side's actions come from
+// the engine's AI. Each turn prints the commands the server generated and both sides' HP.
 // Usage: dotnet run --project 001_BattleEngine/Example [dataDir] [seed]
 
 string dataDir = args.Length > 0 ? args[0] : Path.Combine(AppContext.BaseDirectory, "data");
@@ -26,7 +26,7 @@ ulong seed = args.Length > 1 ? ulong.Parse(args[1]) : 20261213UL;
 var registry = new DataRegistry(dataDir);
 var setup = new BattleEngine.MainSystem.SetupParam
 {
-    Competitor = BattleCompetitor.Trainer,
+    Competitor = BattleCompetitor.Wild,
     Rule = BattleRule.Single,
     DebugRandomSeed = seed,
 };
@@ -37,12 +37,12 @@ const WazaNo WaterGun = (WazaNo)55;
 const WazaNo Growl = (WazaNo)45;
 
 var player = new UnitParty();
-player.Add(DaldedorSource.Create(registry, DevNo.Pikachu, 20, new[] { ThunderShock, WazaNo.Hataku, WazaNo.Denziha },
+player.Add(DaldedorSource.Create(registry, DevNo.Karakara, 20, new[] { WazaNo.Zisin, Growl, WazaNo.Hataku },
     heldItem: (ushort)ItemNo.TABENOKOSI));
-player.Add(DaldedorSource.Create(registry, (DevNo)7, 22, new[] { WaterGun, WazaNo.Hataku }));
+player.Add(DaldedorSource.Create(registry, (DevNo)7, 20, new[] { WaterGun, WazaNo.Hataku }));
 var enemy = new UnitParty();
-enemy.Add(DaldedorSource.Create(registry, DevNo.Karakara, 18, new[] { WazaNo.Zisin, WazaNo.Hataku, Growl }));
-enemy.Add(DaldedorSource.Create(registry, DevNo.Pikachu, 16, new[] { ThunderShock, WazaNo.Hataku }));
+enemy.Add(DaldedorSource.Create(registry, DevNo.Pikachu, 18, new[] { ThunderShock, WazaNo.Hataku, WazaNo.Denziha }));
+enemy.Add(DaldedorSource.Create(registry, (DevNo)7, 16, new[] { WaterGun, WazaNo.Hataku }));
 
 var partyDesc = new PartyDesc();
 partyDesc.Clear();
@@ -76,6 +76,14 @@ while (!IsOver(result.InterruptCode) && turn < 50)
     Console.WriteLine($"== Turn {turn}: {Describe(instructions.Get(0, 0))} / enemy {Describe(instructions.Get(1, 0))} ==");
     result = server.SendRequest(CommunicationDataID.ServerCommandAfterActionSelect_Request);
     PrintTurn();
+
+    // Experience for a knocked-out foe pauses the turn; the same request resumes it.
+    while (result.InterruptCode == InterruptCode.LevelUp)
+    {
+        Console.WriteLine("-- experience");
+        result = server.SendRequest(CommunicationDataID.ServerCommandAfterActionSelect_Request);
+        PrintTurn();
+    }
 
     // Fainted members are replaced before the next turn (both sides send their next member).
     while (result.InterruptCode == InterruptCode.PokeCover)
@@ -115,20 +123,20 @@ void PlayerAction(int t, ClientInstruction inst)
     switch (t)
     {
         case 1:
-            Fight(inst, unit.WAZA_GetID(0));
+            Fight(inst, unit.WAZA_GetID(1));
             break;
         case 2:
             inst.Command = BattleAction.Item;
             inst.ItemNumber = (ushort)ItemNo.PURASUPAWAA;
             inst.ItemTargetID = unit.GetID();
             break;
-        case 3 when NextAlive(0) >= 0:
+        case 3:
+            inst.Command = BattleAction.Escape;
+            break;
+        case 4 when NextAlive(0) >= 0:
             inst.Command = BattleAction.Change;
             inst.ChangePosIdx = 0;
             inst.ChangeMemberIdx = (byte)NextAlive(0);
-            break;
-        case 4:
-            inst.Command = BattleAction.Escape;
             break;
         default:
             Fight(inst, unit.WAZA_GetID(0));
@@ -209,7 +217,7 @@ void PrintTurn()
     foreach (var rec in ctx.Driver.GetServerCommandQueue().GetRecords())
     {
         string name = rec.Command.ToString();
-        if (name.StartsWith("Msg") || rec.Command == ServerCommandType.ActWazaDmg || rec.Command == ServerCommandType.ActDead
+        if (name.StartsWith("Msg") || rec.Command == ServerCommandType.OpAddExp || rec.Command == ServerCommandType.ActWazaDmg || rec.Command == ServerCommandType.ActDead
             || rec.Command == ServerCommandType.ActMemberIn || rec.Command == ServerCommandType.ActRankUp || rec.Command == ServerCommandType.ActRankDown)
         {
             string extra = rec.MsgArgs != null ? " (" + string.Join(",", rec.MsgArgs.TakeWhile(a => a != ServerCommandQueue.MsgArgTerminator)) + ")" : "";

@@ -28,10 +28,10 @@ namespace Godot
         private readonly MainLoopSynchronizationContext _context = new();
 
         public Window Root { get; }
-        public double CurrentDelta { get; private set; }
+        internal double CurrentDelta { get; private set; }
         public ulong FrameCount { get; private set; }
         /// <summary>Game time in seconds (frames × delta), read by Time.</summary>
-        public double ElapsedTime { get; private set; }
+        internal double ElapsedTime { get; private set; }
         public bool QuitRequested { get; private set; }
         public int ExitCode { get; private set; }
 

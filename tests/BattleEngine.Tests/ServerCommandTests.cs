@@ -1,5 +1,6 @@
 using System.IO;
 using BattleEngine.Action;
+using BattleEngine.BattleEnv;
 using BattleEngine.Core.Types;
 using BattleEngine.Daldedor;
 using BattleEngine.Daldedor.Status;
@@ -41,7 +42,7 @@ public class ServerCommandTests
 
     private static Battle CreateBattle()
     {
-        var ctx = BattleSetup.CreateBattle(new SetupParam(),
+        var ctx = BattleSetup.CreateBattle(new MainSystem.SetupParam(),
             new DataRegistry(Path.Combine(System.AppContext.BaseDirectory, "data")));
         for (byte client = 0; client < 2; client++)
         {
@@ -154,11 +155,12 @@ public class ServerCommandTests
     }
 
     [Fact]
-    public void ReservedWazaMessage_IsFilledInPlace_OrSkippedWhenHidden()
+    public void ReservedWazaMessage_IsFilledInPlace_PutWithTheEffect_OrSkippedWhenHidden()
     {
         var (putter, queue) = ServerPutter(CreateBattle());
         var shown = new WazaMessageParam { AttackerPokeID = 1, Waza = WazaNo.Hataku, TargetPos = PokePosition.Null, NeedMsgDisplay = true };
         var hidden = new WazaMessageParam { AttackerPokeID = 2, Waza = WazaNo.Hataku, NeedMsgDisplay = false };
+        var withEffect = new WazaMessageParam { NeedMsgDisplay = true };
 
         putter.ReserveMessage(shown);
         putter.ReserveMessage(hidden);
@@ -166,11 +168,21 @@ public class ServerCommandTests
         putter.PutMessageToReservedPos(shown, null!);
         putter.PutMessageToReservedPos(hidden, null!);
 
-        Assert.True(shown.IsDone && hidden.IsDone);
+        putter.ReserveMessage(withEffect);
+        var effect = new WazaEffectParams { EffectWazaNo = WazaNo.Denziha };
+        putter.PutWazaEffect(new WazaParam { WazaId = WazaNo.Denziha }, effect, WazaEffectReservedPos.Invalid);
+        withEffect.NeedMsgDisplay = false;                    // as the section asks once the effect is done
+        putter.PutMessageToReservedPos(withEffect, effect);
+
+        Assert.True(shown.IsDone && hidden.IsDone && withEffect.IsDone && effect.IsDone);
         var first = queue.Read()!;
         Assert.Equal(ServerCommandType.MsgWaza, first.Command);
         Assert.Equal(new[] { 1, (int)WazaNo.Hataku }, first.Args[..2]);
         Assert.Equal(ServerCommandType.ActTurnStart, queue.Read()!.Command);   // the hidden slot is skipped
+        var message = queue.Read()!;
+        Assert.Equal(ServerCommandType.MsgWaza, message.Command);               // the message comes before its effect
+        Assert.Equal((int)WazaNo.Denziha, message.Args[1]);
+        Assert.Equal(ServerCommandType.ActWazaEffect, queue.Read()!.Command);
         Assert.Null(queue.Read());
     }
 }

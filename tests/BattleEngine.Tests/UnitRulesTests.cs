@@ -69,17 +69,24 @@ public class UnitRulesTests
         Assert.Equal(PokeSick.Burn, unit.GetPokeSick());   // taken over from the source
 
         unit.SetWazaSick(WazaSick.Paralysis, SickCont.MakePermanent(2));
-        unit.SetWazaSick(WazaSick.Confusion, SickCont.MakeTurn(2, 2));
+        unit.SetWazaSick(WazaSick.Taunt, SickCont.MakeTurn(2, 2));
         Assert.Equal(PokeSick.Paralysis, unit.GetPokeSick());
         Assert.False(unit.CheckSick(WazaSick.Burn));        // a new basic condition replaces the old one
-        Assert.True(unit.CheckSick(WazaSick.Confusion));
+        Assert.True(unit.CheckSick(WazaSick.Taunt));
 
-        unit.WazaSick_TurnCheck(WazaSick.Confusion, out bool hit, out _, out bool cured);
+        unit.WazaSick_TurnCheck(WazaSick.Taunt, out bool hit, out _, out bool cured);
         Assert.True(hit);
         Assert.False(cured);
-        unit.WazaSick_TurnCheck(WazaSick.Confusion, out _, out _, out cured);
+        Assert.True(unit.IsSickLastTurn(WazaSick.Taunt));
+        unit.WazaSick_TurnCheck(WazaSick.Taunt, out _, out _, out cured);
         Assert.True(cured);                                 // a turn-limited condition ends on its last turn
-        Assert.False(unit.CheckSick(WazaSick.Confusion));
+        Assert.False(unit.CheckSick(WazaSick.Taunt));
+
+        unit.SetWazaSick(WazaSick.Confusion, SickCont.MakeTurn(2, 2));
+        unit.WazaSick_TurnCheck(WazaSick.Confusion, out _, out _, out cured);
+        Assert.False(cured);                                // confusion counts on the unit's action instead
+        Assert.False(unit.CheckKonranWakeUp());
+        Assert.True(unit.CheckKonranWakeUp());
 
         unit.CurePokeSick();
         Assert.Equal(PokeSick.None, unit.GetPokeSick());
@@ -93,10 +100,11 @@ public class UnitRulesTests
         Assert.Equal(175u / 16, unit.CalcSickDamage(WazaSick.Burn));
         unit.SetWazaSick(WazaSick.Poison, SickCont.MakeToxic(2));
         Assert.True(unit.CheckMoudoku());
-        uint first = unit.CalcSickDamage(WazaSick.Poison);
         unit.WazaSick_TurnCheck(WazaSick.Poison, out _, out _, out bool cured);
-        Assert.False(cured);                                // toxic does not run out
-        Assert.True(unit.CalcSickDamage(WazaSick.Poison) > first);
+        Assert.Equal(175u / 16, unit.CalcSickDamage(WazaSick.Poison));
+        unit.WazaSick_TurnCheck(WazaSick.Poison, out _, out _, out cured);
+        Assert.False(cured);                                // toxic does not run out, it grows
+        Assert.Equal(175u * 2 / 16, unit.CalcSickDamage(WazaSick.Poison));
     }
 
     [Fact]

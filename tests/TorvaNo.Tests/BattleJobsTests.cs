@@ -14,10 +14,10 @@ public class BattleJobsTests
 
     internal static DaldedorInstance Mon(int dex, int level, params string[] moves) => DaldedorFactory.Create(dex, level, moves);
 
-    internal static BattleEngine Wild(DaldedorInstance wild, params DaldedorInstance[] party) =>
-        BattleEngine.StartWildBattle(new List<DaldedorInstance>(party), wild, false, false, false);
+    internal static Battle.BattleEngine Wild(DaldedorInstance wild, params DaldedorInstance[] party) =>
+        Battle.BattleEngine.StartWildBattle(new List<DaldedorInstance>(party), wild, false, false, false);
 
-    internal static List<BattleEvent> Use(BattleEngine engine, int moveIndex) =>
+    internal static List<BattleEvent> Use(Battle.BattleEngine engine, int moveIndex) =>
         engine.ProcessTurn(new BattleAction { Type = BattleActionType.Move, MoveIndex = moveIndex });
 
     [Fact]
@@ -73,7 +73,7 @@ public class BattleJobsTests
         engine.ProcessFlee();
         Assert.Equal(BattleResultType.Fled, engine.State.Result);
 
-        var trainer = BattleEngine.StartTrainerBattle(new List<DaldedorInstance> { Mon(4, 30, "Scratch") },
+        var trainer = Battle.BattleEngine.StartTrainerBattle(new List<DaldedorInstance> { Mon(4, 30, "Scratch") },
             new List<DaldedorInstance> { Mon(16, 2, "Growl") }, "Joey");
         var events = trainer.ProcessFlee();
         Assert.Equal(BattleResultType.Ongoing, trainer.State.Result);

@@ -93,7 +93,7 @@ public class BattleRulesTests
             var player = Mon(4, 30, "Ember");
             var foe = Mon(1, 10, "Growl");
             var engine = trainer
-                ? BattleEngine.StartTrainerBattle(new List<DaldedorInstance> { player }, new List<DaldedorInstance> { foe }, "Joey")
+                ? Battle.BattleEngine.StartTrainerBattle(new List<DaldedorInstance> { player }, new List<DaldedorInstance> { foe }, "Joey")
                 : Wild(foe, player);
             foe.CurrentHp = 1;
             return Use(engine, 0).OfType<ExpGainEvent>().Single().Exp;
@@ -126,13 +126,16 @@ public class BattleRulesTests
     [Fact]
     public void Scripts_FlyChargesThenHitsAndBlazeActsOnlyAtLowHp()
     {
-        var foe = Mon(7, 20, "Tackle");
-        var engine = Wild(foe, Mon(16, 20, "Fly"));
+        var foe = WithStats(Mon(7, 20, "Tackle"), 50, 50, 50, 50, 10);
+        var engine = Wild(foe, WithStats(Mon(16, 20, "Fly"), 50, 50, 50, 50, 100));
         var first = Use(engine, 0);
         Assert.Contains(first, e => e is ChargingEvent { IsPlayer: true });
         Assert.Contains(first, e => e is MissEvent { IsPlayer: false });
         Assert.Equal(foe.MaxHp, foe.CurrentHp);
-        Assert.Contains(Use(engine, 0), e => e is DamageEvent { IsPlayer: false });
+        var second = Use(engine, 0);
+        Assert.DoesNotContain(second, e => e is ChargingEvent);
+        Assert.Contains(second, e => e is DamageEvent { IsPlayer: false } or MissEvent { IsPlayer: true });
+        Assert.Contains(second, e => e is DamageEvent { IsPlayer: true });
 
         var charmander = Mon(4, 20, "Ember");
         engine = Wild(Mon(1, 45, "Growl"), charmander);

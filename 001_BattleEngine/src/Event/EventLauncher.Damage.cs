@@ -25,6 +25,16 @@ namespace BattleEngine.Event
 
         private static uint MulRatio(uint value, Fx32 ratio) => (uint)System.Math.Max(0L, ((long)value * ratio.Raw) >> Fx32.Shift);
 
+        /// <summary>能力値に対応するランク</summary>
+        private static ValueID RankVid(ValueID vid) => vid switch
+        {
+            ValueID.Attack => ValueID.AttackRank,
+            ValueID.Defence => ValueID.DefenceRank,
+            ValueID.SpAttack => ValueID.SpAttackRank,
+            ValueID.SpDefence => ValueID.SpDefenceRank,
+            _ => ValueID.AgilityRank,
+        };
+
         /// <summary>相性を倍率としてダメージに掛ける</summary>
         private static uint ApplyAffinity(uint damage, BattleTypeAffinity affinity)
         {
@@ -61,6 +71,14 @@ namespace BattleEngine.Event
             SetConst(EventVarLabel.PokeIdAtk, attacker.GetID());
             SetConst(EventVarLabel.PokeIdDef, target.GetID());
             SetWazaParamVars(wazaParam);
+            // 必ず当たる状況 (あめのかみなり・ちいさくなるへのふみつけ等)
+            SetOnce(EventVarLabel.ExcuseHit, false);
+            CallHandlers(EventID.CalcHitCancel);
+            if (GetBool(EventVarLabel.ExcuseHit))
+            {
+                Pop();
+                return true;
+            }
             Set(EventVarLabel.HitRank, attacker.GetValue(ValueID.HitRatio));
             Set(EventVarLabel.AvoidRank, target.GetValue(ValueID.AvoidRatio));
             CallHandlers(EventID.WazaHitRank);
@@ -111,7 +129,7 @@ namespace BattleEngine.Event
             SetConst(EventVarLabel.PokeIdAtk, attacker.GetID());
             SetConst(EventVarLabel.PokeIdDef, target.GetID());
             SetConst(EventVarLabel.WazaId, (int)waza);
-            SetConst(EventVarLabel.PokeHide, target.IsWazaHide());
+            SetConst(EventVarLabel.PokeHide, (int)target.CONTFLAG_CheckWazaHide());
             Set(EventVarLabel.AvoidFlag, target.IsWazaHide());
             Set(EventVarLabel.MsgFlag, true);
             CallHandlers(EventID.CheckPokeHide);
@@ -392,14 +410,32 @@ namespace BattleEngine.Event
             CallHandlers(EventID.WazaPower);
             power = System.Math.Max(1u, MulRatio(power, GetFx(EventVarLabel.WazaPowerRatio)));
 
-            // 攻撃と防御 (急所は攻撃側の下がったランク・防御側の上がったランクを無視する)
+            // 攻撃に使う能力とその持ち主 (イカサマは相手の攻撃、ボディプレスは防御)。
+            // DefRankMinus が立てば能力ランクを無視する (てんねん)
             bool isPhysic = wazaParam.DamageType == WazaDamageType.Physic;
-            ValueID atkVid = isPhysic ? ValueID.Attack : ValueID.SpAttack;
-            ValueID atkRankVid = isPhysic ? ValueID.AttackRank : ValueID.SpAttackRank;
+            Set(EventVarLabel.Power, attacker.GetID());
+            Set(EventVarLabel.DefRankMinus, 0);
+            CallHandlers(EventID.AttackerPowerPrev);
+            BattleUnit atkOwner = Get(EventVarLabel.Power) == defender.GetID() ? defender : attacker;
+            bool ignoreAtkRank = GetBool(EventVarLabel.DefRankMinus);
+            Set(EventVarLabel.Vid, (int)(isPhysic ? ValueID.Attack : ValueID.SpAttack));
+            CallHandlers(EventID.AttackerPowerVid);
+            var atkVid = (ValueID)Get(EventVarLabel.Vid);
+
+            // 防御に使う能力 (サイコショック・ワンダールームで入れ替わる)
             ValueID defVid = isPhysic ? ValueID.Defence : ValueID.SpDefence;
-            ValueID defRankVid = isPhysic ? ValueID.DefenceRank : ValueID.SpDefenceRank;
-            int atk = isCritical && attacker.GetValue(atkRankVid) < 0 ? attacker.GetValueBase(atkVid) : attacker.GetValue(atkVid);
-            int def = isCritical && defender.GetValue(defRankVid) > 0 ? defender.GetValueBase(defVid) : defender.GetValue(defVid);
+            Set(EventVarLabel.Vid, (int)defVid);
+            Set(EventVarLabel.VidSwapCnt, 0);
+            Set(EventVarLabel.DefRankMinus, 0);
+            CallHandlers(EventID.DefenderGuardPrev);
+            if (Get(EventVarLabel.VidSwapCnt) % 2 != 0) defVid = defVid == ValueID.Defence ? ValueID.SpDefence : ValueID.Defence;
+            bool ignoreDefRank = GetBool(EventVarLabel.DefRankMinus);
+
+            // 急所は攻撃側の下がったランク・防御側の上がったランクを無視する
+            int atkRank = atkOwner.GetValue(RankVid(atkVid));
+            int defRank = defender.GetValue(RankVid(defVid));
+            int atk = ignoreAtkRank || (isCritical && atkRank < BattleUnitDefConstants.RankStatusDefault) ? atkOwner.GetValueBase(atkVid) : atkOwner.GetValue(atkVid);
+            int def = ignoreDefRank || (isCritical && defRank > BattleUnitDefConstants.RankStatusDefault) ? defender.GetValueBase(defVid) : defender.GetValue(defVid);
 
             Set(EventVarLabel.Power, atk);
             SetMul(EventVarLabel.Ratio, Fx32.One, RatioMin, RatioMax);
@@ -455,6 +491,16 @@ namespace BattleEngine.Event
 
             // やけど
             if (isPhysic && attacker.GetPokeSick() == PokeSick.Burn) dmg /= 2;
+
+            // ダメージを受けない (ばけのかわ等)
+            Set(EventVarLabel.DamageStop, false);
+            CallHandlers(EventID.WazaDmgProc2);
+            if (GetBool(EventVarLabel.DamageStop))
+            {
+                Pop();
+                damage = 0;
+                return false;
+            }
 
             // 最終補正 (道具・特性・壁)
             SetMul(EventVarLabel.Ratio, Fx32.One, RatioMin, RatioMax);
@@ -600,9 +646,21 @@ namespace BattleEngine.Event
             SetConst(EventVarLabel.PokeIdAtk, attacker.GetID());
             SetConst(EventVarLabel.PokeIdDef, unit.GetID());
             SetConst(EventVarLabel.WazaId, (int)waza);
-            SetMul(EventVarLabel.Ratio, Fx32.FromDouble(_wazaData.GetHPRecoverRatio(waza) / 100.0), Fx32.Zero, Fx32.Zero);
+            // 回復割合 (固定小数の生値)。ハンドラは天候などで割合を書き換える
+            int baseRatio = Fx32.FromDouble(_wazaData.GetHPRecoverRatio(waza) / 100.0).Raw;
+            EventVarLabel[] ratioLabels = { EventVarLabel.WazaEffectRatio, EventVarLabel.RecoverRatioCalc, EventVarLabel.RecoverRatioRaw };
+            foreach (var label in ratioLabels) Set(label, baseRatio);
             CallHandlers(EventID.RecoverHpRatio);
-            uint result = MulRatio(unit.GetMaxHP(), GetFx(EventVarLabel.Ratio));
+            int ratio = baseRatio;
+            foreach (var label in ratioLabels)
+            {
+                if (Get(label) != baseRatio)
+                {
+                    ratio = Get(label);
+                    break;
+                }
+            }
+            uint result = MulRatio(unit.GetMaxHP(), new Fx32(ratio));
             Pop();
             return System.Math.Max(1u, result);
         }

@@ -112,11 +112,19 @@ namespace BattleEngine.Event
             Set(EventVarLabel.WazaType, (int)_wazaData.GetType(actWaza));
             Set(EventVarLabel.DamageType, (int)_wazaData.GetDamageType(actWaza));
             Set(EventVarLabel.TargetType, (int)_wazaData.GetWazaTarget(actWaza));
+            Set(EventVarLabel.PhysEspFlag, (int)_wazaData.GetDamageType(actWaza));
+            Set(EventVarLabel.ItazuragokoroEffect, false);
             CallHandlers(EventID.WazaParam);
             CallHandlers(EventID.WazaParam2nd);
             wazaParam.WazaType = (PokeType)Get(EventVarLabel.WazaType);
             wazaParam.DamageType = (WazaDamageType)Get(EventVarLabel.DamageType);
+            // 物理・特殊を使用者の能力で切り替える技 (フォトンゲイザー)
+            if (Get(EventVarLabel.PhysEspFlag) != (int)_wazaData.GetDamageType(actWaza))
+            {
+                wazaParam.DamageType = (WazaDamageType)Get(EventVarLabel.PhysEspFlag);
+            }
             wazaParam.TargetType = (WazaTarget)Get(EventVarLabel.TargetType);
+            wazaParam.FItazuraGokoro = GetBool(EventVarLabel.ItazuragokoroEffect);
             CallHandlers(EventID.AfterWazaParamFixed);
             Pop();
         }
@@ -155,7 +163,8 @@ namespace BattleEngine.Event
         }
 
         /// <summary>
-        /// 呼び出す技 (ねごと・まねっこ等) を問い合わせる。ハンドラが技を決めなければ false
+        /// 呼び出す技 (ねごと・まねっこ等) を問い合わせる。呼び出す技が無ければ WazaNo.Null、
+        /// ハンドラが呼び出しを失敗させたら false
         /// </summary>
         public bool Event_GetReqWazaParam(BattleUnit attacker, WazaNo orgWaza, PokePosition targetPos, out ReqMoveWork reqMoveWork)
         {
@@ -164,14 +173,14 @@ namespace BattleEngine.Event
             SetConst(EventVarLabel.OrgWazaId, (int)orgWaza);
             SetOnce(EventVarLabel.WazaId, (int)WazaNo.Null);
             Set(EventVarLabel.PokePos, (int)targetPos);
-            SetOnce(EventVarLabel.FailFlag, false);
+            SetOnce(EventVarLabel.ExecFailSet, false);
             CallHandlers(EventID.ReqwazaParam);
             var waza = (WazaNo)Get(EventVarLabel.WazaId);
             var pos = (PokePosition)Get(EventVarLabel.PokePos);
-            bool fail = GetBool(EventVarLabel.FailFlag);
+            bool fail = GetBool(EventVarLabel.ExecFailSet);
             Pop();
             reqMoveWork = new ReqMoveWork(waza, pos);
-            return !fail && waza != WazaNo.Null;
+            return !fail;
         }
 
         /// <summary>呼び出す技のメッセージを差し替えたか</summary>
@@ -511,11 +520,11 @@ namespace BattleEngine.Event
             SetTargets(targets);
             SetOnce(EventVarLabel.FailFlag, false);
             Set(EventVarLabel.PokeIdDef, 0);
-            Set(EventVarLabel.PokeHide, true);
+            Set(EventVarLabel.GenFlag, true);
             CallHandlers(EventID.TameStart);
             bool fail = GetBool(EventVarLabel.FailFlag);
             hideTargetPokeID = (byte)Get(EventVarLabel.PokeIdDef);
-            isHidable = GetBool(EventVarLabel.PokeHide);
+            isHidable = GetBool(EventVarLabel.GenFlag);
             Pop();
             return !fail;
         }

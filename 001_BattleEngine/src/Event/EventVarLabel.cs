@@ -339,10 +339,8 @@
         IsSickFailStdMessageSkip,
         IsWazaPowerRatio,
         KodawariEnableFlag,
-        KoraeruCheckResult,
         MagicCoatUngokuded,
         MaxHitFlag,
-        No,
         NoRankCount,
         OriginalHp,
         Outvalue,
@@ -442,7 +440,7 @@
         WazaHitRatio = HitPer,
         ItemId = Item,
         KinomiEffectUpFlag = KinomiEffectUp,
-        MagicGuardEnable = EnableFlag,
+        MagicGuardEnable = GenFlag,
         Flying = GenFlag,
         Hitall = GenFlag,
         SkipFlag = GenFlag,
@@ -456,5 +454,7 @@
         WazaFailFlag = FailFlag,
         ItazuraGokoroFlag = ItazuragokoroEffect,
         WazaRankVolume = Volume,
+        KoraeruCheckResult = KoraeruCause,
+        No = SuccessFlag,
     }
 }

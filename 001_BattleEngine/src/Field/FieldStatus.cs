@@ -131,9 +131,11 @@ namespace BattleEngine.Field
 
         public void SetGround(BattleGround ground, SickCont cont)
         {
+            // 地形は上書きされる：前の地形の継続ターンは引き継がない
+            RemoveEffect(FieldEffectType.Ground);
+            if (ground == BattleGround.None) return;
+            AddEffect(FieldEffectType.Ground, cont);
             _ground = ground;
-            if (ground == BattleGround.None) RemoveEffect(FieldEffectType.Ground);
-            else AddEffect(FieldEffectType.Ground, cont);
         }
 
         // ---- フィールド効果 ----

@@ -567,6 +567,15 @@ namespace BattleEngine.Section
             // 入場者を登録する
             _sharedData.GetDaldedorBattleInRegister().Register((byte)pokeID);
 
+            // 向かい合った相手を互いに記録する（経験値は倒れた相手と向かい合ったメンバーに入る）
+            var frontAccessor = new FrontPokeAccessor(GetBattleEnvUtil(), GetPokeCon());
+            while (frontAccessor.GetNext(out BattleUnit front))
+            {
+                if (front == null || front.GetID() == pokeID || CheckFriendPoke(pokeID, front.GetID())) continue;
+                front.CONFRONT_REC_Set((byte)pokeID);
+                inMember.CONFRONT_REC_Set(front.GetID());
+            }
+
             // クライアント非公開情報出現ポケモンをパブリッシュ
             _serverCommandPutter.PublishClientInformationAppearedDaldedor(inMember);
 

@@ -29,6 +29,8 @@ public class ServerCommandPutter : IServerCommandPutter, IWazaCommandPutter
     private readonly ServerCommandQueue _queue;
     private readonly ServerCommandExecutor _executor;
     private readonly BattleEnv.BattleEnv _battleEnv;
+    /// <summary>The move message whose slot ReserveMessage took last.</summary>
+    private WazaMessageParam? _reservedMessage;
 
     public ServerCommandPutter(ServerCommandQueue queue, ServerCommandExecutor executor, BattleEnv.BattleEnv battleEnv)
     {
@@ -316,9 +318,11 @@ public class ServerCommandPutter : IServerCommandPutter, IWazaCommandPutter
         EffectByPos(unit, BattleEffectNo.Konran);
     }
 
+    /// <summary>"[a1] is in love with [a2]": the second unit is the one the status depends on.</summary>
     public void MeromeroAct(BattleUnit unit)
     {
-        MessageSet(unit.GetID(), unit, BattleMessageId.MeromeroExe);
+        MessageSet(unit.GetID(), BattleMessageId.MeromeroExe, unit.GetID(),
+            (int)unit.GetSickCont(WazaSick.Infatuation).GetDependentPokeId());
         EffectByPos(unit, BattleEffectNo.Meromero);
     }
 
@@ -341,7 +345,7 @@ public class ServerCommandPutter : IServerCommandPutter, IWazaCommandPutter
                 (int)param.PokeID, (int)GetUnit(param.PokeID).GetTokuseiNo());
             PutToReservedPos((uint)param.CmdQueuePosTokWinOut, ServerCommandType.TokWinOut, (int)param.PokeID);
         }
-        PutToReservedPos((uint)param.CmdQueuePosItemUseAction, ServerCommandType.ActKinomiPreWaza, (int)param.PokeID, param.ItemID);
+        PutToReservedPos((uint)param.CmdQueuePosItemUseAction, ServerCommandType.ActUseItem, (int)param.PokeID, param.ItemID);
     }
 
     // ======================================================================
@@ -1190,6 +1194,7 @@ public class ServerCommandPutter : IServerCommandPutter, IWazaCommandPutter
 
     public void ReserveMessage(WazaMessageParam messageParam)
     {
+        _reservedMessage = messageParam;
         messageParam.CommandQueuePos = _queue.ReservePutPos();
         messageParam.ReservedPos = (ushort)messageParam.CommandQueuePos;
         messageParam.IsReserved = true;
@@ -1209,7 +1214,10 @@ public class ServerCommandPutter : IServerCommandPutter, IWazaCommandPutter
         messageParam.IsDone = true;
     }
 
-    /// <summary>The reserved slot is filled; it is left as a skip when the message is not shown.</summary>
+    /// <summary>
+    /// The reserved slot is filled; it is left as a skip when the message is not shown. Without a
+    /// reserved slot (the message went out with the move's effect) it is put as PutMessage does.
+    /// </summary>
     public void PutMessageToReservedPos(WazaMessageParam messageParam, WazaEffectParams effectParams)
     {
         if (!messageParam.IsReserved)
@@ -1229,9 +1237,22 @@ public class ServerCommandPutter : IServerCommandPutter, IWazaCommandPutter
         messageParam.IsDone = true;
     }
 
-    /// <summary>The effect goes into the main slot reserved before the damage, or at the end.</summary>
+    /// <summary>
+    /// The effect goes into the main slot reserved before the damage, or at the end. The move's
+    /// message, when its slot is reserved and not yet filled, is put with it, so it shows first.
+    /// </summary>
     public void PutWazaEffect(WazaParam wazaParam, WazaEffectParams effectParams, WazaEffectReservedPos reservedPos)
     {
+        if (_reservedMessage is { IsReserved: true, IsDone: false } message)
+        {
+            message.AttackerPokeID = _battleEnv.GetPosPoke().GetExistPokeId(effectParams.AttackerPos);
+            message.Waza = wazaParam.WazaId;
+            message.TargetPos = effectParams.TargetPos;
+            PutToReservedPos((uint)message.CommandQueuePos, ServerCommandType.MsgWaza, MakeWazaMessageArgs(message));
+            message.IsReserved = false;
+            message.IsDone = true;
+        }
+
         int[] args = MakeWazaEffectArgs(effectParams.AttackerPos, effectParams.TargetPos, effectParams.EffectWazaNo,
             wazaParam.WazaType, effectParams.EffectIndex, effectParams.PluralHitIndex, false,
             effectParams.IsGShockOccur, wazaParam.TargetType);

@@ -18,12 +18,6 @@ public static class BitFlagArray
         if (idx < flags.Length) flags[idx] |= (byte)(1 << (int)(flag % 8));
     }
 
-    public static void Reset(byte[] flags, uint flag)
-    {
-        uint idx = flag / 8;
-        if (idx < flags.Length) flags[idx] &= (byte)~(1 << (int)(flag % 8));
-    }
-
     /// <summary>True when the flag is on; a flag beyond the array is off.</summary>
     public static bool Check(byte[] flags, uint flag)
     {

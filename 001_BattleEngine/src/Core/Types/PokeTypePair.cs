@@ -43,10 +43,7 @@ public readonly struct PokeTypePair : System.IEquatable<PokeTypePair>
     public bool IsMatch(PokeType type) =>
         type != PokeType.Null && (Type1 == type || Type2 == type || TypeEx == type);
 
-    /// <summary>True for one type only, with no added type.</summary>
-    public bool IsPure() => IsPure(true);
-
-    /// <summary>One own type; withExType false leaves the added type out of the check.</summary>
+    /// <summary>One own type (and, when withExType, no added type).</summary>
     public bool IsPure(bool withExType) => Type1 == Type2 && (!withExType || TypeEx == PokeType.Null);
 
     /// <summary>False once every type is gone (e.g. after Burn Up on a pure Fire type).</summary>

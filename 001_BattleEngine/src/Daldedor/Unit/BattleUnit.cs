@@ -56,7 +56,6 @@ public class BattleUnit
 
     private ushort _migawariHP;
     private ushort _consumedItem;
-    private byte[] _sickLastTurn = new byte[(int)WazaSick.Max];
 
     private WazaDamageRecord[,] _wazaDmgRec = new WazaDamageRecord[BattleUnitDefConstants.WazaDmgRecTurnMax, BattleUnitDefConstants.WazaDmgRecMax];
     private byte[] _wazaDmgRecCount = new byte[BattleUnitDefConstants.WazaDmgRecTurnMax];
@@ -96,14 +95,6 @@ public class BattleUnit
             _coreParam.Item = src.GetItem();
             _coreParam.Seikaku = (byte)src.GetSeikaku();
             _coreParam.DefaultTokusei = src.GetTokuseiNo();
-            _coreParam.NativeTalentHp = (byte)src.GetNativeTalentPower(StatId.Hp);
-            _coreParam.NativeTalentAtk = (byte)src.GetNativeTalentPower(StatId.Attack);
-            _coreParam.NativeTalentDef = (byte)src.GetNativeTalentPower(StatId.Defense);
-            _coreParam.NativeTalentSpAtk = (byte)src.GetNativeTalentPower(StatId.SpAtk);
-            _coreParam.NativeTalentSpDef = (byte)src.GetNativeTalentPower(StatId.SpDef);
-            _coreParam.NativeTalentAgi = (byte)src.GetNativeTalentPower(StatId.Speed);
-            _coreParam.MonsPow = src.GetBasicPower(StatId.Attack);
-            _coreParam.MonsAgility = src.GetBasicPower(StatId.Speed);
             DoryokuGetFromPP(src);
             // A source without a sick keeps None; a basic sick set outside the battle persists.
             PokeSick sick = src.GetSick();
@@ -289,7 +280,6 @@ public class BattleUnit
         _combiPokeID = src._combiPokeID;
         _migawariHP = src._migawariHP;
         _consumedItem = src._consumedItem;
-        Array.Copy(src._sickLastTurn, _sickLastTurn, _sickLastTurn.Length);
         Array.Copy(src._wazaDmgRec, _wazaDmgRec, _wazaDmgRec.Length);
         Array.Copy(src._wazaDmgRecCount, _wazaDmgRecCount, _wazaDmgRecCount.Length);
     }
@@ -326,7 +316,6 @@ public class BattleUnit
         w.Write((ushort)_prevWaza); w.Write((ushort)_prevOrgWaza); w.Write((ushort)_prevWazaEffective);
         w.Write((byte)_prevWazaType); w.Write((byte)_prevTargetPos); w.Write(_wazaContCounter);
         w.Write((ushort)_combiWaza); w.Write(_combiPokeID); w.Write(_migawariHP); w.Write(_consumedItem);
-        w.Write(_sickLastTurn);
         return (int)ms.Position;
     }
 
@@ -362,7 +351,6 @@ public class BattleUnit
         _prevWaza = (WazaNo)r.ReadUInt16(); _prevOrgWaza = (WazaNo)r.ReadUInt16(); _prevWazaEffective = (WazaNo)r.ReadUInt16();
         _prevWazaType = (PokeType)r.ReadByte(); _prevTargetPos = (PokePosition)r.ReadByte(); _wazaContCounter = r.ReadUInt16();
         _combiWaza = (WazaNo)r.ReadUInt16(); _combiPokeID = r.ReadByte(); _migawariHP = r.ReadUInt16(); _consumedItem = r.ReadUInt16();
-        r.Read(_sickLastTurn, 0, _sickLastTurn.Length);
         return (int)ms.Position;
     }
 
@@ -401,7 +389,6 @@ public class BattleUnit
     public byte GetFriendship() => _desc.Friendship;
     public bool IsDiffLanguage() => _coreParam.IsDiffLanguage;
     public bool IsMyPoke() => _coreParam.IsMyPoke;
-    public ushort GetBtlAiFlag() => _desc.BtlAiFlag;
     /// <summary>The power-up the unit was given before the battle (ranks and strengthen rates).</summary>
     public DefaultPowerUpDesc GetDefaultPowerUpDesc() => _coreParam.DefaultPowerUpDesc;
     public bool HavePokerus() => _doryokuParam.HasPokerus;
@@ -413,18 +400,19 @@ public class BattleUnit
 
     /// <summary>The id whose look this unit shows (an illusion shows another member).</summary>
     public byte GetViewSrcPokeID() => _viewSrcPokeID;
-    public void SetViewSrcPokeID(byte pokeID) => _viewSrcPokeID = pokeID;
-    public void SetViewSrcPokeID(uint pokeID) => _viewSrcPokeID = (byte)pokeID;
+
+    /// <summary>Shows the look of pokeID; another member's look is an illusion (IsFakeEnable).</summary>
+    public void SetViewSrcPokeID(uint pokeID)
+    {
+        _viewSrcPokeID = (byte)pokeID;
+        _coreParam.IsFakeEnable = _viewSrcPokeID != _coreParam.MyID;
+        _coreParam.FakeViewTargetPokeId = _viewSrcPokeID;
+    }
 
     /// <summary>Whether the unit has been sent into this battle.</summary>
     public bool GetBtlInFlag() => _coreParam.HasEnteredBattle;
 
     public bool IsFakeEnable() => _coreParam.IsFakeEnable;
-    public void FakeEnable(byte viewTargetPokeID)
-    {
-        _coreParam.IsFakeEnable = true;
-        _coreParam.FakeViewTargetPokeId = viewTargetPokeID;
-    }
     public void FakeDisable()
     {
         _coreParam.IsFakeEnable = false;
@@ -484,8 +472,6 @@ public class BattleUnit
     }
 
     public void HpZero() => _coreParam.Hp = 0;
-
-    public void SetHP(ushort hp) => _coreParam.Hp = hp > _coreParam.HpMax ? _coreParam.HpMax : hp;
 
     public DamageCause GetDeadCause() => _coreParam.DeadCause;
     public byte GetDeadCausePokeID() => _coreParam.DeadCausePokeID;
@@ -699,7 +685,6 @@ public class BattleUnit
         _criticalRank = (byte)next;
         return true;
     }
-    public void SetCriticalRank(byte rank) => _criticalRank = (byte)Math.Min((int)rank, CriticalRankMax);
 
     /// <summary>Raises the strengthen rate (tenths) of a stat given as a ValueID.</summary>
     public void AddStrengthValue(byte valueID, ushort value)
@@ -832,7 +817,6 @@ public class BattleUnit
     }
     public ushort GetConsumedItem() => _consumedItem;
     public void ClearConsumedItem() => _consumedItem = 0;
-    public ushort GetUsedItem() => _coreParam.UsedItem;
 
     // =========================================================================
     // Moves and PP
@@ -849,7 +833,6 @@ public class BattleUnit
     public WazaNo WAZA_GetID(int idx) => InRange(idx) ? Slot(idx).Number : WazaNo.NULL;
     public WazaNo WAZA_GetID_Org(int idx) => InRange(idx) ? SlotOrg(idx).Number : WazaNo.NULL;
     public byte WAZA_GetPP(int idx) => InRange(idx) ? Slot(idx).Pp : (byte)0;
-    public byte WAZA_GetMaxPP(int idx) => InRange(idx) ? Slot(idx).PpMax : (byte)0;
     /// <summary>How much PP the slot is missing.</summary>
     public byte WAZA_GetPPShort(int idx) => InRange(idx) ? (byte)(Slot(idx).PpMax - Slot(idx).Pp) : (byte)0;
     public byte WAZA_GetPPShort_Org(int idx) => InRange(idx) ? (byte)(SlotOrg(idx).PpMax - SlotOrg(idx).Pp) : (byte)0;
@@ -1023,7 +1006,7 @@ public class BattleUnit
         _combiWaza = waza;
     }
     public bool CombiWaza_IsSetParam() => _combiWaza != WazaNo.NULL;
-    public void CombiWaza_ClearParam()
+    private void CombiWaza_ClearParam()
     {
         _combiWaza = WazaNo.NULL;
         _combiPokeID = 0;
@@ -1041,9 +1024,6 @@ public class BattleUnit
         _wazaDmgRec[0, n].Setup(atkPokeID, atkPos, waza, wazaType, damage, damageType);
         _wazaDmgRecCount[0] = (byte)(n + 1);
     }
-
-    public byte WAZADMGREC_GetCount(int turn) =>
-        turn >= 0 && turn < BattleUnitDefConstants.WazaDmgRecTurnMax ? _wazaDmgRecCount[turn] : (byte)0;
 
     /// <summary>The idx-th record of turn (0 = this turn, 1 = last turn). False when there is none.</summary>
     public bool WAZADMGREC_Get(int turn, int idx, out WazaDamageRecord rec)
@@ -1095,8 +1075,14 @@ public class BattleUnit
     public byte GetSickTurnCount(WazaSick sick) =>
         sick > WazaSick.None && sick < WazaSick.Max ? _coreParam.WazaSickCounter[(int)sick] : (byte)0;
 
-    public bool IsSickLastTurn(WazaSick sick) =>
-        sick > WazaSick.None && sick < WazaSick.Max && _sickLastTurn[(int)sick] != 0;
+    /// <summary>True during the last turn of a turn-limited condition (it ends at this turn's end).</summary>
+    public bool IsSickLastTurn(WazaSick sick)
+    {
+        if (!CheckSick(sick)) return false;
+        var cont = GetSickCont(sick);
+        if (cont.Type != SickContType.Turn && cont.Type != SickContType.PokeTurn) return false;
+        return GetSickTurnCount(sick) + 1 >= cont.GetTurnMax();
+    }
 
     /// <summary>
     /// Gives a condition. A basic condition replaces the other basic one (a unit has at most one).
@@ -1117,7 +1103,6 @@ public class BattleUnit
         if (sick == WazaSick.None || sick >= WazaSick.Max) return;
         _coreParam.SickContArray[(int)sick] = SickCont.MakeNull();
         _coreParam.WazaSickCounter[(int)sick] = 0;
-        _sickLastTurn[(int)sick] = 0;
     }
 
     /// <summary>Cures the basic condition.</summary>
@@ -1154,13 +1139,15 @@ public class BattleUnit
         hit = CheckSick(sick);
         cured = false;
         if (!hit) return;
+        // Sleep and confusion count down on the unit's own action (CheckNemuriWakeUp,
+        // CheckKonranWakeUp), not at the turn's end.
+        if (sick == WazaSick.Sleep || sick == WazaSick.Confusion) return;
         int i = (int)sick;
         if (_coreParam.WazaSickCounter[i] < byte.MaxValue) _coreParam.WazaSickCounter[i]++;
         byte max = oldCont.GetTurnMax();
         if ((oldCont.Type == SickContType.Turn || oldCont.Type == SickContType.PokeTurn) && _coreParam.WazaSickCounter[i] >= max)
         {
             CureWazaSick(sick);
-            _sickLastTurn[i] = 1;
             cured = true;
         }
     }
@@ -1172,24 +1159,20 @@ public class BattleUnit
         return mode == NemuriCheckMode.IncludeZettaiNemuri && GetEffectiveTokuseiNo() == TokuseiNo.Zettainemuri;
     }
 
-    /// <summary>Counts a sleeping turn; true (and cured) when the unit wakes up.</summary>
-    public bool CheckNemuriWakeUp() => CountDownAndCure(WazaSick.Sleep);
+    /// <summary>Counts a turn of sleep on the unit's action; true when it wakes up (the caller cures it).</summary>
+    public bool CheckNemuriWakeUp() => CountActionTurn(WazaSick.Sleep);
 
-    /// <summary>Counts a confused turn; true (and cured) when the confusion ends.</summary>
-    public bool CheckKonranWakeUp() => CountDownAndCure(WazaSick.Confusion);
+    /// <summary>Counts a turn of confusion on the unit's action; true when it ends (the caller cures it).</summary>
+    public bool CheckKonranWakeUp() => CountActionTurn(WazaSick.Confusion);
 
-    private bool CountDownAndCure(WazaSick sick)
+    private bool CountActionTurn(WazaSick sick)
     {
         if (!CheckSick(sick)) return false;
         int i = (int)sick;
         var cont = _coreParam.SickContArray[i];
+        if (cont.Type != SickContType.Turn && cont.Type != SickContType.PokeTurn) return false;
         if (_coreParam.WazaSickCounter[i] < byte.MaxValue) _coreParam.WazaSickCounter[i]++;
-        if (cont.Type == SickContType.Turn && _coreParam.WazaSickCounter[i] >= cont.GetTurnMax())
-        {
-            CureWazaSick(sick);
-            return true;
-        }
-        return false;
+        return _coreParam.WazaSickCounter[i] >= cont.GetTurnMax();
     }
 
     /// <summary>Badly poisoned (toxic).</summary>
@@ -1209,7 +1192,8 @@ public class BattleUnit
             case WazaSick.Poison:
                 if (CheckMoudoku())
                 {
-                    uint n = (uint)Math.Max(1, GetSickTurnCount(WazaSick.Poison) + 1);
+                    // The turn end counts the turn before the damage, so the first turn deals 1/16.
+                    uint n = (uint)Math.Max(1, (int)GetSickTurnCount(WazaSick.Poison));
                     if (n > 15) n = 15;
                     return Math.Max(1u, maxHP * n / 16);
                 }
@@ -1253,11 +1237,12 @@ public class BattleUnit
 
     public bool PERMFLAG_Get(PermFlag flag) => flag < PermFlag.Max && _permFlag[(int)flag];
     public void PERMFLAG_Set(PermFlag flag) { if (flag < PermFlag.Max) _permFlag[(int)flag] = true; }
+    /// <summary>Caught by a ball in this battle.</summary>
+    public bool IsCaptured() => PERMFLAG_Get(PermFlag.Captured);
 
     public byte COUNTER_Get(Counter counter) => counter < Counter.Max ? _counter[(int)counter] : (byte)0;
     public void COUNTER_Set(Counter counter, byte value) { if (counter < Counter.Max) _counter[(int)counter] = value; }
 
-    public uint PERMCOUNTER_Get(PermCounter counter) => counter < PermCounter.Count ? _permCounter[(int)counter] : 0;
     public void PERMCOUNTER_Set(PermCounter counter, uint value)
     {
         if (counter < PermCounter.Count) _permCounter[(int)counter] = Math.Min(value, BattleUnitDefConstants.PermCounterMax);
@@ -1277,7 +1262,6 @@ public class BattleUnit
         if (_turnCount < ushort.MaxValue) _turnCount++;
         if (_coreParam.TotalTurnCount < ushort.MaxValue) _coreParam.TotalTurnCount++;
     }
-    public ushort GetAppearTurn() => _appearedTurn;
     /// <summary>Called when the unit comes onto the field: notes the turn and that it entered the battle.</summary>
     public void SetAppearTurn(uint turn)
     {
@@ -1289,7 +1273,6 @@ public class BattleUnit
     public void TurnCheck()
     {
         Array.Clear(_turnFlag);
-        Array.Clear(_sickLastTurn);
         WAZADMGREC_TurnShift();
     }
 
@@ -1313,7 +1296,6 @@ public class BattleUnit
         }
         return false;
     }
-    public byte CONFRONT_REC_GetCount() => _coreParam.ConfrontRecCount;
 
     // =========================================================================
     // Substitute
@@ -1364,7 +1346,6 @@ public class BattleUnit
     public bool HENSIN_Set(BattleUnit target)
     {
         if (!HENSIN_CheckEnable(target)) return false;
-        ushort hp = _coreParam.HpMax;
         _baseParam.Attack = target._baseParam.Attack;
         _baseParam.Defence = target._baseParam.Defence;
         _baseParam.SpAttack = target._baseParam.SpAttack;
@@ -1386,7 +1367,6 @@ public class BattleUnit
             _waza[i].Surface = new WazaCore { Number = src.Number, Pp = pp, PpMax = pp };
             _waza[i].IsLinked = false;
         }
-        _coreParam.HpMax = hp;
         _coreParam.IsHensin = true;
         return true;
     }
@@ -1429,21 +1409,12 @@ public class BattleUnit
         _coreParam.Hp = 0;
     }
 
-    /// <summary>Brings the unit back from fainting with hp (Revival Blessing, items).</summary>
-    public void Relive(uint hp)
-    {
-        _coreParam.Hp = (ushort)Math.Min(hp, _coreParam.HpMax);
-        _coreParam.DeadCause = DamageCause.Other;
-        _coreParam.DeadCausePokeID = DeadCauseNone;
-    }
-
     private void ClearBattleWork()
     {
         _migawariHP = 0;
         Array.Clear(_turnFlag);
         Array.Clear(_contFlag);
         Array.Clear(_counter);
-        Array.Clear(_sickLastTurn);
         _prevWaza = WazaNo.NULL;
         _prevOrgWaza = WazaNo.NULL;
         _prevWazaEffective = WazaNo.NULL;

@@ -116,7 +116,7 @@ namespace BattleEngine.Event.Handler
             int upCount = 0;
             foreach (ValueID rank in ranks)
             {
-                int value = unit.GetValue(rank);
+                int value = unit.GetValue(rank) - BattleUnitDefConstants.RankStatusDefault;
                 if (value > 0) upCount += value;
             }
             HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaPower, 20 + 20 * upCount);

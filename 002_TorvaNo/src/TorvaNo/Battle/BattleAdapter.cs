@@ -6,12 +6,11 @@ using BattleEngine.AI;
 using TorvaNo.Data;
 using BattleEngine.Action;
 using BattleEngine.Core.Types;
-using BattleEngine.Cross;
+using BattleEngine;
 using BattleEngine.Data;
 using BattleEngine.Director;
-using BattleEngine.MainSystem.BattleSetup;
+using static BattleEngine.MainSystem.BattleSetup;
 using BattleEngine.Daldedor;
-using BattleEngine.Cross.RandomNum;
 using BattleEngine.Data.Loaders;
 using BattleEngine.Daldedor.Party;
 using BattleEngine.Daldedor.Unit;
@@ -65,7 +64,7 @@ namespace TorvaNo.Battle
         public bool EnemyHasAliveDaldedor() => !IsTeamDead(1);
 
         public bool IsPlayerActiveFainted => GetActiveUnit(0)?.IsDead() ?? true;
-        public bool IsPlayerTrapped => GetActiveUnit(0)?.CONTFLAG_Get(ContFlag.ContBind) ?? false;
+        public bool IsPlayerTrapped => GetActiveUnit(0)?.CONTFLAG_Get(ContFlag.CantChange) ?? false;
         public bool IsPlayerCharging => GetActiveUnit(0)?.IsWazaHide() ?? false;
 
 
@@ -77,9 +76,9 @@ namespace TorvaNo.Battle
             return difficulty switch
             {
                 AiDifficulty.Easy => AiFlag.Basic,
-                AiDifficulty.Normal => AiFlag.Basic | AiFlag.Expert | AiFlag.Factor2,
-                AiDifficulty.Hard => AiFlag.Basic | AiFlag.Expert | AiFlag.Factor3 | AiFlag.RankUp,
-                AiDifficulty.Expert => AiFlag.Basic | AiFlag.Expert | AiFlag.Factor3 | AiFlag.RankUp | AiFlag.UseItem,
+                AiDifficulty.Normal => AiFlag.Basic | AiFlag.Expert,
+                AiDifficulty.Hard => AiFlag.Basic | AiFlag.Expert | AiFlag.Pokechange,
+                AiDifficulty.Expert => AiFlag.Basic | AiFlag.Expert | AiFlag.Pokechange | AiFlag.Item,
                 _ => AiFlag.Basic,
             };
         }
@@ -160,7 +159,7 @@ namespace TorvaNo.Battle
                 switch (playerAction.Type)
                 {
                     case BattleActionType.Fight:
-                        playerInst.Command = BattleEngine.Action.BattleAction.Fight;
+                        playerInst.Command = global::BattleEngine.Action.BattleAction.Fight;
                         playerInst.PokeID = (uint)(playerUnit?.GetID() ?? 0);
 
                         // Resolve waza from player's daldedor move slot
@@ -184,7 +183,7 @@ namespace TorvaNo.Battle
 
 
                     case BattleActionType.Flee:
-                        playerInst.Command = BattleEngine.Action.BattleAction.Escape;
+                        playerInst.Command = global::BattleEngine.Action.BattleAction.Escape;
                         playerInst.PokeID = (uint)(playerUnit?.GetID() ?? 0);
                         break;
                 }
@@ -316,7 +315,7 @@ namespace TorvaNo.Battle
                 var instructions = new ClientInstructions();
 
                 var playerInst = instructions.Get(0, 0);
-                playerInst.Command = BattleEngine.Action.BattleAction.Change;
+                playerInst.Command = global::BattleEngine.Action.BattleAction.Change;
                 playerInst.PokeID = (uint)(oldUnit?.GetID() ?? 0);
                 // The engine expects its own member slot, which may differ from the game index
                 // after earlier switches.
@@ -418,7 +417,7 @@ namespace TorvaNo.Battle
                 var instructions = new ClientInstructions();
 
                 var playerInst = instructions.Get(0, 0);
-                playerInst.Command = BattleEngine.Action.BattleAction.Change;
+                playerInst.Command = global::BattleEngine.Action.BattleAction.Change;
                 playerInst.PokeID = (uint)(oldPlayerUnit?.GetID() ?? 0);
                 playerInst.ChangeMemberIdx = (byte)GamePartyIndexToLibIndex(0, partyIndex);
                 playerInst.ChangePosIdx = 0;
@@ -500,7 +499,7 @@ namespace TorvaNo.Battle
                     var instructions = new ClientInstructions();
 
                     var playerInst = instructions.Get(0, 0);
-                    playerInst.Command = BattleEngine.Action.BattleAction.Item;
+                    playerInst.Command = global::BattleEngine.Action.BattleAction.Item;
                     var playerUnit = GetActiveUnit(0);
                     playerInst.PokeID = (uint)(playerUnit?.GetID() ?? 0);
                     playerInst.ItemNumber = (ushort)itemNo;
@@ -575,7 +574,7 @@ namespace TorvaNo.Battle
                         var instructions = new ClientInstructions();
 
                         var playerInst = instructions.Get(0, 0);
-                        playerInst.Command = BattleEngine.Action.BattleAction.Item;
+                        playerInst.Command = global::BattleEngine.Action.BattleAction.Item;
                         var playerUnit = GetActiveUnit(0);
                         playerInst.PokeID = (uint)(playerUnit?.GetID() ?? 0);
                         playerInst.ItemNumber = (ushort)itemNo;
@@ -714,7 +713,7 @@ namespace TorvaNo.Battle
             // still holds a valid command.
             if (enemyUnit == null || enemyUnit.IsDead())
             {
-                inst.Command = BattleEngine.Action.BattleAction.Fight;
+                inst.Command = global::BattleEngine.Action.BattleAction.Fight;
                 inst.PokeID = (uint)(enemyUnit?.GetID() ?? 0);
                 inst.FightWaza = (ushort)WazaNo.None;
                 inst.FightTargetPos = 0;
@@ -752,7 +751,7 @@ namespace TorvaNo.Battle
                 _aiFactory.SetBattleAi(1, slotIndex, execParam);
                 _aiFactory.GetDirector().ExecuteAll();
 
-                var param = new BattleEngine.Action.BattleActionParam();
+                var param = new global::BattleEngine.Action.BattleActionParam();
                 _aiFactory.GetDirector().DecideAction(ref param);
                 // The poke ID is set after DecideAction, so the instruction always names the
                 // acting enemy.
@@ -760,10 +759,10 @@ namespace TorvaNo.Battle
 
                 AiActionConverter.ApplyToInstruction(ref param, inst);
 
-                var action = BattleEngine.Action.BattleActionParam.GetAction(ref param);
-                string actionType = action == BattleEngine.Action.BattleAction.Fight
+                var action = global::BattleEngine.Action.BattleActionParam.GetAction(ref param);
+                string actionType = action == global::BattleEngine.Action.BattleAction.Fight
                     ? $" waza={TorvaNo.Data.DataManager.Instance?.GetMove((int)inst.FightWaza)?.Name ?? $"#{inst.FightWaza}"}"
-                    : action == BattleEngine.Action.BattleAction.Change
+                    : action == global::BattleEngine.Action.BattleAction.Change
                         ? $" memberIdx={inst.ChangeMemberIdx}"
                         : "";
                 GD.Print($"[Battle] AI decided: {action}{actionType}");
@@ -771,7 +770,7 @@ namespace TorvaNo.Battle
             catch (Exception ex)
             {
                 GD.PrintErr($"[Battle] AI decision failed, falling back to random: {ex.Message}");
-                inst.Command = BattleEngine.Action.BattleAction.Fight;
+                inst.Command = global::BattleEngine.Action.BattleAction.Fight;
                 inst.PokeID = (uint)(enemyUnit?.GetID() ?? 0);
                 inst.FightWaza = (ushort)GetFallbackMove(enemyUnit);
                 inst.FightTargetPos = 0;
@@ -923,7 +922,7 @@ namespace TorvaNo.Battle
                 GD.Print($"[Battle] DoEnemySwitch: oldUnit pokeId={oldEnemyUnit?.GetID()}, isDead={oldEnemyUnit?.IsDead()}, newPartyIndex={newPartyIndex}");
 
                 var enemyInst = instructions.Get(1, 0);
-                enemyInst.Command = BattleEngine.Action.BattleAction.Change;
+                enemyInst.Command = global::BattleEngine.Action.BattleAction.Change;
                 enemyInst.PokeID = (uint)(oldEnemyUnit?.GetID() ?? 0);
                 enemyInst.ChangeMemberIdx = (byte)GamePartyIndexToLibIndex(1, newPartyIndex);
                 enemyInst.ChangePosIdx = 0;

@@ -36,7 +36,7 @@ public class CatchEvent : BattleEvent { public string DaldedorName { get; set; }
 /// <summary>
 /// LeveledUp mirrors LevelUp, so either name can be set by the engine or read by the UI.
 /// </summary>
-public class ExpGainEvent : BattleEvent { public string DaldedorName { get; set; } = ""; public int Exp { get; set; } public bool LevelUp { get; set; } public bool LeveledUp { get => LevelUp; set => LevelUp = value; } public int NewLevel { get; set; } }
+public class ExpGainEvent : BattleEvent { public string DaldedorName { get; set; } = ""; public int Exp { get; set; } public bool LevelUp { get; set; } public bool LeveledUp { get => LevelUp; set => LevelUp = value; } public int OldLevel { get; set; } public int NewLevel { get; set; } }
 public class BattleOverEvent : BattleEvent { public BattleResultType Result { get; set; } public string TrainerName { get; set; } = ""; public int Money { get; set; } }
 public class PPDeductEvent : BattleEvent { public int MoveIndex { get; set; } public int NewPP { get; set; } }
 /// <summary>

@@ -148,29 +148,29 @@ public static partial class DaldedorConverter
     {
         return status switch
         {
-            StatusCondition.Burn => global::BattleEngine.Core.Types.PokeSick.BURN,
-            StatusCondition.Freeze => global::BattleEngine.Core.Types.PokeSick.FREEZE,
-            StatusCondition.Paralysis => global::BattleEngine.Core.Types.PokeSick.MAHI,
-            StatusCondition.Poison => global::BattleEngine.Core.Types.PokeSick.DOKU,
-            StatusCondition.BadPoison => global::BattleEngine.Core.Types.PokeSick.DOKU,  // DOKU is closest
-            StatusCondition.Sleep => global::BattleEngine.Core.Types.PokeSick.NEMURI,
-            _ => global::BattleEngine.Core.Types.PokeSick.NULL
+            StatusCondition.Burn => global::BattleEngine.Core.Types.PokeSick.Burn,
+            StatusCondition.Freeze => global::BattleEngine.Core.Types.PokeSick.Freeze,
+            StatusCondition.Paralysis => global::BattleEngine.Core.Types.PokeSick.Paralysis,
+            StatusCondition.Poison => global::BattleEngine.Core.Types.PokeSick.Poison,
+            StatusCondition.BadPoison => global::BattleEngine.Core.Types.PokeSick.Poison,  // Poison is closest
+            StatusCondition.Sleep => global::BattleEngine.Core.Types.PokeSick.Sleep,
+            _ => global::BattleEngine.Core.Types.PokeSick.None
         };
     }
 
     /// <summary>
-    /// Both Poison and BadPoison go to DOKU on the way in, so badly poisoned comes back as plain
+    /// Both Poison and BadPoison go to Poison on the way in, so badly poisoned comes back as plain
     /// Poison.
     /// </summary>
     static StatusCondition ConvertStatusBack(global::BattleEngine.Core.Types.PokeSick sick)
     {
         return sick switch
         {
-            global::BattleEngine.Core.Types.PokeSick.BURN => StatusCondition.Burn,
-            global::BattleEngine.Core.Types.PokeSick.FREEZE => StatusCondition.Freeze,
-            global::BattleEngine.Core.Types.PokeSick.MAHI => StatusCondition.Paralysis,
-            global::BattleEngine.Core.Types.PokeSick.DOKU => StatusCondition.Poison,
-            global::BattleEngine.Core.Types.PokeSick.NEMURI => StatusCondition.Sleep,
+            global::BattleEngine.Core.Types.PokeSick.Burn => StatusCondition.Burn,
+            global::BattleEngine.Core.Types.PokeSick.Freeze => StatusCondition.Freeze,
+            global::BattleEngine.Core.Types.PokeSick.Paralysis => StatusCondition.Paralysis,
+            global::BattleEngine.Core.Types.PokeSick.Poison => StatusCondition.Poison,
+            global::BattleEngine.Core.Types.PokeSick.Sleep => StatusCondition.Sleep,
             _ => StatusCondition.None
         };
     }

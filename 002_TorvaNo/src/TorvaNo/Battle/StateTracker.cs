@@ -110,12 +110,12 @@ public class StateTracker
                 {
                     // A change from one status to another reports only the new status, with no
                     // cure event for the old one.
-                    if (after.Sick != PokeSick.NULL)
+                    if (after.Sick != PokeSick.None)
                     {
                         var status = ConvertSick(after.Sick);
                         events.Add(new StatusEvent { IsPlayer = isPlayer, SlotIndex = i, Status = status, Cured = false, DaldedorName = pokeName });
                     }
-                    else if (before.Sick != PokeSick.NULL)
+                    else if (before.Sick != PokeSick.None)
                     {
                         var oldStatus = ConvertSick(before.Sick);
                         events.Add(new StatusEvent { IsPlayer = isPlayer, SlotIndex = i, Status = oldStatus, Cured = true, DaldedorName = pokeName });
@@ -256,11 +256,11 @@ public class StateTracker
                 MaxHp = unit.GetMaxHP(),
                 Sick = unit.GetPokeSick(),
                 IsDead = unit.IsDead(),
-                AttackRank = unit.GetValue(ValueID.ATTACK),
-                DefenseRank = unit.GetValue(ValueID.DEFENCE),
-                SpAtkRank = unit.GetValue(ValueID.SP_ATTACK),
-                SpDefRank = unit.GetValue(ValueID.SP_DEFENCE),
-                SpeedRank = unit.GetValue(ValueID.AGILITY),
+                AttackRank = unit.GetValue(ValueID.AttackRank),
+                DefenseRank = unit.GetValue(ValueID.DefenceRank),
+                SpAtkRank = unit.GetValue(ValueID.SpAttackRank),
+                SpDefRank = unit.GetValue(ValueID.SpDefenceRank),
+                SpeedRank = unit.GetValue(ValueID.AgilityRank),
                 Item = unit.GetItem(),
                 PP = new byte[4],
                 Exp = unit.GetExp(),
@@ -293,15 +293,15 @@ public class StateTracker
     }
 
     /// <summary>
-    /// BadPoison cannot come back from this conversion, because DOKU always maps to Poison.
+    /// BadPoison cannot come back from this conversion, because the engine has one Poison.
     /// </summary>
     static StatusCondition ConvertSick(PokeSick sick) => sick switch
     {
-        PokeSick.BURN => StatusCondition.Burn,
-        PokeSick.FREEZE => StatusCondition.Freeze,
-        PokeSick.MAHI => StatusCondition.Paralysis,
-        PokeSick.DOKU => StatusCondition.Poison,
-        PokeSick.NEMURI => StatusCondition.Sleep,
+        PokeSick.Burn => StatusCondition.Burn,
+        PokeSick.Freeze => StatusCondition.Freeze,
+        PokeSick.Paralysis => StatusCondition.Paralysis,
+        PokeSick.Poison => StatusCondition.Poison,
+        PokeSick.Sleep => StatusCondition.Sleep,
         _ => StatusCondition.None
     };
 

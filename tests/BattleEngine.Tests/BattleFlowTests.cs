@@ -1,0 +1,278 @@
+using System;
+using System.IO;
+using System.Linq;
+using BattleEngine.Action;
+using BattleEngine.Adapter;
+using BattleEngine.Core.Types;
+using BattleEngine.Daldedor;
+using BattleEngine.Daldedor.Unit;
+using BattleEngine.Data.Loaders;
+using BattleEngine.Director;
+using BattleEngine.Director.TurnBattle;
+using BattleEngine.MainSystem;
+using BattleEngine.Recorder;
+using BattleEngine.Section;
+using BattleEngine.ServerCommand;
+using Xunit;
+
+namespace BattleEngine.Tests;
+
+/// <summary>
+/// Battles built by BattleSetup.CreateBattle from the shipped engine data (001_BattleEngine/data)
+/// and driven through the server's requests, as the example does.
+/// </summary>
+public class BattleFlowTests
+{
+    private const WazaNo ThunderShock = (WazaNo)84;
+    private const WazaNo WaterGun = (WazaNo)55;
+    private const WazaNo Growl = (WazaNo)45;
+    private const DevNo Zenigame = (DevNo)7;
+
+    private static readonly DataRegistry Registry = new(Path.Combine(AppContext.BaseDirectory, "data"));
+
+    private sealed class Battle
+    {
+        public BattleSetup.BattleContext Ctx = null!;
+        public BattleServer Server => Ctx.Server;
+        public BattleUnit Front(byte client) =>
+            Ctx.BattleEnv.GetPokeCon().GetFrontUnitData(client == 0 ? PokePosition.Pos1st0 : PokePosition.Pos2nd0);
+
+        public ServerRequestResult Start() => Server.SendRequest(CommunicationDataID.ServerCommandFirstBattleIn_Request);
+
+        /// <summary>One turn: each side's front member acts as set.</summary>
+        public ServerRequestResult Turn(Action<ClientInstruction> player, Action<ClientInstruction> enemy)
+        {
+            var inst = Server.GetClientInstructions();
+            for (byte client = 0; client < 2; client++)
+            {
+                var ci = inst.Get(client, 0);
+                ci.PokeID = Front(client).GetID();
+                (client == 0 ? player : enemy)(ci);
+                inst.SetCount(client, 1);
+            }
+            var result = Server.SendRequest(CommunicationDataID.ServerCommandAfterActionSelect_Request);
+            // Experience pauses the turn; the same request resumes it (as the director's task does).
+            while (result.InterruptCode == InterruptCode.LevelUp)
+                result = Server.SendRequest(CommunicationDataID.ServerCommandAfterActionSelect_Request);
+            return result;
+        }
+
+        public ServerRequestResult Cover(byte client, byte memberIdx)
+        {
+            var inst = Server.GetClientInstructions();
+            var ci = inst.Get(client, 0);
+            ci.Command = BattleAction.Change;
+            ci.ChangePosIdx = 0;
+            ci.ChangeMemberIdx = memberIdx;
+            inst.SetCount(client, 1);
+            return Server.SendRequest(CommunicationDataID.ServerCommandAfterCoverPokeSelect_Request);
+        }
+
+        public ServerCommandRecord[] Records(ServerCommandType type) =>
+            Ctx.Driver.GetServerCommandQueue().GetRecords().Where(r => r.Command == type).ToArray();
+    }
+
+    private static Action<ClientInstruction> Use(WazaNo waza, PokePosition target) => ci =>
+    {
+        ci.Command = BattleAction.Fight;
+        ci.FightWaza = (ushort)waza;
+        ci.FightTargetPos = (byte)target;
+    };
+
+    private static Action<ClientInstruction> Escape => ci => ci.Command = BattleAction.Escape;
+
+    private static DaldedorSource Mon(DevNo species, byte level, params WazaNo[] moves) =>
+        DaldedorSource.Create(Registry, species, level, moves);
+
+    private static Battle NewBattle(BattleCompetitor competitor, ulong seed, DaldedorSource[] player, DaldedorSource[] enemy)
+    {
+        var setup = new BattleEngine.MainSystem.SetupParam { Competitor = competitor, Rule = BattleRule.Single, DebugRandomSeed = seed };
+        var battle = new Battle { Ctx = BattleSetup.CreateBattle(setup, Registry) };
+        var desc = new PartyDesc();
+        desc.Clear();
+        var p = new UnitParty();
+        foreach (var m in player) p.Add(m);
+        var e = new UnitParty();
+        foreach (var m in enemy) e.Add(m);
+        battle.Ctx.BattleEnv.GetPokeCon().SetParty(0, p, in desc);
+        battle.Ctx.BattleEnv.GetPokeCon().SetParty(1, e, in desc);
+        return battle;
+    }
+
+    [Fact]
+    public void BattleRunsToItsResultThroughTheServer()
+    {
+        var b = NewBattle(BattleCompetitor.Trainer, 7,
+            new[] { Mon(Zenigame, 30, WaterGun), Mon(DevNo.Pikachu, 30, ThunderShock) },
+            new[] { Mon(DevNo.Karakara, 12, WazaNo.Hataku), Mon(DevNo.Karakara, 12, WazaNo.Hataku) });
+        var result = b.Start();
+
+        int turns = 0;
+        while (result.InterruptCode != InterruptCode.QuitShowdown && turns++ < 30)
+        {
+            result = b.Turn(Use(b.Front(0).WAZA_GetID(0), PokePosition.Pos2nd0), Use(WazaNo.Hataku, PokePosition.Pos1st0));
+            if (result.InterruptCode == InterruptCode.PokeCover) result = b.Cover(1, 1);
+        }
+
+        Assert.Equal(InterruptCode.QuitShowdown, result.InterruptCode);
+        Assert.Equal(0, (int)b.Ctx.BattleEnv.GetPokeCon().GetPartyData(1).GetAliveMemberCount());
+        Assert.Equal(BattleResult.Win, BattleResultJudge.CheckBattleResult(b.Ctx.MainModule, b.Ctx.BattleEnv, out var cause));
+        Assert.Equal(ResultCause.AllFainted, cause);
+    }
+
+    [Fact]
+    public void TurnOrderFollowsOperationThenMovePriorityThenSpeed()
+    {
+        uint Fight(byte wazaPri, ushort agility) => ActionPriority.Make(DominantPriority.Default, OperationPriority.Fight, wazaPri, 0, agility);
+        // A switch goes before any move, escaping before a switch, and an item before a move.
+        Assert.True(ActionPriority.Make(DominantPriority.Default, OperationPriority.PokeChange, 0, 0, 1) > Fight(5, 999));
+        Assert.True(ActionPriority.Make(DominantPriority.Default, OperationPriority.Escape, 0, 0, 1)
+            > ActionPriority.Make(DominantPriority.Default, OperationPriority.PokeChange, 0, 0, 999));
+        // Move priority is signed: a -6 move goes after every priority-0 move however fast it is.
+        byte minus6 = unchecked((byte)(sbyte)-6);
+        Assert.True(Fight(0, 1) > Fight(minus6, ushort.MaxValue));
+        Assert.Equal(minus6, ActionPriority.ToWazaOrgPri(Fight(minus6, 5)));
+        Assert.True(ActionPriority.Make(DominantPriority.Default, OperationPriority.Item, 0, 0, 1) > Fight(5, 999));
+        // A higher move priority beats speed; with equal priority the faster unit goes first.
+        Assert.True(Fight(8, 10) > Fight(7, 500));
+        Assert.True(Fight(7, 500) > Fight(7, 499));
+        // An interrupt goes before everything queued by default; the parts read back intact.
+        uint interrupt = ActionPriority.Make(DominantPriority.Interrupt, OperationPriority.Fight, 3, 0, 1);
+        Assert.True(interrupt > ActionPriority.Make(DominantPriority.Default, OperationPriority.Escape, 5, 7, ushort.MaxValue));
+        Assert.Equal(DominantPriority.Interrupt, ActionPriority.GetDominantPri(interrupt));
+        Assert.Equal((byte)3, ActionPriority.ToWazaOrgPri(interrupt));
+
+        // In a battle the faster member (Pikachu) hits first whichever side it is on.
+        foreach (bool playerFast in new[] { true, false })
+        {
+            var fast = Mon(DevNo.Pikachu, 20, WazaNo.Hataku);
+            var slow = Mon(DevNo.Karakara, 20, WazaNo.Hataku);
+            var b = NewBattle(BattleCompetitor.Trainer, 3, new[] { playerFast ? fast : slow }, new[] { playerFast ? slow : fast });
+            b.Start();
+            b.Turn(Use(WazaNo.Hataku, PokePosition.Pos2nd0), Use(WazaNo.Hataku, PokePosition.Pos1st0));
+            var hits = b.Records(ServerCommandType.ActWazaDmg);
+            Assert.Equal(2, hits.Length);
+            byte slowId = b.Front(playerFast ? (byte)1 : (byte)0).GetID();
+            Assert.Equal((int)slowId, hits[0].Args[0]);
+        }
+    }
+
+    [Fact]
+    public void FirstSendOutPutsEachSidesFirstHealthyMemberOnTheField()
+    {
+        var fainted = Mon(DevNo.Pikachu, 20, WazaNo.Hataku);
+        fainted.CurrentHp = 0;
+        var b = NewBattle(BattleCompetitor.Trainer, 1,
+            new[] { fainted, Mon(Zenigame, 20, WazaNo.Hataku) },
+            new[] { Mon(DevNo.Karakara, 20, WazaNo.Hataku) });
+
+        var result = b.Start();
+
+        Assert.Equal(InterruptCode.None, result.InterruptCode);
+        Assert.True(b.Ctx.BattleEnv.GetBattleFlags().Get(BattleFlags.Flag.FirstPokeinDone));
+        var posPoke = b.Ctx.BattleEnv.GetPosPoke();
+        var player = b.Ctx.BattleEnv.GetPokeCon().GetUnitParam(posPoke.GetExistPokeId(PokePosition.Pos1st0));
+        var enemy = b.Ctx.BattleEnv.GetPokeCon().GetUnitParam(posPoke.GetExistPokeId(PokePosition.Pos2nd0));
+        Assert.Equal(Zenigame, ((DaldedorSource)player.GetSrcData()).Species);
+        Assert.False(player.IsDead());
+        Assert.Equal(DevNo.Karakara, ((DaldedorSource)enemy.GetSrcData()).Species);
+        Assert.Equal(PokePosition.Null, posPoke.GetPokeExistPos(b.Ctx.BattleEnv.GetPokeCon().GetClientUnitData(0, 1).GetID()));
+    }
+
+    [Fact]
+    public void FaintedMemberIsReplacedUntilThePartyIsGone()
+    {
+        var b = NewBattle(BattleCompetitor.Trainer, 5,
+            new[] { Mon(DevNo.Karakara, 40, WazaNo.Zisin) },
+            new[] { Mon(DevNo.Pikachu, 5, WazaNo.Hataku), Mon(DevNo.Pikachu, 5, WazaNo.Hataku) });
+        b.Start();
+        byte firstEnemy = b.Front(1).GetID();
+
+        var result = b.Turn(Use(WazaNo.Zisin, PokePosition.Pos2nd0), Use(WazaNo.Hataku, PokePosition.Pos1st0));
+
+        // The knockout asks the enemy's client for a cover and leaves its position empty.
+        Assert.Equal(InterruptCode.PokeCover, result.InterruptCode);
+        Assert.True(b.Server.GetBattleDriver().GetPokeChangeRequest().IsExist(1));
+        Assert.False(b.Server.GetBattleDriver().GetPokeChangeRequest().IsExist(0));
+        Assert.False(b.Ctx.BattleEnv.GetPosPoke().IsExist(firstEnemy));
+        Assert.True(b.Ctx.BattleEnv.GetDeadRec().IsDeadNow(firstEnemy));
+
+        result = b.Cover(1, 1);
+        Assert.Equal(InterruptCode.None, result.InterruptCode);
+        var second = b.Front(1);
+        Assert.NotEqual(firstEnemy, second.GetID());
+        Assert.False(second.IsDead());
+
+        // Knocking out the last member ends the battle instead of asking for a cover.
+        result = b.Turn(Use(WazaNo.Zisin, PokePosition.Pos2nd0), Use(WazaNo.Hataku, PokePosition.Pos1st0));
+        Assert.Equal(InterruptCode.QuitShowdown, result.InterruptCode);
+    }
+
+    [Fact]
+    public void EscapeFromAWildBattle()
+    {
+        // A faster member always gets away, and the battle ends as Run.
+        var b = NewBattle(BattleCompetitor.Wild, 11,
+            new[] { Mon(DevNo.Pikachu, 30, WazaNo.Hataku) }, new[] { Mon(DevNo.Karakara, 5, WazaNo.Hataku) });
+        b.Start();
+        var result = b.Turn(Escape, Use(WazaNo.Hataku, PokePosition.Pos1st0));
+        Assert.Equal(InterruptCode.QuitEscape, result.InterruptCode);
+        Assert.Equal(BattleResult.Run, BattleResultJudge.CheckBattleResult(b.Ctx.MainModule, b.Ctx.BattleEnv, out _));
+
+        // A much slower member can fail; every failure raises the next chance, so it gets away
+        // within five tries and each failed try is counted.
+        b = NewBattle(BattleCompetitor.Wild, 11,
+            new[] { Mon(DevNo.Karakara, 5, WazaNo.Hataku) }, new[] { Mon(DevNo.Pikachu, 60, Growl) });
+        b.Start();
+        int attempts = 0;
+        do
+        {
+            attempts++;
+            result = b.Turn(Escape, Use(Growl, PokePosition.Pos1st0));
+        } while (result.InterruptCode != InterruptCode.QuitEscape && attempts < 5);
+        Assert.Equal(InterruptCode.QuitEscape, result.InterruptCode);
+        Assert.Equal((ulong)(attempts - 1), b.Ctx.BattleEnv.GetBattleCounter().Get(BattleCounter.UniqueCounter.EscapeTriedCount));
+    }
+
+    [Theory]
+    [InlineData(PokeType.Electric, PokeType.Ground, BattleTypeAffinity.Times0)]
+    [InlineData(PokeType.Water, PokeType.Ground, BattleTypeAffinity.Times2)]
+    [InlineData(PokeType.Electric, PokeType.Water, BattleTypeAffinity.Times2)]
+    [InlineData(PokeType.Water, PokeType.Electric, BattleTypeAffinity.Times1)]
+    [InlineData(PokeType.Ground, PokeType.Electric, BattleTypeAffinity.Times2)]
+    [InlineData(PokeType.Normal, PokeType.Ghost, BattleTypeAffinity.Times0)]
+    public void TypeEffectiveness(PokeType waza, PokeType defender, BattleTypeAffinity expected)
+    {
+        var calc = new BattleCalc(new BattleRandom());
+        Assert.Equal(expected, calc.TypeAff(waza, defender));
+    }
+
+    [Fact]
+    public void TypeEffectivenessDecidesTheDamageDealt()
+    {
+        // Thunder Shock does nothing to a ground type. Water Gun hits it twice as hard as it hits a
+        // neutral target with the same special defence (both are level 30 with base 50).
+        int WaterGunDamage(DevNo target)
+        {
+            var b = NewBattle(BattleCompetitor.Trainer, 9,
+                new[] { Mon(DevNo.Pikachu, 30, ThunderShock, WaterGun) },
+                new[] { Mon(target, 30, Growl) });
+            b.Start();
+            var enemy = b.Front(1);
+            ushort full = enemy.GetHP();
+            if (target == DevNo.Karakara)
+            {
+                b.Turn(Use(ThunderShock, PokePosition.Pos2nd0), Use(Growl, PokePosition.Pos1st0));
+                Assert.Equal(full, enemy.GetHP());
+                Assert.Empty(b.Records(ServerCommandType.ActWazaDmg));
+            }
+            b.Turn(Use(WaterGun, PokePosition.Pos2nd0), Use(Growl, PokePosition.Pos1st0));
+            return full - enemy.GetHP();
+        }
+
+        int neutral = WaterGunDamage(DevNo.Pikachu);
+        int superEffective = WaterGunDamage(DevNo.Karakara);
+        Assert.True(neutral > 0);
+        Assert.True(superEffective > neutral * 3 / 2, $"{superEffective} vs {neutral}");
+    }
+}

@@ -1,0 +1,153 @@
+using System.Collections.Generic;
+using BattleEngine.BattleEnv;
+using BattleEngine.Core.Math;
+using BattleEngine.Core.Types;
+using BattleEngine.Daldedor;
+using BattleEngine.Daldedor.Unit;
+using BattleEngine.Event;
+using BattleEngine.Event.Handler;
+using BattleEngine.MainSystem;
+using Xunit;
+
+namespace BattleEngine.Tests;
+
+/// <summary>Event dispatch: call order, factors that change during an event, event variables, a handler failing a move.</summary>
+public class EventDispatchTests
+{
+    private sealed class Context : IEventSystemContext
+    {
+        public readonly EventFactorContainer Container = new();
+        public EventFactorContainer GetEventFactorContainer() => Container;
+        public bool CheckHandlerSkip(EventFactor factor, EventID eventId) => false;
+    }
+
+    private static EventHandlerTable[] Table(EventID id, EventHandler handler) => new[] { new EventHandlerTable(id, handler) };
+
+    private static EventFactor Add(EventSystem sys, EventFactorType type, ushort subId, EventPriority pri, uint subPri, uint depend, EventHandlerTable[] table)
+        => sys.AddFactor(type, subId, pri, subPri, depend, table, (byte)table.Length)!;
+
+    [Fact]
+    public void HandlersRunByPriorityThenSpeedAndSkipSleepingFactors()
+    {
+        var sys = new EventSystem(new Context());
+        var calls = new List<string>();
+        EventHandler Log(string name) => (args, id) => calls.Add(name);
+
+        Add(sys, EventFactorType.Item, 1, EventPriority.Item, 50, 1, Table(EventID.TurnStart, Log("item")));
+        Add(sys, EventFactorType.Tokusei, 2, EventPriority.Tokusei, 30, 1, Table(EventID.TurnStart, Log("slowAbility")));
+        Add(sys, EventFactorType.Tokusei, 3, EventPriority.Tokusei, 90, 2, Table(EventID.TurnStart, Log("fastAbility")));
+        Add(sys, EventFactorType.Waza, 4, EventPriority.Waza, 0, 1, Table(EventID.TurnStart, Log("move")));
+        Add(sys, EventFactorType.Field, 5, EventPriority.Field, 0, 0, Table(EventID.TurnEnd, Log("otherEvent")));
+
+        sys.CallHandlers(EventID.TurnStart, new EventHandlerArgs());
+        Assert.Equal(new[] { "move", "fastAbility", "slowAbility", "item" }, calls);
+
+        calls.Clear();
+        sys.SleepFactors(1, EventFactorType.Tokusei);
+        sys.CallHandlers(EventID.TurnStart, new EventHandlerArgs());
+        Assert.Equal(new[] { "move", "fastAbility", "item" }, calls);
+
+        calls.Clear();
+        sys.WakeAllFactors();
+        sys.CallHandlers(EventID.TurnStart, new EventHandlerArgs());
+        Assert.Equal(4, calls.Count);
+    }
+
+    [Fact]
+    public void FactorsRemovedOrAddedDuringAnEventAndSkipChecks()
+    {
+        var sys = new EventSystem(new Context());
+        var calls = new List<string>();
+        EventFactor? later = null;
+        Add(sys, EventFactorType.Waza, 1, EventPriority.Waza, 0, 1, Table(EventID.TurnStart, (args, id) =>
+        {
+            calls.Add("first");
+            args.EventSystem.RemoveFactor(later!);
+            Add(args.EventSystem, EventFactorType.Item, 9, EventPriority.Item, 0, 1, Table(EventID.TurnStart, (a, i) => calls.Add("added")));
+        }));
+        later = Add(sys, EventFactorType.Tokusei, 2, EventPriority.Tokusei, 0, 1, Table(EventID.TurnStart, (args, id) => calls.Add("removed")));
+
+        sys.CallHandlers(EventID.TurnStart, new EventHandlerArgs());
+        Assert.Equal(new[] { "first" }, calls);          // neither the removed nor the new factor runs in this event
+        Assert.Null(sys.GetFactorContainer().SeekFactor(EventFactorType.Tokusei, 1));
+
+        // A factor converted for isolation leaves its owner's lookups but keeps running until removed.
+        var item = sys.GetFactorContainer().SeekFactor(EventFactorType.Item, 1)!;
+        item.ConvertForIsolate();
+        Assert.Null(sys.GetFactorContainer().SeekFactor(EventFactorType.Item, 1));
+        calls.Clear();
+        sys.CallHandlers(EventID.TurnStart, new EventHandlerArgs());
+        Assert.Equal(new[] { "first", "added" }, calls);
+        sys.RemoveIsolateFactors();
+        Assert.Null(sys.GetFactorContainer().SeekFactor(EventFactorType.Isolate));
+
+        // Brick Break's skip check silences the screen's side factor (sub ID 0) only while attached.
+        calls.Clear();
+        var breaker = Add(sys, EventFactorType.Waza, 2, EventPriority.Waza, 0, 3, Table(EventID.TurnEnd, (a, i) => calls.Add("breaker")));
+        Add(sys, EventFactorType.Side, 0, EventPriority.Side, 0, 1, Table(EventID.TurnEnd, (a, i) => calls.Add("screen")));
+        breaker.AttachSkipCheckHandler(SkipCheckHandlerID.Kawarawari);
+        sys.CallHandlers(EventID.TurnEnd, new EventHandlerArgs());
+        breaker.DetachSkipCheckHandler();
+        sys.CallHandlers(EventID.TurnEnd, new EventHandlerArgs());
+        Assert.Equal(new[] { "breaker", "breaker", "screen" }, calls);
+    }
+
+    [Fact]
+    public void EventVarRewriteFollowsEachVariablesPolicy()
+    {
+        var sys = new EventSystem(new Context());
+        var results = new List<bool>();
+        Add(sys, EventFactorType.Tokusei, 1, EventPriority.Tokusei, 0, 1, Table(EventID.WazaPower, (args, id) =>
+        {
+            results.Add(HandlerCommon.RewriteEventVar(args, EventVarLabel.PokeIdAtk, 9));       // constant
+            results.Add(HandlerCommon.RewriteEventVar(args, EventVarLabel.FailCause, 2));       // once: first wins
+            results.Add(HandlerCommon.RewriteEventVar(args, EventVarLabel.FailCause, 3));
+            results.Add(HandlerCommon.RewriteEventVar(args, EventVarLabel.Damage, 1));          // not pushed
+            HandlerCommon.MulEventVar(args, EventVarLabel.WazaPowerRatio, Fx32.FromDouble(2.0));
+            HandlerCommon.MulEventVar(args, EventVarLabel.WazaPowerRatio, Fx32.FromDouble(2.0));
+            HandlerCommon.MulEventVar(args, EventVarLabel.WazaPowerRatio, Fx32.FromDouble(2.0));
+            results.Add(HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaPowerRatio, 1));  // a ratio only multiplies
+        }));
+
+        sys.PushVars();
+        sys.SetConstValue(EventVarLabel.PokeIdAtk, 4);
+        sys.SetRewriteOnceValue(EventVarLabel.FailCause, 0);
+        sys.SetMulValue(EventVarLabel.WazaPowerRatio, Fx32.One.Raw, Fx32.FromDouble(0.5), Fx32.FromDouble(4.0));
+        sys.PushVars();                                   // a nested event sees only its own frame
+        sys.SetValue(EventVarLabel.FailCause, 7);
+        Assert.Equal(0, sys.GetValue(EventVarLabel.PokeIdAtk));
+        sys.PopVars();
+        sys.CallHandlers(EventID.WazaPower, new EventHandlerArgs());
+
+        Assert.Equal(new[] { false, true, false, false, false }, results);
+        Assert.Equal(4, sys.GetValue(EventVarLabel.PokeIdAtk));
+        Assert.Equal(2, sys.GetValue(EventVarLabel.FailCause));
+        Assert.Equal(Fx32.FromDouble(4.0).Raw, sys.GetValue(EventVarLabel.WazaPowerRatio));   // 8x clamped to the 4x cap
+        sys.PopVars();
+        Assert.True(sys.EventVarCheckStackCleared());
+    }
+
+    [Fact]
+    public void AHandlerFailsTheMoveThroughTheLauncher()
+    {
+        var context = new Context();
+        var launcher = new EventLauncher(null!, null!, context, null!, null!);
+        var attacker = new PokeParam(null);
+        var wazaParam = new WazaParam { WazaId = WazaNo.Mamoru };
+        Assert.Equal(MoveFailCause.None, launcher.Event_CheckWazaExecute(attacker, WazaNo.Mamoru, EventID.WazaExecuteCheck3rd, wazaParam, null));
+
+        EventHandler failWith(MoveFailCause cause) => (args, pokeID) =>
+        {
+            if (HandlerCommon.GetEventVar(args, EventVarLabel.PokeId) == pokeID)
+                HandlerCommon.RewriteEventVar(args, EventVarLabel.FailCause, (int)cause);
+        };
+        Add(launcher.Sys, EventFactorType.Waza, (ushort)WazaNo.Mamoru, EventPriority.Waza, 0, attacker.GetID(), Table(EventID.WazaExecuteCheck3rd, failWith(MoveFailCause.Gravity)));
+        Add(launcher.Sys, EventFactorType.Tokusei, 1, EventPriority.Tokusei, 0, attacker.GetID(), Table(EventID.WazaExecuteCheck3rd, failWith(MoveFailCause.Taunt)));
+        Add(launcher.Sys, EventFactorType.Item, 1, EventPriority.Item, 0, 99, Table(EventID.WazaExecuteCheck3rd, failWith(MoveFailCause.Disable)));
+
+        // The first handler to fail the move names the cause; other units' handlers ignore it.
+        Assert.Equal(MoveFailCause.Gravity, launcher.Event_CheckWazaExecute(attacker, WazaNo.Mamoru, EventID.WazaExecuteCheck3rd, wazaParam, null));
+        Assert.Equal(MoveFailCause.None, launcher.Event_CheckWazaExecute(attacker, WazaNo.Mamoru, EventID.WazaExecuteCheck1st, wazaParam, null));
+        Assert.True(launcher.Sys.EventVarCheckStackCleared());
+    }
+}
