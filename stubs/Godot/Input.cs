@@ -9,7 +9,6 @@ namespace Godot
     public enum Key : long
     {
         None = 0, Space = 32, Bracketleft = 91, Bracketright = 93,
-        BracketLeft = Bracketleft, BracketRight = Bracketright, // TEMPORARY (issue 3): goes once FlyMapScreen uses the engine names above
         A = 65, D = 68, E = 69, F = 70, Q = 81, R = 82, S = 83, W = 87, X = 88, Y = 89, Z = 90,
         Escape = 4194305, Tab = 4194306, Backspace = 4194308, Enter = 4194309,
         Left = 4194319, Up = 4194320, Right = 4194321, Down = 4194322, Shift = 4194325,

@@ -133,7 +133,8 @@ public class ServerCommandTests
     [Fact]
     public void Messages_CarryTypeIdArgumentsAndSound()
     {
-        var (putter, queue) = ServerPutter(CreateBattle());
+        var battle = CreateBattle();
+        var (putter, queue) = ServerPutter(battle);
 
         var set = new StrParam();
         set.Setup(BattleStringType.Set, 290);
@@ -152,6 +153,14 @@ public class ServerCommandTests
         Assert.Equal(ServerCommandType.MsgStd, records[1].Command);
         Assert.Equal(new[] { 4, (int)BattleMessageId.EscapeFail }, records[1].Args);
         Assert.Equal(new uint[] { ServerCommandQueue.MsgArgTerminator }, records[1].MsgArgs);
+
+        // A stat that harshly fell: the line of its stat and step, naming the unit and the stat.
+        byte pokeID = battle.Player.GetID();
+        putter.RankEffect(pokeID, battle.Player, WazaRankEffect.Speed, -2, 0, false, RankEffectViewType.Disable);
+        var rank = queue.GetRecords()[^1];
+        Assert.Equal(ServerCommandType.MsgSet, rank.Command);
+        Assert.Equal(new[] { (int)pokeID, (int)BattleMessageId.RankdownLv2Agi }, rank.Args);
+        Assert.Equal(new uint[] { pokeID, (uint)WazaRankEffect.Speed, ServerCommandQueue.MsgArgTerminator }, rank.MsgArgs);
     }
 
     [Fact]

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using TorvaNo.Overworld;
+using TorvaNo.UI;
 using TorvaNo.Battle;
 using TorvaNo.Data;
 using Xunit;
@@ -93,5 +95,22 @@ public class BattleJobsTests
         Assert.Equal(BattleResultType.Caught, engine.State.Result);
         Assert.Contains(events, e => e is CatchEvent { Success: true });
         Assert.Contains(events, e => e is BattleOverEvent { Result: BattleResultType.Caught });
+    }
+
+    [Fact]
+    public void Fight_OnTheBattleScreenAsTheInitiatorOpensIt()
+    {
+        var w = new World(p => { p.Party.Clear(); p.Party.Add(Mon(4, 12, "Ember")); p.EventFlags.Add("story_got_starter"); });
+        var wild = Mon(1, 3, "Growl");
+        w.Run(() => w.Get<BattleInitiator>("_battleInitiator").StartWildBattle(wild));
+        var seen = new System.Text.StringBuilder();
+        for (int f = 0; f < 600 && !seen.ToString().Contains("What will"); f++) { w.Step(); seen.Append(w.Text()); }
+        Assert.IsType<BattleScreen>(w.Screen);
+        for (int i = 0; i < 30 && w.Screen is BattleScreen; i++) { w.Key(Godot.Key.Z); w.Step(40); seen.Append(w.Text()); }
+
+        Assert.Contains("Wild Bulbasaur appeared!", seen.ToString());
+        Assert.Contains("Charmander used Ember!", seen.ToString());
+        Assert.True(wild.IsFainted);
+        Assert.IsNotType<BattleScreen>(w.Screen);
     }
 }

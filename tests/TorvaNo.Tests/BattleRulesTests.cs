@@ -100,6 +100,18 @@ public class BattleRulesTests
         }
         int wild = Gained(false), trainer = Gained(true);
         Assert.InRange(trainer, wild * 3 / 2 - 1, wild * 3 / 2 + 1);
+
+        // Both fall to the sandstorm at the end of the turn: the fainted player levels up but stays fainted.
+        var fainting = Mon(4, 30, "Splash");
+        fainting.CurrentExp = fainting.ExpToNextLevel - 1;
+        fainting.CurrentHp = 1;
+        var foe = Mon(1, 30, "Growl");
+        foe.CurrentHp = 1;
+        var sand = Wild(foe, fainting, Mon(7, 30, "Tackle"));
+        sand.State.CurrentWeather = Weather.Sandstorm;
+        sand.State.WeatherTurns = 5;
+        Assert.Contains(Use(sand, 0), e => e is ExpGainEvent { LevelUp: true });
+        Assert.Equal(0, fainting.CurrentHp);
     }
 
     [Fact]
@@ -142,5 +154,18 @@ public class BattleRulesTests
         Assert.DoesNotContain(Use(engine, 0), e => e is AbilityActivateEvent { IsPlayer: true });
         charmander.CurrentHp = charmander.MaxHp / 3;
         Assert.Contains(Use(engine, 0), e => e is AbilityActivateEvent { IsPlayer: true });
+    }
+
+    [Fact]
+    public void Faint_IsReportedOnceWhileTheBattlerWaitsForItsReplacement()
+    {
+        var weak = WithStats(Mon(4, 5, "Splash"), 10, 10, 10, 10, 10);
+        weak.CurrentHp = 1;
+        var engine = Wild(WithStats(Mon(16, 30, "Tackle"), 100, 100, 100, 100, 100), weak, Mon(7, 20, "Tackle"));
+
+        var events = Use(engine, 0);
+
+        Assert.Single(events, e => e is FaintEvent { IsPlayer: true });
+        Assert.Equal(BattleResultType.Ongoing, engine.State.Result);
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Godot;
 using TorvaNo.Data;
@@ -11,50 +12,68 @@ using Xunit;
 namespace TorvaNo.Tests;
 
 /// <summary>
-/// The game as the host starts it: autoloads and OverworldScene on a fresh scene tree. Without the
-/// launcher's token the scene's _Ready refuses; the game then starts behind the check, through what
-/// _Ready calls once the token passes. Keys go in as input events, frames step the loop.
+/// The game as the host starts it (autoloads, then the overworld scene on a fresh scene tree), behind the
+/// launch-token check: the scene runs what _Ready runs once the token has passed. Keys go in as input
+/// events, frames step the loop.
 /// </summary>
 public sealed class World
 {
-    public readonly SceneTree Tree;
-    public readonly OverworldScene Scene;
-    /// <summary>The tree's main-loop context (its frames run the game's awaits) and the test runner's.</summary>
-    private readonly System.Threading.SynchronizationContext _loop, _runner;
+    public readonly SceneTree Tree = new();
+    public readonly OverworldScene Scene = new StartedScene { Name = "OverworldScene" };
+    private readonly Driver _driver = new();
 
     public World(Action<PlayerData> newGame = null, bool keepSave = false)
     {
-        _runner = System.Threading.SynchronizationContext.Current;
-        Tree = new SceneTree();
-        _loop = System.Threading.SynchronizationContext.Current;
         FileSystem.ResourceDir = GameData.GameDir;
         if (!keepSave) File.Delete(SavePath);
-        Scene = new OverworldScene { Name = "OverworldScene" };
-        Run(() =>
+        // One game a process: the last test's story manager and follower must not be the ones found.
+        typeof(StoryManager).GetProperty(nameof(StoryManager.Instance))!.SetValue(null, null);
+        typeof(OverworldScene).GetField("_activeFollower", BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, null);
+        if (newGame != null)
         {
-            Tree.Root.AddChild(new UIManager { Name = "UIManager" });
-            Tree.Root.AddChild(Scene);
-            Assert.True(Tree.QuitRequested && Tree.ExitCode == 1);
-            typeof(OverworldScene).GetMethod("StartGame", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(Scene, null);
-            newGame?.Invoke(OverworldScene.Player);
-        });
+            // A prepared game starts the way a saved one does: from save.json at the new-game spot.
+            GameData.Load();
+            var player = PlayerData.CreateNewGame("GOLD");
+            newGame(player);
+            SaveManager.Save(player, new Vector2I(3, 1), new Vector2I(10, 15), Vector2I.Down);
+        }
+        Tree.Root.AddChild(_driver);
+        Tree.Root.AddChild(new UIManager { Name = "UIManager" });
+        Run(() => Tree.Root.AddChild(Scene));
         Step(2);
+    }
+
+    /// <summary>_Ready past the launch-token check: it sets the scene instance and runs StartGame.</summary>
+    private sealed partial class StartedScene : OverworldScene
+    {
+        public override void _Ready()
+        {
+            typeof(OverworldScene).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, this);
+            typeof(OverworldScene).GetMethod("StartGame", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(this, null);
+        }
     }
 
     public static readonly string SavePath = Path.Combine(Path.GetDirectoryName(OS.GetExecutablePath())!, "save.json");
 
-    /// <summary>Runs game code on the main loop's context, then gives the thread back to the test runner.</summary>
+    /// <summary>Runs game code inside a frame, where the main loop's context takes the game's awaits.</summary>
     public void Run(Action action)
     {
-        System.Threading.SynchronizationContext.SetSynchronizationContext(_loop);
-        try { action(); }
-        finally { System.Threading.SynchronizationContext.SetSynchronizationContext(_runner); }
+        Exception failure = null;
+        _driver.Pending = () => { try { action(); } catch (Exception e) { failure = e; } };
+        Step();
+        if (failure != null) throw new TargetInvocationException(failure);
+    }
+
+    private sealed partial class Driver : Node
+    {
+        public Action Pending;
+        public override void _Process(double delta) { var action = Pending; Pending = null; action?.Invoke(); }
     }
 
     public T Get<T>(string field) => (T)typeof(OverworldScene).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(Scene);
     public PlayerController Player => Get<PlayerController>("_player");
 
-    public void Step(int frames = 1) => Run(() => { for (int i = 0; i < frames; i++) Tree.Iteration(1.0 / 60.0); });
+    public void Step(int frames = 1) { for (int i = 0; i < frames; i++) Tree.Iteration(1.0 / 60.0); }
 
     public void Key(Key key, int hold = 1)
     {
@@ -92,7 +111,7 @@ public sealed class World
         Player.TileArrived += count;
         if (run) Input.ParseInputEvent(new InputEventKey { Keycode = Godot.Key.Shift, PhysicalKeycode = Godot.Key.Shift, Pressed = true });
         Input.ParseInputEvent(new InputEventKey { Keycode = key, PhysicalKeycode = key, Pressed = true });
-        for (int f = 0; f < 40 * tiles + 20 && arrived < tiles; f++) Step();
+        for (int f = 0; f < 40 * tiles + 20 && arrived + (Player.IsMoving ? 1 : 0) < tiles; f++) Step();
         Input.ParseInputEvent(new InputEventKey { Keycode = key, PhysicalKeycode = key, Pressed = false });
         if (run) Input.ParseInputEvent(new InputEventKey { Keycode = Godot.Key.Shift, PhysicalKeycode = Godot.Key.Shift, Pressed = false });
         for (int f = 0; f < 40 && Player.IsMoving; f++) Step();
@@ -101,8 +120,12 @@ public sealed class World
         return arrived;
     }
 
-    /// <summary>Presses interact until no dialog box is on top (at most n presses).</summary>
-    public void Talk(int n = 12) { for (int i = 0; i < n && Screen is DialogBox; i++) Key(Godot.Key.Z, 1); Step(12); }
+    /// <summary>Presses interact on each dialog box that comes up, until none has for a while.</summary>
+    public void Talk(int n = 30)
+    {
+        for (int i = 0, idle = 0; i < n && idle < 3; i++)
+            if (Screen is DialogBox) { idle = 0; Key(Godot.Key.Z); } else { idle++; Step(10); }
+    }
 
     /// <summary>The visible text of the tree, as the host prints it.</summary>
     public string Text()
@@ -158,7 +181,7 @@ public class OverworldJobsTests
         w.Talk();
         Assert.IsType<StarterSelectionScreen>(w.Screen);
         w.Press(Key.Z);
-        w.Talk(); w.Step(30); w.Talk();
+        w.Talk();
 
         Assert.Single(P.Party);
         Assert.Contains("story_got_starter", P.EventFlags);
@@ -184,7 +207,7 @@ public class OverworldJobsTests
         P.Party[0].CurrentHp = 1;
         w.Teleport(-48, -14, 8, 4, Vector2I.Up);
         w.Press(Key.Z);
-        w.Talk(); w.Step(60); w.Talk();
+        w.Talk();
         Assert.Equal(P.Party[0].MaxHp, P.Party[0].CurrentHp);
     }
 
@@ -219,5 +242,316 @@ public class OverworldJobsTests
         Assert.Equal(1234, P.Money);
         Assert.Equal("Charmander", P.Party[0].SpeciesName);
         File.Delete(World.SavePath);
+    }
+
+    [Fact]
+    public void TrainerSight_BattleWonThenLevelUpEvolutionAndMoveLearning()
+    {
+        var w = new World(p =>
+        {
+            var mon = DaldedorFactory.Create(4, 15, new[] { "Scratch", "Ember", "Cut", "Growl" });
+            mon.CurrentExp = mon.ExpToNextLevel - 1;
+            p.Party.Add(mon);
+        });
+        w.Teleport(3, 0, 21, 11, Vector2I.Right);
+        w.Walk(Key.Right, 1);
+        w.Step(120);
+        Assert.Contains("My Pidgey is the best!", w.Text());
+        w.Talk();
+        w.Step(120);
+        Assert.IsType<BattleScreen>(w.Screen);
+
+        for (int i = 0; i < 80 && w.Screen is not MoveLearnScreen; i++) { w.Press(Key.Z); w.Step(20); }
+        Assert.IsType<MoveLearnScreen>(w.Screen);
+        Assert.Equal(("Charmeleon", 16), (P.Party[0].SpeciesName, P.Party[0].Level));
+        Assert.Contains("3,0_22_8", P.DefeatedTrainers);
+    }
+
+    [Fact]
+    public void WildEncounters_GrassBattleEndsInACatchAndFishingStartsOne()
+    {
+        var w = new World(p =>
+        {
+            GiveStarter(p);
+            p.Bag.AddItem(ItemCategory.Pokeballs, "poke_ball", 5);
+        });
+        w.Teleport(3, 0, 12, 16, Vector2I.Up);
+        for (int i = 0; i < 60 && w.Screen is not BattleScreen; i++) { w.Walk(i % 2 == 0 ? Key.Up : Key.Down, 1); w.Step(60); }
+        Assert.IsType<BattleScreen>(w.Screen);
+        Assert.Contains("Pidgey", w.Text());
+        DebugSettings.Instance.CatchRateMultiplier = 255;
+        w.Step(120);
+        w.Press(Key.Right); w.Press(Key.Z); w.Press(Key.Down); w.Press(Key.Z);
+        for (int i = 0; i < 20 && w.Screen != null; i++) { w.Press(Key.Z); w.Step(20); }
+        Assert.Equal("Pidgey", P.Party.Last().SpeciesName);
+        Assert.True(P.HasCaught(16));
+
+        w = new World(p =>
+        {
+            GiveStarter(p);
+            p.Bag.AddItem(ItemCategory.KeyItems, "old_rod");
+            p.Bag.RegisteredItem = "old_rod";
+        });
+        w.Teleport(3, 1, 31, 26, Vector2I.Right);
+        w.Press(Key.Y);
+        w.Talk();
+        w.Step(200);
+        w.Talk();
+        w.Step(120);
+        Assert.IsType<BattleScreen>(w.Screen);
+        Assert.Contains("Magikarp", w.Text());
+    }
+
+    [Fact]
+    public void Poison_FaintsThePartyThenBlackoutWarpsToTheCenterForHalfTheMoney()
+    {
+        var w = new World(p => { GiveStarter(p); p.Party[0].CurrentHp = 1; p.Party[0].Status = StatusCondition.Poison; p.Money = 1000; });
+        w.Teleport(3, 1, 20, 25, Vector2I.Down);
+        w.Walk(Key.Down, 4);
+        w.Talk();
+        w.Step(120);
+        w.Talk();
+        w.Step(120);
+        Assert.Equal(500, P.Money);
+        Assert.Equal(P.Party[0].MaxHp, P.Party[0].CurrentHp);
+        Assert.Equal(new Vector2I(P.LastDaldedorCenter.MapX, P.LastDaldedorCenter.MapY), w.Player.ChunkCoord);
+    }
+
+    [Fact]
+    public void Shop_BuysAPokeBallAndSellsIt()
+    {
+        var w = new World(p => { GiveStarter(p); p.Money = 3000; });
+        w.Teleport(-50, -30, 5, 4, Vector2I.Up);
+        w.Press(Key.Z);
+        w.Talk();
+        Assert.IsType<ShopScreen>(w.Screen);
+        w.Press(Key.Z);
+        w.Press(Key.Z);
+        w.Press(Key.Z);
+        Assert.Equal(2800, P.Money);
+        Assert.Equal(1, P.Bag.GetItemCount(ItemCategory.Pokeballs, "poke_ball"));
+
+        w.Press(Key.X);
+        w.Press(Key.Down);
+        w.Press(Key.Z);
+        for (int i = 0; i < 6 && !w.Text().Contains("POKé BALLS"); i++) w.Press(Key.Right);
+        w.Press(Key.Z);
+        w.Press(Key.Z);
+        w.Press(Key.Z);
+        Assert.Equal(2900, P.Money);
+        Assert.Equal(0, P.Bag.GetItemCount(ItemCategory.Pokeballs, "poke_ball"));
+    }
+
+    [Fact]
+    public void Boat_SailsToViridianForTheFare()
+    {
+        var w = new World(p => { GiveStarter(p); p.Money = 500; });
+        w.Teleport(3, 1, 24, 31, Vector2I.Up);
+        w.Press(Key.Z);
+        w.Talk();
+        Assert.IsType<BoatScreen>(w.Screen);
+        w.Press(Key.Z);
+        w.Talk();
+        w.Step(120);
+        Assert.Equal((new Vector2I(3, -1), new Vector2I(26, 27)), (w.Player.ChunkCoord, w.Player.LocalTile));
+        Assert.Equal(400, P.Money);
+    }
+
+    [Fact]
+    public void Fly_DebugKeyOpensTheMapAndFliesToAnotherTown()
+    {
+        var w = new World(GiveStarter);
+        w.Teleport(3, -1, 20, 20, Vector2I.Down);
+        w.Press(Key.F5);
+        Assert.IsType<FlyMapScreen>(w.Screen);
+        for (int i = 0; i < 20 && !w.Text().Contains("Pallet Town"); i++) w.Press(Key.Down);
+        w.Press(Key.Z);
+        w.Step(400);
+        Assert.Equal((new Vector2I(3, 1), new Vector2I(15, 15)), (w.Player.ChunkCoord, w.Player.LocalTile));
+        Assert.Null(w.Screen);
+    }
+
+    [Fact]
+    public void NpcServices_GuideScriptMoveDeleterRelearnerTradeAndPc()
+    {
+        var w = new World(p =>
+        {
+            GiveStarter(p);
+            p.Party.Add(DaldedorFactory.Create(16, 12, new[] { "Tackle" }));
+            p.Bag.AddItem(ItemCategory.Items, "heart_scale");
+        });
+        int potions = P.Bag.GetItemCount(ItemCategory.Medicine, "potion");
+        w.Teleport(3, 1, 13, 15, Vector2I.Right);
+        w.Press(Key.Z);
+        w.Talk();
+        Assert.Equal(potions + 1, P.Bag.GetItemCount(ItemCategory.Medicine, "potion"));
+
+        w.Teleport(-50, -30, 2, 4, Vector2I.Up);
+        w.Press(Key.Z);
+        w.Talk();
+        Assert.IsType<MoveSelectScreen>(w.Screen);
+        w.Press(Key.Z);
+        w.Talk();
+        Assert.Equal(new[] { "Ember", "Cut" }, P.Party[0].Moves.Where(m => m != null).Select(m => m.MoveName));
+
+        w.Teleport(-50, -30, 8, 4, Vector2I.Up);
+        w.Press(Key.Z);
+        w.Talk();
+        w.Press(Key.Z);
+        w.Talk();
+        Assert.Contains("Scratch", P.Party[0].Moves.Where(m => m != null).Select(m => m.MoveName));
+        Assert.Equal(0, P.Bag.GetItemCount(ItemCategory.Items, "heart_scale"));
+
+        w.Teleport(-50, -30, 2, 7, Vector2I.Up);
+        w.Press(Key.Z);
+        w.Talk();
+        Assert.IsType<TradeSelectScreen>(w.Screen);
+        w.Press(Key.Down);
+        w.Press(Key.Z);
+        w.Talk();
+        w.Step(200);
+        Assert.Equal(new[] { "Charmander", "Magikarp" }, P.Party.Select(d => d.SpeciesName));
+
+        w.Teleport(-48, -14, 2, 4, Vector2I.Up);
+        w.Press(Key.Z);
+        w.Talk();
+        Assert.IsType<PCBoxScreen>(w.Screen);
+    }
+
+    [Fact]
+    public void FieldMoves_CutBikeItemBallsAndTheHiddenOne()
+    {
+        var w = new World(p =>
+        {
+            GiveStarter(p);
+            p.Bag.AddItem(ItemCategory.KeyItems, "bicycle");
+            p.Bag.RegisteredItem = "bicycle";
+        });
+        w.Teleport(3, 0, 33, 30, Vector2I.Right);
+        Assert.Equal(0, w.Walk(Key.Right, 1));
+        w.Press(Key.Z);
+        w.Talk();
+        Assert.True(w.Walk(Key.Right, 1) > 0);
+
+        w.Press(Key.Y);
+        Assert.True(w.Player.IsBiking);
+
+        int potions = P.Bag.GetItemCount(ItemCategory.Medicine, "potion");
+        w.Teleport(3, 0, 30, 9, Vector2I.Up);
+        w.Press(Key.Z);
+        Assert.Contains("Found Potion!", w.Text());
+        w.Talk();
+        Assert.Equal(potions + 1, P.Bag.GetItemCount(ItemCategory.Medicine, "potion"));
+
+        w.Teleport(3, 0, 12, 29, Vector2I.Down);
+        w.Press(Key.Z);
+        w.Talk();
+        Assert.Equal(1, P.Bag.GetItemCount(ItemCategory.Medicine, "rare_candy"));
+    }
+
+    [Fact]
+    public void MenuScreens_BagPotionTmAndTownMapPartySummaryAndSave()
+    {
+        var w = new World(p =>
+        {
+            p.Party.Add(DaldedorFactory.Create(4, 12, new[] { "Scratch", "Ember" }));
+            p.Party[0].CurrentHp = 5;
+            p.Bag.AddItem(ItemCategory.TMs, "tm01");
+            p.Bag.AddItem(ItemCategory.KeyItems, "town_map");
+        });
+        void OpenBag(string pocket)
+        {
+            w.Run(UIManager.Instance.PopAllScreens);
+            w.Step(20);
+            w.Press(Key.Escape); w.Press(Key.Down); w.Press(Key.Down); w.Press(Key.Z);
+            for (int i = 0; i < 6 && !w.Text().Contains(pocket); i++) w.Press(Key.Right);
+        }
+        OpenBag("MEDICINE");
+        w.Press(Key.Z); w.Press(Key.Z); w.Talk();
+        Assert.Equal(25, P.Party[0].CurrentHp);
+
+        OpenBag("TMs & HMs");
+        w.Press(Key.Z); w.Press(Key.Z); w.Talk();
+        Assert.Contains("Headbutt", P.Party[0].Moves.Where(m => m != null).Select(m => m.MoveName));
+
+        OpenBag("KEY ITEMS");
+        w.Press(Key.Z);
+        Assert.Contains("TOWN MAP", w.Text());
+
+        w.Run(UIManager.Instance.PopAllScreens);
+        w.Step(20);
+        w.Press(Key.Escape); w.Press(Key.Down); w.Press(Key.Z); w.Press(Key.Z); w.Press(Key.Z);
+        Assert.IsType<DaldedorSummaryScreen>(w.Screen);
+
+        w.Run(UIManager.Instance.PopAllScreens);
+        w.Step(20);
+        w.Press(Key.Escape);
+        for (int i = 0; i < 5; i++) w.Press(Key.Down);
+        w.Press(Key.Z); w.Press(Key.Z); w.Talk();
+        Assert.True(File.Exists(World.SavePath));
+        File.Delete(World.SavePath);
+    }
+
+    [Fact]
+    public void Walk_WallsRunningAcrossTheChunkBorderWithFollowerStoryEventAndLedges()
+    {
+        var w = new World(GiveStarter);
+        w.Teleport(3, 1, 9, 12, Vector2I.Up);
+        Assert.Equal(0, w.Walk(Key.Up, 1));
+
+        w.Teleport(3, 1, 22, 2, Vector2I.Up);
+        w.Walk(Key.Up, 4, run: true);
+        Assert.Equal(new Vector2I(3, 0), w.Player.ChunkCoord);
+        Assert.Equal(16f, w.Player.Position.DistanceTo(w.Player.Follower.Position), 1);
+        w.Step(60);
+        Assert.Contains("Route 1 lies ahead.", w.Text());
+        w.Talk();
+        Assert.Contains("story_entered_route_1", P.EventFlags);
+
+        w.Teleport(3, 0, 35, 23, Vector2I.Down);
+        w.Walk(Key.Down, 1);
+        Assert.Equal(new Vector2I(35, 25), w.Player.LocalTile);
+        Assert.Equal(0, w.Walk(Key.Up, 1));
+    }
+
+    [Fact]
+    public void GymPuzzle_IceSlidesThePlayerAcross()
+    {
+        var w = new World(GiveStarter);
+        w.Teleport(-52, -30, 5, 8, Vector2I.Up);
+        w.Walk(Key.Up, 2);
+        w.Step(60);
+        Assert.Equal(new Vector2I(5, 4), w.Player.LocalTile);
+    }
+
+    [Fact]
+    public void Surf_NeedsTheBadgeThenCrossesWater()
+    {
+        var w = new World(p => { p.Party.Add(DaldedorFactory.Create(7, 20, new[] { "Surf" })); });
+        w.Teleport(3, 1, 31, 26, Vector2I.Right);
+        w.Press(Key.Z);
+        w.Talk();
+        Assert.False(w.Player.IsSurfing);
+
+        P.KantoBadges[0] = true;
+        w.Press(Key.Z);
+        w.Talk();
+        Assert.True(w.Player.IsSurfing);
+        Assert.True(w.Walk(Key.Right, 1) > 0);
+        Assert.True(w.Get<WorldManager>("_worldManager").GetChunk(w.Player.ChunkCoord).IsWater(w.Player.LocalTile.X, w.Player.LocalTile.Y));
+    }
+
+    [Fact]
+    public void Overlays_DayNightAndRouteRainThenDebugRestockKey()
+    {
+        var w = new World(GiveStarter);
+        Assert.Equal(TimeSystem.OverlayColor, w.Get<ColorRect>("_dayNightOverlay").Color);
+        var rain = w.Get<WeatherOverlay>("_weatherOverlay").GetChildren().OfType<ColorRect>().First();
+        Assert.Equal(0f, rain.Color.A);
+        w.Teleport(3, 0, 22, 30, Vector2I.Up);
+        Assert.Equal(new Color(0.1f, 0.1f, 0.2f, 0.15f), rain.Color);
+
+        w.Press(Key.F1);
+        Assert.Equal(50, P.Bag.GetItemCount(ItemCategory.Medicine, "potion"));
     }
 }

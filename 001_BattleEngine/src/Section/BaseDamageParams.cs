@@ -206,9 +206,9 @@ public struct BaseDamageParams
 		/* 737 */ public const ushort FR_CureMahi = 737;
 		/* 738 */ public const ushort FR_CureKoori = 738;
 
-		/* 84 */ public const ushort DokuDamage = 84; ///< [a1] は [a2] のダメージを受けた
+		/* 82 */ public const ushort DokuDamage = 82; ///< [a1] は [a2] のダメージを受けた
 
-		/* 90 */ public const ushort YakedoDamage = 90; ///< [a1] は [a2] のダメージを受けた
+		/* 88 */ public const ushort YakedoDamage = 88; ///< [a1] は [a2] のダメージを受けた
 
 		/* 109 */ public const ushort AkumuDamage = 109; ///< [a1] はあくむでダメージを受けた
 
@@ -230,15 +230,15 @@ public struct BaseDamageParams
 
 
 		#region 状態ランク・日本語
-		/* 2 */ public const ushort AffGood_1 = 2; ///< ［a1］の [a2] が上がった
-		/* 3 */ public const ushort AffGood_2 = 3; ///< ［a1］の [a2] が ぐーんと上がった
-		/* 4 */ public const ushort AffGood_3 = 4; ///< ［a1］の [a2] が ぐぐーんと上がった
-		/* 5 */ public const ushort AffGood_4 = 5; ///< ［a1］の [a2] が しづらいほど上がった
+		/* 2 */ public const ushort AffGood_1 = 2; ///< こうかは ばつぐんだ
+		/* 3 */ public const ushort AffGood_2 = 3; ///< こうかは ばつぐんだ
+		/* 4 */ public const ushort AffGood_3 = 4; ///< こうかは ばつぐんだ
+		/* 5 */ public const ushort AffGood_4 = 5; ///< こうかは ばつぐんだ
 
-		/* 6 */ public const ushort AffBad_1 = 6; ///< ［a1］の [a2] が下がった
-		/* 7 */ public const ushort AffBad_2 = 7; ///< ［a1］の [a2] が がくっと下がった
-		/* 8 */ public const ushort AffBad_3 = 8; ///< ［a1］の [a2] が がくーんと下がった
-		/* 9 */ public const ushort AffBad_4 = 9; ///< ［a1］の [a2] が しづらいほど下がった
+		/* 6 */ public const ushort AffBad_1 = 6; ///< こうかは いまひとつのようだ
+		/* 7 */ public const ushort AffBad_2 = 7; ///< こうかは いまひとつのようだ
+		/* 8 */ public const ushort AffBad_3 = 8; ///< こうかは いまひとつのようだ
+		/* 9 */ public const ushort AffBad_4 = 9; ///< こうかは いまひとつのようだ
 		#endregion
 
 
@@ -391,9 +391,9 @@ public struct BaseDamageParams
 		/* 346 */ public const ushort JyuryokuFall = 346; ///< [a1]は じゅうりょくによって
     
 
-		/* 574 */ public const ushort AffGood = 574; ///< ［a1］の [a2] が上がった
+		/* 574 */ public const ushort AffGood = 574; ///< こうかは ばつぐんだ
 
-		/* 575 */ public const ushort AffBad = 575; ///< ［a1］の [a2] が下がった
+		/* 575 */ public const ushort AffBad = 575; ///< こうかは いまひとつのようだ
 
 		/* 576 */ public const ushort KonranExe = 576; ///< [a1] は こんらんがなおった
 

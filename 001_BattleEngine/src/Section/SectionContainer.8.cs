@@ -581,8 +581,8 @@ public partial class SectionContainer : ISectionExecutor
     {
         return sick switch
         {
-            WazaSick.Poison => 84,
-            WazaSick.Burn => 90,
+            WazaSick.Poison => BattleMessageId.DokuDamage,
+            WazaSick.Burn => BattleMessageId.YakedoDamage,
             WazaSick.Nightmare => 109,
             WazaSick.Curse => 127,
             _ => -1,

@@ -21,10 +21,8 @@ public class ServerCommandPutter : IServerCommandPutter, IWazaCommandPutter
     /// <summary>Rank values are stored from 0 with 6 as the neutral rank.</summary>
     private const int RankNeutral = 6;
 
-    // Standard messages of the damage line, which BattleMessageId does not name.
-    private const ushort StrIdAffinityGood = 11;   ///< こうかは ばつぐんだ
-    private const ushort StrIdAffinityBad = 12;    ///< こうかは いまひとつのようだ
-    private const ushort StrIdMemberOut = 13;      ///< [a1] もどれ
+    /// <summary>"[a1], come back!" (the game's message table), which BattleMessageId does not name.</summary>
+    private const ushort StrIdMemberOut = 509;
 
     private readonly ServerCommandQueue _queue;
     private readonly ServerCommandExecutor _executor;
@@ -101,8 +99,8 @@ public class ServerCommandPutter : IServerCommandPutter, IWazaCommandPutter
 
     public void MessageSet(uint pokeID, ushort strID, params int[] args) => PutMessage(ServerCommandType.MsgSet, pokeID, strID, args);
 
-    /// <summary>A set message about the target unit, which is its first argument.</summary>
-    public void MessageSet(uint pokeID, BattleUnit target, ushort strID) => MessageSet(pokeID, strID, target.GetID());
+    /// <summary>A set message about the target unit: its subject and first argument.</summary>
+    public void MessageSet(uint pokeID, BattleUnit target, ushort strID) => MessageSet(target.GetID(), strID, target.GetID());
 
     /// <summary>The move's use message: Args {pokeID, waza, targetPos, isReserved}.</summary>
     public void MessageWaza(uint pokeID, WazaNo waza, PokePosition targetPos, bool isReserved)
@@ -153,7 +151,7 @@ public class ServerCommandPutter : IServerCommandPutter, IWazaCommandPutter
     {
         if (affinity == BattleTypeAffinity.Times0 || affinity == BattleTypeAffinity.Times1 || affinity >= BattleTypeAffinity.Max)
             return;
-        MessageStd(pokeID, affinity > BattleTypeAffinity.Times1 ? StrIdAffinityGood : StrIdAffinityBad, (int)pokeID);
+        MessageStd(pokeID, affinity > BattleTypeAffinity.Times1 ? BattleMessageId.AffGood_1 : BattleMessageId.AffBad_1, (int)pokeID);
     }
 
     public void MessageAffGoodFriendship(BattleUnit unit) => MessageSet(unit.GetID(), unit, BattleMessageId.FR_AffGood);
@@ -204,17 +202,19 @@ public class ServerCommandPutter : IServerCommandPutter, IWazaCommandPutter
             BtlSideEffect.StickyWeb => BattleMessageId.NebaNebaNetOff,
             _ => 0,
         };
+        // The opposing side's line follows the player side's.
         if (strID != 0)
         {
-            MessageStd(causePokeID, strID, (int)side);
+            MessageStd(causePokeID, (ushort)(strID + (_battleEnv.GetBattleEnvUtil().IsPlayerSide(side) ? 0 : 1)), (int)side);
         }
     }
 
+    /// <summary>"[a1]'s stat won't go any higher": one message per stat, in ValueID's rank order.</summary>
     public void RankUpLimitMessage(uint atkPokeID, uint defPokeID, WazaRankEffect effect)
-        => MessageSet(atkPokeID, BattleMessageId.AffGood_4, (int)defPokeID, (int)effect);
+        => MessageSet(defPokeID, (ushort)(BattleMessageId.RankupMaxAtk + (int)effect - 1), (int)defPokeID, (int)effect);
 
     public void RankDownLimitMessage(uint atkPokeID, uint defPokeID, WazaRankEffect effect)
-        => MessageSet(atkPokeID, BattleMessageId.AffBad_4, (int)defPokeID, (int)effect);
+        => MessageSet(defPokeID, (ushort)(BattleMessageId.RankdownMinAtk + (int)effect - 1), (int)defPokeID, (int)effect);
 
     /// <summary>An inserted action shows the ability window and the message of the action it follows.</summary>
     public void InsertWazaInfo(uint pokeID, bool isTokuseiWindowDisplay, StrParam prevActionMessage)
@@ -478,11 +478,20 @@ public class ServerCommandPutter : IServerCommandPutter, IWazaCommandPutter
             return;
         }
 
+        if (viewType != RankEffectViewType.Disable)
+        {
+            Put(volume > 0 ? ServerCommandType.ActRankUp : ServerCommandType.ActRankDown, (int)pokeID, (int)effect, amount);
+        }
+
+        // Each stat has its line for 1, 2 and 3 or more steps, 7 apart (rose 11.., fell 32..); an
+        // item that raises a stat names itself (303..).
+        int tier = Math.Min(amount, (byte)3) - 1;
         WazaRankEffect first = effect == WazaRankEffect.AllStats ? WazaRankEffect.Attack : effect;
         WazaRankEffect last = effect == WazaRankEffect.AllStats ? WazaRankEffect.Speed : effect;
         for (var e = first; e <= last; e++)
         {
             var valueID = (ValueID)(byte)e;
+            int stat = (int)e - 1;
             if (volume > 0)
             {
                 target.RankUp(valueID, amount);
@@ -493,26 +502,17 @@ public class ServerCommandPutter : IServerCommandPutter, IWazaCommandPutter
                 target.RankDown(valueID, amount);
                 Put(ServerCommandType.OpRankDown, (int)pokeID, (int)valueID, amount);
             }
-        }
 
-        if (viewType != RankEffectViewType.Disable)
-        {
-            Put(volume > 0 ? ServerCommandType.ActRankUp : ServerCommandType.ActRankDown, (int)pokeID, (int)effect, amount);
-        }
-
-        // 1, 2, 3 and more steps each have their message; an item names itself in the rise message.
-        int tier = Math.Min(amount, (byte)3) - 1;
-        if (itemID != 0 && volume > 0 && effect <= WazaRankEffect.Evasion)
-        {
-            MessageSet(pokeID, (ushort)(BattleMessageId.UseItemRankupAtk + 7 * tier + (int)effect - 1), (int)pokeID, (int)effect, itemID);
-        }
-        else
-        {
-            ushort strID = (ushort)((volume > 0 ? BattleMessageId.AffGood_1 : BattleMessageId.AffBad_1) + tier);
+            if (itemID != 0 && volume > 0)
+            {
+                MessageSet(pokeID, (ushort)(BattleMessageId.UseItemRankupAtk + 7 * tier + stat), (int)pokeID, (int)e, itemID);
+                continue;
+            }
+            var strID = (ushort)((volume > 0 ? BattleMessageId.RankupAtk : BattleMessageId.RankdownAtk) + 7 * tier + stat);
             if (isStdMsg)
-                MessageStd(pokeID, strID, (int)pokeID, (int)effect);
+                MessageStd(pokeID, strID, (int)pokeID, (int)e);
             else
-                MessageSet(pokeID, strID, (int)pokeID, (int)effect);
+                MessageSet(pokeID, strID, (int)pokeID, (int)e);
         }
     }
 

@@ -95,7 +95,6 @@ namespace TorvaNo.Battle
             foreach (var id in hp.Keys.ToList())
                 hp[id] = Math.Clamp(hp[id], 0, (int)(GetUnitByPokeId(id)?.GetMaxHP() ?? 0));
 
-            float effectiveness = 1f;
             foreach (var rec in records)
             {
                 var a = rec.Args;
@@ -112,16 +111,12 @@ namespace TorvaNo.Battle
                             IsPlayer = isPlayer, UserName = name, MoveName = move?.Name ?? $"Move #{a[1]}",
                             MoveEnum = (MoveId)a[1], MoveType = move?.Type ?? default, MoveCategory = move?.Category ?? default,
                         });
-                        effectiveness = 1f;
                         break;
                     }
                     case ServerCommandType.ActWazaDmg:
-                        // Follows the HP change of the hit it tells of. The game's table holds the
-                        // affinity lines at 2 (super effective) and 6 (not very effective).
-                        effectiveness = a[1] switch { (int)BattleTypeAffinityAbout.Advantage => 2f, (int)BattleTypeAffinityAbout.Disadvantage => 0.5f, _ => 1f };
-                        if (events.LastOrDefault() is DamageEvent hit && hit.IsPlayer == isPlayer) hit.Effectiveness = effectiveness;
-                        if (effectiveness != 1f)
-                            events.Add(new MessageEvent { IsPlayer = isPlayer, Message = BattleMessageTable.Format(effectiveness > 1f ? 2 : 6, name, "", null) });
+                        // Follows the HP change of the hit it tells of (the affinity line is a message).
+                        if (events.LastOrDefault() is DamageEvent hit && hit.IsPlayer == isPlayer)
+                            hit.Effectiveness = a[1] switch { (int)BattleTypeAffinityAbout.Advantage => 2f, (int)BattleTypeAffinityAbout.Disadvantage => 0.5f, _ => 1f };
                         break;
                     case ServerCommandType.OpHpMinus:
                     case ServerCommandType.OpHpMinusSyncWazaEff:
@@ -133,8 +128,7 @@ namespace TorvaNo.Battle
                         if (heal)
                             events.Add(new HealEvent { IsPlayer = isPlayer, Amount = a[1], NewHp = hp[pokeId], MaxHp = maxHp });
                         else
-                            events.Add(new DamageEvent { IsPlayer = isPlayer, Damage = a[1], NewHp = hp[pokeId], MaxHp = maxHp, Effectiveness = effectiveness, IsCritical = _nextDamageIsCritical });
-                        _nextDamageIsCritical = false;
+                            events.Add(new DamageEvent { IsPlayer = isPlayer, Damage = a[1], NewHp = hp[pokeId], MaxHp = maxHp });
                         break;
                     }
                     case ServerCommandType.ActDead:
@@ -167,12 +161,7 @@ namespace TorvaNo.Battle
                     case ServerCommandType.ActRankDown:
                     {
                         bool up = rec.Command == ServerCommandType.ActRankUp;
-                        int stat = a[1] - 1, amount = a[2];
-                        events.Add(new StatChangeEvent { IsPlayer = isPlayer, Stat = ConvertStatId(stat), Stages = up ? amount : -amount, DaldedorName = name });
-                        // The game's table: rose 11.., sharply 18.., drastically 25.., fell 32..,
-                        // harshly 39.., severely 46.., seven stats each.
-                        if (stat >= 0 && stat < 7)
-                            events.Add(new MessageEvent { IsPlayer = isPlayer, Message = BattleMessageTable.Format((up ? 11 : 32) + 7 * (Math.Min(amount, 3) - 1) + stat, name, "", null) });
+                        events.Add(new StatChangeEvent { IsPlayer = isPlayer, Stat = ConvertStatId(a[1] - 1), Stages = up ? a[2] : -a[2], DaldedorName = name });
                         break;
                     }
                     case ServerCommandType.ActWeatherStart:
@@ -201,16 +190,19 @@ namespace TorvaNo.Battle
                     case ServerCommandType.MsgSetSe:
                     {
                         int strId = a[1];
-                        if (strId == 129 || strId == 577) _nextDamageIsCritical = true;
-                        // Lines the events above already tell: the engine's rank (2-9), affinity and
-                        // member-out (std 11-13) and status lines, which number otherwise than the
-                        // game's table.
-                        if (strId is >= 2 and <= 9 || rec.Command is ServerCommandType.MsgStd or ServerCommandType.MsgStdSe && strId is >= 11 and <= 13
-                            || strId is BattleMessageId.DokuGet or BattleMessageId.MoudokuGet or BattleMessageId.YakedoGet or BattleMessageId.MahiGet or BattleMessageId.KoriGet or BattleMessageId.NemuriGet)
+                        // The critical-hit line follows the hit it tells of.
+                        if ((strId == 129 || strId == 577) && events.LastOrDefault(e => e is DamageEvent) is DamageEvent crit) crit.IsCritical = true;
+                        // Lines the events already tell: the status set (StatusEvent shows it) and the
+                        // player's recall (ActMemberOut above).
+                        if (strId is BattleMessageId.DokuGet or BattleMessageId.MoudokuGet or BattleMessageId.YakedoGet or BattleMessageId.MahiGet or BattleMessageId.KoriGet or BattleMessageId.NemuriGet
+                            || strId == 509 && isPlayer)
                             break;
+                        // [a1] and [a2] are the first message arguments; the record's subject stands in
+                        // when there are none.
                         var args = rec.MsgArgs?.TakeWhile(x => x != ServerCommandQueue.MsgArgTerminator).ToArray();
+                        int subjectId = args != null && args.Length > 0 ? (int)args[0] : pokeId;
                         int refId = args != null && args.Length > 1 ? (int)args[1] : 0;
-                        var text = FormatBattleMessage(strId, pokeId, refId, args);
+                        var text = FormatBattleMessage(strId, subjectId, refId, args);
                         if (text != null) events.Add(new MessageEvent { IsPlayer = isPlayer, Message = text });
                         break;
                     }

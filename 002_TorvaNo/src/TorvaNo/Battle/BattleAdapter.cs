@@ -203,12 +203,18 @@ namespace TorvaNo.Battle
                 var flowGen = _ctx.Server.GetBattleFlowGenerator();
                 GD.Print($"[Battle] Turn {_turnNumber}: playerPokeId={playerUnit?.GetID()}, enemyPokeId={enemyUnit?.GetID()}, enemyDead={enemyUnit?.IsDead()}");
                 var result = flowGen.GenerateOperations(instructions);
+                var events = GenerateEventsFromQueue();
+                // Experience for a knocked-out foe pauses the turn before its end; the same
+                // instructions resume it.
+                while (result == InterruptCode.LevelUp)
+                {
+                    result = flowGen.GenerateOperations(instructions);
+                    events.AddRange(GenerateEventsFromQueue());
+                }
                 RestoreConsole();
             GD.Print($"[Battle] Turn {_turnNumber}: GenerateOperations returned {result}");
 
             var records = _ctx.Driver.GetServerCommandQueue().GetRecords();
-
-                var events = GenerateEventsFromQueue();
 
                 {
                     // The engine can replace the player's active member during a turn, so the

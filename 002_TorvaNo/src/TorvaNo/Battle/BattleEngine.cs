@@ -985,9 +985,11 @@ namespace TorvaNo.Battle
                     var pkmn = side.ActiveSlots[i];
                     if (pkmn == null) continue;
 
-                    // Fainted with HP at 0
-                    if (pkmn.IsFainted && pkmn.Instance.CurrentHp <= 0)
+                    // Fainted with HP at 0; a battler that stays in its slot after fainting
+                    // (awaiting a replacement, or with none left in doubles) is reported once.
+                    if (pkmn.IsFainted && pkmn.Instance.CurrentHp <= 0 && !pkmn.HasVolatile("faint_reported"))
                     {
+                        pkmn.AddVolatile("faint_reported");
                         bool isPlayer = side.SideIndex == 0;
                         events.Add(new FaintEvent
                         {
@@ -1218,8 +1220,9 @@ namespace TorvaNo.Battle
             DaldedorFactory.CalculateStats(pkmn, species);
 
             // HP rises by the same amount as max HP, so damage already taken carries over. For
-            // example, 30/50 becoming 53 max gives 33/53.
-            pkmn.CurrentHp += pkmn.MaxHp - oldMaxHp;
+            // example, 30/50 becoming 53 max gives 33/53. A fainted Daldedor stays at 0.
+            if (pkmn.CurrentHp > 0)
+                pkmn.CurrentHp += pkmn.MaxHp - oldMaxHp;
 
             // Recalculate ExpToNextLevel for the new level
             pkmn.ExpToNextLevel = DataManager.Instance?.GetExpToNextLevel(species.GrowthRate, pkmn.Level) ?? 100;

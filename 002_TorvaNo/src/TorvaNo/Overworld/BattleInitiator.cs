@@ -320,6 +320,20 @@ public partial class BattleInitiator : Node
             GD.Print($"Wild battle money: +${engine.State.PrizeMoney} (total: ${Player.Money})");
         }
 
+        // A caught Daldedor joins the party, or the first box with room once the party is full.
+        if (engine.State.Result == BattleResultType.Caught)
+        {
+            Player.MarkCaught(wild.SpeciesDexNumber);
+            if (Player.Party.Count < GameConstants.MaxPartySize)
+                Player.Party.Add(wild);
+            else
+                for (int box = 0; box < BoxStorage.BoxCount; box++)
+                {
+                    int slot = Player.Box.FirstEmptySlot(box);
+                    if (slot >= 0) { Player.Box.Set(box, slot, wild); break; }
+                }
+        }
+
         if (engine.State.Result == BattleResultType.Lose)
         {
             await HandleBlackout();

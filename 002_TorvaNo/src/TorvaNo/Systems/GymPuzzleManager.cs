@@ -196,8 +196,8 @@ public class GymPuzzleManager
     }
 
     /// <summary>
-    /// Flips the flag, then sets collision on linked tiles to the old flag state: turning a switch
-    /// on clears collision, turning it off restores it.
+    /// Flips the flag, then sets the linked tiles' collision from the new state: turning a switch
+    /// on clears collision, turning it off restores it (as ApplySwitchState does on entry).
     /// </summary>
     public void ActivateSwitch(SwitchData sw, MapChunk chunk)
     {
@@ -216,7 +216,7 @@ public class GymPuzzleManager
             foreach (var tile in sw.ToggleTiles)
             {
                 if (tile.Length >= 2)
-                    chunk.SetCollision(tile[0], tile[1], wasActive);
+                    chunk.SetCollision(tile[0], tile[1], !wasActive);
             }
         }
 

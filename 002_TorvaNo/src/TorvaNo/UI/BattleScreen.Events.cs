@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using Godot;
 using TorvaNo.Battle;
@@ -131,6 +132,65 @@ namespace TorvaNo.UI
                 if (!IsValid) return;
                 await ToSignal(GetTree(), SceneTree.SignalName.ProcessFrame);
             }
+        }
+
+        /// <summary>
+        /// The player's battler whose action is being chosen: the first living slot from
+        /// _currentActionSlot on (slot 0 in singles).
+        /// </summary>
+        private BattleDaldedor SelectingBattler
+        {
+            get
+            {
+                var slots = _engine.State.Sides[0].ActiveSlots;
+                for (int i = _currentActionSlot; i < slots.Length; i++)
+                    if (slots[i] != null && !slots[i].IsFainted) return slots[i];
+                return _engine.State.PlayerActive;
+            }
+        }
+
+        /// <summary>
+        /// Singles run the turn at once. In doubles each living player slot chooses in turn into
+        /// _pendingActions, and the last choice runs them all through ProcessTurnMulti.
+        /// </summary>
+        private void SubmitAction(BattleAction action)
+        {
+            if (_engine.State.Format.ActivePerSide <= 1)
+            {
+                RunEvents(_engine.ProcessTurn(action));
+                return;
+            }
+            var user = SelectingBattler;
+            action.Side = 0;
+            action.SlotIndex = user.SlotIndex;
+            action.User = user;
+            _pendingActions.Add(action);
+            _currentActionSlot = user.SlotIndex + 1;
+            if (SelectingBattler.SlotIndex >= _currentActionSlot)
+            {
+                _uiState = UIState.ActionSelect;
+                ShowActionMenu();
+                SetDialogText($"What will {SelectingBattler.DisplayName} do?");
+                return;
+            }
+            var actions = new List<BattleAction>(_pendingActions);
+            _pendingActions.Clear();
+            _currentActionSlot = 0;
+            RunEvents(_engine.ProcessTurnMulti(actions));
+        }
+
+        /// <summary>True while a living party member is not on the field to replace a fainted one.</summary>
+        private bool HasReplacement()
+        {
+            foreach (var p in _engine.State.PlayerParty)
+            {
+                if (p.IsFainted) continue;
+                bool onField = false;
+                foreach (var slot in _engine.State.Sides[0].ActiveSlots)
+                    if (slot != null && slot.Instance == p) onField = true;
+                if (!onField) return true;
+            }
+            return false;
         }
     }
 }

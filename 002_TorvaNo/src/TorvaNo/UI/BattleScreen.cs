@@ -640,7 +640,7 @@ namespace TorvaNo.UI
                             // MoveIndex -1 is sent when no move slot is chosen. The charging
                             // auto-turn sends the same value.
                             var strugAction = new BattleAction { Type = BattleActionType.Move, MoveIndex = -1 };
-                            RunEvents(_engine.ProcessTurn(strugAction));
+                            SubmitAction(strugAction);
                         }
                         break;
                     case 1: // BAG
@@ -686,12 +686,12 @@ namespace TorvaNo.UI
             }
             else if (@event.IsActionPressed("interact"))
             {
-                var move = _engine.State.PlayerActive.Instance.Moves[_moveIndex];
+                var move = SelectingBattler.Instance.Moves[_moveIndex];
                 // A null or empty-PP slot does nothing, and the screen stays in MoveSelect.
                 if (move != null && move.CurrentPp > 0)
                 {
                     // Phase 16: better move lock enforcement
-                    var pkmn = _engine.State.PlayerActive;
+                    var pkmn = SelectingBattler;
 
                     // Disable: cannot use the disabled move
                     if (pkmn.DisableTurns > 0 && move.MoveId == pkmn.DisabledMove)
@@ -725,7 +725,7 @@ namespace TorvaNo.UI
                         MoveIndex = _moveIndex,
                     };
                     HideMoveMenu();
-                    RunEvents(_engine.ProcessTurn(action));
+                    SubmitAction(action);
                 }
             }
             else if (@event.IsActionPressed("cancel"))
@@ -841,7 +841,7 @@ namespace TorvaNo.UI
             _movePanel.Visible = false;
             _actionPanel.Visible = true;
             _dialogPanel.Visible = true;
-            SetDialogText($"What will {_engine.State.PlayerActive.DisplayName} do?");
+            SetDialogText($"What will {SelectingBattler.DisplayName} do?");
         }
 
         private void ShowPartySelect()
@@ -1141,7 +1141,7 @@ namespace TorvaNo.UI
 
         private bool HasAnyUsableMoves()
         {
-            var moves = _engine.State.PlayerActive.Instance.Moves;
+            var moves = SelectingBattler.Instance.Moves;
             // Checks all four slots and returns true as soon as one move has PP left.
             for (int i = 0; i < 4; i++)
             {
@@ -1153,7 +1153,7 @@ namespace TorvaNo.UI
 
         private int GetMoveCount()
         {
-            var moves = _engine.State.PlayerActive.Instance.Moves;
+            var moves = SelectingBattler.Instance.Moves;
             int count = 0;
             for (int i = 0; i < 4; i++)
                 if (moves[i] != null) count++;
@@ -1371,7 +1371,7 @@ namespace TorvaNo.UI
                     return;
 
                 // Player's Daldedor fainted - need forced switch
-                if (_engine.State.PlayerActive.IsFainted && _engine.State.PlayerHasAliveDaldedor())
+                if (_engine.State.PlayerActive.IsFainted && HasReplacement())
                 {
                     // Forced mode blocks cancel in HandlePartyInput and lets the party list skip
                     // the rule that excludes the current active Pokémon.
@@ -1399,7 +1399,7 @@ namespace TorvaNo.UI
                 ShowActionMenu();
                 UpdatePlayerInfo();
                 UpdateEnemyInfo();
-                SetDialogText($"What will {_engine.State.PlayerActive.DisplayName} do?");
+                SetDialogText($"What will {SelectingBattler.DisplayName} do?");
             }
             catch (Exception ex)
             {
@@ -1798,7 +1798,7 @@ namespace TorvaNo.UI
 
         private void RefreshMoveMenu()
         {
-            var pkmn = _engine.State.PlayerActive;
+            var pkmn = SelectingBattler;
             var moves = pkmn.Instance.Moves;
             string lockedMove = pkmn.ChoiceLockedMove;
             bool assaultVest = pkmn.HeldItem == ItemId.AssaultVest;
@@ -1830,7 +1830,7 @@ namespace TorvaNo.UI
 
         private void UpdateMoveTypeLabel()
         {
-            var move = _engine.State.PlayerActive.Instance.Moves[_moveIndex];
+            var move = SelectingBattler.Instance.Moves[_moveIndex];
             if (move != null)
             {
                 _moveTypeLabel.Text = $"TYPE/{move.Type}";

@@ -165,9 +165,10 @@ public partial class BoatScreen : UIScreen
                 OverworldScene.Player.Money -= dest.Cost;
 
             // The fare is taken before listeners run, so a listener reading Money sees the balance
-            // after payment.
-            DestinationSelected?.Invoke(dest);
+            // after payment. The screen closes first, so the sailing message a listener shows is
+            // not the one popped.
             UIManager.Instance.PopScreen();
+            DestinationSelected?.Invoke(dest);
         }
         else if (@event.IsActionPressed("cancel"))
         {

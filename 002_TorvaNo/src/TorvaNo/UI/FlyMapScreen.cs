@@ -215,14 +215,14 @@ public partial class FlyMapScreen : UIScreen
         // Q/E region switching
         if (@event is InputEventKey ie && ie.Pressed && !ie.Echo)
         {
-            if (ie.PhysicalKeycode == Key.Q || ie.PhysicalKeycode == Key.BracketLeft)
+            if (ie.PhysicalKeycode == Key.Q || ie.PhysicalKeycode == Key.Bracketleft)
             {
                 // Adding Length first keeps the operand non-negative, because C# % can return
                 // negative values. Going back from 0 gives 3.
                 _regionIndex = (_regionIndex - 1 + RegionNames.Length) % RegionNames.Length;
                 LoadRegion();
             }
-            else if (ie.PhysicalKeycode == Key.E || ie.PhysicalKeycode == Key.BracketRight)
+            else if (ie.PhysicalKeycode == Key.E || ie.PhysicalKeycode == Key.Bracketright)
             {
                 _regionIndex = (_regionIndex + 1) % RegionNames.Length;
                 LoadRegion();
