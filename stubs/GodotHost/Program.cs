@@ -6,7 +6,8 @@
 //   print              print the visible text of the tree (what a screen would show)
 //   quit               stop
 // When standard input ends (or is empty), the loop runs on until the game quits or --frames N frames have run.
-// Arguments: [--path DIR] [--frames N] [SceneClass] [anything else, for the game: OS.GetCmdlineArgs() has them all].
+// Arguments: [--path DIR] [--frames N] [SceneClass] [Property=Value ...: set on the scene before it enters the tree, as a
+// scene file's property overrides would] [anything else, for the game: OS.GetCmdlineArgs() has them all].
 using System;
 using System.IO;
 using System.Linq;
@@ -31,7 +32,7 @@ public static class Program
         {
             if (args[i] == "--path" && i + 1 < args.Length) path = args[++i];
             else if (args[i] == "--frames" && i + 1 < args.Length) frameLimit = long.Parse(args[++i]);
-            else if (!args[i].StartsWith('-') && sceneName == null) sceneName = args[i];
+            else if (!args[i].StartsWith('-') && !args[i].Contains('=') && sceneName == null) sceneName = args[i];
         }
         sceneName ??= DefaultScene;
         FileSystem.ResourceDir = Path.GetFullPath(path ?? Directory.GetCurrentDirectory());
@@ -63,6 +64,14 @@ public static class Program
         }
         var scene = (Node)Activator.CreateInstance(sceneType);
         scene.Name = sceneType.Name;
+        foreach (var arg in args.Where(a => !a.StartsWith('-') && a.Contains('=')))
+        {
+            var property = sceneType.GetProperty(arg[..arg.IndexOf('=')]);
+            string value = arg[(arg.IndexOf('=') + 1)..];
+            if (property?.SetMethod is { IsPublic: true } && (property.PropertyType == typeof(string) || property.PropertyType == typeof(int) || property.PropertyType == typeof(bool)))
+                property.SetValue(scene, Convert.ChangeType(value, property.PropertyType, System.Globalization.CultureInfo.InvariantCulture));
+            else Console.Error.WriteLine($"GodotHost: {sceneType.Name} has no settable string, int or bool property for '{arg}'.");
+        }
         tree.Root.AddChild(scene);
 
         // Game time advances as the commands say; once standard input ends, the loop runs free.

@@ -227,6 +227,11 @@ public class OverworldJobsTests
             w.Step(20);
         }
         Assert.Equal(new[] { "PokedexScreen", "PartyScreen", "BagScreen", "QuestJournalScreen", "TrainerCardScreen", "SaveScreen", "OptionsScreen" }, opened);
+
+        P.MarkCaught(4);
+        w.Press(Key.Escape); w.Press(Key.Z); w.Press(Key.Down); w.Press(Key.Down); w.Press(Key.Z);
+        Assert.IsType<PokedexDetailScreen>(w.Screen);
+        Assert.Contains("Charmander", w.Text());
     }
 
     [Fact]
@@ -542,7 +547,7 @@ public class OverworldJobsTests
     }
 
     [Fact]
-    public void Overlays_DayNightAndRouteRainThenDebugRestockKey()
+    public void Overlays_DayNightRouteRainAndMusicCriesThenDebugRestockKey()
     {
         var w = new World(GiveStarter);
         Assert.Equal(TimeSystem.OverlayColor, w.Get<ColorRect>("_dayNightOverlay").Color);
@@ -551,7 +556,42 @@ public class OverworldJobsTests
         w.Teleport(3, 0, 22, 30, Vector2I.Up);
         Assert.Equal(new Color(0.1f, 0.1f, 0.2f, 0.15f), rain.Color);
 
+        var audio = w.Get<AudioManager>("_audioManager");
+        object Field(string name) => typeof(AudioManager).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(audio);
+        Assert.Equal("route_1", Field("_currentBgm"));
+        Assert.NotNull(((AudioStreamPlayer)Field("_bgmPlayer")).Stream);
+        w.Run(() => audio.PlayCry(4));
+        Assert.NotNull(((AudioStreamPlayer)Field("_cryPlayer")).Stream);
+
         w.Press(Key.F1);
         Assert.Equal(50, P.Bag.GetItemCount(ItemCategory.Medicine, "potion"));
+    }
+
+    [Fact]
+    public void TrainerTalk_StartsTheTrainersBattle()
+    {
+        var w = new World(p => { GiveStarter(p); p.Party.Add(DaldedorFactory.Create(7, 12, new[] { "Tackle" })); });
+        w.Teleport(3, 0, 26, 9, Vector2I.Up);
+        w.Press(Key.Z);
+        Assert.Contains("Two on two!", w.Text());
+        w.Talk();
+        w.Step(120);
+        Assert.IsType<BattleScreen>(w.Screen);
+        Assert.Contains("Pidgey", w.Text());
+    }
+
+    [Fact]
+    public void Strength_PushesTheBoulderAlong()
+    {
+        var w = new World(p => { p.Party.Add(DaldedorFactory.Create(4, 20, new[] { "Strength" })); p.KantoBadges[0] = true; });
+        w.Teleport(3, 0, 37, 30, Vector2I.Right);
+        var route = w.Get<WorldManager>("_worldManager").GetChunk(new Vector2I(3, 0));
+        Assert.True(route.IsBoulder(38, 30));
+        w.Press(Key.Z);
+        w.Talk();
+        w.Walk(Key.Right, 1);
+        w.Step(30);
+        Assert.False(route.IsBoulder(38, 30));
+        Assert.True(route.IsBoulder(39, 30));
     }
 }

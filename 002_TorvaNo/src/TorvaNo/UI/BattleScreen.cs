@@ -1394,7 +1394,9 @@ namespace TorvaNo.UI
                     return;
                 }
 
-                // Start next turn
+                // Start next turn (in doubles, choosing starts again from the first slot)
+                _currentActionSlot = 0;
+                _pendingActions.Clear();
                 _uiState = UIState.ActionSelect;
                 ShowActionMenu();
                 UpdatePlayerInfo();
