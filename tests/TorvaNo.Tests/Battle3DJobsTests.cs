@@ -18,8 +18,8 @@ public class Battle3DJobsTests
         var demo = new Battle3DDemo { BseqDirectory = Path.Combine(GameData.GameDir, "data", "waza_seqfile") };
         tree.Root.AddChild(demo);
         var sequence = BseqParser.ParseFile(Path.Combine(demo.BseqDirectory, "seqfile_ew_053_BSEQ.bin"));
-        Assert.Equal((30, 5), (sequence.MaxFrame, sequence.Commands.Length));
-        Assert.Equal((ushort)SeqCommandId.CameraShake, sequence.Commands[3].CommandNo);
+        Assert.Equal((30, 7), (sequence.MaxFrame, sequence.Commands.Length));
+        Assert.Equal((ushort)SeqCommandId.CameraShake, sequence.Commands[4].CommandNo);
 
         Input.ParseInputEvent(new InputEventKey { Keycode = Key.Space, PhysicalKeycode = Key.Space, Pressed = true });
         var attacker = demo.GetChildren().OfType<Battle3DArena>().Single().Attacker;

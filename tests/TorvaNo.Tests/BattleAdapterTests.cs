@@ -41,6 +41,8 @@ public class BattleAdapterTests
         Assert.Contains(events, e => e is SwitchEvent { IsPlayer: true } s && s.NewDaldedor == player);
         Assert.Contains(events, e => e is MoveUsedEvent { IsPlayer: true, MoveName: "Water Gun" });
         Assert.Contains(events, e => e is DamageEvent { IsPlayer: false, Effectiveness: 0.5f, NewHp: 0 });
+        Assert.Contains(events, e => e is MessageEvent { Message: "It's not very effective..." });
+        Assert.Contains(events, e => e is MessageEvent { Message: "Squirtle fainted!" });
         Assert.Contains(events, e => e is FaintEvent { IsPlayer: false });
         Assert.Contains(events, e => e is ExpGainEvent { LevelUp: true, OldLevel: 30, NewLevel: 31 });
         Assert.IsType<BattleOverEvent>(events.Last());

@@ -421,6 +421,14 @@ public class OverworldJobsTests
         w.Press(Key.Z);
         w.Talk();
         Assert.IsType<PCBoxScreen>(w.Screen);
+        for (int i = 0; i < 5; i++) w.Press(Key.Down);
+        w.Press(Key.Right);
+        w.Press(Key.Z);
+        w.Press(Key.Z);
+        w.Press(Key.Up);
+        w.Press(Key.Z);
+        Assert.Equal(new[] { "Charmander" }, P.Party.Select(d => d.SpeciesName));
+        Assert.Contains(Enumerable.Range(0, BoxStorage.SlotsPerBox), slot => P.Box.Get(0, slot)?.SpeciesName == "Magikarp");
     }
 
     [Fact]
@@ -593,5 +601,33 @@ public class OverworldJobsTests
         w.Step(30);
         Assert.False(route.IsBoulder(38, 30));
         Assert.True(route.IsBoulder(39, 30));
+    }
+
+    [Fact]
+    public void GymPuzzles_TeleportPadSpinTileAndSwitchAsWalked()
+    {
+        var w = new World(GiveStarter);
+        var puzzles = w.Get<GymPuzzleManager>("_puzzleManager");
+        void Define(string json)
+        {
+            string file = Path.Combine(Path.GetTempPath(), "torvano_gym.json");
+            File.WriteAllText(file, "{ \"-52,-30\": " + json + " }");
+            puzzles.Load(file);
+            File.Delete(file);
+        }
+        w.Teleport(-52, -30, 5, 8, Vector2I.Up);
+        Define("""{ "type": "teleport", "pads": [ { "x": 5, "y": 7, "destX": 2, "destY": 2 } ] }""");
+        w.Walk(Key.Up, 1);
+        Assert.Equal(new Vector2I(2, 2), w.Player.LocalTile);
+
+        Define("""{ "type": "spin", "tiles": [ { "x": 3, "y": 2, "dir": "down" } ] }""");
+        w.Walk(Key.Right, 1);
+        w.Step(40);
+        Assert.Equal(new Vector2I(3, 3), w.Player.LocalTile);
+
+        Define("""{ "type": "switches", "switches": [ { "x": 3, "y": 4, "flag": "gym_switch", "toggleTiles": [ [ 4, 10 ] ] } ] }""");
+        w.Press(Key.Z);
+        Assert.True(EventSystem.HasFlag("gym_switch"));
+        Assert.True(w.Get<WorldManager>("_worldManager").GetChunk(new Vector2I(-52, -30)).IsTileWalkable(4, 10));
     }
 }

@@ -127,7 +127,7 @@ public class OverworldRulesTests
     }
 
     [Fact]
-    public void Puzzles_IceStopsAtRocksPadsTeleportSpinTilesPushAndSwitchesToggleWalls()
+    public void Puzzles_IceSlidesUntilARockAndASwitchTurnedOffWallsAgain()
     {
         var w = new World();
         var gym = new Vector2I(-52, -30);
@@ -136,23 +136,9 @@ public class OverworldRulesTests
         Assert.Equal(PuzzleAction.None, puzzles.CheckTile(gym, 3, 5, Vector2I.Left));
         Assert.Equal(PuzzleAction.None, puzzles.CheckTile(gym, 5, 4, Vector2I.Up));
 
-        string file = Path.Combine(Path.GetTempPath(), "torvano_puzzles.json");
-        File.WriteAllText(file, """
-            { "1,1": { "type": "teleport", "pads": [ { "x": 2, "y": 2, "destX": 7, "destY": 7 } ] },
-              "2,2": { "type": "spin", "tiles": [ { "x": 3, "y": 3, "dir": "left" } ] },
-              "-52,-30": { "type": "switches", "switches": [ { "x": 1, "y": 1, "flag": "gym_switch", "toggleTiles": [ [ 4, 10 ] ] } ] } }
-            """);
-        puzzles.Load(file);
-        File.Delete(file);
-        Assert.Equal(PuzzleAction.Teleport, puzzles.CheckTile(new Vector2I(1, 1), 2, 2, Vector2I.Up));
-        Assert.Equal(7, puzzles.GetTeleportPad(new Vector2I(1, 1), 2, 2).DestX);
-        Assert.Equal(PuzzleAction.SpinForce, puzzles.CheckTile(new Vector2I(2, 2), 3, 3, Vector2I.Up));
-        Assert.Equal(Vector2I.Left, GymPuzzleManager.DirFromString(puzzles.GetSpinTile(new Vector2I(2, 2), 3, 3).Dir));
-
+        var sw = new SwitchData { X = 1, Y = 1, Flag = "gym_switch", ToggleTiles = new List<int[]> { new[] { 4, 10 } } };
         w.Teleport(-52, -30, 5, 8, Vector2I.Up);
         var room = w.Get<WorldManager>("_worldManager").GetChunk(gym);
-        var sw = puzzles.GetSwitch(gym, 1, 1);
-        Assert.False(room.IsTileWalkable(4, 10));
         puzzles.ActivateSwitch(sw, room);
         Assert.True(room.IsTileWalkable(4, 10) && EventSystem.HasFlag("gym_switch"));
         puzzles.ActivateSwitch(sw, room);

@@ -552,12 +552,12 @@ public partial class SectionContainer : ISectionExecutor
         // ダメージ適用
         if (enemyResult.GetTargetCount() != 0)
         {
-            FightDamageSide_Execute(attacker, wazaParam, actionDesc, dmgAffRec, enemyTargets, in enemyResult, 0, default);
+            FightDamageSide_Execute(attacker, wazaParam, actionDesc, dmgAffRec, enemyTargets, in enemyResult, 0, hitCheckParam);
         }
 
         if (firendResult.GetTargetCount() != 0)
         {
-            FightDamageSide_Execute(attacker, wazaParam, actionDesc, dmgAffRec, firendTargets, in firendResult, 0, default);
+            FightDamageSide_Execute(attacker, wazaParam, actionDesc, dmgAffRec, firendTargets, in firendResult, 0, hitCheckParam);
         }
 
         // ダメージ結果を PokeSet に反映

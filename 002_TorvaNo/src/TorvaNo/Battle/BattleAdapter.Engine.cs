@@ -132,7 +132,6 @@ namespace TorvaNo.Battle
                         break;
                     }
                     case ServerCommandType.ActDead:
-                        events.Add(new MessageEvent { IsPlayer = isPlayer, Message = BattleMessageTable.Format(BattleMessageId.Dead, name, "", null) });
                         events.Add(new FaintEvent { IsPlayer = isPlayer, DaldedorName = name });
                         break;
                     case ServerCommandType.OpAddExp:
