@@ -115,6 +115,42 @@ public class BattleRulesTests
     }
 
     [Fact]
+    public void DebugSettings_TheFileMultipliesExperiencePrizeMoneyAndCatchRate()
+    {
+        (int exp, int money) Won()
+        {
+            var foe = Mon(1, 10, "Growl");
+            var engine = Battle.BattleEngine.StartTrainerBattle(new List<DaldedorInstance> { Mon(4, 30, "Ember") }, new List<DaldedorInstance> { foe }, "Joey");
+            foe.CurrentHp = 1;
+            return (Use(engine, 0).OfType<ExpGainEvent>().Single().Exp, engine.State.PrizeMoney);
+        }
+        string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "torvano-debug-" + System.Guid.NewGuid().ToString("N"));
+        try
+        {
+            Systems.DebugSettings.Load();
+            var plain = Won();
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(dir, "data"));
+            System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "data", "debug_settings.json"),
+                """{ "expMultiplier": 3, "moneyMultiplier": 2, "catchRateMultiplier": 255, "wildLevelBoost": 5, "noRandomEncounters": true }""");
+            Godot.FileSystem.ResourceDir = dir;
+            Systems.DebugSettings.Load();
+
+            var boosted = Won();
+            Assert.InRange(boosted.exp, plain.exp * 3, plain.exp * 3 + 2);
+            Assert.Equal(plain.money * 2, boosted.money);
+            var engine = Wild(Mon(1, 50, "Growl"), Mon(4, 50, "Scratch"));
+            Assert.All(Enumerable.Range(0, 3), _ => Assert.True(CatchCalculator.Calculate(engine.State.EnemyActive, "poke_ball", engine.State).success));
+            Assert.Equal((5, true), (Systems.DebugSettings.Instance.WildLevelBoost, Systems.DebugSettings.Instance.NoRandomEncounters));
+        }
+        finally
+        {
+            GameData.Load();
+            Systems.DebugSettings.Load();
+            if (System.IO.Directory.Exists(dir)) System.IO.Directory.Delete(dir, true);
+        }
+    }
+
+    [Fact]
     public void EndOfTurn_PoisonAndBurnDamageLeftoversHeal()
     {
         var player = Mon(4, 30, "Splash");

@@ -235,6 +235,25 @@ public class OverworldJobsTests
     }
 
     [Fact]
+    public void Start_TheContentPackBesideTheExecutableIsMountedAndWithoutItTheGameQuits()
+    {
+        string pack = Path.Combine(Path.GetDirectoryName(OS.GetExecutablePath())!, "content.pck");
+        File.Delete(pack);
+        var tree = new SceneTree();
+        tree.Root.AddChild(new ContentPackLoader());
+        Assert.Equal((true, 1), (tree.QuitRequested, tree.ExitCode));
+
+        using (var zip = System.IO.Compression.ZipFile.Open(pack, System.IO.Compression.ZipArchiveMode.Create))
+        using (var entry = new StreamWriter(zip.CreateEntry("data/pack_probe.txt").Open())) entry.Write("packed");
+        tree = new SceneTree();
+        tree.Root.AddChild(new ContentPackLoader());
+        Assert.False(tree.QuitRequested);
+        using (var file = Godot.FileAccess.Open("res://data/pack_probe.txt", Godot.FileAccess.ModeFlags.Read))
+            Assert.Equal("packed", file.GetAsText());
+        File.Delete(pack);
+    }
+
+    [Fact]
     public void Save_ThenAStartLoadsTheSameGame()
     {
         var w = new World(GiveStarter);
@@ -576,7 +595,7 @@ public class OverworldJobsTests
     }
 
     [Fact]
-    public void TrainerTalk_StartsTheTrainersBattle()
+    public void TrainerTalk_StartsTheDoublesBattleWhereBothSlotsFight()
     {
         var w = new World(p => { GiveStarter(p); p.Party.Add(DaldedorFactory.Create(7, 12, new[] { "Tackle" })); });
         w.Teleport(3, 0, 26, 9, Vector2I.Up);
@@ -586,6 +605,29 @@ public class OverworldJobsTests
         w.Step(120);
         Assert.IsType<BattleScreen>(w.Screen);
         Assert.Contains("Pidgey", w.Text());
+
+        var seen = new System.Text.StringBuilder();
+        for (int i = 0; i < 60 && w.Screen is BattleScreen; i++) { w.Key(Key.Z); w.Step(40); seen.Append(w.Text()); }
+        Assert.Contains("Squirtle used Tackle!", seen.ToString());
+        Assert.Contains("3,0_26_8", P.DefeatedTrainers);
+    }
+
+    [Fact]
+    public void TrainerRematch_AfterTheBadgeTheBeatenTrainerFightsWithHisRematchTeam()
+    {
+        var w = new World(p => { GiveStarter(p); p.DefeatedTrainers.Add("3,0_22_8"); });
+        w.Teleport(3, 0, 22, 9, Vector2I.Up);
+        w.Press(Key.Z);
+        Assert.Contains("I lost...", w.Text());
+        w.Talk();
+        Assert.Null(w.Screen);
+
+        P.EventFlags.Add("beat_gym_0");
+        w.Press(Key.Z);
+        w.Talk();
+        w.Step(120);
+        Assert.IsType<BattleScreen>(w.Screen);
+        Assert.Contains("Lv6", w.Text());
     }
 
     [Fact]
@@ -607,27 +649,20 @@ public class OverworldJobsTests
     public void GymPuzzles_TeleportPadSpinTileAndSwitchAsWalked()
     {
         var w = new World(GiveStarter);
-        var puzzles = w.Get<GymPuzzleManager>("_puzzleManager");
-        void Define(string json)
-        {
-            string file = Path.Combine(Path.GetTempPath(), "torvano_gym.json");
-            File.WriteAllText(file, "{ \"-52,-30\": " + json + " }");
-            puzzles.Load(file);
-            File.Delete(file);
-        }
-        w.Teleport(-52, -30, 5, 8, Vector2I.Up);
-        Define("""{ "type": "teleport", "pads": [ { "x": 5, "y": 7, "destX": 2, "destY": 2 } ] }""");
-        w.Walk(Key.Up, 1);
-        Assert.Equal(new Vector2I(2, 2), w.Player.LocalTile);
+        w.Teleport(-48, -14, 2, 9, Vector2I.Left);
+        w.Walk(Key.Left, 1);
+        Assert.Equal(new Vector2I(9, 8), w.Player.LocalTile);
 
-        Define("""{ "type": "spin", "tiles": [ { "x": 3, "y": 2, "dir": "down" } ] }""");
-        w.Walk(Key.Right, 1);
+        w.Teleport(-50, -30, 9, 8, Vector2I.Down);
+        w.Walk(Key.Down, 1);
         w.Step(40);
-        Assert.Equal(new Vector2I(3, 3), w.Player.LocalTile);
+        Assert.Equal(new Vector2I(8, 9), w.Player.LocalTile);
 
-        Define("""{ "type": "switches", "switches": [ { "x": 3, "y": 4, "flag": "gym_switch", "toggleTiles": [ [ 4, 10 ] ] } ] }""");
+        w.Teleport(-52, -30, 8, 8, Vector2I.Right);
         w.Press(Key.Z);
-        Assert.True(EventSystem.HasFlag("gym_switch"));
+        Assert.True(EventSystem.HasFlag("viridian_gym_switch"));
+        var sfx = (AudioStreamPlayer[])typeof(AudioManager).GetField("_sfxPool", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(AudioManager.Instance);
+        Assert.Contains(sfx, player => player.Stream != null);
         Assert.True(w.Get<WorldManager>("_worldManager").GetChunk(new Vector2I(-52, -30)).IsTileWalkable(4, 10));
     }
 }

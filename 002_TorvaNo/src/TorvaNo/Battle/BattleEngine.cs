@@ -1274,7 +1274,7 @@ namespace TorvaNo.Battle
                 if (pkmn.Level > total)
                     total = pkmn.Level;
             }
-            return total * 8 * 4; // rough approximation
+            return total * 8 * 4 * DebugSettings.Instance.MoneyMultiplier; // rough approximation
         }
 
         private static string FormatItemName(string itemId)

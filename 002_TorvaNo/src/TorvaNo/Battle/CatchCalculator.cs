@@ -29,7 +29,7 @@ public static class CatchCalculator
         // maximum.
         int maxHp = target.MaxHp;
         int currentHp = target.CurrentHp;
-        int catchRate = GetBaseCatchRate(target.Instance.SpeciesDexNumber);
+        int catchRate = GetBaseCatchRate(target.Instance.SpeciesDexNumber) * Systems.DebugSettings.Instance.CatchRateMultiplier;
         float ballMod = GetBallModifier(ballId, target, state);
 
         // Gen 3 simplified formula

@@ -10,7 +10,7 @@ namespace TorvaNo.Data;
 /// </summary>
 public class GymPuzzleDefinition
 {
-    /// <summary>"ice", "movingBlocks", "teleports", "spinTiles", or "switches".</summary>
+    /// <summary>"ice", "teleport" or "spin" (the kind CheckTile reads); switches work on any type.</summary>
     [JsonPropertyName("type")] public string Type { get; set; }
     /// <summary>Sliding cells: [tileX, tileY].</summary>
     [JsonPropertyName("iceTiles")] public List<int[]> IceTiles { get; set; }
