@@ -21,16 +21,17 @@ namespace BattleEngine.Tests;
 /// Battles built by BattleSetup.CreateBattle from the shipped engine data (001_BattleEngine/data)
 /// and driven through the server's requests, as the example does.
 /// </summary>
+[Collection(nameof(BattleFlowTests))]   // shares its data registry with the battles in EventDispatchTests
 public class BattleFlowTests
 {
-    private const WazaNo ThunderShock = (WazaNo)84;
-    private const WazaNo WaterGun = (WazaNo)55;
-    private const WazaNo Growl = (WazaNo)45;
-    private const DevNo Zenigame = (DevNo)7;
+    internal const WazaNo ThunderShock = (WazaNo)84;
+    internal const WazaNo WaterGun = (WazaNo)55;
+    internal const WazaNo Growl = (WazaNo)45;
+    internal const DevNo Zenigame = (DevNo)7;
 
     private static readonly DataRegistry Registry = new(Path.Combine(AppContext.BaseDirectory, "data"));
 
-    private sealed class Battle
+    internal sealed class Battle
     {
         public BattleSetup.BattleContext Ctx = null!;
         public BattleServer Server => Ctx.Server;
@@ -72,7 +73,7 @@ public class BattleFlowTests
             Ctx.Driver.GetServerCommandQueue().GetRecords().Where(r => r.Command == type).ToArray();
     }
 
-    private static Action<ClientInstruction> Use(WazaNo waza, PokePosition target) => ci =>
+    internal static Action<ClientInstruction> Use(WazaNo waza, PokePosition target) => ci =>
     {
         ci.Command = BattleAction.Fight;
         ci.FightWaza = (ushort)waza;
@@ -81,10 +82,10 @@ public class BattleFlowTests
 
     private static Action<ClientInstruction> Escape => ci => ci.Command = BattleAction.Escape;
 
-    private static DaldedorSource Mon(DevNo species, byte level, params WazaNo[] moves) =>
+    internal static DaldedorSource Mon(DevNo species, byte level, params WazaNo[] moves) =>
         DaldedorSource.Create(Registry, species, level, moves);
 
-    private static Battle NewBattle(BattleCompetitor competitor, ulong seed, DaldedorSource[] player, DaldedorSource[] enemy)
+    internal static Battle NewBattle(BattleCompetitor competitor, ulong seed, DaldedorSource[] player, DaldedorSource[] enemy)
     {
         var setup = new BattleEngine.MainSystem.SetupParam { Competitor = competitor, Rule = BattleRule.Single, DebugRandomSeed = seed };
         var battle = new Battle { Ctx = BattleSetup.CreateBattle(setup, Registry) };

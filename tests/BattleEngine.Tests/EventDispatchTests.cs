@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using BattleEngine.BattleEnv;
 using BattleEngine.Core.Math;
 using BattleEngine.Core.Types;
@@ -7,11 +8,14 @@ using BattleEngine.Daldedor.Unit;
 using BattleEngine.Event;
 using BattleEngine.Event.Handler;
 using BattleEngine.MainSystem;
+using BattleEngine.ServerCommand;
 using Xunit;
+using static BattleEngine.Tests.BattleFlowTests;
 
 namespace BattleEngine.Tests;
 
 /// <summary>Event dispatch: call order, factors that change during an event, event variables, a handler failing a move.</summary>
+[Collection(nameof(BattleFlowTests))]
 public class EventDispatchTests
 {
     private sealed class Context : IEventSystemContext
@@ -149,5 +153,69 @@ public class EventDispatchTests
         Assert.Equal(MoveFailCause.Gravity, launcher.Event_CheckWazaExecute(attacker, WazaNo.Mamoru, EventID.WazaExecuteCheck3rd, wazaParam, null));
         Assert.Equal(MoveFailCause.None, launcher.Event_CheckWazaExecute(attacker, WazaNo.Mamoru, EventID.WazaExecuteCheck1st, wazaParam, null));
         Assert.True(launcher.Sys.EventVarCheckStackCleared());
+    }
+    [Fact]
+    public void AbilitiesAndMovesAnswerThroughTheLabelsTheirHandlersWrite()
+    {
+        // One turn of seed 5: the player's Pikachu uses its move, the enemy Zenigame uses Growl.
+        Battle Turn(WazaNo move, TokuseiNo playerAbility, TokuseiNo enemyAbility)
+        {
+            var player = Mon(DevNo.Pikachu, 10, move);
+            var enemy = Mon(Zenigame, 30, Growl);
+            player.Ability = playerAbility;
+            enemy.Ability = enemyAbility;
+            var b = NewBattle(BattleCompetitor.Trainer, 5, new[] { player }, new[] { enemy });
+            b.Start();
+            b.Turn(Use(move, PokePosition.Pos2nd0), Use(Growl, PokePosition.Pos1st0));
+            return b;
+        }
+        int CriticalEffects(Battle b) => b.Records(ServerCommandType.ActEffectByPos).Count(r => r.Args[0] == (int)PokePosition.Pos2nd0);
+
+        // Thunder Shock's added paralysis happens on this seed, except through Shield Dust (CONTINUE_FLAG).
+        Assert.Equal(PokeSick.Paralysis, Turn(ThunderShock, 0, 0).Front(1).GetPokeSick());
+        Assert.Equal(PokeSick.None, Turn(ThunderShock, 0, TokuseiNo.Rinpun).Front(1).GetPokeSick());
+        // Pound lands a critical hit, except on Shell Armor (CONTINUE_FLAG).
+        Assert.Equal(1, CriticalEffects(Turn(WazaNo.Hataku, 0, 0)));
+        Assert.Equal(0, CriticalEffects(Turn(WazaNo.Hataku, 0, TokuseiNo.Kabutoaamaa)));
+        // Clear Body (Temp0 in the last rank check) keeps Growl from lowering attack.
+        Assert.Equal(5, Turn(WazaNo.Hataku, 0, 0).Front(0).GetValue(ValueID.AttackRank));
+        Assert.Equal(6, Turn(WazaNo.Hataku, TokuseiNo.Kuriabodhi, 0).Front(0).GetValue(ValueID.AttackRank));
+
+        // Earthquake from a level 40 Karakara knocks out a level 5 Pikachu, except through Sturdy
+        // (CalcKoraeruFlg) or a Focus Sash (EndureFlag); Levitate (Flying) and an Air Balloon
+        // (IgnoreFlag) keep it off the ground.
+        int HpAfterEarthquake(TokuseiNo ability, ItemNo item)
+        {
+            var foe = Mon(DevNo.Pikachu, 5, WazaNo.Hataku);
+            foe.Ability = ability;
+            foe.HeldItem = (ushort)item;
+            var q = NewBattle(BattleCompetitor.Trainer, 5, new[] { Mon(DevNo.Karakara, 40, WazaNo.Zisin) }, new[] { foe, Mon(DevNo.Pikachu, 5, WazaNo.Hataku) });
+            q.Start();
+            var target = q.Front(1);
+            q.Turn(Use(WazaNo.Zisin, PokePosition.Pos2nd0), Use(WazaNo.Hataku, PokePosition.Pos1st0));
+            return target.GetHP() == target.GetMaxHP() ? -1 : target.GetHP();
+        }
+        Assert.Equal(0, HpAfterEarthquake(0, 0));
+        Assert.Equal(1, HpAfterEarthquake(TokuseiNo.Ganzyou, 0));
+        Assert.Equal(1, HpAfterEarthquake(0, ItemNo.KIAINOTASUKI));
+        Assert.Equal(-1, HpAfterEarthquake(TokuseiNo.Huyuu, 0));
+        Assert.Equal(-1, HpAfterEarthquake(0, ItemNo.HUUSEN));
+
+        // Protect (an uncategorised move) shields its user from Pound that turn.
+        var b = NewBattle(BattleCompetitor.Trainer, 3, new[] { Mon(DevNo.Pikachu, 30, WazaNo.Mamoru) }, new[] { Mon(DevNo.Karakara, 30, WazaNo.Hataku) });
+        b.Start();
+        ushort hp = b.Front(0).GetHP();
+        b.Turn(Use(WazaNo.Mamoru, PokePosition.Pos1st0), Use(WazaNo.Hataku, PokePosition.Pos1st0));
+        Assert.Equal(hp, b.Front(0).GetHP());
+        Assert.Empty(b.Records(ServerCommandType.ActWazaDmg));
+
+        // Trick Room (its handler reports success through TurncheckFlag) plays its effect, and from
+        // the next turn the slower Karakara moves first (IsLargeAgility).
+        b = NewBattle(BattleCompetitor.Trainer, 3, new[] { Mon(DevNo.Pikachu, 30, WazaNo.Torikkuruumu, WazaNo.Hataku) }, new[] { Mon(DevNo.Karakara, 30, WazaNo.Hataku) });
+        b.Start();
+        b.Turn(Use(WazaNo.Torikkuruumu, PokePosition.Pos2nd0), Use(WazaNo.Hataku, PokePosition.Pos1st0));
+        Assert.Single(b.Records(ServerCommandType.ActWazaEffect));
+        b.Turn(Use(WazaNo.Hataku, PokePosition.Pos2nd0), Use(WazaNo.Hataku, PokePosition.Pos1st0));
+        Assert.Equal((int)b.Front(0).GetID(), b.Records(ServerCommandType.ActWazaDmg)[0].Args[0]);
     }
 }

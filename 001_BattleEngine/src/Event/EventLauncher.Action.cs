@@ -104,9 +104,13 @@ namespace BattleEngine.Event
             SetConst(EventVarLabel.GenFlag, isTrickRoomApply);
             SetMul(EventVarLabel.Ratio, Fx32.One, Fx32.FromDouble(0.1), Fx32.FromDouble(32));
             Set(EventVarLabel.Agility, unit.GetAgility());
+            Set(EventVarLabel.IsLargeAgility, false);
             CallHandlers(EventID.CalcAgility);
             int agility = Get(EventVarLabel.Agility);
             agility = Fx32.Mul(new Fx32(agility << Fx32.Shift), GetFx(EventVarLabel.Ratio)).Whole();
+            // トリックルーム: 遅いほど先に動く
+            if (isTrickRoomApply && GetBool(EventVarLabel.IsLargeAgility))
+                agility = BattleConstants.AgilityMax - System.Math.Min(agility, BattleConstants.AgilityMax);
             Pop();
             return (ushort)System.Math.Clamp(agility, 0, ushort.MaxValue);
         }
@@ -294,8 +298,9 @@ namespace BattleEngine.Event
             Set(EventVarLabel.ItemuseFlag, false);
             Set(EventVarLabel.TokuseiWindowDisplay, false);
             Set(EventVarLabel.GenFlag, false);
+            SetItemUsedLabels();
             CallHandlers(EventID.UseItem);
-            bool used = GetBool(EventVarLabel.ItemuseFlag);
+            bool used = GetItemUsed();
             needTokuseiWindowDisplay = GetBool(EventVarLabel.TokuseiWindowDisplay);
             isForceTokuseiWindow = GetBool(EventVarLabel.GenFlag);
             Pop();
@@ -313,12 +318,22 @@ namespace BattleEngine.Event
             SetConst(EventVarLabel.KinomiEffectUp, Event_CheckKinomiEffectUpRaw(unit) ? 1 : 0);
             Set(EventVarLabel.ItemuseFlag, false);
             Set(EventVarLabel.TokuseiWindowDisplay, false);
+            SetItemUsedLabels();
             CallHandlers(EventID.UseItemTmp);
-            bool used = GetBool(EventVarLabel.ItemuseFlag);
+            bool used = GetItemUsed();
             needTokuseiWindowDisplay = GetBool(EventVarLabel.TokuseiWindowDisplay);
             Pop();
             return used;
         }
+
+        /// <summary>道具を使ったと答えるラベル (ItemuseFlag のほか、道具ハンドラの RetFlag・IsContinueAction)</summary>
+        private void SetItemUsedLabels()
+        {
+            Set(EventVarLabel.RetFlag, false);
+            Set(EventVarLabel.IsContinueAction, false);
+        }
+
+        private bool GetItemUsed() => GetBool(EventVarLabel.ItemuseFlag) || GetBool(EventVarLabel.RetFlag) || GetBool(EventVarLabel.IsContinueAction);
 
         /// <summary>きのみの効果が上がるか (じゅくせい)</summary>
         private bool Event_CheckKinomiEffectUpRaw(BattleUnit unit)
@@ -389,8 +404,10 @@ namespace BattleEngine.Event
         {
             Push();
             Set(EventVarLabel.Weather, (int)_battleEnv.GetFieldStatus().GetWeather());
+            Set(EventVarLabel.CONTINUE_FLAG, false);
             CallHandlers(EventID.WeatherCheck);
-            var result = (BattleWeather)Get(EventVarLabel.Weather);
+            // エアロック等は天候の影響を消す (CONTINUE_FLAG)
+            var result = GetBool(EventVarLabel.CONTINUE_FLAG) ? BattleWeather.None : (BattleWeather)Get(EventVarLabel.Weather);
             Pop();
             return result;
         }
@@ -401,8 +418,10 @@ namespace BattleEngine.Event
             Push();
             SetConst(EventVarLabel.PokeId, pokeID);
             Set(EventVarLabel.Weather, (int)weather);
+            Set(EventVarLabel.FailFlag, false);
             CallHandlers(EventID.WeatherLocalCheck);
-            var result = (BattleWeather)Get(EventVarLabel.Weather);
+            // ばんのうがさは晴れ・雨を受けない (FailFlag)
+            var result = GetBool(EventVarLabel.FailFlag) ? BattleWeather.None : (BattleWeather)Get(EventVarLabel.Weather);
             Pop();
             return result;
         }
@@ -422,8 +441,10 @@ namespace BattleEngine.Event
             SetConst(EventVarLabel.PokeId, unit.GetID());
             SetConst(EventVarLabel.Weather, (int)weather);
             Set(EventVarLabel.Damage, (int)damage);
+            Set(EventVarLabel.Temp0, false);
             CallHandlers(EventID.WeatherReaction);
-            int result = Get(EventVarLabel.Damage);
+            // アイスボディ等が天候に反応した (Temp0) ならダメージは受けない
+            int result = GetBool(EventVarLabel.Temp0) ? 0 : Get(EventVarLabel.Damage);
             Pop();
             return result;
         }

@@ -73,8 +73,9 @@ namespace BattleEngine.Event
             SetWazaParamVars(wazaParam);
             // 必ず当たる状況 (あめのかみなり・ちいさくなるへのふみつけ等)
             SetOnce(EventVarLabel.ExcuseHit, false);
+            Set(EventVarLabel.ContinueFlag, false);
             CallHandlers(EventID.CalcHitCancel);
-            if (GetBool(EventVarLabel.ExcuseHit))
+            if (GetBool(EventVarLabel.ExcuseHit) || GetBool(EventVarLabel.ContinueFlag))
             {
                 Pop();
                 return true;
@@ -102,13 +103,16 @@ namespace BattleEngine.Event
             SetWazaParamVars(wazaParam);
             SetOnce(EventVarLabel.FailFlag, target.GetLevel() > attacker.GetLevel());
             Set(EventVarLabel.MsgFlag, false);
+            SetOnce(EventVarLabel.WazaMatchFlg, false);
             CallHandlers(EventID.IchigekiCheck);
-            bool fail = GetBool(EventVarLabel.FailFlag);
+            // がんじょうは WazaMatchFlg、ばけのかわ等は DamageGuardFlag で一撃必殺を防ぐ
+            bool fail = GetBool(EventVarLabel.FailFlag) || GetBool(EventVarLabel.WazaMatchFlg);
             if (!fail)
             {
                 SetOnce(EventVarLabel.GenFlag, false);
+                SetOnce(EventVarLabel.DamageGuardFlag, false);
                 CallHandlers(EventID.IchigekiGuard);
-                fail = GetBool(EventVarLabel.GenFlag);
+                fail = GetBool(EventVarLabel.GenFlag) || GetBool(EventVarLabel.DamageGuardFlag);
             }
             if (!fail)
             {
@@ -122,6 +126,10 @@ namespace BattleEngine.Event
             return !fail;
         }
 
+        /// <summary>隠れた相手に外れるかを技ハンドラが書くラベル (AvoidFlag と同じ意味)</summary>
+        private static readonly EventVarLabel[] PokeHideAvoidLabels =
+            { EventVarLabel.CheckPokeHideValid, EventVarLabel.Hide, EventVarLabel.CheckPokeHide_IgnoreHide, EventVarLabel.Result };
+
         /// <summary>溜めで隠れている相手への技を外すか</summary>
         public bool Event_CheckPokeHideAvoid(BattleUnit attacker, BattleUnit target, WazaNo waza, out bool isMessageDisplayRequired)
         {
@@ -131,9 +139,11 @@ namespace BattleEngine.Event
             SetConst(EventVarLabel.WazaId, (int)waza);
             SetConst(EventVarLabel.PokeHide, (int)target.CONTFLAG_CheckWazaHide());
             Set(EventVarLabel.AvoidFlag, target.IsWazaHide());
+            foreach (var label in PokeHideAvoidLabels) Set(label, target.IsWazaHide());
             Set(EventVarLabel.MsgFlag, true);
             CallHandlers(EventID.CheckPokeHide);
-            bool result = GetBool(EventVarLabel.AvoidFlag);
+            // じしん・なみのり等は隠れた相手に当たることを、AvoidFlag の別名を下ろして答える
+            bool result = GetBool(EventVarLabel.AvoidFlag) && System.Array.TrueForAll(PokeHideAvoidLabels, GetBool);
             isMessageDisplayRequired = GetBool(EventVarLabel.MsgFlag);
             Pop();
             return result;
@@ -187,10 +197,12 @@ namespace BattleEngine.Event
             SetConst(EventVarLabel.WazaId, (int)waza);
             Set(EventVarLabel.CriticalRank, _wazaData.GetCriticalRank(waza) + attacker.GetCriticalRank());
             SetOnce(EventVarLabel.FailFlag, false);
+            Set(EventVarLabel.CONTINUE_FLAG, false);
             SetOnce(EventVarLabel.GenFlag, _wazaData.IsMustCritical(waza));
             CallHandlers(EventID.CriticalCheck);
             int rank = System.Math.Max(0, Get(EventVarLabel.CriticalRank));
-            bool guard = GetBool(EventVarLabel.FailFlag);
+            // シェルアーマー等は CONTINUE_FLAG で急所を防ぐ
+            bool guard = GetBool(EventVarLabel.FailFlag) || GetBool(EventVarLabel.CONTINUE_FLAG);
             bool must = GetBool(EventVarLabel.GenFlag);
             Pop();
             if (guard) return false;
@@ -226,10 +238,18 @@ namespace BattleEngine.Event
         /// <summary>1つのタイプへの相性 (ハンドラが書き換えられる)</summary>
         private BattleTypeAffinity CheckAffinityOne(EventID eventId, PokeType wazaType, PokeType pokeType)
         {
+            var typeAff = _mainModule.TypeAff(wazaType, pokeType);
             Set(EventVarLabel.PokeType, (int)pokeType);
-            Set(EventVarLabel.TypeAff, (int)_mainModule.TypeAff(wazaType, pokeType));
+            Set(EventVarLabel.TypeAff, (int)typeAff);
+            Set(EventVarLabel.TypeAffUni, (int)typeAff);
+            Set(EventVarLabel.FlatFlag, false);
+            Set(EventVarLabel.TypeAffLarge, false);
             CallHandlers(eventId);
-            return (BattleTypeAffinity)Get(EventVarLabel.TypeAff);
+            var result = (BattleTypeAffinity)Get(EventVarLabel.TypeAff);
+            // らんきりゅうは TypeAffUni に相性を書き、きもったま (FlatFlag)・じゅうりょく (TypeAffLarge) は無効を等倍にする
+            if (Get(EventVarLabel.TypeAffUni) != (int)typeAff) result = (BattleTypeAffinity)Get(EventVarLabel.TypeAffUni);
+            if ((GetBool(EventVarLabel.FlatFlag) || GetBool(EventVarLabel.TypeAffLarge)) && result == BattleTypeAffinity.Times0) result = BattleTypeAffinity.Times1;
+            return result;
         }
 
         /// <summary>技タイプと防御側のタイプの相性</summary>
@@ -306,11 +326,12 @@ namespace BattleEngine.Event
             bool floating = isIncludeHikouType && unit.IsMatchType(PokeType.Flying);
             Push();
             SetConst(EventVarLabel.PokeId, unit.GetID());
-            SetConst(EventVarLabel.GenFlag, isIncludeHikouType);
             Set(EventVarLabel.FailFlag, false);
-            Set(EventVarLabel.FlatFlag, floating);
+            // 浮いているかは GenFlag (ふゆうは Flying の名で書く)、ふうせんは IgnoreFlag
+            Set(EventVarLabel.GenFlag, floating);
+            Set(EventVarLabel.IgnoreFlag, false);
             CallHandlers(EventID.CheckFlying);
-            floating = !GetBool(EventVarLabel.FailFlag) && GetBool(EventVarLabel.FlatFlag);
+            floating = !GetBool(EventVarLabel.FailFlag) && (GetBool(EventVarLabel.GenFlag) || GetBool(EventVarLabel.IgnoreFlag));
             Pop();
             return floating;
         }
@@ -533,8 +554,15 @@ namespace BattleEngine.Event
             SetConst(EventVarLabel.PokeIdDef, defender.GetID());
             SetConst(EventVarLabel.GenFlag, isOnlyKoraeru);
             SetOnce(EventVarLabel.KoraeruCause, (int)SurviveCause.None);
+            // がんじょう (CalcKoraeruFlg)・きあいのタスキ (EndureFlag)・きあいのハチマキ (DefFlag) も原因を書く
+            SetOnce(EventVarLabel.CalcKoraeruFlg, (int)SurviveCause.None);
+            SetOnce(EventVarLabel.EndureFlag, (int)SurviveCause.None);
+            SetOnce(EventVarLabel.DefFlag, (int)SurviveCause.None);
             CallHandlers(EventID.KoraeruCheck);
             var cause = (SurviveCause)Get(EventVarLabel.KoraeruCause);
+            if (cause == SurviveCause.None) cause = (SurviveCause)Get(EventVarLabel.CalcKoraeruFlg);
+            if (cause == SurviveCause.None) cause = (SurviveCause)Get(EventVarLabel.EndureFlag);
+            if (cause == SurviveCause.None) cause = (SurviveCause)Get(EventVarLabel.DefFlag);
             Pop();
             if (cause != SurviveCause.None && defender.GetHP() > 0) damage = (ushort)(defender.GetHP() - 1);
             return cause;
@@ -631,8 +659,10 @@ namespace BattleEngine.Event
             SetConst(EventVarLabel.PokeIdAtk, attacker.GetID());
             SetConst(EventVarLabel.WazaId, (int)waza);
             Set(EventVarLabel.Damage, (int)kickback);
+            Set(EventVarLabel.WazaMatchFlg, false);
             CallHandlers(EventID.CalcKickback);
-            uint result = (uint)System.Math.Max(0, Get(EventVarLabel.Damage));
+            // いしあたま (WazaMatchFlg) は反動を受けない
+            uint result = GetBool(EventVarLabel.WazaMatchFlg) ? 0u : (uint)System.Math.Max(0, Get(EventVarLabel.Damage));
             Pop();
             isValModify = result != kickback;
             return result;
@@ -759,8 +789,10 @@ namespace BattleEngine.Event
             Push();
             SetConst(EventVarLabel.PokeId, unit.GetID());
             Set(EventVarLabel.Damage, damage);
+            Set(EventVarLabel.DamageStop, false);
             CallHandlers(EventID.FixConfDamage);
-            damage = (ushort)System.Math.Clamp(Get(EventVarLabel.Damage), 0, ushort.MaxValue);
+            // ばけのかわ等は DamageStop で混乱ダメージを受けない
+            damage = GetBool(EventVarLabel.DamageStop) ? (ushort)0 : (ushort)System.Math.Clamp(Get(EventVarLabel.Damage), 0, ushort.MaxValue);
             Pop();
         }
 

@@ -17,6 +17,17 @@ namespace BattleEngine.Event
         // ------------------------------------------------------------------
 
         /// <summary>
+        /// 追加効果を防ぐラベル: りんぷん (CONTINUE_FLAG)、ちからずく (SucceedFlag = SuccessFlag)
+        /// </summary>
+        private void SetAddEffectGuardLabels()
+        {
+            Set(EventVarLabel.CONTINUE_FLAG, false);
+            Set(EventVarLabel.SuccessFlag, false);
+        }
+
+        private bool IsAddEffectGuarded() => GetBool(EventVarLabel.CONTINUE_FLAG) || GetBool(EventVarLabel.SuccessFlag);
+
+        /// <summary>
         /// 技の追加効果の状態異常。発生しなければ None、発生すれば継続パラメータも返す
         /// </summary>
         public WazaSick Event_CheckWazaAddSick(WazaNo waza, BattleUnit attacker, BattleUnit target, out SickCont sickCont)
@@ -29,12 +40,15 @@ namespace BattleEngine.Event
             Set(EventVarLabel.SickId, (int)_wazaData.GetSickID(waza));
             Set(EventVarLabel.AddPer, _wazaData.GetSickPer(waza));
             Sys.SetWorkObject(EventVarLabel.SickContAdrs, box);
+            SetAddEffectGuardLabels();
+            Set(EventVarLabel.FailFlag, false);
             CallHandlers(EventID.AddSick);
             var sick = (WazaSick)Get(EventVarLabel.SickId);
             int per = Get(EventVarLabel.AddPer);
+            bool guard = IsAddEffectGuarded() || GetBool(EventVarLabel.FailFlag);
             Pop();
             sickCont = box[0];
-            if (sick == WazaSick.None || per <= 0) return WazaSick.None;
+            if (guard || sick == WazaSick.None || per <= 0) return WazaSick.None;
             if (per < 100 && _mainModule.GetRand(100) >= (uint)per) return WazaSick.None;
             return sick;
         }
@@ -79,8 +93,13 @@ namespace BattleEngine.Event
             SetConst(EventVarLabel.SickCause, (int)sickCause);
             SetOnce(EventVarLabel.FailFlag, false);
             Set(EventVarLabel.MessageDisplayed, false);
+            SetOnce(EventVarLabel.TargetFlag, false);
+            SetOnce(EventVarLabel.IsMoveFlag, false);
+            SetOnce(EventVarLabel.StatusType, false);
             CallHandlers(EventID.AddsickCheckfail);
-            bool fail = GetBool(EventVarLabel.FailFlag);
+            // フラワーベール等 (TargetFlag)・さわぐ (IsMoveFlag)・しんぴのまもり (StatusType) も防ぐ
+            bool fail = GetBool(EventVarLabel.FailFlag) || GetBool(EventVarLabel.TargetFlag)
+                || GetBool(EventVarLabel.IsMoveFlag) || GetBool(EventVarLabel.StatusType);
             isSpecialFailed = GetBool(EventVarLabel.MessageDisplayed);
             Pop();
             return fail;
@@ -154,8 +173,11 @@ namespace BattleEngine.Event
             Push();
             SetConst(EventVarLabel.PokeId, unit.GetID());
             SetOnce(EventVarLabel.FailFlag, false);
+            SetOnce(EventVarLabel.TargetFlag, false);
+            SetOnce(EventVarLabel.IsMoveFlag, false);
             CallHandlers(EventID.CheckInemuri);
-            bool result = GetBool(EventVarLabel.FailFlag);
+            // スイートベール等 (TargetFlag)・さわぐ (IsMoveFlag) も眠らせない
+            bool result = GetBool(EventVarLabel.FailFlag) || GetBool(EventVarLabel.TargetFlag) || GetBool(EventVarLabel.IsMoveFlag);
             Pop();
             return result;
         }
@@ -188,10 +210,12 @@ namespace BattleEngine.Event
             SetConst(EventVarLabel.PokeIdDef, target.GetID());
             SetWazaParamVars(wazaParam);
             Set(EventVarLabel.AddPer, per);
+            SetAddEffectGuardLabels();
             CallHandlers(target == attacker ? EventID.AddRankUser : EventID.AddRankTarget);
             per = Get(EventVarLabel.AddPer);
+            bool guard = IsAddEffectGuarded();
             Pop();
-            if (per <= 0) return false;
+            if (guard || per <= 0) return false;
             return per >= 100 || _mainModule.GetRand(100) < (uint)per;
         }
 
@@ -222,8 +246,10 @@ namespace BattleEngine.Event
             Set(EventVarLabel.RankeffectCause, (int)cause);
             SetConst(EventVarLabel.WazaSerial, (int)rankEffSerial);
             SetOnce(EventVarLabel.FailFlag, false);
+            SetOnce(EventVarLabel.Temp0, false);
             CallHandlers(EventID.RankeffLastCheck);
-            bool fail = GetBool(EventVarLabel.FailFlag);
+            // クリアボディ等のランクダウンガードは Temp0 で防ぐ
+            bool fail = GetBool(EventVarLabel.FailFlag) || GetBool(EventVarLabel.Temp0);
             Pop();
             return !fail;
         }
@@ -297,8 +323,13 @@ namespace BattleEngine.Event
             SetConst(EventVarLabel.PokeIdAtk, attacker.GetID());
             SetConst(EventVarLabel.WazaId, (int)waza);
             Set(EventVarLabel.AddDefaultPer, _wazaData.GetShrinkPer(waza));
+            Set(EventVarLabel.SuccessFlag, false);
+            Set(EventVarLabel.SHRINK_DOUBLE_FLAG, false);
             CallHandlers(EventID.WazaShrinkPer);
             int result = Get(EventVarLabel.AddDefaultPer);
+            // てんのめぐみは確率を倍に (SHRINK_DOUBLE_FLAG)、ちからずくはひるませない (SucceedFlag)
+            if (GetBool(EventVarLabel.SHRINK_DOUBLE_FLAG)) result *= 2;
+            if (GetBool(EventVarLabel.SuccessFlag)) result = 0;
             Pop();
             return (uint)System.Math.Max(0, result);
         }
@@ -310,8 +341,11 @@ namespace BattleEngine.Event
             SetConst(EventVarLabel.PokeIdDef, target.GetID());
             Set(EventVarLabel.AddPer, (int)percentage);
             SetOnce(EventVarLabel.FailFlag, false);
+            Set(EventVarLabel.Temp0, false);
+            Set(EventVarLabel.CONTINUE_FLAG, false);
             CallHandlers(EventID.ShrinkCheck);
-            bool fail = GetBool(EventVarLabel.FailFlag);
+            // せいしんりょく (Temp0)・りんぷん (CONTINUE_FLAG) もひるみを防ぐ
+            bool fail = GetBool(EventVarLabel.FailFlag) || GetBool(EventVarLabel.Temp0) || GetBool(EventVarLabel.CONTINUE_FLAG);
             int per = Get(EventVarLabel.AddPer);
             Pop();
             if (fail || per <= 0) return false;

@@ -258,6 +258,10 @@ namespace BattleEngine.Event
         /// <summary>
         /// 技を出せるかのチェック (1st/2nd/3rd)。ハンドラが書いた失敗原因を返す (None なら成功)
         /// </summary>
+        /// <summary>技ハンドラが失敗だけを書くラベル (カウンター・いびき: TurnCheckResult、はねる: Work1、マジックコート: DmgproEffTgwazaLocal)</summary>
+        private static readonly EventVarLabel[] WazaExecuteFailLabels =
+            { EventVarLabel.TurnCheckResult, EventVarLabel.Work1, EventVarLabel.DmgproEffTgwazaLocal };
+
         public MoveFailCause Event_CheckWazaExecute(BattleUnit attacker, WazaNo waza, EventID eventID, in WazaParam wazaParam, PokeSet? targets)
         {
             Push();
@@ -266,8 +270,13 @@ namespace BattleEngine.Event
             SetWazaParamVars(wazaParam);
             SetTargets(targets);
             SetOnce(EventVarLabel.FailCause, (int)MoveFailCause.None);
+            SetOnce(EventVarLabel.WazaExecuteFail, (int)MoveFailCause.None);
+            foreach (var label in WazaExecuteFailLabels) Set(label, 0);
             CallHandlers(eventID);
             var cause = (MoveFailCause)Get(EventVarLabel.FailCause);
+            // 失敗原因を WazaExecuteFail に書く技 (ねこだまし等) と、失敗だけを別のラベルに書く技
+            if (cause == MoveFailCause.None) cause = (MoveFailCause)Get(EventVarLabel.WazaExecuteFail);
+            if (cause == MoveFailCause.None && System.Array.Exists(WazaExecuteFailLabels, label => Get(label) != 0)) cause = MoveFailCause.Other;
             Pop();
             return cause;
         }
@@ -291,8 +300,10 @@ namespace BattleEngine.Event
             SetConst(EventVarLabel.WazaId, (int)waza);
             SetConst(EventVarLabel.FailCause, (int)failCause);
             SetOnce(EventVarLabel.GenFlag, false);
+            Set(EventVarLabel.IgnoreImpossibleWazaFail, false);
             CallHandlers(EventID.WazaFailThrew);
-            bool threw = GetBool(EventVarLabel.GenFlag);
+            // いびき等は IgnoreImpossibleWazaFail で眠りの失敗を打ち消す
+            bool threw = GetBool(EventVarLabel.GenFlag) || GetBool(EventVarLabel.IgnoreImpossibleWazaFail);
             Pop();
             return !threw;
         }
@@ -315,15 +326,36 @@ namespace BattleEngine.Event
             Pop();
         }
 
+        /// <summary>
+        /// 技の効果を出したと答えるラベル。技ハンドラのファイルごとに別の名前で書かれている
+        /// (SuccessFlag、SkipFlag=GenFlag、WazaEffectEnd、ChangeLaterWazaFlag、SkipRemainHandler …)
+        /// </summary>
+        private static readonly EventVarLabel[] WazaSuccessLabels =
+        {
+            EventVarLabel.SuccessFlag, EventVarLabel.GenFlag, EventVarLabel.WazaEffectEnd, EventVarLabel.ChangeLaterWazaFlag,
+            EventVarLabel.SkipRemainHandler, EventVarLabel.SkipEndFlag, EventVarLabel.WazaFlag, EventVarLabel.TurncheckFlag,
+            EventVarLabel.DefaultFailCheck, EventVarLabel.MagicCoatUngokuded,
+        };
+
+        /// <summary>効果を出したと答えるラベルを積んで呼び、どれかが書かれたら true</summary>
+        private bool CallSuccessEvent(EventID eventId)
+        {
+            foreach (var label in WazaSuccessLabels) Set(label, false);
+            CallHandlers(eventId);
+            foreach (var label in WazaSuccessLabels)
+            {
+                if (GetBool(label)) return true;
+            }
+            return false;
+        }
+
         /// <summary>場に効果を出す技 (ハンドラが効果を出したら true)</summary>
         public bool Event_FieldEffectCall(BattleUnit attacker, WazaNo waza)
         {
             Push();
             SetConst(EventVarLabel.PokeIdAtk, attacker.GetID());
             SetConst(EventVarLabel.WazaId, (int)waza);
-            Set(EventVarLabel.SuccessFlag, false);
-            CallHandlers(EventID.FieldEffectCall);
-            bool result = GetBool(EventVarLabel.SuccessFlag);
+            bool result = CallSuccessEvent(EventID.FieldEffectCall);
             Pop();
             return result;
         }
@@ -337,10 +369,8 @@ namespace BattleEngine.Event
             SetWazaParamVars(wazaParam);
             SetTargets(targets);
             if (targets.GetCount() > 0) SetConst(EventVarLabel.PokeIdDef, targets.Get(0).GetID());
-            Set(EventVarLabel.SuccessFlag, false);
             Set(EventVarLabel.FailFlag, false);
-            CallHandlers(targets.GetCount() > 0 ? EventID.UncategorizeWaza : EventID.UncategorizeWazaNoTarget);
-            bool result = GetBool(EventVarLabel.SuccessFlag);
+            bool result = CallSuccessEvent(targets.GetCount() > 0 ? EventID.UncategorizeWaza : EventID.UncategorizeWazaNoTarget);
             isFailedEffect = GetBool(EventVarLabel.FailFlag);
             Pop();
             return result;
@@ -438,6 +468,18 @@ namespace BattleEngine.Event
             return result;
         }
 
+        /// <summary>技ヒット後の回数メッセージを出すか (ドラゴンアロー等は MessageFlag を下ろして止める)</summary>
+        public bool Event_CheckHitcountMessage(BattleUnit attacker)
+        {
+            Push();
+            SetConst(EventVarLabel.PokeId, attacker.GetID());
+            Set(EventVarLabel.MsgFlag, true);
+            CallHandlers(EventID.CheckHitcountMessage);
+            bool result = GetBool(EventVarLabel.MsgFlag);
+            Pop();
+            return result;
+        }
+
         /// <summary>攻撃側が倒れていても対象へ技を出すか</summary>
         public bool Event_CheckAttackerDeadPreTarget(BattleUnit attacker, in WazaParam wazaParam)
         {
@@ -509,7 +551,18 @@ namespace BattleEngine.Event
 
         /// <summary>溜めターンを飛ばすか (パワフルハーブ・ソーラービーム)</summary>
         public bool Event_CheckTameTurnSkip(BattleUnit attacker, WazaNo waza)
-            => CallAtkWazaFlagEvent(EventID.CheckTameturnSkip, attacker, null, waza, EventVarLabel.GenFlag);
+        {
+            Push();
+            SetConst(EventVarLabel.PokeIdAtk, attacker.GetID());
+            SetConst(EventVarLabel.WazaId, (int)waza);
+            SetOnce(EventVarLabel.GenFlag, false);
+            Set(EventVarLabel.CheckTameturnSkipWaza, false);
+            CallHandlers(EventID.CheckTameturnSkip);
+            // ソーラービームは晴れのとき CheckTameturnSkipWaza で溜めを飛ばす
+            bool result = GetBool(EventVarLabel.GenFlag) || GetBool(EventVarLabel.CheckTameturnSkipWaza);
+            Pop();
+            return result;
+        }
 
         /// <summary>溜め開始。ハンドラが失敗させたら false。隠れる技なら隠れる対象と可否を返す</summary>
         public bool Event_TameStart(BattleUnit attacker, PokeSet targets, in WazaParam wazaParam, out byte hideTargetPokeID, out bool isHidable)
@@ -568,10 +621,14 @@ namespace BattleEngine.Event
             Set(EventVarLabel.PokePos, (int)targetPos);
             Set(EventVarLabel.GenFlag, false);
             Set(EventVarLabel.SuccessFlag, false);
+            Set(EventVarLabel.MsgFlag, false);
+            Set(EventVarLabel.DefaultFailCheck, false);
             CallHandlers(EventID.CheckDelayWaza);
             targetPos = (PokePosition)Get(EventVarLabel.PokePos);
-            isExecute = GetBool(EventVarLabel.GenFlag);
-            result = GetBool(EventVarLabel.SuccessFlag);
+            // 遅延技のハンドラは予約を引き受けると既定メッセージを止め (DefaultMessageOff)、
+            // 予約できたら DefaultFailCheck を立てる
+            isExecute = GetBool(EventVarLabel.GenFlag) || GetBool(EventVarLabel.MsgFlag);
+            result = GetBool(EventVarLabel.SuccessFlag) || GetBool(EventVarLabel.DefaultFailCheck);
             Pop();
         }
 
@@ -613,7 +670,10 @@ namespace BattleEngine.Event
         // 守る・フリーフォール
         // ------------------------------------------------------------------
 
-        /// <summary>守るをすり抜けるか (true = 防がれる)</summary>
+        /// <summary>
+        /// 守るをすり抜けるか (true = すり抜ける)。すり抜け (ふかしのこぶし: BadSleepNoeffFlag) と
+        /// 守りを破る技 (フェイント: CheckMamoruBreak の ContinueFlag) を聞く
+        /// </summary>
         public bool Event_CheckMamoruThrough(BattleUnit attacker, BattleUnit target, in WazaParam wazaParam)
         {
             Push();
@@ -621,10 +681,13 @@ namespace BattleEngine.Event
             SetConst(EventVarLabel.PokeIdDef, target.GetID());
             SetWazaParamVars(wazaParam);
             SetOnce(EventVarLabel.GenFlag, false);
+            Set(EventVarLabel.BadSleepNoeffFlag, false);
+            Set(EventVarLabel.ContinueFlag, false);
             CallHandlers(EventID.CheckMamoruThrough);
-            bool through = GetBool(EventVarLabel.GenFlag);
+            CallHandlers(EventID.CheckMamoruBreak);
+            bool through = GetBool(EventVarLabel.GenFlag) || GetBool(EventVarLabel.BadSleepNoeffFlag) || GetBool(EventVarLabel.ContinueFlag);
             Pop();
-            return !through;
+            return through;
         }
 
         public void Event_MamoruSuccess(BattleUnit attacker, BattleUnit target, in WazaParam wazaParam)

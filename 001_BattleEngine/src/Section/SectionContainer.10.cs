@@ -667,7 +667,7 @@ public partial class SectionContainer : ISectionExecutor
         }
 
         // ヒット数メッセージ
-        if (actuallyHitCount >= 2)
+        if (actuallyHitCount >= 2 && _eventLauncher.Event_CheckHitcountMessage(attacker))
         {
             _serverCommandPutter.MessageStd((uint)attacker.GetID(),
                 (ushort)573, (int)actuallyHitCount); // STRID_STD_PLURALCOUNT

@@ -644,6 +644,10 @@ public partial class SectionContainer
                 rec2.IsCritical, false);
         }
 
+        // 追加効果 (ひるみ・吸収・状態異常・ランク効果)
+        var procParams = new DamageProcParams();
+        WazaAdditionalEffect_Execute(actionDesc, wazaParam, attacker, procParams, CheckRealHitPoke_Execute(in dmgResult, procParams));
+
         CheckDeadAfterWazaDamage_Execute(
             attacker, wazaParam, hitCheckParam, dmgResult);
 
