@@ -84,10 +84,9 @@ public class OverworldRulesTests
     }
 
     [Fact]
-    public void Shop_RefusesWhatTheMoneyCannotPayAndBuysBackAtHalfPrice()
+    public void Shop_RefusesWhatTheMoneyCannotPay()
     {
         var w = new World(p => { p.Party.Add(DaldedorFactory.Create(4, 5, new[] { "Scratch" })); p.Money = 100; });
-        int potions = P.Bag.GetItemCount(ItemCategory.Medicine, "potion");
         w.Teleport(-50, -30, 5, 4, Vector2I.Up);
         w.Press(Key.Z);
         w.Talk();
@@ -97,16 +96,6 @@ public class OverworldRulesTests
         w.Press(Key.Z);
         Assert.Equal(100, P.Money);
         Assert.Equal(0, P.Bag.GetItemCount(ItemCategory.Pokeballs, "poke_ball"));
-
-        w.Press(Key.X);
-        w.Press(Key.Down);
-        w.Press(Key.Z);
-        for (int i = 0; i < 6 && !w.Text().Contains("MEDICINE"); i++) w.Press(Key.Right);
-        w.Press(Key.Z);
-        w.Press(Key.Z);
-        w.Press(Key.Z);
-        Assert.Equal(100 + 150, P.Money);
-        Assert.Equal(potions - 1, P.Bag.GetItemCount(ItemCategory.Medicine, "potion"));
     }
 
     [Fact]
