@@ -218,4 +218,58 @@ public class EventDispatchTests
         b.Turn(Use(WazaNo.Hataku, PokePosition.Pos2nd0), Use(WazaNo.Hataku, PokePosition.Pos1st0));
         Assert.Equal((int)b.Front(0).GetID(), b.Records(ServerCommandType.ActWazaDmg)[0].Args[0]);
     }
+
+    [Fact]
+    public void HandlersAnsweringUnderTheirOwnLabelsAreHeard()
+    {
+        // A move handler that sets SkipRemainHandler stops the handlers after it in that event.
+        var launcher = new EventLauncher(null!, null!, new Context(), null!, null!);
+        var user = new PokeParam(null);
+        var calls = new List<string>();
+        Add(launcher.Sys, EventFactorType.Waza, 1, EventPriority.Waza, 0, user.GetID(), Table(EventID.FieldEffectCall, (args, id) =>
+            { calls.Add("move"); HandlerCommon.RewriteEventVar(args, EventVarLabel.SkipRemainHandler, true); }));
+        Add(launcher.Sys, EventFactorType.Tokusei, 1, EventPriority.Tokusei, 0, user.GetID(), Table(EventID.FieldEffectCall, (args, id) => calls.Add("ability")));
+        Assert.True(launcher.Event_FieldEffectCall(user, WazaNo.Hataku));
+        Assert.Equal(new[] { "move" }, calls);
+
+        // Propeller Tail refuses lure (RetFlg), Corrosive Gas drops the substitute failure message
+        // (WazaExecuteValid), a pledge names the combined type (EnableTypeAff), Present heals (VigorBerryDisplay).
+        EventHandler write(EventVarLabel label, int value) => (args, id) => Assert.True(HandlerCommon.RewriteEventVar(args, label, value));
+        Add(launcher.Sys, EventFactorType.Tokusei, 2, EventPriority.Tokusei, 0, user.GetID(), new[]
+        {
+            new EventHandlerTable(EventID.CheckTemptTargetEnable, write(EventVarLabel.RetFlg, 0)),
+            new EventHandlerTable(EventID.CheckWazaFailedMsgEnableAfterMigawariTargetRemoved, write(EventVarLabel.WazaExecuteValid, 0)),
+            new EventHandlerTable(EventID.CombiwazaCheck, write(EventVarLabel.EnableTypeAff, (int)PokeType.Water)),
+            new EventHandlerTable(EventID.DmgToRecoverCheck, write(EventVarLabel.VigorBerryDisplay, 1)),
+        });
+        Assert.False(launcher.Event_CheckWazaTargetTemptEnable(user, true));
+        Assert.False(launcher.Event_CheckMigawariWazaFailedDisplay(user));
+        var pledge = new WazaParam { WazaId = WazaNo.Hataku, WazaType = PokeType.Fire };
+        launcher.Event_CheckCombiWazaExe(user, ref pledge);
+        Assert.Equal(PokeType.Water, pledge.WazaType);
+        Assert.True(launcher.Event_CheckDmgToRecover(user, user, pledge));
+        Assert.True(launcher.Sys.EventVarCheckStackCleared());
+
+        // A Kee Berry answers its use through DamageDeadEnd: after a physical hit it is used (shown).
+        var holder = Mon(Zenigame, 30, Growl);
+        holder.HeldItem = (ushort)ItemNo.AKKINOMI;
+        var b = NewBattle(BattleCompetitor.Trainer, 5, new[] { Mon(DevNo.Pikachu, 30, WazaNo.Hataku) }, new[] { holder });
+        b.Start();
+        b.Turn(Use(WazaNo.Hataku, PokePosition.Pos2nd0), Use(Growl, PokePosition.Pos1st0));
+        Assert.Equal(7, b.Front(1).GetValue(ValueID.DefenceRank));
+        Assert.Single(b.Records(ServerCommandType.ActUseItem));
+
+        // Skill Link (WazaMultiHitMaxFixed) makes a 2-5 hit move hit five times.
+        int Hits(TokuseiNo ability)
+        {
+            var user = Mon(DevNo.Pikachu, 30, (WazaNo)3);
+            user.Ability = ability;
+            var q = NewBattle(BattleCompetitor.Trainer, 5, new[] { user }, new[] { Mon(Zenigame, 50, Growl) });
+            q.Start();
+            q.Turn(Use((WazaNo)3, PokePosition.Pos2nd0), Use(Growl, PokePosition.Pos1st0));
+            return q.Records(ServerCommandType.ActWazaDmg).Length;
+        }
+        Assert.NotEqual(5, Hits(0));
+        Assert.Equal(5, Hits(TokuseiNo.Sukirurinku));
+    }
 }

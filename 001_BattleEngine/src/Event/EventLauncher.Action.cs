@@ -326,14 +326,15 @@ namespace BattleEngine.Event
             return used;
         }
 
-        /// <summary>道具を使ったと答えるラベル (ItemuseFlag のほか、道具ハンドラの RetFlag・IsContinueAction)</summary>
+        /// <summary>道具を使ったと答えるラベル (ItemuseFlag のほか、道具ハンドラの RetFlag・IsContinueAction・DamageDeadEnd)</summary>
         private void SetItemUsedLabels()
         {
             Set(EventVarLabel.RetFlag, false);
             Set(EventVarLabel.IsContinueAction, false);
+            Set(EventVarLabel.DamageDeadEnd, false);
         }
 
-        private bool GetItemUsed() => GetBool(EventVarLabel.ItemuseFlag) || GetBool(EventVarLabel.RetFlag) || GetBool(EventVarLabel.IsContinueAction);
+        private bool GetItemUsed() => GetBool(EventVarLabel.ItemuseFlag) || GetBool(EventVarLabel.RetFlag) || GetBool(EventVarLabel.IsContinueAction) || GetBool(EventVarLabel.DamageDeadEnd);
 
         /// <summary>きのみの効果が上がるか (じゅくせい)</summary>
         private bool Event_CheckKinomiEffectUpRaw(BattleUnit unit)

@@ -169,9 +169,12 @@ namespace BattleEngine.Event
             Set(EventVarLabel.HitcountMax, _wazaData.GetHitCountMax(waza));
             Set(EventVarLabel.Hitcount, 0);
             Set(EventVarLabel.GenFlag, false);
+            Set(EventVarLabel.MaxHitFlag, false);
+            Set(EventVarLabel.WazaMultiHitMaxFixed, false);
             CallHandlers(EventID.WazaHitCount);
             byte max = (byte)Get(EventVarLabel.HitcountMax);
-            int count = Get(EventVarLabel.Hitcount);
+            // スキルリンク・れんげきのかた等は最大回数に固定する
+            int count = GetBool(EventVarLabel.MaxHitFlag) || GetBool(EventVarLabel.WazaMultiHitMaxFixed) ? max : Get(EventVarLabel.Hitcount);
             bool isPluralHitException = GetBool(EventVarLabel.GenFlag);
             Pop();
             // 連続技は回数をここで決め、相性と倒れたメッセージは最後にまとめて出す
@@ -425,6 +428,9 @@ namespace BattleEngine.Event
 
             // 威力
             Set(EventVarLabel.WazaPower, wazaParam.WazaPower);
+            // オーラブレイクが立てる旗と、最初のオーラだけが威力を変えるための旗
+            Set(EventVarLabel.AuraBreakFlag, false);
+            SetOnce(EventVarLabel.TokuseiFlag, false);
             CallHandlers(EventID.WazaPowerBase);
             uint power = (uint)System.Math.Max(0, Get(EventVarLabel.WazaPower));
             SetMul(EventVarLabel.WazaPowerRatio, Fx32.One, RatioMin, RatioMax);
@@ -731,8 +737,9 @@ namespace BattleEngine.Event
             SetConst(EventVarLabel.PokeIdDef, target.GetID());
             SetWazaParamVars(wazaParam);
             SetOnce(EventVarLabel.GenFlag, false);
+            SetOnce(EventVarLabel.VigorBerryDisplay, false);   // プレゼントは回復をこの名前で答える
             CallHandlers(EventID.DmgToRecoverCheck);
-            bool result = GetBool(EventVarLabel.GenFlag);
+            bool result = GetBool(EventVarLabel.GenFlag) || GetBool(EventVarLabel.VigorBerryDisplay);
             Pop();
             return result;
         }

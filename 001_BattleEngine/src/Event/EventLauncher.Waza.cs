@@ -320,8 +320,10 @@ namespace BattleEngine.Event
             SetConst(EventVarLabel.WazaId, (int)wazaParam.WazaId);
             Set(EventVarLabel.WazaType, (int)wazaParam.WazaType);
             Set(EventVarLabel.WazaPower, wazaParam.WazaPower);
+            Set(EventVarLabel.EnableTypeAff, (int)wazaParam.WazaType);
             CallHandlers(EventID.CombiwazaCheck);
-            wazaParam.WazaType = (PokeType)Get(EventVarLabel.WazaType);
+            // 合体技のハンドラは組み合わせで決まったタイプを EnableTypeAff に書く
+            wazaParam.WazaType = (PokeType)Get(EventVarLabel.EnableTypeAff);
             wazaParam.WazaPower = (ushort)Get(EventVarLabel.WazaPower);
             Pop();
         }
@@ -408,8 +410,11 @@ namespace BattleEngine.Event
             Push();
             SetConst(EventVarLabel.PokeId, attacker.GetID());
             Set(EventVarLabel.EnableFlag, enable);
+            // ねらいうち (Outvalue)・スクリューおびれ (RetFlg) は false を書いて誘導を断る
+            Set(EventVarLabel.Outvalue, enable);
+            Set(EventVarLabel.RetFlg, enable);
             CallHandlers(EventID.CheckTemptTargetEnable);
-            bool result = GetBool(EventVarLabel.EnableFlag);
+            bool result = GetBool(EventVarLabel.EnableFlag) && GetBool(EventVarLabel.Outvalue) && GetBool(EventVarLabel.RetFlg);
             Pop();
             return result;
         }
@@ -748,8 +753,9 @@ namespace BattleEngine.Event
             Push();
             SetConst(EventVarLabel.PokeIdAtk, attacker.GetID());
             Set(EventVarLabel.MsgFlag, true);
+            Set(EventVarLabel.WazaExecuteValid, true);
             CallHandlers(EventID.CheckWazaFailedMsgEnableAfterMigawariTargetRemoved);
-            bool result = GetBool(EventVarLabel.MsgFlag);
+            bool result = GetBool(EventVarLabel.MsgFlag) && GetBool(EventVarLabel.WazaExecuteValid);
             Pop();
             return result;
         }

@@ -151,6 +151,7 @@ namespace BattleEngine.Event
         /// <summary>
         /// eventId のハンドラを、呼び出し開始時点で登録されているファクターから呼び出し順に呼ぶ。
         /// 途中で削除・休止されたファクターと、スキップチェックにかかったファクターは呼ばない。
+        /// ハンドラが SkipRemainHandler を立てたら、残りのハンドラは呼ばない。
         /// </summary>
         public void CallHandlers(EventID eventId, EventHandlerArgs args)
         {
@@ -166,6 +167,7 @@ namespace BattleEngine.Event
                 if (IsSkipped(factor, eventId, args)) continue;
                 args.MyFactor = factor;
                 entry.Handler(args, factor.GetDependID());
+                if (GetValue(EventVarLabel.SkipRemainHandler) != 0) break;
             }
         }
 
