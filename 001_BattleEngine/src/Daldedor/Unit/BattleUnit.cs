@@ -864,44 +864,30 @@ public class BattleUnit
     public bool WAZA_IsUsable(WazaNo waza) => WAZA_SearchIdx(waza) < WazaSlotMax;
 
     /// <summary>Uses PP; never below 0. Returns the PP actually taken. A linked slot updates both copies.</summary>
-    public byte WAZA_DecrementPP(int idx, byte volume)
-    {
-        if (!InRange(idx)) return 0;
-        ref WazaCore c = ref Slot(idx);
-        byte dec = Math.Min(volume, c.Pp);
-        c.Pp -= dec;
-        if (_waza[idx].IsLinked) SlotOrg(idx).Pp = c.Pp;
-        return dec;
-    }
-
-    public byte WAZA_DecrementPP_Org(int idx, byte volume)
-    {
-        if (!InRange(idx)) return 0;
-        ref WazaCore c = ref SlotOrg(idx);
-        byte dec = Math.Min(volume, c.Pp);
-        c.Pp -= dec;
-        if (_waza[idx].IsLinked) Slot(idx).Pp = c.Pp;
-        return dec;
-    }
+    public byte WAZA_DecrementPP(int idx, byte volume) => DecrementPP(idx, volume, isSurface: true);
+    public byte WAZA_DecrementPP_Org(int idx, byte volume) => DecrementPP(idx, volume, isSurface: false);
 
     /// <summary>Restores PP; never above the max. Returns the PP actually restored.</summary>
-    public byte WAZA_IncrementPP(int idx, byte volume)
+    public byte WAZA_IncrementPP(int idx, byte volume) => IncrementPP(idx, volume, isSurface: true);
+    public byte WAZA_IncrementPP_Org(int idx, byte volume) => IncrementPP(idx, volume, isSurface: false);
+
+    private byte DecrementPP(int idx, byte volume, bool isSurface)
     {
         if (!InRange(idx)) return 0;
-        ref WazaCore c = ref Slot(idx);
-        byte inc = (byte)Math.Min((int)volume, c.PpMax - c.Pp);
-        c.Pp += inc;
-        if (_waza[idx].IsLinked) SlotOrg(idx).Pp = c.Pp;
-        return inc;
+        ref WazaCore c = ref isSurface ? ref Slot(idx) : ref SlotOrg(idx);
+        byte dec = Math.Min(volume, c.Pp);
+        c.Pp -= dec;
+        if (_waza[idx].IsLinked) (isSurface ? ref SlotOrg(idx) : ref Slot(idx)).Pp = c.Pp;
+        return dec;
     }
 
-    public byte WAZA_IncrementPP_Org(int idx, byte volume)
+    private byte IncrementPP(int idx, byte volume, bool isSurface)
     {
         if (!InRange(idx)) return 0;
-        ref WazaCore c = ref SlotOrg(idx);
+        ref WazaCore c = ref isSurface ? ref Slot(idx) : ref SlotOrg(idx);
         byte inc = (byte)Math.Min((int)volume, c.PpMax - c.Pp);
         c.Pp += inc;
-        if (_waza[idx].IsLinked) Slot(idx).Pp = c.Pp;
+        if (_waza[idx].IsLinked) (isSurface ? ref SlotOrg(idx) : ref Slot(idx)).Pp = c.Pp;
         return inc;
     }
 
