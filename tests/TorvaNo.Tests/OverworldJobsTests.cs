@@ -103,6 +103,15 @@ public sealed class World
 
     public void Press(Key key) { Key(key); Step(12); }
 
+    /// <summary>Opens the bag from the start menu on the named pocket.</summary>
+    public void OpenBag(string pocket)
+    {
+        Run(UIManager.Instance.PopAllScreens);
+        Step(20);
+        Press(Godot.Key.Escape); Press(Godot.Key.Down); Press(Godot.Key.Down); Press(Godot.Key.Z);
+        for (int i = 0; i < 6 && !Text().Contains(pocket); i++) Press(Godot.Key.Right);
+    }
+
     /// <summary>Holds a direction key until the player has arrived on that many tiles (or gave up).</summary>
     public int Walk(Key key, int tiles, bool run = false)
     {
@@ -292,7 +301,7 @@ public class OverworldJobsTests
     }
 
     [Fact]
-    public void WildEncounters_GrassBattleEndsInACatchAndFishingStartsOne()
+    public void WildEncounters_GrassBattleEndsInACatch()
     {
         var w = new World(p =>
         {
@@ -309,14 +318,33 @@ public class OverworldJobsTests
         for (int i = 0; i < 20 && w.Screen != null; i++) { w.Press(Key.Z); w.Step(20); }
         Assert.Equal("Pidgey", P.Party.Last().SpeciesName);
         Assert.True(P.HasCaught(16));
+    }
 
-        w = new World(p =>
-        {
-            GiveStarter(p);
-            p.Bag.AddItem(ItemCategory.KeyItems, "old_rod");
-            p.Bag.RegisteredItem = "old_rod";
-        });
-        w.Teleport(3, 1, 31, 26, Vector2I.Right);
+    [Fact]
+    public void RegisteredItem_BicycleAndOldRodUsedFromTheBagGoOnY()
+    {
+        var w = new World(GiveStarter);
+        w.Press(Key.F1);
+        w.OpenBag("KEY ITEMS");
+        w.Press(Key.Z);
+        Assert.Contains("Bicycle registered to Y.", w.Text());
+        w.Teleport(3, -1, 31, 26, Vector2I.Left);
+        w.Press(Key.Y);
+        Assert.True(w.Player.IsBiking);
+        w.Press(Key.Y);
+        Assert.False(w.Player.IsBiking);
+        w.Teleport(-50, -30, 5, 6, Vector2I.Up);
+        w.Press(Key.Y);
+        Assert.False(w.Player.IsBiking);
+
+        w.OpenBag("KEY ITEMS");
+        w.Press(Key.Down);
+        w.Press(Key.Z);
+        w.Teleport(3, -1, 31, 26, Vector2I.Left);
+        w.Press(Key.Y);
+        Assert.Contains("Can't use that here.", w.Text());
+        w.Talk();
+        w.Run(() => w.Player.SetFacing(Vector2I.Right));
         w.Press(Key.Y);
         w.Talk();
         w.Step(200);
@@ -451,22 +479,14 @@ public class OverworldJobsTests
     }
 
     [Fact]
-    public void FieldMoves_CutBikeItemBallsAndTheHiddenOne()
+    public void FieldMoves_CutItemBallsAndTheHiddenOne()
     {
-        var w = new World(p =>
-        {
-            GiveStarter(p);
-            p.Bag.AddItem(ItemCategory.KeyItems, "bicycle");
-            p.Bag.RegisteredItem = "bicycle";
-        });
+        var w = new World(GiveStarter);
         w.Teleport(3, 0, 33, 30, Vector2I.Right);
         Assert.Equal(0, w.Walk(Key.Right, 1));
         w.Press(Key.Z);
         w.Talk();
         Assert.True(w.Walk(Key.Right, 1) > 0);
-
-        w.Press(Key.Y);
-        Assert.True(w.Player.IsBiking);
 
         int potions = P.Bag.GetItemCount(ItemCategory.Medicine, "potion");
         w.Teleport(3, 0, 30, 9, Vector2I.Up);
@@ -491,22 +511,15 @@ public class OverworldJobsTests
             p.Bag.AddItem(ItemCategory.TMs, "tm01");
             p.Bag.AddItem(ItemCategory.KeyItems, "town_map");
         });
-        void OpenBag(string pocket)
-        {
-            w.Run(UIManager.Instance.PopAllScreens);
-            w.Step(20);
-            w.Press(Key.Escape); w.Press(Key.Down); w.Press(Key.Down); w.Press(Key.Z);
-            for (int i = 0; i < 6 && !w.Text().Contains(pocket); i++) w.Press(Key.Right);
-        }
-        OpenBag("MEDICINE");
+        w.OpenBag("MEDICINE");
         w.Press(Key.Z); w.Press(Key.Z); w.Talk();
         Assert.Equal(25, P.Party[0].CurrentHp);
 
-        OpenBag("TMs & HMs");
+        w.OpenBag("TMs & HMs");
         w.Press(Key.Z); w.Press(Key.Z); w.Talk();
         Assert.Contains("Headbutt", P.Party[0].Moves.Where(m => m != null).Select(m => m.MoveName));
 
-        OpenBag("KEY ITEMS");
+        w.OpenBag("KEY ITEMS");
         w.Press(Key.Z);
         Assert.Contains("TOWN MAP", w.Text());
 

@@ -177,10 +177,11 @@ namespace TorvaNo.UI
                 return;
             }
 
-            // Rod: has to be used while facing water
-            if (ItemEffects.IsRod(itemId))
+            // Rod or Bicycle: registered to Y, which uses it in the overworld (a rod while facing water)
+            if (ItemEffects.IsRod(itemId) || DataManager.Instance.ResolveItemId(itemId) == 427) // Bicycle
             {
-                _descLabel.Text = "Use this while facing water.";
+                OverworldScene.Player.Bag.RegisteredItem = itemId;
+                _descLabel.Text = (itemData?.Name ?? itemId) + " registered to Y.";
                 return;
             }
 
