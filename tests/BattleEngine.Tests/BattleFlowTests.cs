@@ -249,7 +249,7 @@ public class BattleFlowTests
     }
 
     [Fact]
-    public void TypeEffectivenessDecidesTheDamageDealt()
+    public void TypeEffectivenessAndStatStagesDecideTheDamageDealt()
     {
         // Thunder Shock does nothing to a ground type. Water Gun hits it twice as hard as it hits a
         // neutral target with the same special defence (both are level 30 with base 50).
@@ -275,5 +275,22 @@ public class BattleFlowTests
         int superEffective = WaterGunDamage(DevNo.Karakara);
         Assert.True(neutral > 0);
         Assert.True(superEffective > neutral * 3 / 2, $"{superEffective} vs {neutral}");
+
+        // After an X Attack (attack +1) Pound hits harder than after a turn at the neutral rank.
+        int PoundDamage(bool xAttack)
+        {
+            var b = NewBattle(BattleCompetitor.Trainer, 9,
+                new[] { Mon(DevNo.Pikachu, 50, WazaNo.Hataku) }, new[] { Mon(Zenigame, 50, WazaNo.Hataku) });
+            b.Start();
+            var enemy = b.Front(1);
+            b.Turn(xAttack ? ci => { ci.Command = BattleAction.Item; ci.ItemNumber = (ushort)ItemNo.PURASUPAWAA; ci.ItemTargetID = ci.PokeID; }
+                : Use(WazaNo.Hataku, PokePosition.Pos2nd0), Use(WazaNo.Hataku, PokePosition.Pos1st0));
+            ushort hp = enemy.GetHP();
+            b.Turn(Use(WazaNo.Hataku, PokePosition.Pos2nd0), Use(WazaNo.Hataku, PokePosition.Pos1st0));
+            return hp - enemy.GetHP();
+        }
+        int plain = PoundDamage(false);
+        int raised = PoundDamage(true);
+        Assert.True(raised > plain * 5 / 4, $"{raised} vs {plain}");
     }
 }

@@ -8,6 +8,7 @@ using BattleEngine.Daldedor.Unit;
 using BattleEngine.Event;
 using BattleEngine.Event.Handler;
 using BattleEngine.MainSystem;
+using BattleEngine.Section;
 using BattleEngine.ServerCommand;
 using Xunit;
 using static BattleEngine.Tests.BattleFlowTests;
@@ -157,14 +158,14 @@ public class EventDispatchTests
     [Fact]
     public void AbilitiesAndMovesAnswerThroughTheLabelsTheirHandlersWrite()
     {
-        // One turn of seed 5: the player's Pikachu uses its move, the enemy Zenigame uses Growl.
-        Battle Turn(WazaNo move, TokuseiNo playerAbility, TokuseiNo enemyAbility)
+        // One turn (seed 5 unless named): the player's Pikachu uses its move, the enemy (Zenigame unless named) uses Growl.
+        Battle Turn(WazaNo move, TokuseiNo playerAbility, TokuseiNo enemyAbility, DevNo foe = Zenigame, ulong seed = 5)
         {
             var player = Mon(DevNo.Pikachu, 10, move);
-            var enemy = Mon(Zenigame, 30, Growl);
+            var enemy = Mon(foe, 30, Growl);
             player.Ability = playerAbility;
             enemy.Ability = enemyAbility;
-            var b = NewBattle(BattleCompetitor.Trainer, 5, new[] { player }, new[] { enemy });
+            var b = NewBattle(BattleCompetitor.Trainer, seed, new[] { player }, new[] { enemy });
             b.Start();
             b.Turn(Use(move, PokePosition.Pos2nd0), Use(Growl, PokePosition.Pos1st0));
             return b;
@@ -174,6 +175,11 @@ public class EventDispatchTests
         // Thunder Shock's added paralysis happens on this seed, except through Shield Dust (CONTINUE_FLAG).
         Assert.Equal(PokeSick.Paralysis, Turn(ThunderShock, 0, 0).Front(1).GetPokeSick());
         Assert.Equal(PokeSick.None, Turn(ThunderShock, 0, TokuseiNo.Rinpun).Front(1).GetPokeSick());
+        // Thunder Wave turns the type check on (AffinityCheckFlag): it paralyses Zenigame, not a ground type.
+        Assert.Equal(PokeSick.Paralysis, Turn(WazaNo.Denziha, 0, 0, Zenigame, 3).Front(1).GetPokeSick());
+        var ground = Turn(WazaNo.Denziha, 0, 0, DevNo.Karakara, 3);
+        Assert.Equal(PokeSick.None, ground.Front(1).GetPokeSick());
+        Assert.Contains(ground.Records(ServerCommandType.MsgSet), r => r.Args[1] == BattleMessageId.NoEffect);
         // Pound lands a critical hit, except on Shell Armor (CONTINUE_FLAG).
         Assert.Equal(1, CriticalEffects(Turn(WazaNo.Hataku, 0, 0)));
         Assert.Equal(0, CriticalEffects(Turn(WazaNo.Hataku, 0, TokuseiNo.Kabutoaamaa)));

@@ -316,9 +316,9 @@ namespace BattleEngine.Event
             Push();
             SetConst(EventVarLabel.PokeIdAtk, attacker.GetID());
             SetWazaParamVars(wazaParam);
-            SetOnce(EventVarLabel.GenFlag, false);
+            SetOnce(EventVarLabel.AffinityCheckFlag, false);
             CallHandlers(EventID.CheckAffinityEnable);
-            bool result = GetBool(EventVarLabel.GenFlag);
+            bool result = GetBool(EventVarLabel.AffinityCheckFlag);
             Pop();
             return result;
         }

@@ -499,11 +499,16 @@ public class BattleUnit
     /// <summary>Attack without rank.</summary>
     public ushort GetBasicAttack() => _baseParam.Attack;
 
-    /// <summary>A rank (0..12, 6 neutral) or a stat value (without rank) by id.</summary>
+    /// <summary>A rank (0..12, 6 neutral) or a stat value (with its rank) by id.</summary>
     public int GetValue(ValueID id)
     {
         switch (id)
         {
+            case ValueID.Attack: return GetAttack();
+            case ValueID.Defence: return GetDeffence();
+            case ValueID.SpAttack: return GetSPAttack();
+            case ValueID.SpDefence: return GetSPDeffence();
+            case ValueID.Agility: return GetAgility();
             case ValueID.AttackRank:
             case ValueID.DefenceRank:
             case ValueID.SpAttackRank:
