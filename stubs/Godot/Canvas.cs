@@ -1,36 +1,29 @@
-// Stand-in for the Godot engine: 2D canvas and UI nodes as plain state; _Draw runs and its Draw* calls are recorded, no pixels.
+// Stand-in for the Godot engine: 2D canvas and UI nodes as plain state; _Draw runs, its Draw* calls draw nothing (no renderer).
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace Godot
 {
-    public enum HorizontalAlignment { Left = 0, Center = 1, Right = 2, Fill = 3 }
-    public enum VerticalAlignment { Top = 0, Center = 1, Bottom = 2, Fill = 3 }
+    public enum HorizontalAlignment { Left = 0, Center = 1, Right = 2 }
+    public enum VerticalAlignment { Top = 0, Center = 1 }
 
     public static class TextServer
     {
-        public enum AutowrapMode { Off = 0, Arbitrary = 1, Word = 2, WordSmart = 3 }
+        public enum AutowrapMode { Off = 0, Word = 2, WordSmart = 3 }
     }
 
     public class CanvasItem : Node
     {
-        public enum TextureFilterEnum { ParentNode = 0, Nearest = 1, Linear = 2 }
-
-        /// <summary>One recorded Draw* call: its name and arguments.</summary>
-        public sealed record DrawCommand(string Kind, object[] Args);
+        public enum TextureFilterEnum { Nearest = 1, Linear = 2 }
 
         private bool _redrawQueued = true;
-        private readonly List<DrawCommand> _drawn = new();
 
         public bool Visible { get; set; } = true;
         public Color Modulate { get; set; } = Colors.White;
         public int ZIndex { get; set; }
         public TextureFilterEnum TextureFilter { get; set; }
         public Material Material { get; set; }
-
-        /// <summary>The Draw* calls made by the last _Draw (what a renderer would draw).</summary>
-        public IReadOnlyList<DrawCommand> DrawCommands => _drawn;
 
         public virtual void _Draw() { }
         public void QueueRedraw() { _redrawQueued = true; }
@@ -39,21 +32,18 @@ namespace Godot
         {
             if (!_redrawQueued || !IsInsideTree()) return;
             _redrawQueued = false;
-            _drawn.Clear();
             _Draw();
         }
 
         /// <summary>No pointer device here: the mouse rests at the origin.</summary>
         public Vector2 GetLocalMousePosition() => Vector2.Zero;
 
-        private void Record(string kind, params object[] args) => _drawn.Add(new DrawCommand(kind, args));
-        public void DrawLine(Vector2 from, Vector2 to, Color color, float width = -1f, bool antialiased = false) => Record(nameof(DrawLine), from, to, color, width);
-        public void DrawRect(Rect2 rect, Color color, bool filled = true, float width = -1f, bool antialiased = false) => Record(nameof(DrawRect), rect, color, filled, width);
-        public void DrawCircle(Vector2 position, float radius, Color color) => Record(nameof(DrawCircle), position, radius, color);
-        public void DrawArc(Vector2 center, float radius, float startAngle, float endAngle, int pointCount, Color color, float width = -1f, bool antialiased = false) =>
-            Record(nameof(DrawArc), center, radius, startAngle, endAngle, pointCount, color, width);
-        public void DrawPolygon(Vector2[] points, Color[] colors, Vector2[] uvs = null, Texture2D texture = null) => Record(nameof(DrawPolygon), points, colors, uvs, texture);
-        public void DrawTexture(Texture2D texture, Vector2 position, Color? modulate = null) => Record(nameof(DrawTexture), texture, position, modulate ?? Colors.White);
+        public void DrawLine(Vector2 from, Vector2 to, Color color, float width = -1f, bool antialiased = false) { }
+        public void DrawRect(Rect2 rect, Color color, bool filled = true, float width = -1f, bool antialiased = false) { }
+        public void DrawCircle(Vector2 position, float radius, Color color) { }
+        public void DrawArc(Vector2 center, float radius, float startAngle, float endAngle, int pointCount, Color color, float width = -1f, bool antialiased = false) { }
+        public void DrawPolygon(Vector2[] points, Color[] colors, Vector2[] uvs = null, Texture2D texture = null) { }
+        public void DrawTexture(Texture2D texture, Vector2 position, Color? modulate = null) { }
     }
 
     public class Node2D : CanvasItem
@@ -106,9 +96,9 @@ namespace Godot
 
     public class Control : CanvasItem
     {
-        public enum LayoutPreset { TopLeft = 0, FullRect = 15 }
-        public enum LayoutPresetMode { Minsize = 0, KeepWidth = 1, KeepHeight = 2, KeepSize = 3 }
-        public enum MouseFilterEnum { Stop = 0, Pass = 1, Ignore = 2 }
+        public enum LayoutPreset { FullRect = 15 }
+        public enum LayoutPresetMode { Minsize = 0, KeepSize = 3 }
+        public enum MouseFilterEnum { Stop = 0, Ignore = 2 }
 
         // Theme overrides by name; a renderer would draw with them.
         private readonly Dictionary<string, Color> _colors = new();
@@ -211,8 +201,8 @@ namespace Godot
 
     public class TextureRect : Control
     {
-        public enum ExpandModeEnum { KeepSize = 0, IgnoreSize = 1, FitWidth = 2, FitWidthProportional = 3, FitHeight = 4, FitHeightProportional = 5 }
-        public enum StretchModeEnum { Scale = 0, Tile = 1, Keep = 2, KeepCentered = 3, KeepAspect = 4, KeepAspectCentered = 5, KeepAspectCovered = 6 }
+        public enum ExpandModeEnum { IgnoreSize = 1 }
+        public enum StretchModeEnum { Scale = 0, KeepAspectCentered = 5 }
         public Texture2D Texture { get; set; }
         public ExpandModeEnum ExpandMode { get; set; }
         public StretchModeEnum StretchMode { get; set; }

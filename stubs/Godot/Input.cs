@@ -15,7 +15,7 @@ namespace Godot
         F1 = 4194332, F5 = 4194336,
     }
 
-    public enum MouseButton : long { None = 0, Left = 1 }
+    public enum MouseButton : long { Left = 1 }
 
     public class InputEvent : Resource
     {

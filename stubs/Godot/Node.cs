@@ -7,8 +7,8 @@ namespace Godot
 {
     public class Node : GodotObject
     {
-        public enum InternalMode { Disabled = 0, Front = 1, Back = 2 }
-        public enum ProcessModeEnum { Inherit = 0, Pausable = 1, WhenPaused = 2, Always = 3, Disabled = 4 }
+        public enum InternalMode { Disabled = 0 }
+        public enum ProcessModeEnum { Inherit = 0, WhenPaused = 2, Always = 3, Disabled = 4 }
 
         public const long NotificationWMCloseRequest = 1006;
 

@@ -61,7 +61,7 @@ namespace Godot
 
     public class GeometryInstance3D : VisualInstance3D
     {
-        public enum ShadowCastingSetting { Off = 0, On = 1, DoubleSided = 2, ShadowsOnly = 3 }
+        public enum ShadowCastingSetting { Off = 0, On = 1 }
         public ShadowCastingSetting CastShadow { get; set; } = ShadowCastingSetting.On;
         public Material MaterialOverride { get; set; }
     }
@@ -120,8 +120,8 @@ namespace Godot
 
     public class Environment : Resource
     {
-        public enum BGMode { ClearColor = 0, Color = 1, Sky = 2, Canvas = 3, Keep = 4, CameraFeed = 5 }
-        public enum AmbientSource { Bg = 0, Disabled = 1, Color = 2, Sky = 3 }
+        public enum BGMode { Color = 1 }
+        public enum AmbientSource { Color = 2 }
         public BGMode BackgroundMode { get; set; }
         public Color BackgroundColor { get; set; } = Colors.Black;
         public AmbientSource AmbientLightSource { get; set; }

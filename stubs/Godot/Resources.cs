@@ -62,11 +62,11 @@ namespace Godot
 
     public class BaseMaterial3D : Material
     {
-        public enum ShadingModeEnum { Unshaded = 0, PerPixel = 1, PerVertex = 2 }
-        public enum TransparencyEnum { Disabled = 0, Alpha = 1, AlphaScissor = 2, AlphaHash = 3, AlphaDepthPrePass = 4 }
-        public enum CullModeEnum { Back = 0, Front = 1, Disabled = 2 }
-        public enum BillboardModeEnum { Disabled = 0, Enabled = 1, FixedY = 2, Particles = 3 }
-        public enum BlendModeEnum { Mix = 0, Add = 1, Sub = 2, Mul = 3, PremultAlpha = 4 }
+        public enum ShadingModeEnum { Unshaded = 0, PerPixel = 1 }
+        public enum TransparencyEnum { Alpha = 1 }
+        public enum CullModeEnum { Disabled = 2 }
+        public enum BillboardModeEnum { Disabled = 0, Enabled = 1, FixedY = 2 }
+        public enum BlendModeEnum { Mix = 0, Add = 1 }
         public Color AlbedoColor { get; set; } = Colors.White;
         public Texture2D AlbedoTexture { get; set; }
         public ShadingModeEnum ShadingMode { get; set; } = ShadingModeEnum.PerPixel;
@@ -106,7 +106,7 @@ namespace Godot
 
     public class ParticleProcessMaterial : Material
     {
-        public enum EmissionShapeEnum { Point = 0, Sphere = 1, SphereSurface = 2, Box = 3, Points = 4, DirectedPoints = 5, Ring = 6 }
+        public enum EmissionShapeEnum { Point = 0, Sphere = 1, Ring = 6 }
         public EmissionShapeEnum EmissionShape { get; set; }
         public float EmissionSphereRadius { get; set; } = 1f;
         public Vector3 EmissionRingAxis { get; set; } = new(0, 0, 1);
@@ -157,7 +157,7 @@ namespace Godot
 
     public class Curve : Resource
     {
-        public enum TangentMode { Free = 0, Linear = 1 }
+        public enum TangentMode { Free = 0 }
         private readonly List<Vector2> _points = new();
         public int AddPoint(Vector2 position, float leftTangent = 0, float rightTangent = 0, TangentMode leftMode = TangentMode.Free, TangentMode rightMode = TangentMode.Free)
         {

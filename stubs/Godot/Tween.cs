@@ -14,8 +14,8 @@ namespace Godot
             public static readonly StringName Finished = "finished";
         }
 
-        public enum TransitionType { Linear, Sine, Quint, Quart, Quad, Expo, Elastic, Cubic, Circ, Bounce, Back, Spring }
-        public enum EaseType { In, Out, InOut, OutIn }
+        public enum TransitionType { Linear, Sine, Quad, Expo, Back }
+        public enum EaseType { In, Out, InOut }
 
         public event Action Finished;
 
@@ -115,8 +115,7 @@ namespace Godot
             {
                 case EaseType.In: return EaseIn(trans, x);
                 case EaseType.Out: return 1 - EaseIn(trans, 1 - x);
-                case EaseType.InOut: return x < 0.5 ? EaseIn(trans, x * 2) / 2 : 1 - EaseIn(trans, (1 - x) * 2) / 2;
-                default: return x < 0.5 ? (1 - EaseIn(trans, 1 - x * 2)) / 2 : 0.5 + EaseIn(trans, x * 2 - 1) / 2;
+                default: return x < 0.5 ? EaseIn(trans, x * 2) / 2 : 1 - EaseIn(trans, (1 - x) * 2) / 2; // InOut
             }
         }
 
@@ -128,7 +127,7 @@ namespace Godot
                 case TransitionType.Quad: return x * x;
                 case TransitionType.Expo: return x == 0 ? 0 : Math.Pow(2, 10 * (x - 1)) - 0.001;
                 case TransitionType.Back: { const double s = 1.70158; return x * x * ((s + 1) * x - s); }
-                default: return x; // Linear (the other curves are not used by the game)
+                default: return x; // Linear
             }
         }
     }

@@ -93,16 +93,6 @@ namespace BattleEngine.Event
         public void DetachSkipCheckHandler() => _skipCheckHandler = SkipCheckHandlerID.Invalid;
         public SkipCheckHandlerID GetSkipCheckHandler() => _skipCheckHandler;
 
-        /// <summary>このファクターのハンドラテーブルが指定イベントのハンドラを持つか</summary>
-        public bool HasHandler(EventID eventId)
-        {
-            for (int i = 0; i < _numHandlers; i++)
-            {
-                if (_handlerTable[i].EventId == eventId) return true;
-            }
-            return false;
-        }
-
         internal EventFactor CloneFactor()
         {
             var copy = new EventFactor(_registeredType, _subId, _priority, _subPriority, _dependId, _handlerTable, _numHandlers)

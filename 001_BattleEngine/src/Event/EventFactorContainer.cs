@@ -20,8 +20,6 @@ namespace BattleEngine.Event
         /// <summary>呼び出し順に並んだ全ファクター</summary>
         public IReadOnlyList<EventFactor> GetFactors() => _factors;
 
-        public int GetFactorCount() => _factors.Count;
-
         /// <summary>呼び出し順を保って追加する。満杯なら false</summary>
         public bool AddFactor(EventFactor factor)
         {

@@ -94,9 +94,6 @@ namespace BattleEngine.Event
         /// <summary>現在のイベント変数フレームを降ろす</summary>
         public void PopVars() => _varStack.Pop();
 
-        /// <summary>現在のフレームの変数 (無ければ null)</summary>
-        public EventVar? FindVar(EventVarLabel label) => _varStack.Find(label);
-
         private EventVar? NewVar(EventVarLabel label)
         {
             EventVar? var = _varStack.GetNewPoint(label);

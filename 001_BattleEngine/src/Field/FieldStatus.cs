@@ -90,8 +90,6 @@ namespace BattleEngine.Field
             return (byte)(_weatherTurn > _weatherPassedTurn ? _weatherTurn - _weatherPassedTurn : 0);
         }
 
-        public byte GetWeatherPassedTurn() => _weatherPassedTurn;
-
         public void SetWeather(BattleWeather weather, byte turn, byte causePokeId)
         {
             _weather = weather;
@@ -144,8 +142,6 @@ namespace BattleEngine.Field
         {
             return effectType < FieldEffectType.Max && _effects[(int)effectType].Enable;
         }
-
-        public SickCont GetEffectCont(FieldEffectType effectType) => _effects[(int)effectType].Cont;
 
         private void SetEffectEnable(FieldEffectType type, bool enable)
         {
@@ -217,8 +213,6 @@ namespace BattleEngine.Field
         }
 
         public int GetDependPokeCount(FieldEffectType effectType) => _effects[(int)effectType].DependPoke.Count;
-
-        public byte GetDependPokeID(FieldEffectType effectType, int idx) => _effects[(int)effectType].DependPoke[idx];
 
         public bool CheckDependPoke(FieldEffectType effectType, byte pokeId) => _effects[(int)effectType].DependPoke.Contains(pokeId);
 

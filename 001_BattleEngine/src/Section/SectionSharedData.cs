@@ -52,8 +52,6 @@ namespace BattleEngine.Section
             if (clientId < ClientMax) _allDead[clientId] = true;
         }
 
-        public bool IsPartyAllDead(byte clientId) => clientId < ClientMax && _allDead[clientId];
-
         public void Clear() => System.Array.Clear(_allDead);
     }
 
