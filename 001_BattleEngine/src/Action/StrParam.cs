@@ -37,7 +37,7 @@ public class StrParam
     }
 
     /// <summary>Starts a new message: arguments, sound and fail flag are reset.</summary>
-    public void Setup(BattleStringType type, int strID)
+    public void Setup(BattleStringType type, int strID = 0)
     {
         Clear();
         _type = type;

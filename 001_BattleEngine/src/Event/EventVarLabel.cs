@@ -1,4 +1,4 @@
-﻿namespace BattleEngine.Event
+namespace BattleEngine.Event
 {
     /// <summary>
     /// イベント変数のラベル

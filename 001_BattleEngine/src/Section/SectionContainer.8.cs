@@ -633,7 +633,7 @@ public partial class SectionContainer : ISectionExecutor
             return;
 
         // ダメージ（奪う量）を計算
-        ushort damage = (ushort)BattleCalcHelpers.QuotMaxHP(unit.GetOriginalMaxHP(), 8);
+        ushort damage = (ushort)unit.GetOriginalMaxHP().QuotMaxHP(8);
         var rest_hp = unit.GetHP();
         if (rest_hp < damage)
             damage = rest_hp;
@@ -689,7 +689,7 @@ public partial class SectionContainer : ISectionExecutor
         {
             RecoverPokeID = (byte)pokeID,
             DamagedPokeID = 0,
-            RecoverHP = (ushort)BattleCalcHelpers.QuotMaxHP(unit.GetOriginalMaxHP(), 16)
+            RecoverHP = (ushort)unit.GetOriginalMaxHP().QuotMaxHP(16)
         };
         desc.SuccessMessage.Setup(BattleStringType.Set, 242);
         desc.SuccessMessage.AddArg((int)pokeID);
@@ -753,7 +753,7 @@ public partial class SectionContainer : ISectionExecutor
         };
         // Flag raises the damage from 1/8 to 1/6 of max HP, for example 20 becomes 26 at a max HP
         // of 160.
-        desc.Damage = cont.Flag ? (ushort)BattleCalcHelpers.QuotMaxHP(unit.GetOriginalMaxHP(), 6) : (ushort)BattleCalcHelpers.QuotMaxHP(unit.GetOriginalMaxHP(), 8);
+        desc.Damage = cont.Flag ? (ushort)unit.GetOriginalMaxHP().QuotMaxHP(6) : (ushort)unit.GetOriginalMaxHP().QuotMaxHP(8);
         if (msgStrID != -1)
         {
             desc.ExEffectPlayMode = EffectPlayMode.Enable;
@@ -782,7 +782,7 @@ public partial class SectionContainer : ISectionExecutor
         {
             RecoverPokeID = (byte)unitID,
             DamagedPokeID = 0,
-            RecoverHP = (ushort)BattleCalcHelpers.QuotMaxHP(unit.GetOriginalMaxHP(), 16)
+            RecoverHP = (ushort)unit.GetOriginalMaxHP().QuotMaxHP(16)
         };
         desc.SuccessMessage.Setup(BattleStringType.Set, 244);
         desc.SuccessMessage.AddArg((int)unitID);

@@ -28,12 +28,8 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.Protect, ScriptFactories[0]);
         MoveScriptRegistry.Register(Data.MoveId.Detect, ScriptFactories[1]);
         MoveScriptRegistry.Register(Data.MoveId.Endure, ScriptFactories[2]);
-        // Wide Guard and Quick Guard share one class with no arguments, so they behave the same
-        // unless the script itself checks which move is in use.
         MoveScriptRegistry.Register(Data.MoveId.WideGuard, ScriptFactories[3]);
         MoveScriptRegistry.Register(Data.MoveId.QuickGuard, ScriptFactories[4]);
-        // The three hazard moves share one class and pass nothing. Which hazard is laid cannot
-        // come from this call, so the script must tell them apart by other means.
         MoveScriptRegistry.Register(Data.MoveId.StealthRock, ScriptFactories[5]);
         MoveScriptRegistry.Register(Data.MoveId.Spikes, ScriptFactories[6]);
         MoveScriptRegistry.Register(Data.MoveId.ToxicSpikes, ScriptFactories[7]);

@@ -100,7 +100,7 @@ namespace BattleEngine.Event.Handler
                     descriptor.IsClearConsume = true;
                     descriptor.IsDisplayTokuseiWindow = true;
 
-                    descriptor.SuccessMessage.Setup(BattleStringType.Set, 0);
+                    descriptor.SuccessMessage.Setup(BattleStringType.Set);
                     descriptor.SuccessMessage.AddArg((int)pokeID);
                     descriptor.SuccessMessage.AddArg(recover_item);
 
@@ -215,7 +215,7 @@ namespace BattleEngine.Event.Handler
 
             var message = new FromEventMessageDescription();
             message.PokeID = (byte)pokeID;
-            message.Message.Setup(BattleStringType.Std, 0);
+            message.Message.Setup(BattleStringType.Std);
             message.Message.AddArg((byte)side);
             HandlerCommon.Message(args, message);
 
@@ -259,7 +259,7 @@ namespace BattleEngine.Event.Handler
             // remove it by DependPoke.
             descriptor.IsAddDependPoke = true;
             descriptor.IsDisplayTokuseiWindow = true;
-            descriptor.SuccessMessage.Setup(BattleStringType.Std, 0);
+            descriptor.SuccessMessage.Setup(BattleStringType.Std);
             descriptor.SuccessMessage.AddArg((int)pokeID);
 
             HandlerCommon.AddFieldEffect(args, descriptor);
@@ -355,7 +355,7 @@ namespace BattleEngine.Event.Handler
             descriptor.UserPokeID = (byte)pokeID ;
             descriptor.TargetPokeID = target_pokeID;
             descriptor.IsDisplayTokuseiWindow = true;
-            descriptor.SuccessMessage.Setup(BattleStringType.Set, 0);
+            descriptor.SuccessMessage.Setup(BattleStringType.Set);
             descriptor.SuccessMessage.AddArg((int)pokeID);
             descriptor.SuccessMessage.AddArg(target_pokeID);
 
@@ -810,7 +810,7 @@ namespace BattleEngine.Event.Handler
             // QuotMaxHP divides the maximum HP from before any change, for example 300 / 3 = 100.
             descriptor.RecoverHP = (ushort)HandlerCommon.GetBattleCalc(args).QuotMaxHP(unit.GetOriginalMaxHP(), 3);
             descriptor.IsDisplayTokuseiWindow = true;
-            descriptor.SuccessMessage.Setup(BattleStringType.Set, 0);
+            descriptor.SuccessMessage.Setup(BattleStringType.Set);
             descriptor.SuccessMessage.AddArg((int)pokeID);
             descriptor.SuccessMessage.AddArg(HandlerCommon.GetSubID(args));
 
