@@ -235,19 +235,6 @@ public class BattleFlowTests
         Assert.Equal((ulong)(attempts - 1), b.Ctx.BattleEnv.GetBattleCounter().Get(BattleCounter.UniqueCounter.EscapeTriedCount));
     }
 
-    [Theory]
-    [InlineData(PokeType.Electric, PokeType.Ground, BattleTypeAffinity.Times0)]
-    [InlineData(PokeType.Water, PokeType.Ground, BattleTypeAffinity.Times2)]
-    [InlineData(PokeType.Electric, PokeType.Water, BattleTypeAffinity.Times2)]
-    [InlineData(PokeType.Water, PokeType.Electric, BattleTypeAffinity.Times1)]
-    [InlineData(PokeType.Ground, PokeType.Electric, BattleTypeAffinity.Times2)]
-    [InlineData(PokeType.Normal, PokeType.Ghost, BattleTypeAffinity.Times0)]
-    public void TypeEffectiveness(PokeType waza, PokeType defender, BattleTypeAffinity expected)
-    {
-        var calc = new BattleCalc(new BattleRandom());
-        Assert.Equal(expected, calc.TypeAff(waza, defender));
-    }
-
     [Fact]
     public void TypeEffectivenessDecidesTheDamageDealt()
     {

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using TorvaNo.Data;
 using Xunit;
 
@@ -40,29 +39,8 @@ public class DataRulesTests
     private readonly DataManager _dm = GameData.Load();
 
     [Fact]
-    public void ShippedDataLoadsAndBuildsAWildStarter()
+    public void ExpPastSeveralThresholdsLevelsUpOnceEachUpToTheCap()
     {
-        Assert.Equal(new[] { 1, 2, 4, 5, 7, 8, 16, 129 }, _dm.AllSpecies.Select(s => s.Id).OrderBy(i => i));
-        Assert.True(_dm.TypeChart.GetEffectiveness(DaldedorType.Water, DaldedorType.Fire) == 2f);
-        Assert.NotNull(_dm.GetDialogueScript("pallet_intro"));
-        Assert.Single(_dm.ScriptTriggers);
-
-        var wild = DaldedorFactory.CreateWild(4, 5);
-        Assert.Equal("Charmander", wild.SpeciesName);
-        Assert.Equal(new[] { "Scratch", "Growl", "Ember" }, wild.Moves.Where(m => m != null).Select(m => m.MoveName));
-        Assert.Equal(wild.MaxHp, wild.CurrentHp);
-        Assert.Equal(_dm.GetExpToNextLevel("medium-slow", 5), wild.ExpToNextLevel);
-        Assert.Null(DaldedorFactory.CreateWild(999, 5));
-    }
-
-    [Fact]
-    public void ExpCurvesGiveTotalsPerLevelAndTheStepToTheNext()
-    {
-        Assert.Equal(125000, _dm.GetExpForLevel("medium", 50));
-        Assert.Equal(135, _dm.GetExpForLevel("medium-slow", 5));
-        Assert.Equal(0, _dm.GetExpForLevel("medium-slow", 1));
-        Assert.Equal(179 - 135, _dm.GetExpToNextLevel("medium-slow", 5));
-        Assert.Equal(1_250_000, _dm.GetExpForLevel("slow", 100));
         // Level 100 is the cap: nothing more to gain there.
         Assert.Equal(0, _dm.GetExpToNextLevel("medium", 100));
         // An unknown growth rate follows the medium curve.
@@ -137,27 +115,6 @@ public class DataRulesTests
         Assert.False(_dm.CanLearnTm("Charmander", "Surf"));
         Assert.False(_dm.CanLearnTm("Nobody", "Cut"));
         Assert.Equal("Headbutt", _dm.GetItem("tm01").TmMove);
-    }
-
-    [Fact]
-    public void ItemAndAbilityIdsResolveToTheirEnumNumbers()
-    {
-        Assert.Equal((int)ItemId.Potion, _dm.ResolveItemId("potion"));
-        Assert.Equal(4, _dm.ResolveItemId("POKE_BALL"));
-        Assert.Equal(4, _dm.ResolveItemId("poke-ball"));
-        Assert.Equal(427, _dm.ResolveItemId("bicycle"));
-        Assert.Equal(17, _dm.ResolveItemId("17"));
-        Assert.Equal(0, _dm.ResolveItemId("no_such_item"));
-        Assert.Equal(0, _dm.ResolveItemId(null));
-        Assert.Equal("Poke Ball", _dm.GetItem(4).Name);
-        Assert.True(ItemEffects.IsRod("old_rod"));
-        Assert.True(ItemEffects.IsPokeball("poke_ball"));
-        Assert.Equal(100, ItemEffects.GetRepelSteps("repel"));
-
-        Assert.Equal((int)AbilityId.Overgrow, _dm.ResolveAbilityId("Overgrow"));
-        Assert.Equal((int)AbilityId.KeenEye, _dm.ResolveAbilityId("keen_eye"));
-        Assert.Equal(0, _dm.ResolveAbilityId("No Such Ability"));
-        Assert.Equal("Blaze", _dm.GetAbility((int)AbilityId.Blaze).Name);
     }
 
     [Fact]

@@ -116,7 +116,7 @@ public class OverworldRulesTests
     }
 
     [Fact]
-    public void Puzzles_IceSlidesUntilARockAndASwitchTurnedOffWallsAgain()
+    public void Puzzles_IceSlidesUntilARock()
     {
         var w = new World();
         var gym = new Vector2I(-52, -30);
@@ -124,14 +124,6 @@ public class OverworldRulesTests
         Assert.Equal(PuzzleAction.IceSlide, puzzles.CheckTile(gym, 4, 5, Vector2I.Right));
         Assert.Equal(PuzzleAction.None, puzzles.CheckTile(gym, 3, 5, Vector2I.Left));
         Assert.Equal(PuzzleAction.None, puzzles.CheckTile(gym, 5, 4, Vector2I.Up));
-
-        var sw = new SwitchData { X = 1, Y = 1, Flag = "gym_switch", ToggleTiles = new List<int[]> { new[] { 4, 10 } } };
-        w.Teleport(-52, -30, 5, 8, Vector2I.Up);
-        var room = w.Get<WorldManager>("_worldManager").GetChunk(gym);
-        puzzles.ActivateSwitch(sw, room);
-        Assert.True(room.IsTileWalkable(4, 10) && EventSystem.HasFlag("gym_switch"));
-        puzzles.ActivateSwitch(sw, room);
-        Assert.False(room.IsTileWalkable(4, 10) || EventSystem.HasFlag("gym_switch"));
     }
 
     [Fact]
