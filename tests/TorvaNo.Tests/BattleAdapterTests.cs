@@ -27,11 +27,12 @@ public class BattleAdapterTests
     [Fact]
     public void Fight_DrivesTheEngineToVictoryAndWritesTheResultBack()
     {
-        var player = Mon(7, 30, "Water Gun", "Growl");
+        // The game's own starter, bench and wild creature, built from the game's data.
+        var player = Mon(1, 30, "Vine Whip", "Tackle");
         player.CurrentExp = player.ExpToNextLevel - 1;
         int attackBefore = player.Stats.Attack, maxHpBefore = player.MaxHp;
-        var wild = Mon(7, 5, "Growl");
-        var adapter = Wild(wild, player);
+        var wild = DaldedorFactory.CreateWild(16, 5);
+        var adapter = Wild(wild, player, DaldedorFactory.CreateWild(4, 5));
 
         var events = adapter.GetOpeningEvents();
         for (int turn = 0; turn < 10 && adapter.Result == BattleResultType.Ongoing; turn++)
@@ -39,10 +40,10 @@ public class BattleAdapterTests
 
         Assert.Equal(BattleResultType.Win, adapter.Result);
         Assert.Contains(events, e => e is SwitchEvent { IsPlayer: true } s && s.NewDaldedor == player);
-        Assert.Contains(events, e => e is MoveUsedEvent { IsPlayer: true, MoveName: "Water Gun" });
+        Assert.Contains(events, e => e is MoveUsedEvent { IsPlayer: true, MoveName: "Vine Whip" });
         Assert.Contains(events, e => e is DamageEvent { IsPlayer: false, Effectiveness: 0.5f, NewHp: 0 });
         Assert.Contains(events, e => e is MessageEvent { Message: "It's not very effective..." });
-        Assert.Contains(events, e => e is MessageEvent { Message: "Squirtle fainted!" });
+        Assert.Contains(events, e => e is MessageEvent { Message: "Pidgey fainted!" });
         Assert.Contains(events, e => e is FaintEvent { IsPlayer: false });
         Assert.Contains(events, e => e is ExpGainEvent { LevelUp: true, OldLevel: 30, NewLevel: 31 });
         Assert.IsType<BattleOverEvent>(events.Last());
