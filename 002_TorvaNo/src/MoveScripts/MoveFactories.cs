@@ -35,21 +35,14 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.ToxicSpikes, ScriptFactories[7]);
         MoveScriptRegistry.Register(Data.MoveId.Defog, ScriptFactories[8]);
         MoveScriptRegistry.Register(Data.MoveId.RapidSpin, ScriptFactories[9]);
-        // U-turn and Volt Switch map to the same class, so changes to PivotMoveScript affect both.
         MoveScriptRegistry.Register(Data.MoveId.UTurn, ScriptFactories[10]);
         MoveScriptRegistry.Register(Data.MoveId.VoltSwitch, ScriptFactories[11]);
         MoveScriptRegistry.Register(Data.MoveId.BatonPass, ScriptFactories[12]);
-        // Four moves share ForceSwitchScript. Two of them are status moves and two deal damage,
-        // yet none passes an argument, so any split between those cases has to come from the
-        // script or from move data.
+        // Whirlwind and Roar share one class; Dragon Tail and Circle Throw each have their own.
         MoveScriptRegistry.Register(Data.MoveId.Whirlwind, ScriptFactories[13]);
         MoveScriptRegistry.Register(Data.MoveId.Roar, ScriptFactories[14]);
         MoveScriptRegistry.Register(Data.MoveId.DragonTail, ScriptFactories[15]);
         MoveScriptRegistry.Register(Data.MoveId.CircleThrow, ScriptFactories[16]);
-        // The bool is the only thing that varies among the TwoTurnMoveScript entries. Solar Beam,
-        // Sky Attack, Skull Bash and Razor Wind pass false; Fly, Dig, Dive, Bounce and Shadow
-        // Force pass true. Keep moves in the group whose flag they need when adding new two-turn
-        // moves.
         MoveScriptRegistry.Register(Data.MoveId.SolarBeam, ScriptFactories[17]);
         MoveScriptRegistry.Register(Data.MoveId.Fly, ScriptFactories[18]);
         MoveScriptRegistry.Register(Data.MoveId.Dig, ScriptFactories[19]);
@@ -57,13 +50,9 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.Bounce, ScriptFactories[21]);
         MoveScriptRegistry.Register(Data.MoveId.SkyAttack, ScriptFactories[22]);
         MoveScriptRegistry.Register(Data.MoveId.SkullBash, ScriptFactories[23]);
-        // Razor Wind is the only two-turn entry with a second argument, 4. All other entries rely
-        // on the constructor's default for that parameter.
         MoveScriptRegistry.Register(Data.MoveId.RazorWind, ScriptFactories[24]);
         MoveScriptRegistry.Register(Data.MoveId.ShadowForce, ScriptFactories[25]);
-        // The number is passed to LockInMoveScript and differs across the group. Outrage, Petal
-        // Dance, Thrash and Uproar pass 3; Rollout and Ice Ball pass 4. Changing one entry changes
-        // only that move, since each factory builds its own instance.
+        // Outrage, Petal Dance and Thrash share one class, and Rollout and Ice Ball share another.
         MoveScriptRegistry.Register(Data.MoveId.Outrage, ScriptFactories[26]);
         MoveScriptRegistry.Register(Data.MoveId.PetalDance, ScriptFactories[27]);
         MoveScriptRegistry.Register(Data.MoveId.Thrash, ScriptFactories[28]);
@@ -75,10 +64,6 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.Guillotine, ScriptFactories[33]);
         MoveScriptRegistry.Register(Data.MoveId.HornDrill, ScriptFactories[34]);
         MoveScriptRegistry.Register(Data.MoveId.SheerCold, ScriptFactories[35]);
-        // Thirteen moves map to EdgeCaseMoveScript with no arguments, among them fixed-damage,
-        // HP-based and counter-style moves, plus Yawn further down. One instance cannot learn from
-        // this call which move it serves, so any move-specific branch inside it depends on
-        // information it gets elsewhere.
         MoveScriptRegistry.Register(Data.MoveId.SeismicToss, ScriptFactories[36]);
         MoveScriptRegistry.Register(Data.MoveId.NightShade, ScriptFactories[37]);
         MoveScriptRegistry.Register(Data.MoveId.DragonRage, ScriptFactories[38]);
@@ -91,7 +76,8 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.MirrorCoat, ScriptFactories[45]);
         MoveScriptRegistry.Register(Data.MoveId.MetalBurst, ScriptFactories[46]);
         MoveScriptRegistry.Register(Data.MoveId.Bide, ScriptFactories[47]);
-        // Five heal moves share HealScript with no arguments. The amount healed is not set here.
+        // Recover, Soft-Boiled, Milk Drink and Slack Off share one class with no arguments. The
+        // amount healed is not set here.
         MoveScriptRegistry.Register(Data.MoveId.Recover, ScriptFactories[48]);
         MoveScriptRegistry.Register(Data.MoveId.SoftBoiled, ScriptFactories[49]);
         MoveScriptRegistry.Register(Data.MoveId.MilkDrink, ScriptFactories[50]);
@@ -103,20 +89,15 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.Synthesis, ScriptFactories[54]);
         MoveScriptRegistry.Register(Data.MoveId.Moonlight, ScriptFactories[55]);
         MoveScriptRegistry.Register(Data.MoveId.Wish, ScriptFactories[56]);
-        // Healing Wish and Lunar Dance share one class.
         MoveScriptRegistry.Register(Data.MoveId.HealingWish, ScriptFactories[57]);
         MoveScriptRegistry.Register(Data.MoveId.LunarDance, ScriptFactories[58]);
         MoveScriptRegistry.Register(Data.MoveId.Rest, ScriptFactories[59]);
         MoveScriptRegistry.Register(Data.MoveId.HealPulse, ScriptFactories[60]);
         MoveScriptRegistry.Register(Data.MoveId.PainSplit, ScriptFactories[61]);
-        // Each StatusApplyScript entry passes the condition it applies. Toxic and Poison Gas both
-        // pass Data.StatusCondition.Poison, so as written they apply the same condition value.
         MoveScriptRegistry.Register(Data.MoveId.ThunderWave, ScriptFactories[62]);
         MoveScriptRegistry.Register(Data.MoveId.WillOWisp, ScriptFactories[63]);
         MoveScriptRegistry.Register(Data.MoveId.Toxic, ScriptFactories[64]);
         MoveScriptRegistry.Register(Data.MoveId.PoisonGas, ScriptFactories[65]);
-        // Seven sleep-inducing moves pass Data.StatusCondition.Sleep. To change one of them, edit
-        // its own line; the others keep their own factory.
         MoveScriptRegistry.Register(Data.MoveId.Spore, ScriptFactories[66]);
         MoveScriptRegistry.Register(Data.MoveId.SleepPowder, ScriptFactories[67]);
         MoveScriptRegistry.Register(Data.MoveId.Hypnosis, ScriptFactories[68]);
@@ -124,11 +105,7 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.GrassWhistle, ScriptFactories[70]);
         MoveScriptRegistry.Register(Data.MoveId.LovelyKiss, ScriptFactories[71]);
         MoveScriptRegistry.Register(Data.MoveId.DarkVoid, ScriptFactories[72]);
-        // Yawn is registered with EdgeCaseMoveScript, not StatusApplyScript, so it gets none of
-        // the condition passed to the sleep group above.
         MoveScriptRegistry.Register(Data.MoveId.Yawn, ScriptFactories[73]);
-        // Confuse Ray, Swagger and Flatter share ConfuseApplyScript with no arguments. Any stat
-        // change tied to the latter two is not passed from here.
         MoveScriptRegistry.Register(Data.MoveId.ConfuseRay, ScriptFactories[74]);
         MoveScriptRegistry.Register(Data.MoveId.Swagger, ScriptFactories[75]);
         MoveScriptRegistry.Register(Data.MoveId.Flatter, ScriptFactories[76]);
@@ -141,28 +118,19 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.LeechSeed, ScriptFactories[83]);
         MoveScriptRegistry.Register(Data.MoveId.Nightmare, ScriptFactories[84]);
         MoveScriptRegistry.Register(Data.MoveId.PerishSong, ScriptFactories[85]);
-        // Mean Look, Block and Spider Web share TrapTargetScript. Follow Me and Rage Powder
-        // further down use the same class, so edits to it reach all five.
+        // Mean Look, Block and Spider Web share one class.
         MoveScriptRegistry.Register(Data.MoveId.MeanLook, ScriptFactories[86]);
         MoveScriptRegistry.Register(Data.MoveId.Block, ScriptFactories[87]);
         MoveScriptRegistry.Register(Data.MoveId.SpiderWeb, ScriptFactories[88]);
-        // StatusOnlySelfScript takes two parallel lists, stats and stages, matched by index. Both
-        // lists must have the same length and order. For example, Dragon Dance pairs Atk with 1
-        // and Spe with 1, while Quiver Dance passes three stats and three 1s. A length mismatch
-        // would pair a stat with the wrong stage or none at all.
         MoveScriptRegistry.Register(Data.MoveId.SwordsDance, ScriptFactories[89]);
         MoveScriptRegistry.Register(Data.MoveId.NastyPlot, ScriptFactories[90]);
         MoveScriptRegistry.Register(Data.MoveId.DragonDance, ScriptFactories[91]);
-        // Shell Smash passes Def and SpD with -1 each. A stage below zero lowers, so this entry
-        // only lowers stats through this class.
         MoveScriptRegistry.Register(Data.MoveId.ShellSmash, ScriptFactories[92]);
         MoveScriptRegistry.Register(Data.MoveId.QuiverDance, ScriptFactories[93]);
         MoveScriptRegistry.Register(Data.MoveId.CalmMind, ScriptFactories[94]);
         MoveScriptRegistry.Register(Data.MoveId.BulkUp, ScriptFactories[95]);
         MoveScriptRegistry.Register(Data.MoveId.Agility, ScriptFactories[96]);
         MoveScriptRegistry.Register(Data.MoveId.RockPolish, ScriptFactories[97]);
-        // Agility, Rock Polish and Autotomize pass identical lists (Spe, 2), so they are
-        // interchangeable from the registry's point of view.
         MoveScriptRegistry.Register(Data.MoveId.Autotomize, ScriptFactories[98]);
         MoveScriptRegistry.Register(Data.MoveId.IronDefense, ScriptFactories[99]);
         MoveScriptRegistry.Register(Data.MoveId.AcidArmor, ScriptFactories[100]);
@@ -170,53 +138,40 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.Amnesia, ScriptFactories[102]);
         MoveScriptRegistry.Register(Data.MoveId.TailGlow, ScriptFactories[103]);
         MoveScriptRegistry.Register(Data.MoveId.Growth, ScriptFactories[104]);
-        // Minimize is the only entry in the group that targets Data.Stat.Eva.
         MoveScriptRegistry.Register(Data.MoveId.Minimize, ScriptFactories[105]);
         MoveScriptRegistry.Register(Data.MoveId.DefenseCurl, ScriptFactories[106]);
-        // Stockpile passes the same lists as Calm Mind's pattern of two stats at 1, here Def and
-        // SpD.
         MoveScriptRegistry.Register(Data.MoveId.Stockpile, ScriptFactories[107]);
         MoveScriptRegistry.Register(Data.MoveId.BellyDrum, ScriptFactories[108]);
         MoveScriptRegistry.Register(Data.MoveId.Haze, ScriptFactories[109]);
         MoveScriptRegistry.Register(Data.MoveId.PsychUp, ScriptFactories[110]);
-        // Acupressure calls BoostAllyStatScript with no stats, while Cosmic Power passes Def and
-        // SpD. The class must therefore handle an empty argument set.
         MoveScriptRegistry.Register(Data.MoveId.Acupressure, ScriptFactories[111]);
         MoveScriptRegistry.Register(Data.MoveId.CosmicPower, ScriptFactories[112]);
-        // MultiStatBoostScript takes stats only, with no stage list. Coil passes three and Work Up
-        // two, so the stage each gets is decided inside the class.
         MoveScriptRegistry.Register(Data.MoveId.Coil, ScriptFactories[113]);
-        // BoostStatScript takes one stat and a stage count. Cotton Guard passes Def with 3.
+        // StatStageMove takes one stat and a stage count. Cotton Guard passes Defense with 3.
         MoveScriptRegistry.Register(Data.MoveId.CottonGuard, ScriptFactories[114]);
         MoveScriptRegistry.Register(Data.MoveId.WorkUp, ScriptFactories[115]);
-        // Each weather move passes its own Data.WeatherCondition, so one class serves all four.
         MoveScriptRegistry.Register(Data.MoveId.RainDance, ScriptFactories[116]);
         MoveScriptRegistry.Register(Data.MoveId.SunnyDay, ScriptFactories[117]);
         MoveScriptRegistry.Register(Data.MoveId.Sandstorm, ScriptFactories[118]);
         MoveScriptRegistry.Register(Data.MoveId.Hail, ScriptFactories[119]);
-        // FieldStarterScript receives the field condition to start. Trick Room, Tailwind,
-        // Safeguard, Mist, Lucky Chant, Wonder Room and Magic Room all go through it. Gravity uses
-        // its own class instead.
         MoveScriptRegistry.Register(Data.MoveId.TrickRoom, ScriptFactories[120]);
         MoveScriptRegistry.Register(Data.MoveId.Gravity, ScriptFactories[121]);
         MoveScriptRegistry.Register(Data.MoveId.Tailwind, ScriptFactories[122]);
-        // Reflect and Light Screen use ScreenStarterScript, not FieldStarterScript, although both
-        // pass a Data.FieldCondition.
         MoveScriptRegistry.Register(Data.MoveId.Reflect, ScriptFactories[123]);
         MoveScriptRegistry.Register(Data.MoveId.LightScreen, ScriptFactories[124]);
         MoveScriptRegistry.Register(Data.MoveId.Safeguard, ScriptFactories[125]);
         MoveScriptRegistry.Register(Data.MoveId.Mist, ScriptFactories[126]);
         MoveScriptRegistry.Register(Data.MoveId.LuckyChant, ScriptFactories[127]);
         MoveScriptRegistry.Register(Data.MoveId.Substitute, ScriptFactories[128]);
-        // Six moves share RechargeMoveScript with no arguments.
+        // Six moves share one class with no arguments.
         MoveScriptRegistry.Register(Data.MoveId.HyperBeam, ScriptFactories[129]);
         MoveScriptRegistry.Register(Data.MoveId.GigaImpact, ScriptFactories[130]);
         MoveScriptRegistry.Register(Data.MoveId.RockWrecker, ScriptFactories[131]);
         MoveScriptRegistry.Register(Data.MoveId.BlastBurn, ScriptFactories[132]);
         MoveScriptRegistry.Register(Data.MoveId.HydroCannon, ScriptFactories[133]);
         MoveScriptRegistry.Register(Data.MoveId.FrenzyPlant, ScriptFactories[134]);
-        // Seven binding moves share MultiTurnTrapScript with no arguments. Duration and damage are
-        // not set here.
+        // The binding moves other than Whirlpool share one class with no arguments. Duration and
+        // damage are not set here.
         MoveScriptRegistry.Register(Data.MoveId.Bind, ScriptFactories[135]);
         MoveScriptRegistry.Register(Data.MoveId.Wrap, ScriptFactories[136]);
         MoveScriptRegistry.Register(Data.MoveId.FireSpin, ScriptFactories[137]);
@@ -224,7 +179,7 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.SandTomb, ScriptFactories[139]);
         MoveScriptRegistry.Register(Data.MoveId.MagmaStorm, ScriptFactories[140]);
         MoveScriptRegistry.Register(Data.MoveId.Clamp, ScriptFactories[141]);
-        // High Jump Kick and Jump Kick share CrashDamageMoveScript.
+        // High Jump Kick and Jump Kick share one class.
         MoveScriptRegistry.Register(Data.MoveId.HighJumpKick, ScriptFactories[142]);
         MoveScriptRegistry.Register(Data.MoveId.JumpKick, ScriptFactories[143]);
         MoveScriptRegistry.Register(Data.MoveId.FalseSwipe, ScriptFactories[144]);
@@ -248,8 +203,6 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.DoomDesire, ScriptFactories[160]);
         MoveScriptRegistry.Register(Data.MoveId.PowerTrick, ScriptFactories[161]);
         MoveScriptRegistry.Register(Data.MoveId.MagnetRise, ScriptFactories[162]);
-        // Heal Block and Embargo share HealBlockScript with no arguments, so the script receives
-        // nothing here to tell them apart.
         MoveScriptRegistry.Register(Data.MoveId.HealBlock, ScriptFactories[163]);
         MoveScriptRegistry.Register(Data.MoveId.Embargo, ScriptFactories[164]);
         MoveScriptRegistry.Register(Data.MoveId.WonderRoom, ScriptFactories[165]);
@@ -268,8 +221,7 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.AllySwitch, ScriptFactories[176]);
         MoveScriptRegistry.Register(Data.MoveId.AfterYou, ScriptFactories[177]);
         MoveScriptRegistry.Register(Data.MoveId.Quash, ScriptFactories[178]);
-        // Follow Me and Rage Powder reuse TrapTargetScript, the class also used by Mean Look,
-        // Block and Spider Web.
+        // Follow Me and Rage Powder share one class.
         MoveScriptRegistry.Register(Data.MoveId.FollowMe, ScriptFactories[179]);
         MoveScriptRegistry.Register(Data.MoveId.RagePowder, ScriptFactories[180]);
         MoveScriptRegistry.Register(Data.MoveId.HelpingHand, ScriptFactories[181]);
@@ -279,8 +231,7 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.ReflectType, ScriptFactories[185]);
         MoveScriptRegistry.Register(Data.MoveId.RelicSong, ScriptFactories[186]);
         MoveScriptRegistry.Register(Data.MoveId.SkyDrop, ScriptFactories[187]);
-        // Seven moves share OffensiveDropScript with no arguments. Which stats drop, and by how
-        // much, is not set here.
+        // Seven moves share StatDropsMove; each passes which stats drop and by how much.
         MoveScriptRegistry.Register(Data.MoveId.Superpower, ScriptFactories[188]);
         MoveScriptRegistry.Register(Data.MoveId.CloseCombat, ScriptFactories[189]);
         MoveScriptRegistry.Register(Data.MoveId.DracoMeteor, ScriptFactories[190]);
@@ -318,7 +269,7 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.Sketch, ScriptFactories[220]);
         MoveScriptRegistry.Register(Data.MoveId.Transform, ScriptFactories[221]);
         MoveScriptRegistry.Register(Data.MoveId.Memento, ScriptFactories[222]);
-        // Heal Bell and Aromatherapy share CureStatusScript.
+        // Heal Bell and Aromatherapy share one class.
         MoveScriptRegistry.Register(Data.MoveId.HealBell, ScriptFactories[223]);
         MoveScriptRegistry.Register(Data.MoveId.Aromatherapy, ScriptFactories[224]);
         MoveScriptRegistry.Register(Data.MoveId.Refresh, ScriptFactories[225]);
@@ -328,8 +279,7 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.Charge, ScriptFactories[229]);
         MoveScriptRegistry.Register(Data.MoveId.Spite, ScriptFactories[230]);
         MoveScriptRegistry.Register(Data.MoveId.GyroBall, ScriptFactories[231]);
-        // Reversal and Flail share one class; Eruption and Water Spout, and Frustration and
-        // Return, are likewise paired below.
+        // Reversal and Flail share one class; Eruption and Water Spout are likewise paired below.
         MoveScriptRegistry.Register(Data.MoveId.Reversal, ScriptFactories[232]);
         MoveScriptRegistry.Register(Data.MoveId.Flail, ScriptFactories[233]);
         MoveScriptRegistry.Register(Data.MoveId.Eruption, ScriptFactories[234]);
@@ -337,8 +287,6 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.Frustration, ScriptFactories[236]);
         MoveScriptRegistry.Register(Data.MoveId.Return, ScriptFactories[237]);
         MoveScriptRegistry.Register(Data.MoveId.Punishment, ScriptFactories[238]);
-        // StoredPowerScript has a parameterless form, used by Stored Power, and a one-int form.
-        // Hex passes 2. What the int controls is defined in the class.
         MoveScriptRegistry.Register(Data.MoveId.StoredPower, ScriptFactories[239]);
         MoveScriptRegistry.Register(Data.MoveId.Hex, ScriptFactories[240]);
         MoveScriptRegistry.Register(Data.MoveId.Venoshock, ScriptFactories[241]);
@@ -349,7 +297,7 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.AcidSpray, ScriptFactories[246]);
         MoveScriptRegistry.Register(Data.MoveId.Imprison, ScriptFactories[247]);
         MoveScriptRegistry.Register(Data.MoveId.FoulPlay, ScriptFactories[248]);
-        // Explosion and Self-Destruct share ExplosionSelfKoScript.
+        // Explosion and Self-Destruct share one class.
         MoveScriptRegistry.Register(Data.MoveId.Explosion, ScriptFactories[249]);
         MoveScriptRegistry.Register(Data.MoveId.SelfDestruct, ScriptFactories[250]);
         MoveScriptRegistry.Register(Data.MoveId.Struggle, ScriptFactories[251]);
@@ -365,7 +313,7 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.SpitUp, ScriptFactories[260]);
         MoveScriptRegistry.Register(Data.MoveId.Swallow, ScriptFactories[261]);
         MoveScriptRegistry.Register(Data.MoveId.Fling, ScriptFactories[262]);
-        // Pluck and Bug Bite share PluckScript.
+        // Pluck and Bug Bite share one class.
         MoveScriptRegistry.Register(Data.MoveId.Pluck, ScriptFactories[263]);
         MoveScriptRegistry.Register(Data.MoveId.BugBite, ScriptFactories[264]);
         MoveScriptRegistry.Register(Data.MoveId.Recycle, ScriptFactories[265]);
@@ -379,8 +327,6 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.WorrySeed, ScriptFactories[272]);
         MoveScriptRegistry.Register(Data.MoveId.SkillSwap, ScriptFactories[273]);
         MoveScriptRegistry.Register(Data.MoveId.RolePlay, ScriptFactories[274]);
-        // Power Split and Guard Split both use PowerSplitScript. Power Swap and Guard Swap, by
-        // contrast, each have their own class.
         MoveScriptRegistry.Register(Data.MoveId.PowerSplit, ScriptFactories[275]);
         MoveScriptRegistry.Register(Data.MoveId.GuardSplit, ScriptFactories[276]);
         MoveScriptRegistry.Register(Data.MoveId.PowerSwap, ScriptFactories[277]);
@@ -395,15 +341,10 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.WringOut, ScriptFactories[285]);
         MoveScriptRegistry.Register(Data.MoveId.CrushGrip, ScriptFactories[286]);
         MoveScriptRegistry.Register(Data.MoveId.TrumpCard, ScriptFactories[287]);
-        // MultiHitScript receives the allowed hit counts as an int array. Most entries pass {2, 3,
-        // 4, 5}; Triple Kick passes {3}, a single count. Each factory allocates a new array, so a
-        // script that changes its array cannot affect another move.
         MoveScriptRegistry.Register(Data.MoveId.FurySwipes, ScriptFactories[288]);
         MoveScriptRegistry.Register(Data.MoveId.FuryCutter, ScriptFactories[289]);
         MoveScriptRegistry.Register(Data.MoveId.TripleKick, ScriptFactories[290]);
         MoveScriptRegistry.Register(Data.MoveId.BeatUp, ScriptFactories[291]);
-        // DrainScript has a parameterless form used by six moves, and a float form used by Leech
-        // Life with 75.0f below. What the float sets is defined in the class.
         MoveScriptRegistry.Register(Data.MoveId.Absorb, ScriptFactories[292]);
         MoveScriptRegistry.Register(Data.MoveId.MegaDrain, ScriptFactories[293]);
         MoveScriptRegistry.Register(Data.MoveId.GigaDrain, ScriptFactories[294]);
@@ -411,9 +352,6 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.DrainPunch, ScriptFactories[296]);
         MoveScriptRegistry.Register(Data.MoveId.HornLeech, ScriptFactories[297]);
         MoveScriptRegistry.Register(Data.MoveId.Telekinesis, ScriptFactories[298]);
-        // The HighCritMoveScript argument varies per move: 4 for Aeroblast, 3 for Air Cutter,
-        // Cross Chop, Leaf Blade, Slash and Stone Edge, and 2 for the rest. Check the class before
-        // reading these as a stage or as a ratio.
         MoveScriptRegistry.Register(Data.MoveId.Aeroblast, ScriptFactories[299]);
         MoveScriptRegistry.Register(Data.MoveId.AirCutter, ScriptFactories[300]);
         MoveScriptRegistry.Register(Data.MoveId.AttackOrder, ScriptFactories[301]);
@@ -431,7 +369,7 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.Slash, ScriptFactories[313]);
         MoveScriptRegistry.Register(Data.MoveId.SpacialRend, ScriptFactories[314]);
         MoveScriptRegistry.Register(Data.MoveId.StoneEdge, ScriptFactories[315]);
-        // Nine moves share NeverMissMoveScript with no arguments.
+        // Nine moves share one class with no arguments.
         MoveScriptRegistry.Register(Data.MoveId.AerialAce, ScriptFactories[316]);
         MoveScriptRegistry.Register(Data.MoveId.AuraSphere, ScriptFactories[317]);
         MoveScriptRegistry.Register(Data.MoveId.FeintAttack, ScriptFactories[318]);
@@ -441,8 +379,6 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.ShockWave, ScriptFactories[322]);
         MoveScriptRegistry.Register(Data.MoveId.Swift, ScriptFactories[323]);
         MoveScriptRegistry.Register(Data.MoveId.VitalThrow, ScriptFactories[324]);
-        // Thunder, Hurricane and Blizzard share one class. Which weather matters for each move is
-        // not passed here.
         MoveScriptRegistry.Register(Data.MoveId.Thunder, ScriptFactories[325]);
         MoveScriptRegistry.Register(Data.MoveId.Hurricane, ScriptFactories[326]);
         MoveScriptRegistry.Register(Data.MoveId.Blizzard, ScriptFactories[327]);
@@ -458,17 +394,12 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.RockBlast, Slots.CreateRandomHitCountMoveThird);
         MoveScriptRegistry.Register(Data.MoveId.SpikeCannon, Slots.CreateRandomHitCountMoveFourth);
         MoveScriptRegistry.Register(Data.MoveId.TailSlap, Slots.CreateRandomHitCountMoveFifth);
-        // Six two-hit moves use DoubleHitScript rather than MultiHitScript with a one-element
-        // array.
         MoveScriptRegistry.Register(Data.MoveId.Bonemerang, Slots.CreateTwoHitMoveOne);
         MoveScriptRegistry.Register(Data.MoveId.DoubleHit, Slots.CreateTwoHitMoveOneAlt);
         MoveScriptRegistry.Register(Data.MoveId.DoubleKick, Slots.CreateTwoHitMoveTwo);
         MoveScriptRegistry.Register(Data.MoveId.DualChop, Slots.CreateDoubleHitScript);
         MoveScriptRegistry.Register(Data.MoveId.GearGrind, Slots.CreateDoubleHitMove);
         MoveScriptRegistry.Register(Data.MoveId.Twineedle, Slots.CreateTwineedleMove);
-        // The DeferredKoMoveScript argument differs per move: 3, 33, 25 or 50. Head Charge,
-        // Submission, Take Down and Wild Charge pass 25; Double-Edge and Wood Hammer pass 33;
-        // Brave Bird passes 3; Head Smash passes 50. How the class uses it is defined there.
         MoveScriptRegistry.Register(Data.MoveId.BraveBird, Slots.CreateVoidMoveScript);
         MoveScriptRegistry.Register(Data.MoveId.DoubleEdge, Slots.CreateVoidMoveScriptAlt);
         MoveScriptRegistry.Register(Data.MoveId.HeadCharge, Slots.CreateVoidMoveScriptThird);
@@ -477,25 +408,18 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.TakeDown, Slots.CreateVoidMoveScriptSixth);
         MoveScriptRegistry.Register(Data.MoveId.WildCharge, Slots.CreateVoidMoveScriptSeventh);
         MoveScriptRegistry.Register(Data.MoveId.WoodHammer, Slots.CreateVoidMoveScriptEighth);
-        // Four moves share IronTailStackScript with no arguments, although Iron Tail itself is
-        // mapped to LowerDefChanceScript further down.
         MoveScriptRegistry.Register(Data.MoveId.FlareBlitz, Slots.CreateThawSelfAltScript);
         MoveScriptRegistry.Register(Data.MoveId.FlameWheel, Slots.CreateThawSelfScript);
         MoveScriptRegistry.Register(Data.MoveId.VoltTackle, Slots.CreateVoidMoveScriptNinth);
         MoveScriptRegistry.Register(Data.MoveId.SacredFire, Slots.CreateThawOnUseMove);
         MoveScriptRegistry.Register(Data.MoveId.RoarOfTime, Slots.CreateRechargeMove);
-        // TwoTurnChargeScript takes the same parallel stat and stage lists as
-        // StatusOnlySelfScript. Freeze Shock passes Def with 1; Ice Burn passes SpAtk with 1.
         MoveScriptRegistry.Register(Data.MoveId.FreezeShock, Slots.CreateChargeWithMessageMove);
         MoveScriptRegistry.Register(Data.MoveId.IceBurn, Slots.CreateChargeMessageMove);
-        // Leech Life is the only DrainScript entry with an argument, 75.0f. The other drain moves
-        // fall back to the class default.
         MoveScriptRegistry.Register(Data.MoveId.LeechLife, Slots.CreateNoEffectScript);
         MoveScriptRegistry.Register(Data.MoveId.BrickBreak, Slots.CreateDefaultMove);
         MoveScriptRegistry.Register(Data.MoveId.SuckerPunch, Slots.CreateSuckerPunchMove);
         MoveScriptRegistry.Register(Data.MoveId.SacredSword, Slots.CreateVolatileToggleMove);
         MoveScriptRegistry.Register(Data.MoveId.HammerArm, Slots.CreateSpeedDropMove);
-        // Surf and Earthquake share EarthquakeModifyScript.
         MoveScriptRegistry.Register(Data.MoveId.Surf, Slots.CreateSurfMove);
         MoveScriptRegistry.Register(Data.MoveId.Earthquake, Slots.CreateDigHitScript);
         MoveScriptRegistry.Register(Data.MoveId.Stomp, Slots.CreateHeavySlamMove);
@@ -503,11 +427,9 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.Assist, Slots.CreateBasicMove);
         MoveScriptRegistry.Register(Data.MoveId.Chatter, Slots.CreateConfusionSecondaryEffect);
         MoveScriptRegistry.Register(Data.MoveId.FlameBurst, Slots.CreateSeedDamageScript);
-        // Fusion Bolt and Fusion Flare share one class.
         MoveScriptRegistry.Register(Data.MoveId.FusionBolt, Slots.CreateFusionFlareBoostMove);
         MoveScriptRegistry.Register(Data.MoveId.FusionFlare, Slots.CreateFusionBoltBoostMove);
         MoveScriptRegistry.Register(Data.MoveId.Judgment, Slots.CreatePlateTypeChangeMove);
-        // Lock-On and Mind Reader share LockOnScript.
         MoveScriptRegistry.Register(Data.MoveId.LockOn, Slots.CreateLinkVolatileToDefenderMove);
         MoveScriptRegistry.Register(Data.MoveId.MindReader, Slots.CreateLeechSeedScript);
         MoveScriptRegistry.Register(Data.MoveId.MagicCoat, Slots.CreateVolatileEffectMove);
@@ -518,10 +440,6 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.Round, Slots.CreateRevengeMove);
         MoveScriptRegistry.Register(Data.MoveId.TechnoBlast, Slots.CreateJudgmentMove);
         MoveScriptRegistry.Register(Data.MoveId.TriAttack, Slots.CreateTriAttackMove);
-        // The lines from here on map many status moves to shared classes with no arguments, such
-        // as GrowlScript, CharmScript, ScaryFaceScript and FlashScript. Any stat or status
-        // difference between members of a group must come from the class or from move data, not
-        // from this call.
         MoveScriptRegistry.Register(Data.MoveId.Harden, Slots.CreateDefenseBoostMove);
         MoveScriptRegistry.Register(Data.MoveId.Withdraw, Slots.CreateDefenseBoostMoveAlt);
         MoveScriptRegistry.Register(Data.MoveId.Sharpen, Slots.CreateAttackBoostMove);
@@ -544,8 +462,6 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.CottonSpore, Slots.CreateGrassImmuneSpeedDrop);
         MoveScriptRegistry.Register(Data.MoveId.StringShot, Slots.CreateSpeedDropMoveAlt);
         MoveScriptRegistry.Register(Data.MoveId.SweetScent, Slots.CreateEvasionDropMove);
-        // FlashScript serves nine moves, among them ones that lower accuracy and ones that inflict
-        // a status. None pass arguments.
         MoveScriptRegistry.Register(Data.MoveId.Flash, Slots.CreateAccuracyDropScript);
         MoveScriptRegistry.Register(Data.MoveId.Kinesis, Slots.CreateLowerAccuracyMove);
         MoveScriptRegistry.Register(Data.MoveId.SandAttack, Slots.CreateLowerAccuracyMoveAlt);
@@ -558,23 +474,16 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.Glare, Slots.CreateIdleMove);
         MoveScriptRegistry.Register(Data.MoveId.MudSport, Slots.CreateVolatileStatusMove);
         MoveScriptRegistry.Register(Data.MoveId.WaterSport, Slots.CreateMagnetRiseMove);
-        // MultiplyBpRandomScript takes two floats and two type names as strings. The three pledge
-        // moves pass 2.0f and 0.3f each, with different string pairs. The strings must match
-        // whatever the class compares them to, since a typo will not be caught by the compiler.
         MoveScriptRegistry.Register(Data.MoveId.FirePledge, Slots.CreateBareMoveScriptC);
         MoveScriptRegistry.Register(Data.MoveId.WaterPledge, Slots.CreatePlainBite);
         MoveScriptRegistry.Register(Data.MoveId.GrassPledge, Slots.CreateVacantMove);
-        // The remaining entries attach secondary-effect scripts to damaging moves. Which effect a
-        // move gets is chosen only by the class named; no chance value is passed from here.
+        // The remaining entries are damaging moves; no chance value is passed from here.
         MoveScriptRegistry.Register(Data.MoveId.Acid, Slots.CreateNoEffectMove);
         MoveScriptRegistry.Register(Data.MoveId.AirSlash, Slots.CreatePlainMove);
         MoveScriptRegistry.Register(Data.MoveId.AquaJet, Slots.CreateEmptyEffectMove);
-        // NoneScript still registers a factory, so these moves resolve to a script object and not
-        // to a missing entry.
+        // An empty script still registers a factory, so such moves resolve to a script object and
+        // not to a missing entry.
         MoveScriptRegistry.Register(Data.MoveId.AquaTail, Slots.CreateUnusedEffectMove);
-        // Astonish, Dark Pulse, Extrasensory, Gust and Heart Stamp use FlinchNoBpGateScript, while
-        // other flinching moves use FlinchChanceScript. Moving a move between the two changes
-        // which class handles it.
         MoveScriptRegistry.Register(Data.MoveId.Astonish, Slots.CreatePlainMoveScript);
         MoveScriptRegistry.Register(Data.MoveId.AuroraBeam, Slots.CreateEmptyMoveScript);
         MoveScriptRegistry.Register(Data.MoveId.Bite, Slots.CreateEmptyBindMove);
@@ -604,14 +513,9 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.EarthPower, Slots.CreateSimpleMoveScript);
         MoveScriptRegistry.Register(Data.MoveId.EggBomb, Slots.CreateInertMoveScript);
         MoveScriptRegistry.Register(Data.MoveId.Electroweb, Slots.CreateNullMoveScript);
-        // Ember, Flamethrower and Lava Plume use BurnIgnoreThudScript, while the other burning
-        // moves use BurnChanceScript.
         MoveScriptRegistry.Register(Data.MoveId.Ember, Slots.CreateUnusedMoveScript);
         MoveScriptRegistry.Register(Data.MoveId.EnergyBall, Slots.CreateIdleMoveScript);
         MoveScriptRegistry.Register(Data.MoveId.Extrasensory, Slots.CreateReservedMoveScript);
-        // PriorityScript and PriorityChanceScript are distinct classes. Aqua Jet and Bullet Punch
-        // use the latter; Extreme Speed, Ice Shard, Mach Punch, Quick Attack, Shadow Sneak and
-        // Vacuum Wave use the former.
         MoveScriptRegistry.Register(Data.MoveId.ExtremeSpeed, Slots.CreateSpareMoveScript);
         MoveScriptRegistry.Register(Data.MoveId.FireBlast, Slots.CreateBareMoveScriptA);
         MoveScriptRegistry.Register(Data.MoveId.FireFang, Slots.CreateBareMoveScriptB);
@@ -660,8 +564,6 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.NightDaze, Slots.CreatePassiveMoveScript);
         MoveScriptRegistry.Register(Data.MoveId.Octazooka, Slots.CreateNoOpMoveScript);
         MoveScriptRegistry.Register(Data.MoveId.Peck, Slots.CreateInertMoveScriptAlt);
-        // Poison Fang and Smog use BadlyPoisonChanceScript; the other poisoning moves use
-        // PoisonChanceScript.
         MoveScriptRegistry.Register(Data.MoveId.PoisonFang, Slots.CreateBlankMoveScript2);
         MoveScriptRegistry.Register(Data.MoveId.PoisonJab, Slots.CreateVacantMoveScript);
         MoveScriptRegistry.Register(Data.MoveId.PoisonSting, Slots.CreateStubMoveScript);
@@ -702,7 +604,6 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.ThunderFang, Slots.CreatePlainMoveScriptSix);
         MoveScriptRegistry.Register(Data.MoveId.ThunderPunch, Slots.CreatePlainMoveScriptSeven);
         MoveScriptRegistry.Register(Data.MoveId.ThunderShock, Slots.CreatePlainMoveScriptEight);
-        // Twister uses its own DragonFlinchScript, not either of the shared flinch classes.
         MoveScriptRegistry.Register(Data.MoveId.Twister, Slots.CreateSkyAttackMove);
         MoveScriptRegistry.Register(Data.MoveId.VacuumWave, Slots.CreatePlainTackleMove);
         MoveScriptRegistry.Register(Data.MoveId.ViceGrip, Slots.CreatePlainSplashMove);
