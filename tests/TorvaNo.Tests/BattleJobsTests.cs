@@ -113,4 +113,86 @@ public class BattleJobsTests
         Assert.True(wild.IsFainted);
         Assert.IsNotType<BattleScreen>(w.Screen);
     }
+
+    /// <summary>
+    /// Steps the battle screen until it waits for the player's choice again (or closes) and
+    /// returns the messages it showed, each once; flew is set when the player's sprite took its
+    /// Fly pose and is back home.
+    /// </summary>
+    private static List<string> Shown(World w, out bool flew)
+    {
+        for (int f = 0; f < 600 && w.Screen is not BattleScreen; f++) w.Step();
+        var screen = (BattleScreen)w.Screen;
+        var label = Field<Godot.Label>(screen, "_dialogLabel");
+        var sprite = Field<Godot.TextureRect>(screen, "_playerSprite");
+        var home = sprite.Position;
+        var shown = new List<string>();
+        string last = label.Text;
+        int lastVisible = int.MaxValue;
+        bool posed = false;
+        for (int f = 0; f < 3000 && w.Screen == screen && Field<object>(screen, "_uiState").ToString() != "ActionSelect"; f++)
+        {
+            w.Step();
+            posed |= sprite.Modulate.A < 0.3f && sprite.Position.Y < home.Y;
+            int visible = label.VisibleCharacters;
+            if (label.Text != last || (visible >= 0 && visible < lastVisible)) shown.Add(label.Text);
+            (last, lastVisible) = (label.Text, visible < 0 ? int.MaxValue : visible);
+        }
+        flew = posed && sprite.Modulate.A == 1f && sprite.Position == home;
+        return shown;
+    }
+
+    private static T Field<T>(object o, string name) =>
+        (T)o.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(o);
+
+    [Fact]
+    public void Fight_FlyGrowlAndAFailedBallOnTheBattleScreen()
+    {
+        var w = new World(p =>
+        {
+            p.Party.Clear(); p.Party.Add(Mon(16, 20, "Fly", "Growl")); p.EventFlags.Add("story_got_starter");
+            p.Bag.Medicine.Clear(); p.Bag.AddItem(ItemCategory.Pokeballs, "poke_ball", 5);
+        });
+        var wild = Mon(1, 50, "Splash");
+        w.Run(() => w.Get<BattleInitiator>("_battleInitiator").StartWildBattle(wild));
+        Shown(w, out _);
+        var engine = Field<Battle.BattleEngine>(w.Screen, "_engine");
+        var fly = engine.State.PlayerActive.Instance.Moves[0];
+
+        // Growl: FIGHT, the second move.
+        w.Key(Godot.Key.Z); w.Key(Godot.Key.Right); w.Key(Godot.Key.Z);
+        var growl = Shown(w, out _);
+        Assert.Equal(-1, engine.State.EnemyActive.AtkStage);
+        Assert.Single(growl, m => m.EndsWith("fell!"));
+
+        // Fly: up on this turn, down on the next without a choice and without a second PP charge.
+        w.Key(Godot.Key.Z); w.Key(Godot.Key.Z);
+        var flight = Shown(w, out bool flew);
+        Assert.True(flew);
+        Assert.Equal(2, flight.Count(m => m == "Pidgey used Fly!"));
+        Assert.DoesNotContain(flight, m => m.Contains("Struggle"));
+        Assert.True(wild.CurrentHp < wild.MaxHp || flight.Contains("Bulbasaur avoided the attack!"));
+        Assert.Equal(fly.MaxPp - 1, fly.CurrentPp);
+
+        // A ball it breaks out of: one message. With no catch rate left, 1 throw in 64 still
+        // catches; then the next foe gets the ball.
+        Systems.DebugSettings.Instance.CatchRateMultiplier = 0;
+        try
+        {
+            string[] outcomes = { "broke free", "appeared to be caught", "Almost had it", "so close" };
+            var ball = new List<string>();
+            for (int i = 0; i < 3 && !ball.Any(m => outcomes.Any(m.Contains)); i++)
+            {
+                if (w.Screen is not BattleScreen)
+                {
+                    w.Run(() => w.Get<BattleInitiator>("_battleInitiator").StartWildBattle(Mon(1, 50, "Splash")));
+                    Shown(w, out _);
+                }
+                w.Key(Godot.Key.Right); w.Key(Godot.Key.Z); w.Key(Godot.Key.Z);
+                ball = Shown(w, out _);
+            }
+            Assert.Single(ball, m => outcomes.Any(m.Contains));
+        }
+        finally { Systems.DebugSettings.Load(); }
+    }
 }

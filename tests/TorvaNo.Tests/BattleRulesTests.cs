@@ -175,12 +175,14 @@ public class BattleRulesTests
     public void Scripts_FlyChargesThenHitsAndBlazeActsOnlyAtLowHp()
     {
         var foe = WithStats(Mon(7, 20, "Tackle"), 50, 50, 50, 50, 10);
-        var engine = Wild(foe, WithStats(Mon(16, 20, "Fly"), 50, 50, 50, 50, 100));
+        var engine = Wild(foe, WithStats(Mon(16, 20, "Fly", "Growl"), 50, 50, 50, 50, 100));
         var first = Use(engine, 0);
-        Assert.Contains(first, e => e is ChargingEvent { IsPlayer: true });
+        Assert.Contains(first, e => e is ChargingEvent { IsPlayer: true, ChargeEffect: "fly" });
         Assert.Contains(first, e => e is MissEvent { IsPlayer: false });
         Assert.Equal(foe.MaxHp, foe.CurrentHp);
-        var second = Use(engine, 0);
+        // Another slot sent on the second turn (as the foe's AI may send) still brings Fly down.
+        var second = Use(engine, 1);
+        Assert.Contains(second, e => e is MoveUsedEvent { IsPlayer: true, MoveEnum: MoveId.Fly });
         Assert.DoesNotContain(second, e => e is ChargingEvent);
         Assert.Contains(second, e => e is DamageEvent { IsPlayer: false } or MissEvent { IsPlayer: true });
         Assert.Contains(second, e => e is DamageEvent { IsPlayer: true });

@@ -83,6 +83,9 @@ namespace TorvaNo.Battle
                     moveIndex = -1; // Trapped (no PP left)
             }
             
+            // A charging battler's second turn runs the move it charged, whatever slot was sent.
+            if (attacker.IsCharging)
+                moveIndex = Array.FindIndex(attacker.Instance.Moves, m => m != null && m.MoveEnum == attacker.ChargingMove);
             var slot = moveIndex >= 0 && moveIndex < attacker.Instance.Moves.Length ? attacker.Instance.Moves[moveIndex] : null;
             bool isStruggle = false;
             MoveData moveData;
@@ -135,8 +138,9 @@ namespace TorvaNo.Battle
                 UserName = attacker.DisplayName
             });
 
-            // Pressure: check if any opposing active target has Pressure (costs double PP)
-            if (!isStruggle && slot != null)
+            // Pressure: check if any opposing active target has Pressure (costs double PP). The
+            // PP of a charged move was paid on its first turn.
+            if (!isStruggle && slot != null && !attacker.IsCharging)
             {
                 int ppMultiplier = 1;
                 foreach (var t in targets)
@@ -322,6 +326,7 @@ namespace TorvaNo.Battle
                 {
                     IsPlayer = attacker.SideIndex == 0, SlotIndex = attacker.SlotIndex,
                     MoveName = moveData.Name,
+                    ChargeEffect = DataManager.Instance?.GetMoveEffect(moveData.Id)?.ChargeEffect ?? "",
                     Message = chargeCondition.ChargeMessage ?? $"{attacker.DisplayName} is charging up!"
                 });
                 chargeCondition.OnChargeStart?.Invoke(ctx);

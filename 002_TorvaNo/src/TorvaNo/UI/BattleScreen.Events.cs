@@ -22,6 +22,8 @@ namespace TorvaNo.UI
                     break;
                 case MoveUsedEvent mu:
                     await ShowMessage($"{mu.UserName} used {mu.MoveName}!");
+                    // A charged move comes down from its charge pose, whether it hits or misses.
+                    await _animator.RestoreFromCharging(mu.IsPlayer);
                     if (nextEvt is not MissEvent && nextEvt is not NoEffectEvent)
                         await _animator.AnimateMoveUsed(mu);
                     break;
@@ -76,7 +78,6 @@ namespace TorvaNo.UI
                     break;
                 case CatchEvent c:
                     await _animator.AnimateCatch(c);
-                    if (!c.Success) await ShowMessage($"Oh no! {c.DaldedorName} broke free!");
                     break;
                 case ExpGainEvent xp:
                     await AnimateExpBar(_engine.State.PlayerActive.Instance.ExpPercent);
