@@ -350,7 +350,13 @@ public class BattleAiCommand
         for (uint pos = startIndex; pos < memberCount; pos++)
         {
             var partyMem = party.GetMemberDataConst((byte)pos);
-            if (partyMem != null && !partyMem.IsDead() && partyMem.GetHPRatio().Raw < 409600) return true;
+            if (partyMem == null || partyMem.IsDead()) continue;
+
+            byte wazaCount = partyMem.WAZA_GetCount();
+            for (byte wazaIndex = 0; wazaIndex < wazaCount; wazaIndex++)
+            {
+                if (partyMem.WAZA_GetPPShort(wazaIndex) > 0) return true;
+            }
         }
 
         return false;
@@ -368,11 +374,7 @@ public class BattleAiCommand
             var member = party.GetMemberDataConst((byte)pos);
             if (member == null || member.IsDead()) continue;
 
-            byte wazaCount = member.WAZA_GetCount();
-            for (byte wazaIndex = 0; wazaIndex < wazaCount; wazaIndex++)
-            {
-                if (member.WAZA_GetPPShort(wazaIndex) > 0) return true;
-            }
+            if (member.GetHPRatio().Raw < 409600) return true;
         }
 
         return false;
