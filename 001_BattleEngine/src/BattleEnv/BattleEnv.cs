@@ -144,6 +144,7 @@ namespace BattleEngine.BattleEnv
             _eventFactorContainer.CopyFrom(src._eventFactorContainer);
             _posPoke.CopyFrom(src._posPoke);
             _deadRec.CopyFrom(src._deadRec);
+            _wazaRec.CopyFrom(src._wazaRec);
             _affCounter.CopyFrom(src._affCounter);
             _actionRecorder.CopyFrom(src._actionRecorder);
             _actionSerialNoManager.CopyFrom(src._actionSerialNoManager);
