@@ -373,7 +373,14 @@ namespace BattleEngine.Daldedor.Party
         {
             using var ms = new MemoryStream(buffer, writable: true);
             using var bw = new BinaryWriter(ms);
-            var num = (long)this._activeUnitParam.Count;
+            var num = 0L;
+            foreach (var countParty in this._parties)
+            {
+                for (var j = 0; j < countParty.GetMemberCount(); j++)
+                {
+                    if (countParty.GetMemberDataConst((byte)j) != null) num++;
+                }
+            }
             bw.Write(num);
         
             for (byte clientId = 0; clientId < this._parties.Length; clientId++)
