@@ -94,6 +94,7 @@ public class PokeParam : BattleUnit
         // The form reverts on switching out unless the change was flagged to persist.
         if (!_coreParam.DontResetFormByOut && _formNo != _coreFormNo)
         {
+            _formNo = _coreFormNo;
             ChangeFormInternal(_coreFormNo);
         }
     }
