@@ -224,7 +224,7 @@ public static class EventHandlerField
     {
         if (HandlerCommon.GetEventVar(args, EventVarLabel.WazaType) == (int)PokeType.Normal)
         {
-            HandlerCommon.RewriteEventVar(args, EventVarLabel.PokeType, (int)PokeType.Electric);
+            HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaType, (int)PokeType.Electric);
         }
     }
 
@@ -319,9 +319,9 @@ public static class EventHandlerField
         if (!BattleCalcHelpers.IsBasicSickID(sickID) && sickID != WazaSick.Confusion)
             return;
 
-        // The guard flag is set only if the rewrite is accepted, so the later success message
+        // The guard flag is set only if the guard is accepted, so the later success message
         // fires only for a block this handler actually made.
-        if (!HandlerCommon.RewriteEventVar(args, EventVarLabel.DecrementPP, true))
+        if (!HandlerCommon.GuardWazaSick(args, pokeIdDef, sickID))
             return;
 
         var setFlagParam = new FromEventSetContFlagDescription
