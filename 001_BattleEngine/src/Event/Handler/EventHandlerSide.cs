@@ -957,8 +957,8 @@ namespace BattleEngine.Event.Handler
             var atkPokeId = (uint)HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdAtk);
             if ((byte)HandlerCommon.PokeIDtoSide(args, atkPokeId) == (byte)mySide)
             {
-                // Flinching is forced on for moves used by the rainbow's own side.
-                HandlerCommon.RewriteEventVar(args, EventVarLabel.ShrinkProcFlag, true);
+                // Moves used by the rainbow's own side get their flinch chance doubled.
+                HandlerCommon.RewriteEventVar(args, EventVarLabel.SHRINK_DOUBLE_FLAG, true);
             }
         }
 
