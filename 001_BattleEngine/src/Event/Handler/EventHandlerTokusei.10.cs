@@ -488,6 +488,7 @@ public static partial class EventHandlerTokusei
         {
             // The holder skips itself, so it never cures its own status.
             if (buffer[i] == (byte)pokeID) { continue; }
+            if (!HN.IsFriendPokeID(args, pokeID, buffer[i])) { continue; }
 
             var bup = HN.GetUnitParam(args, buffer[i]);
             // Each ally with a status gets its own separate 30% roll each turn.
