@@ -373,7 +373,7 @@ namespace BattleEngine.Event.Handler
             var msg = new BattleEngine.Section.FromEventMessageDescription();
             msg.IsDisplayTokuseiWindow = true;
             msg.PokeID = (byte)pokeID;
-            msg.Message.Setup(BattleEngine.Core.Types.BattleStringType.Set, BTL_MSG_ID_IkarinoTubo);
+            msg.Message.Setup(BattleEngine.Core.Types.BattleStringType.Set, BTL_MSG_ID_RankdownFail_ATK);
             msg.Message.AddArg((int)pokeID);
             // Marks the message as a failure message, shown with the ability window for this unit.
             msg.Message.SetFailMsgFlag();
