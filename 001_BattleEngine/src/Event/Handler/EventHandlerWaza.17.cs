@@ -32,8 +32,8 @@ namespace BattleEngine.Event.Handler
 
             var combi = (CombiEffectType)HandlerCommon.GetWorkValue(args, 0);
             if (combi == CombiEffectType.Null) return;
-            var power = HandlerCommon.GetWorkValue(args, 1);
-            HandlerCommon.RewriteEventVar(args, EventVarLabel.CriticalRatio, power);
+            var type = HandlerCommon.GetWorkValue(args, 1);
+            HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaType, type);
 
         }
         private static void Handler_CombiWaza_DmgAfter(EventHandlerArgs args, uint pokeID)
