@@ -211,7 +211,7 @@ public class MainModule : Section.IMainModuleQuery, BattleEnv.IMainModuleQuery, 
     {
         return _setupParam.Competitor == BattleCompetitor.Trainer &&
                rule == BattleRule.Single &&
-               _setupParam.CommMode == BattleCommMode.DoubleOnly &&
+               _setupParam.CommMode == BattleCommMode.None &&
                _setupParam.ChangeMode == SwitchMode.Replacement;
     }
 
