@@ -81,15 +81,17 @@ namespace BattleEngine.Recorder
                 return;
 
             // 交換元の情報に戻されてしまう場合は打ち消し合う
-            if (_swapTable.ContainsKey(orgPokeId))
+            if (_swapTable.TryGetValue(orgPokeId, out SwapItem item) && item.ItemId == itemId)
             {
-                // If the giver itself holds a swapped item, its entry is dropped and its origin
+                // If the giver itself holds this swapped item, its entry is dropped and its origin
                 // carried over, so entries point at the first owner. Example: A's item goes to B,
-                // giving B→A; B passes it to C, and B→A is replaced by C→A. The held item ID is
-                // not compared, and any earlier entry for pokeId is overwritten.
-                SwapItem item = _swapTable[orgPokeId];
+                // giving B→A; B passes it to C, and B→A is replaced by C→A. If the item returns to
+                // its first owner, nothing is stored; otherwise any earlier entry for pokeId is
+                // overwritten.
                 byte tmp = item.OrgPokeId;
                 _swapTable.Remove(orgPokeId);
+                if (tmp == pokeId)
+                    return;
                 
                 // 次の処理への置き換え
                 orgPokeId = tmp;
