@@ -699,7 +699,7 @@ namespace BattleEngine.Section
         /// </summary>
         private static readonly ItemEffectEntry[] s_itemEffectTable = new[]
         {
-            new ItemEffectEntry(ItemParamId.Work,        0, (SectionContainer s, BattleUnit t, ushort id, int p, byte a, BattleUnit u) => s.ItemEff_SleepRcv(t)),
+            new ItemEffectEntry(ItemParamId.SleepRcv,     0, (SectionContainer s, BattleUnit t, ushort id, int p, byte a, BattleUnit u) => s.ItemEff_SleepRcv(t)),
             new ItemEffectEntry(ItemParamId.PoisonRcv,    0, (SectionContainer s, BattleUnit t, ushort id, int p, byte a, BattleUnit u) => s.ItemEff_PoisonRcv(t)),
             new ItemEffectEntry(ItemParamId.BurnRcv,      0, (SectionContainer s, BattleUnit t, ushort id, int p, byte a, BattleUnit u) => s.ItemEff_YakedoRcv(t)),
             new ItemEffectEntry(ItemParamId.IceRcv,       0, (SectionContainer s, BattleUnit t, ushort id, int p, byte a, BattleUnit u) => s.ItemEff_KooriRcv(t)),
