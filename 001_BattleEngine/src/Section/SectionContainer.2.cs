@@ -1032,7 +1032,7 @@ namespace BattleEngine.Section
             // 交代出来るならポケモンチェンジ要求
             if (party.GetAliveMemberCountRear(benchIndex) > 0)
             {
-                PokePosition oldpos = this.GetPokePos(desc.OutPokeID);
+                PokePosition oldpos = this.GetPosPoke().GetPokeLastPos((byte)desc.OutPokeID);
 
                 this.GetPokeChangeRequest().Request(oldpos);
 
@@ -1358,7 +1358,7 @@ namespace BattleEngine.Section
 
             // 入場
             var registerer = new PokeIDRegister();
-            byte posIdx = (byte)pos;
+            this.GetBattleEnvUtil().BtlPosToClientIdAndPosIdx(pos, out byte posClientID, out byte posIdx);
             uint inPokeID = this.MemberIn_Execute(clientID, posIdx, nextPokeIdx, true);
             registerer.Register(inPokeID);
 
