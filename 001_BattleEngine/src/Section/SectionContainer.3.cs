@@ -802,12 +802,11 @@ public partial class SectionContainer : ISectionExecutor
     private void FieldEffect_JuryokuCheck(byte userPokeID)
     {
         var idArray = new byte[6];
-        var exPokePos = new ExPokePos(ExPosType.Around_ExceptMine, PokePosition.SingleEnemy);
-        byte numCount = exPokePos.ExpandExistPokeID(
-            GetRule(),
-            _battleEnv.GetMultiMode(),
-            GetPokeCon(),
-            idArray.AsSpan());
+        var frontAccessor = new FrontPokeAccessor(_battleEnv.GetBattleEnvUtil(), _battleEnv.GetPokeCon());
+        byte numCount = 0;
+        BattleUnit front;
+        while (numCount < idArray.Length && frontAccessor.GetNext(out front))
+            idArray[numCount++] = (byte)front.GetID();
 
         for (int i = 0; i < numCount; i++)
         {
