@@ -77,7 +77,11 @@ namespace BattleEngine.Section
             if (SectionUtil.CheckTurnEnd(_sharedData.GetInterruptAccessor().GetRequest()))
             {
                 // ターンエンド
-                TurnEnd_Execute();
+                InterruptCode turnEndCode = TurnEnd_Execute();
+                if (turnEndCode != InterruptCode.None)
+                {
+                    _sharedData.GetInterruptAccessor().Request(turnEndCode);
+                }
             }
 
             // The caller receives whichever interrupt is still pending after all steps, or None
