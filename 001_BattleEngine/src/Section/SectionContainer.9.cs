@@ -401,6 +401,7 @@ public partial class SectionContainer : ISectionExecutor
         // Effect index 1 marks this as the delayed-hit stage of the move for whatever reads the
         // effect parameters.
         actionSharedData.WazaEffectParams.SetEffectIndex(1);
+        FightDamage_Root_Execute(unit, wazaParam, actionDesc, dmgAffRec, targets, true);
 
         // Success is read from the temporary params before the restore. Reading it after CopyFrom
         // would report the enable flag of the interrupted action instead.
