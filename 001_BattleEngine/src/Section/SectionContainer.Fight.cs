@@ -453,16 +453,10 @@ public partial class SectionContainer
             // Targets that have already fainted get no record.
             if (defender.IsDead()) continue;
 
-            // The critical-hit event result replaces the pre-check on both paths, so the pre-check
-            // currently has no effect on the outcome.
+            // The critical-hit event is asked only when the pre-check allows a critical hit.
             bool isCritical = CalcDamage_CheckCritical(attacker, defender, wazaParam);
             bool isCriticalByFriendship = false;
             if (isCritical)
-            {
-                isCritical = _eventLauncher.Event_CheckCritical(
-                    attacker, defender, wazaParam.WazaId, out isCriticalByFriendship);
-            }
-            else
             {
                 isCritical = _eventLauncher.Event_CheckCritical(
                     attacker, defender, wazaParam.WazaId, out isCriticalByFriendship);
