@@ -36,8 +36,8 @@ namespace AbilityHandlers
             }
 
             var m = ctx.Move.Meta;
-            // Sleep and freeze ailments are compared by their localized names and do not count.
-            if (m.AilmentChance > 0 && m.Ailment != L10N.Get("ace_sleep_status") && m.Ailment != L10N.Get("acf_freeze_status")) return true;
+            // Any ailment chance, sleep and freeze included, counts.
+            if (m.AilmentChance > 0) return true;
             if (m.FlinchChance > 0) return true;
             // Any stat change counts unless the move is in the excluded set.
             if (m.StatChanges != null && m.StatChanges.Count > 0)
