@@ -112,7 +112,7 @@ namespace MoveEffects2
             switch (itemId)
             {
                 case ItemId.ToxicOrb:
-                    if (defender.Instance.Status != StatusCondition.None) break;
+                    if (defender.Instance.Status != StatusCondition.None || defender.HasType(DaldedorType.Poison) || defender.HasType(DaldedorType.Steel)) break;
                     defender.Instance.Status = StatusCondition.BadPoison;
                     context.Events.Add(new StatusEvent
                     {
