@@ -412,10 +412,11 @@ namespace MoveScripts
             // rad.
             float rotAngle = Easing.Ease(t, (Facing2)duration) * angles.Y * Mathf.Pi / 180f;
 
-            // This starts from the current position rather than a cached start, so the turns from
-            // successive calls add together.
-            Vector3 offset = arena.BasePosition - arena.LookTarget;
-            float dist = offset.Length();
+            // This starts from the cached start state, so each call sets the total turn rather
+            // than adding to the previous one.
+            var (startPos, startLook, _) = GetStartState(cmd, arena);
+            Vector3 offset = startPos - startLook;
+            float dist = Mathf.Sqrt(offset.X * offset.X + offset.Z * offset.Z);
             // Atan2(X, Z) measures the angle from +Z toward +X, which matches the Sin/Cos rebuild
             // below. The height offset Y is kept.
             float newAngle = Mathf.Atan2(offset.X, offset.Z) + rotAngle;
