@@ -347,6 +347,7 @@ public static class NodeTransformTweens
 
     public static void RemoveNode(EffectContext cmd, Battle3DArena e)
     {
+        _shakeOffsets.Remove((int)cmd.TargetId);
         e.RemoveGroupB((int)cmd.TargetId);
     }
 
