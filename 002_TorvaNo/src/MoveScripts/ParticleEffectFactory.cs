@@ -719,6 +719,8 @@ public static class ParticleEffectFactory
             mat.ParticlesAnimHFrames = animHFrames;
             mat.ParticlesAnimVFrames = animVFrames;
             mat.ParticlesAnimLoop = false;
+            // Frame counts take effect only in particle billboard mode.
+            mat.BillboardMode = Godot.BaseMaterial3D.BillboardModeEnum.Particles;
         }
 
         // A missing alpha component defaults to opaque.
