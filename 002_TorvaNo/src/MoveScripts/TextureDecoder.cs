@@ -367,19 +367,19 @@ public static class TextureDecoder
                 int baseGreen = (second ? green2 : green1);
                 int baseBlue = (second ? blue2 : blue1);
                 int table = (second ? table2 : table1);
-                int pixelIndex = row * 4 + col;
+                int pixelIndex = col * 4 + row;
                 // The high selector bit for pixel p is bit 16+p and the low bit is bit p, so
-                // pixels run column-major within the word's indexing: p = row*4+col here.
+                // pixels run column-major within the word's indexing: p = col*4+row here.
                 int msb = (int)((color >> 16 + pixelIndex) & 1);
                 int lsb = (int)((color >> pixelIndex) & 1);
                 int selector = (msb << 1) | lsb;
-                // Selectors 0 and 2 add the small and large modifier, 1 and 3 subtract them; for
-                // table 7 that gives +47, -47, +183, -183.
+                // Selectors 0 and 1 add the small and large modifier, 2 and 3 subtract them; for
+                // table 7 that gives +47, +183, -47, -183.
                 int modifier = selector switch
                 {
                     0 => EtcModifiers[table][0],
-                    1 => -EtcModifiers[table][0],
-                    2 => EtcModifiers[table][1],
+                    1 => EtcModifiers[table][1],
+                    2 => -EtcModifiers[table][0],
                     3 => -EtcModifiers[table][1],
                     _ => 0,
                 };
@@ -390,9 +390,9 @@ public static class TextureDecoder
                 byte alphaValue = 255;
                 if (hasAlpha)
                 {
-                    // Alpha uses four bits per pixel in row-major order, so pixel (row 1, col 2)
-                    // reads bits 24..27; a nibble of 0xA becomes 170.
-                    int alphaShift = (row * 4 + col) * 4;
+                    // Alpha uses four bits per pixel in column-major order, so pixel (row 1, col 2)
+                    // reads bits 36..39; a nibble of 0xA becomes 170.
+                    int alphaShift = (col * 4 + row) * 4;
                     alphaValue = (byte)(((alpha >> alphaShift) & 0xF) * 17);
                 }
                 SetPixel(dst, width, height, x, y, red, green, blue, alphaValue);
