@@ -11,15 +11,14 @@ namespace TorvaNo.Battle;
 public static class AbilityScripts_Contact
 {
     /// <summary>
-    /// Returns true when the move has the Contact flag or is in the Physical category, so a
-    /// physical move without the flag still triggers every contact ability in this file. A null
-    /// move never counts.
+    /// Returns true when the move has the Contact flag, so a physical move without the flag
+    /// does not trigger the contact abilities in this file. A null move never counts.
     /// </summary>
     private static bool IsContactMove(MoveData? move)
     {
         if (move == null) return false;
         if (move.Contact) return true;
-        return move.Category == MoveCategory.Physical;
+        return false;
     }
 
     public static void Register()
