@@ -868,7 +868,7 @@ namespace TorvaNo.Battle
             AbilityScriptRegistry.Register(AbilityId.BigPecks, new AbilityScript
             {
                 IsBreakable = true,
-                OnTryBoost = (ctx, stat, stages) => stat == "defense" && stages < 0,
+                OnTryBoost = (ctx, stat, stages) => (stat == "def" || stat == "defense") && stages < 0,
             });
 
             // Pickpocket: steal item on contact
