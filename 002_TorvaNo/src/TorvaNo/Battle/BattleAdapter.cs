@@ -511,11 +511,11 @@ namespace TorvaNo.Battle
                     playerInst.ItemNumber = (ushort)itemNo;
 
                     var targetParty = _ctx.BattleEnv.GetPokeCon().GetPartyData(0);
-                    // The target is given as the engine ID of the member in that library slot; an
+                    // The target is given as the engine ID of that game party member; an
                     // out-of-range index targets the active member.
                     if (partyIndex >= 0 && partyIndex < targetParty.GetMemberCount())
                     {
-                        var member = targetParty.GetMemberDataConst((byte)partyIndex);
+                        var member = targetParty.GetMemberDataConst((byte)GamePartyIndexToLibIndex(0, partyIndex));
                         playerInst.ItemTargetID = (uint?)member?.GetID() ?? playerInst.PokeID;
                     }
                     else
@@ -636,7 +636,7 @@ namespace TorvaNo.Battle
 
         public List<BattleEvent> ProcessBattleItem(string itemId)
         {
-            return ProcessItem(itemId, 0);
+            return ProcessItem(itemId, _playerActiveIndex);
         }
 
         /// <summary>
@@ -695,7 +695,7 @@ namespace TorvaNo.Battle
             if (newMove == null || moveSlot < 0 || moveSlot >= 4) return;
 
             var battleParty = _ctx.BattleEnv.GetPokeCon().GetPartyData(0);
-            var unit = battleParty.GetMemberDataConst((byte)partyIndex);
+            var unit = battleParty.GetMemberDataConst((byte)GamePartyIndexToLibIndex(0, partyIndex));
             if (unit == null) return;
 
             var wazaNo = (WazaNo)newMove.NumericMoveId;
@@ -905,11 +905,11 @@ namespace TorvaNo.Battle
             var party = _ctx.BattleEnv.GetPokeCon().GetPartyData(clientId);
             byte count = party.GetMemberCount();
             // Starts at 1 because slot 0 holds the active member, which this is called for after
-            // it faints; the result is a library slot, passed on as a game index.
+            // it faints; the result is the game party index of that member.
             for (byte i = 1; i < count; i++)
             {
                 var unit = party.GetMemberDataConst(i);
-                if (unit != null && !unit.IsDead()) return i;
+                if (unit != null && !unit.IsDead()) return PokeIdToPartyIndex(unit.GetID(), clientId == 0);
             }
             return -1;
         }
