@@ -51,10 +51,10 @@ namespace TorvaNo.Battle.Effects
             // ----- HP-based (flail / reversal) -----
             if (moveSlot.MoveId == "flail" || moveSlot.MoveId == "reversal")
             {
-                // Scales HP to 0–64 so the thresholds work without floats, e.g. 10 of 100 HP gives
-                // 640/100 = 6, which means power 100. Max(1, MaxHp) guards against division by
+                // Scales HP to 0–48 so the thresholds work without floats, e.g. 10 of 100 HP gives
+                // 480/100 = 4, which means power 150. Max(1, MaxHp) guards against division by
                 // zero.
-                int hpFrac = (user.Instance.CurrentHp * 64) / Math.Max(1, user.Instance.MaxHp);
+                int hpFrac = (user.Instance.CurrentHp * 48) / Math.Max(1, user.Instance.MaxHp);
                 int power;
                 if (hpFrac < 2) power = 200;
                 else if (hpFrac < 5) power = 150;
