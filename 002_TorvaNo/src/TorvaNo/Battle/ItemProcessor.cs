@@ -191,10 +191,10 @@ namespace TorvaNo.Battle
 
         public void OnSwitchIn(BattleDaldedor daldedor, List<BattleEvent> events)
         {
-            // Switch-in items ignore Embargo, Magic Room and Klutz; no suppression check runs
-            // here.
+            // Switch-in items are suppressed by Embargo, Magic Room and Klutz like other hooks.
             if (daldedor.IsFainted) return;
             if (string.IsNullOrEmpty(daldedor.HeldItemString)) return;
+            if (IsItemSuppressed(daldedor)) return;
 
             var script = ItemScriptRegistry.Get(ResolveHeldItem(daldedor));
             if (script != null)
