@@ -342,15 +342,14 @@ namespace TorvaNo.Battle
             }
 
             // ============= Stage 5: Multi-Hit Detection =============
-            int hitCount = 1;
+            int hitCount = 0;
             if (script != null)
             {
                 int scriptHits = script.GetHitCount(ctx);
                 if (scriptHits > 0) hitCount = scriptHits;
             }
-            // hitCount starts at 1 and a script only ever raises it above 0, so this data-driven
-            // MinHits/MaxHits branch cannot be reached as written. Multi-hit counts come from
-            // scripts alone.
+            // When no script supplies a hit count, the data-driven MinHits/MaxHits values decide
+            // it. Anything still unset falls back to a single hit.
             if (hitCount <= 0 && moveData.Meta?.MinHits != null)
             {
                 if (moveData.Meta.MinHits > 1)
@@ -361,6 +360,7 @@ namespace TorvaNo.Battle
                         hitCount = DamageCalculator.RollMultiHitCount();
                 }
             }
+            if (hitCount <= 0) hitCount = 1;
             // Skill Link: always hits max times
             if (hitCount > 1 && attacker.Ability == AbilityId.SkillLink)
                 hitCount = moveData.Meta?.MaxHits ?? hitCount;
