@@ -107,11 +107,11 @@ namespace TorvaNo.Battle
             {
                 OnTryMove = (ctx, events) =>
                 {
-                    // Sun returns true before HandleChargeTurn runs, so no volatiles are added and
-                    // the beam fires on the same turn it is chosen.
+                    // When not already charging, sun returns true before HandleChargeTurn runs, so
+                    // no volatiles are added and the beam fires on the same turn it is chosen.
                     var weather = ctx.State.CurrentWeather;
                     // Sun / Harsh Sunlight: instant fire
-                    if (weather == Weather.Sun)
+                    if (weather == Weather.Sun && !ctx.User.IsCharging)
                         return true;
                     // Rain / Sandstorm / Hail: 60 BP but still charges
                     // We handle BP in BasePowerCallback, but need to charge here
