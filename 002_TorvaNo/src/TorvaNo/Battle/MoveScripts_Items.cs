@@ -88,7 +88,7 @@ public static class MoveScripts_Items
         // =================================================================
         MoveScriptRegistry.Register(MoveId.Recycle, new MoveScript
         {
-            OnTry = ctx => !string.IsNullOrEmpty(ctx.User.ConsumedItem) ? true : false,
+            OnTry = ctx => !string.IsNullOrEmpty(ctx.User.ConsumedItem) && ctx.User.HeldItem == ItemId.None ? true : false,
             OnHit = ctx =>
             {
                 var events = new List<BattleEvent>();
