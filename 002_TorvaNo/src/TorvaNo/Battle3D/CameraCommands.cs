@@ -130,10 +130,11 @@ public static class CameraCommands
         var rotY = eased * angle.Y * Mathf.Pi / 180f;
 
         // カメラ位置を注視点周りに回転
-        var toCamera = arena.CameraBasePosition - arena.CameraBaseTarget;
-        // Unlike the move steps, this reads the current camera each frame with no cached origin,
-        // so each frame's rotation adds to the last.
-        var distance = toCamera.Length();
+        var (pos0, tgt0, _) = GetOrSetCamOrigin(cmd, arena);
+        var toCamera = pos0 - tgt0;
+        // Like the move steps, this rotates from the cached origin, so each frame's rotation
+        // replaces the last instead of adding to it.
+        var distance = Mathf.Sqrt(toCamera.X * toCamera.X + toCamera.Z * toCamera.Z);
         // Atan2(X, Z) measures the angle in the horizontal plane with zero along +Z, matching the
         // Sin and Cos below; height is carried over unchanged.
         var currentAngle = Mathf.Atan2(toCamera.X, toCamera.Z);
