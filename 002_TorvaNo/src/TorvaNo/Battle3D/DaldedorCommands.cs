@@ -135,10 +135,10 @@ public static class DaldedorCommands
     public static void MoveReset(BseqCommand cmd, Battle3DArena arena)
     {
         ParamReader r = new(cmd.Parameters);
-        r.ReadInt32(); // target
+        int target = r.ReadInt32();
 
-        // The target parameter is read but not used, and only the attacker is reset.
-        var slot = arena.GetTarget(SeqTarget.Attacker);
+        // The slot named by the target parameter is reset.
+        var slot = arena.GetTarget(target);
         slot.MoveOffset = Vector3.Zero;
     }
 
