@@ -65,7 +65,7 @@ namespace Godot
         public enum ShadingModeEnum { Unshaded = 0, PerPixel = 1 }
         public enum TransparencyEnum { Alpha = 1 }
         public enum CullModeEnum { Disabled = 2 }
-        public enum BillboardModeEnum { Disabled = 0, Enabled = 1, FixedY = 2 }
+        public enum BillboardModeEnum { Disabled = 0, Enabled = 1, FixedY = 2, Particles = 3 }
         public enum BlendModeEnum { Mix = 0, Add = 1 }
         public Color AlbedoColor { get; set; } = Colors.White;
         public Texture2D AlbedoTexture { get; set; }

@@ -668,9 +668,9 @@ public static class EffectFactory
             gradient.SetColor(0, new Color(colR, colG, colB, aStart));
             gradient.AddPoint(Mathf.Clamp(inKeyframe, 0.01f, 0.99f),
                 new Color(colR, colG, colB, aMid));
-            // Here out_time is used as 1 - outKeyframe. With the default out_time of 0.75, the
-            // second stop is clamped up to inKeyframe + 0.01, which is 0.26.
-            gradient.AddPoint(Mathf.Clamp(1f - outKeyframe, inKeyframe + 0.01f, 0.99f),
+            // Here out_time is the position of the fade-out stop. With the default out_time of
+            // 0.75, opacity holds until 0.75 of the lifetime.
+            gradient.AddPoint(Mathf.Clamp(outKeyframe, inKeyframe + 0.01f, 0.99f),
                 new Color(colR, colG, colB, aMid));
             gradient.SetColor(gradient.GetPointCount() - 1, new Color(colR, colG, colB, aEnd));
         }
@@ -729,6 +729,7 @@ public static class EffectFactory
         // Sprite-sheet frames for tex_pattern animation
         if (texDivX > 1 || texDivY > 1)
         {
+            mat.BillboardMode = BaseMaterial3D.BillboardModeEnum.Particles;
             mat.ParticlesAnimHFrames = texDivX;
             mat.ParticlesAnimVFrames = texDivY;
             mat.ParticlesAnimLoop = false;
