@@ -400,8 +400,8 @@ public static class Tex3dsDecoder
                 int mod = modifierIdx switch
                 {
                     0 => EtcModifiers[tableIdx][0],
-                    1 => -EtcModifiers[tableIdx][0],
-                    2 => EtcModifiers[tableIdx][1],
+                    1 => EtcModifiers[tableIdx][1],
+                    2 => -EtcModifiers[tableIdx][0],
                     3 => -EtcModifiers[tableIdx][1],
                     _ => 0,
                 };
