@@ -161,12 +161,13 @@ public class PlayerData
 		return data;
 	}
 
-	/// <summary>Move all party Daldedor to box storage, leaving party empty.</summary>
+	/// <summary>Move all party Daldedor to box storage; any that don't fit stay in the party.</summary>
 	public void MovePartyToBox()
 	{
 		// Declared outside the loop so each creature resumes at the box where the last one went,
 		// not at box 0.
 		int boxIndex = 0;
+		int placedCount = 0;
 		foreach (var mon in Party)
 		{
 			bool placed = false;
@@ -179,14 +180,15 @@ public class PlayerData
 				{
 					Box.Set(boxIndex, slot, mon);
 					placed = true;
+					placedCount++;
 					break;
 				}
 			}
-			// Once all boxes are full, the remaining creatures are not placed anywhere, yet the
-			// party is still cleared below.
+			// Once all boxes are full, the remaining creatures are not placed anywhere and stay
+			// in the party.
 			if (!placed) break;
 		}
-		Party.Clear();
+		Party.RemoveRange(0, placedCount);
 	}
 
 	/// <summary>Create a test game with a full party, a stocked bag, and 15 Daldedor in box 1.</summary>
