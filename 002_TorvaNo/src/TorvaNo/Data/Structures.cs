@@ -20,9 +20,8 @@ namespace TorvaNo.Data
                 m =>
                 {
                     string innerText = m.Groups[1].Value;
-                    // Bracketed text wins over the braced data. Only an empty bracket falls back
-                    // to the text after the colon.
-                    if (!string.IsNullOrEmpty(innerText)) return innerText;
+                    // The text after the colon wins over the bracketed text. Without a colon
+                    // the bracketed text is used.
                     string content = m.Groups[2].Value;
                     int colon = content.IndexOf(':');
                     if (colon >= 0)
@@ -36,7 +35,7 @@ namespace TorvaNo.Data
                             ? char.ToUpper(afterColon[0]) + afterColon[1..].Replace('-', ' ')
                             : "";
                     }
-                    return "";
+                    return innerText;
                 });
         }
     }
