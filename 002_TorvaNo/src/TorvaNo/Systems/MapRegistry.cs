@@ -172,7 +172,7 @@ public class MapRegistry
 
         var options = new JsonSerializerOptions { WriteIndented = true };
         string json = JsonSerializer.Serialize(_data, options);
-        System.IO.File.WriteAllText(jsonPath, json);
+        System.IO.File.WriteAllText(ProjectSettings.GlobalizePath(jsonPath), json);
         GD.Print($"MapRegistry: Saved {_data.Maps.Count} maps to {jsonPath}");
     }
 }
