@@ -59,6 +59,11 @@ public class TilesetCache
                 return cached;
 
             var data = GetTilesetData(tsxFilename);
+            if (data == null)
+            {
+                GD.PrintErr($"TilesetCache: Failed to load tileset data for {tsxFilename}");
+                return null;
+            }
 
             // The image path comes from the TSX and is resolved against the maps directory, not
             // the TSX location.
