@@ -164,8 +164,8 @@ namespace TorvaNo.UI
                     OverworldScene.Player.RepelStepsRemaining = steps;
                     OverworldScene.Player.LastRepelUsed = itemId;
                     bag.RemoveItem(cat, itemId, 1);
-                    _descLabel.Text = "Used " + (itemData?.Name ?? itemId) + "!";
                     RefreshPocket();
+                    _descLabel.Text = "Used " + (itemData?.Name ?? itemId) + "!";
                 }
                 return;
             }
@@ -386,9 +386,9 @@ namespace TorvaNo.UI
                     bag?.RemoveItem(cat, _pendingItemId, 1);
                 }
 
-                _descLabel.Text = message;
                 HidePartySelect();
                 RefreshPocket();
+                _descLabel.Text = message;
 
                 // Rare Candy may trigger evolution
                 if (success && DataManager.Instance.ResolveItemId(usedItemId) == 50) // RareCandy
@@ -454,9 +454,10 @@ namespace TorvaNo.UI
             if (emptySlot >= 0)
             {
                 target.Moves[emptySlot] = DaldedorFactory.CreateMoveSlot(moveData);
-                _descLabel.Text = $"{target.DisplayName} learned {_pendingTmMove}!";
+                string learnedMsg = $"{target.DisplayName} learned {_pendingTmMove}!";
                 HidePartySelect();
                 ConsumeTm(tmItemId);
+                _descLabel.Text = learnedMsg;
             }
             else
             {
