@@ -568,7 +568,8 @@ public class BattleAnimator
             tween.TweenProperty(sprite, "modulate:a", 0.25f, 0.3f);
         }
 
-        await AwaitTween(tween);
+        if (aboveOffset != Vector2.Zero) await AwaitTween(tween);
+        else tween.Kill();
     }
 
     public async Task RestoreFromCharging(bool isPlayer)
@@ -725,6 +726,9 @@ public class BattleAnimator
 
         if (Math.Abs(endOp - startOp) > 0.01f)
             tween.TweenProperty(node, "modulate:a", endOp, duration).SetTrans(trans).SetEase(ease);
+
+        // Holds static effects on screen for the duration.
+        tween.TweenInterval(duration);
 
         await AwaitTween(tween);
         if (!IsValid) { SafeFree(node); return; }
