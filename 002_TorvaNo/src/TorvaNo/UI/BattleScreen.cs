@@ -1593,7 +1593,7 @@ namespace TorvaNo.UI
             SetDialogText("Will you switch your Daldedor?");
 
             // Show Yes/No in the action panel
-            _uiState = UIState.ActionSelect;
+            _uiState = UIState.Animating;
             _actionPanel.Visible = true;
             _movePanel.Visible = false;
             // Reuse action labels for YES/NO: set to YES(0) NO(1)
