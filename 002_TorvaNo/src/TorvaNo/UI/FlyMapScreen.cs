@@ -311,6 +311,8 @@ public partial class FlyMapScreen : UIScreen
         // -2 matches neither a city index nor -1 (none), so the next colour check always repaints.
         _lastColoredHover = -2;
 
+        _baseData = null;
+        _cityMask = null;
         _mapSprite?.QueueFree();
         _mapSprite = null;
         foreach (var child in _mapContainer.GetChildren())
