@@ -19,6 +19,7 @@ public partial class ObjectiveHud : Control
     private float _displayTimer;
     private bool _visible;
     private bool _subscribed;
+    private bool _hudHidden;
 
     /// <summary>
     /// After a change the objective stays fully opaque for ShowDuration seconds, then fades to
@@ -119,7 +120,15 @@ public partial class ObjectiveHud : Control
             // Sets alpha only once; the visibility and timer logic is skipped while disabled, so
             // the countdown pauses.
             if (Modulate.A > 0f) Modulate = new Color(1, 1, 1, HiddenAlpha);
+            _hudHidden = true;
             return;
+        }
+
+        // Restore the alpha for the current phase when the HUD option is turned back on.
+        if (_hudHidden)
+        {
+            _hudHidden = false;
+            if (_background.Visible) Modulate = new Color(1, 1, 1, _visible ? 1f : IdleAlpha);
         }
 
         // Visibility check — hide when a menu/dialogue is open
