@@ -47,6 +47,7 @@ namespace Godot
         internal Node Parent => _parent;
         public Collections.Array<Node> GetChildren(bool includeInternal = false) => new(_children);
         internal IReadOnlyList<Node> Children => _children;
+        public int GetIndex(bool includeInternal = false) => _parent?._children.IndexOf(this) ?? -1;
 
         public Viewport GetViewport()
         {

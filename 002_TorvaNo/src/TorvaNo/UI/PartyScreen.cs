@@ -641,6 +641,15 @@ public partial class PartyScreen : UIScreen
         for (int i = 0; i < _partyCount && i < 6; i++)
         {
             var pkmn = party[i];
+            // The slot card is rebuilt so the stripe, type header, EXP bar and status badge
+            // match the current occupant. It keeps the old card's place in the draw order.
+            var oldPanel = _slotPanels[i];
+            var newPanel = CreateSlotPanel(oldPanel.Position.X, oldPanel.Position.Y,
+                oldPanel.Size.X, oldPanel.Size.Y, pkmn, i);
+            AddChild(newPanel);
+            MoveChild(newPanel, oldPanel.GetIndex());
+            oldPanel.QueueFree();
+            _slotPanels[i] = newPanel;
             _nameLabels[i].Text = pkmn.DisplayName + pkmn.GenderSymbol;
             _levelLabels[i].Text = $"Lv{pkmn.Level}";
             _hpTextLabels[i].Text = $"{pkmn.CurrentHp}/{pkmn.MaxHp}";
