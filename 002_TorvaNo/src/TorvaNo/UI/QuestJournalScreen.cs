@@ -25,7 +25,7 @@ namespace TorvaNo.UI
         };
 
         private int _selectedRegion = 0;
-        private int _scrollOffset = 0;
+        private int _scrollOffset = -1;
         private Panel _panel;
         private Control _contentContainer;
 
@@ -81,15 +81,15 @@ namespace TorvaNo.UI
                 // Adding the length before the modulo keeps the index non-negative, so moving left
                 // from 0 wraps to the last region.
                 _selectedRegion = (_selectedRegion - 1 + RegionNames.Length) % RegionNames.Length;
-                // Resetting to 0 lets the next rebuild auto-scroll to the new region's next step.
-                _scrollOffset = 0;
+                // Resetting to -1 lets the next rebuild auto-scroll to the new region's next step.
+                _scrollOffset = -1;
                 RebuildContent();
                 return;
             }
             if (@event.IsActionPressed("move_right"))
             {
                 _selectedRegion = (_selectedRegion + 1) % RegionNames.Length;
-                _scrollOffset = 0;
+                _scrollOffset = -1;
                 RebuildContent();
                 return;
             }
@@ -209,11 +209,11 @@ namespace TorvaNo.UI
                 }
             }
 
-            // Auto-scroll only on a fresh view (offset 0) so the first pending step sits two rows
+            // Auto-scroll only on a fresh view (offset -1) so the first pending step sits two rows
             // from the top, e.g. next step at index 7 gives offset 5. Pressing up back to 0
-            // re-triggers this jump on the next rebuild.
-            if (_scrollOffset == 0 && nextStepIdx > 2)
-                _scrollOffset = nextStepIdx - 2;
+            // keeps the view at the top.
+            if (_scrollOffset < 0)
+                _scrollOffset = nextStepIdx > 2 ? nextStepIdx - 2 : 0;
 
             // Clamp after the auto-scroll so move_down can increment freely; e.g. 14 rows with 10
             // visible caps the offset at 4, and fewer than 10 rows caps it at 0.
