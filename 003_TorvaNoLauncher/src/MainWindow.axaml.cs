@@ -200,6 +200,9 @@ public partial class MainWindow : Window
             {
                 Log("WARNING: Some files failed integrity check.");
                 Log("The game may not work correctly.");
+                ShowRetry();
+                EnablePlay();
+                return;
             }
             else
             {
