@@ -148,8 +148,10 @@ public class UnitRulesTests
         unit.MIGAWARI_Create(40);
         unit.CONTFLAG_Set(ContFlag.SoraWoTobu);
         unit.HpMinus(50);
+        unit.ChangeForm(FormNo.Form1);
 
         unit.Clear_ForOut();
+        Assert.Equal(FormNo.Form0, unit.GetFormNo());       // an unflagged form change reverts
         Assert.Equal(BattleUnitDefConstants.RankStatusDefault, unit.GetValue(ValueID.AttackRank));
         Assert.False(unit.CheckSick(WazaSick.Confusion));
         Assert.False(unit.MIGAWARI_IsExist());
