@@ -4,9 +4,11 @@ using BattleEngine.BattleEnv;
 using BattleEngine.Core.Math;
 using BattleEngine.Core.Types;
 using BattleEngine.Daldedor;
+using BattleEngine.Daldedor.Status;
 using BattleEngine.Daldedor.Unit;
 using BattleEngine.Event;
 using BattleEngine.Event.Handler;
+using BattleEngine.Field;
 using BattleEngine.MainSystem;
 using BattleEngine.Section;
 using BattleEngine.ServerCommand;
@@ -277,5 +279,30 @@ public class EventDispatchTests
         }
         Assert.NotEqual(5, Hits(0));
         Assert.Equal(5, Hits(TokuseiNo.Sukirurinku));
+    }
+
+    [Fact]
+    public void FieldSideAndAbilityEffectsAnswerTheirReaders()
+    {
+        // One turn (seed 3 unless named): the player's Pikachu uses its move after the setup, the enemy uses Growl.
+        Battle Turn(WazaNo move, System.Action<ServerCommandExecutor, uint> setup, DevNo foe = Zenigame, TokuseiNo ability = 0, ulong seed = 3)
+        {
+            var player = Mon(DevNo.Pikachu, 30, move);
+            player.Ability = ability;
+            var b = NewBattle(BattleCompetitor.Trainer, seed, new[] { player }, new[] { Mon(foe, 30, Growl) });
+            b.Start();
+            setup(b.Ctx.Driver.GetServerCommandExecutor(), b.Front(0).GetID());
+            b.Turn(Use(move, PokePosition.Pos2nd0), Use(Growl, PokePosition.Pos1st0));
+            return b;
+        }
+
+        // Misty Terrain keeps Thunder Wave off a grounded target (FailFlag).
+        Assert.Equal(PokeSick.None, Turn(WazaNo.Denziha, (x, id) => x.AddFieldHandler(FieldEffectType.Ground, (byte)BattleGround.Misty)).Front(1).GetPokeSick());
+        // Plasma Shower makes Pound electric (WazaType), so it does nothing to a ground type.
+        Assert.Empty(Turn(WazaNo.Hataku, (x, id) => x.AddFieldHandler(FieldEffectType.PlasmaShower, 0), DevNo.Karakara).Records(ServerCommandType.ActWazaDmg));
+        // A rainbow on the user's side doubles Headbutt's flinch chance (SHRINK_DOUBLE_FLAG): on seed 1 Zenigame flinches and cannot Growl.
+        Assert.Equal(6, Turn((WazaNo)29, (x, id) => x.AddSideHandler(BattleSide.Side1st, BtlSideEffect.Rainbow, SickCont.MakeTurn(id, 4)), seed: 1).Front(0).GetValue(ValueID.AttackRank));
+        // Healer cures only allies: on seed 5 the paralysed foe stays paralysed.
+        Assert.Equal(PokeSick.Paralysis, Turn(WazaNo.Denziha, (x, id) => { }, ability: TokuseiNo.Iyasinokokoro, seed: 5).Front(1).GetPokeSick());
     }
 }
