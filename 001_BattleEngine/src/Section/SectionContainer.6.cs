@@ -1076,7 +1076,7 @@ public partial class SectionContainer : ISectionExecutor
 
         if (SectionUtil.CheckTurnEnd(_sharedData.GetInterruptAccessor().GetRequest()))
         {
-            TurnEnd_Execute();
+            _sharedData.GetInterruptAccessor().Request(TurnEnd_Execute());
         }
         return _sharedData.GetInterruptAccessor().GetRequest();
     }
@@ -1098,7 +1098,7 @@ public partial class SectionContainer : ISectionExecutor
         ProcessCoverAction_Execute();
         if (SectionUtil.CheckTurnEnd(_sharedData.GetInterruptAccessor().GetRequest()))
         {
-            TurnEnd_Execute();
+            _sharedData.GetInterruptAccessor().Request(TurnEnd_Execute());
         }
         return _sharedData.GetInterruptAccessor().GetRequest();
     }
