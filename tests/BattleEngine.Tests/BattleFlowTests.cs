@@ -279,5 +279,22 @@ public class BattleFlowTests
         int plain = PoundDamage(false);
         int raised = PoundDamage(true);
         Assert.True(raised > plain * 5 / 4, $"{raised} vs {plain}");
+
+        // An attacker at the top critical rank always lands a critical hit, except on the player's
+        // side when critical hits are disabled.
+        int TakenFromCertainCritical(bool critDisable)
+        {
+            var b = NewBattle(BattleCompetitor.Trainer, 9,
+                new[] { Mon(Zenigame, 50, WazaNo.Hataku) }, new[] { Mon(DevNo.Pikachu, 50, WazaNo.Hataku) });
+            b.Ctx.MainModule.GetSetupParam().StatusFlags[StatusFlag.IsCritDisable] = critDisable;
+            b.Start();
+            b.Front(1).AddCriticalRank(3);
+            ushort full = b.Front(0).GetHP();
+            b.Turn(Use(WazaNo.Hataku, PokePosition.Pos2nd0), Use(WazaNo.Hataku, PokePosition.Pos1st0));
+            return full - b.Front(0).GetHP();
+        }
+        int critical = TakenFromCertainCritical(false);
+        int spared = TakenFromCertainCritical(true);
+        Assert.True(critical > spared * 5 / 4, $"{critical} vs {spared}");
     }
 }
