@@ -236,6 +236,17 @@ public class BattleFlowTests
     }
 
     [Fact]
+    public void TurnLimitEndsAWildBattle()
+    {
+        // With a limit of two turns the battle is over at the end of the second.
+        var b = NewBattle(BattleCompetitor.Wild, 2, new[] { Mon(Zenigame, 20, Growl) }, new[] { Mon(DevNo.Karakara, 20, Growl) });
+        b.Ctx.MainModule.GetSetupParam().ForceQuitTurnCount = 2;
+        b.Start();
+        Assert.Equal(InterruptCode.None, b.Turn(Use(Growl, PokePosition.Pos2nd0), Use(Growl, PokePosition.Pos1st0)).InterruptCode);
+        Assert.Equal(InterruptCode.QuitShowdown, b.Turn(Use(Growl, PokePosition.Pos2nd0), Use(Growl, PokePosition.Pos1st0)).InterruptCode);
+    }
+
+    [Fact]
     public void TypeEffectivenessAndStatStagesDecideTheDamageDealt()
     {
         // Thunder Shock does nothing to a ground type. Water Gun hits it twice as hard as it hits a
