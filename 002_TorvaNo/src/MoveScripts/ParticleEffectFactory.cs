@@ -654,11 +654,11 @@ public static class ParticleEffectFactory
             float r0 = baseColor[0], g0 = baseColor[1], b0 = baseColor[2];
             gradient.SetColor(0, new Godot.Color(r0, g0, b0, startAlpha));
             // Without a color curve the color stays fixed and only alpha ramps. Stops at 0.25 and
-            // 0.25 come from the defaults colorHold 0.25 and 1 - 0.75.
+            // 0.75 come from the defaults colorHold 0.25 and alphaHold 0.75.
             gradient.AddPoint(Mathf.Clamp(colorHold, 0.01f, 0.99f), new Godot.Color(r0, g0, b0, holdAlpha));
             // The second hold point is kept after colorHold so the stops do not cross. If
             // colorHold is near 0.99, the lower clamp bound can exceed 0.99.
-            gradient.AddPoint(Mathf.Clamp(1.0f - alphaHold, colorHold + 0.01f, 0.99f), new Godot.Color(r0, g0, b0, holdAlpha));
+            gradient.AddPoint(Mathf.Clamp(alphaHold, colorHold + 0.01f, 0.99f), new Godot.Color(r0, g0, b0, holdAlpha));
             gradient.SetColor(gradient.GetPointCount() - 1, new Godot.Color(r0, g0, b0, endAlpha));
         }
 
