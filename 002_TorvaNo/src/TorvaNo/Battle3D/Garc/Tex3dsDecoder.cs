@@ -390,7 +390,7 @@ public static class Tex3dsDecoder
                 int b = useSub2 ? b2 : b1;
                 int tableIdx = useSub2 ? tableB : tableA;
 
-                int pixelIdx = y * 4 + x;
+                int pixelIdx = x * 4 + y;
                 // Pixel index bits come from the low 32 bits: bit n and bit n+16 form a two-bit
                 // selector for the table entry and its sign.
                 int msbBit = (int)((block >> (16 + pixelIdx)) & 1);
@@ -415,8 +415,8 @@ public static class Tex3dsDecoder
 
                 if (hasAlpha)
                 {
-                    int alphaIdx = (y * 4 + x) * 4;
-                    // Four alpha bits per pixel, in the same y*4+x order, scaled by 17.
+                    int alphaIdx = (x * 4 + y) * 4;
+                    // Four alpha bits per pixel, in the same x*4+y order, scaled by 17.
                     ulong alphaVal = (alpha >> alphaIdx) & 0x0F;
                     outA = (byte)(alphaVal * 17);
                 }
