@@ -908,11 +908,9 @@ public static class ValueTweens
     public static void ResetPosition(EffectContext cmd, Battle3DArena e)
     {
         var r = new ParamReader(cmd.Data);
-        r.ReadInt();
+        int actorId = r.ReadInt();
 
-        // The actor id is read but ignored, and the squad for the default Phase2 side is always
-        // the one reset.
-        var a = e.GetSquadBySide(default(Phase2));
+        var a = e.GetSquadByIndex(actorId);
         a.SetOffset(Godot.Vector3.Zero);
     }
 
