@@ -291,6 +291,7 @@ public static class ModelCommands
     /// <summary>ModelNo=500: モデルを削除する。</summary>
     public static void Delete(BseqCommand cmd, Battle3DArena arena)
     {
+        _lastShake.Remove((int)cmd.GroupNo);
         arena.RemoveModel(cmd.GroupNo);
     }
 
@@ -323,7 +324,7 @@ public static class ModelCommands
             model.Position -= prev;
 
         model.Position += shakeVec;
-        // Stored per group and cleared only by ClearState, so a later shake on the same group
+        // Stored per group and cleared by ClearState or Delete, so a later shake on the same model
         // starts by removing the final offset of the previous one.
         _lastShake[(int)cmd.GroupNo] = shakeVec;
     }
