@@ -104,6 +104,25 @@ public class BattleAdapterTests
     }
 
     [Fact]
+    public void LearnedMove_AfterASwitchGoesToTheChosenMember()
+    {
+        var first = Mon(7, 20, "Growl");
+        var second = Mon(7, 20, "Growl");
+        var wild = Mon(7, 20, "Growl");
+        var adapter = Wild(wild, first, second);
+        adapter.GetOpeningEvents();
+        adapter.ProcessSwitch(1);
+        var learned = DaldedorFactory.CreateMoveSlot(DataManager.Instance.GetMove("Water Gun"));
+        second.Moves[1] = learned;
+        adapter.SyncLearnedMove(1, 1, learned);
+
+        Use(adapter, 1);
+
+        Assert.True(wild.CurrentHp < wild.MaxHp);
+        Assert.Equal(learned.MaxPp - 1, learned.CurrentPp);
+    }
+
+    [Fact]
     public void TrainerKnockout_TurnEndsAfterTheExperiencePauseAndTheNextFoeComesIn()
     {
         var player = Mon(7, 40, "Water Gun");
@@ -123,5 +142,22 @@ public class BattleAdapterTests
         Assert.Contains(events, e => e is SwitchEvent { IsPlayer: false } s && s.NewDaldedor == second);
         Assert.Same(second, adapter.EnemyActiveDaldedor);
         Assert.Equal(BattleResultType.Ongoing, adapter.Result);
+    }
+
+    [Fact]
+    public void TrainerKnockout_AfterAnEarlierSwitchTheLivingFoeComesIn()
+    {
+        var player = Mon(7, 40, "Water Gun");
+        var first = Mon(7, 3, "Growl");
+        var second = Mon(7, 4, "Growl");
+        var adapter = new BattleAdapter(new List<DaldedorInstance> { player }, new List<DaldedorInstance> { first, second }, isWild: false, trainerName: "Joey");
+        adapter.GetOpeningEvents();
+        adapter.ExecuteForceSwitch(false, 1);
+
+        var events = Use(adapter, 0);
+
+        Assert.Equal(0, second.CurrentHp);
+        Assert.Contains(events, e => e is SwitchEvent { IsPlayer: false } s && s.NewDaldedor == first);
+        Assert.Same(first, adapter.EnemyActiveDaldedor);
     }
 }
