@@ -514,10 +514,12 @@ public class OverworldJobsTests
         w.OpenBag("MEDICINE");
         w.Press(Key.Z); w.Press(Key.Z); w.Talk();
         Assert.Equal(25, P.Party[0].CurrentHp);
+        Assert.Contains("Charmander had its HP restored by 20 points!", w.Text());
 
         w.OpenBag("TMs & HMs");
         w.Press(Key.Z); w.Press(Key.Z); w.Talk();
         Assert.Contains("Headbutt", P.Party[0].Moves.Where(m => m != null).Select(m => m.MoveName));
+        Assert.Contains("Charmander learned Headbutt!", w.Text());
 
         w.OpenBag("KEY ITEMS");
         w.Press(Key.Z);
