@@ -196,6 +196,13 @@ public class OverworldJobsTests
         Assert.Contains("story_got_starter", P.EventFlags);
         Assert.NotNull(w.Player.Follower);
         Assert.Contains("Visit the Viridian Mart", w.Text());
+
+        w.Step(420);
+        P.Options.ShowObjectiveHud = false;
+        w.Step(2);
+        P.Options.ShowObjectiveHud = true;
+        w.Step(2);
+        Assert.True(w.Get<ObjectiveHud>("_objectiveHud").Modulate.A > 0);
     }
 
     [Fact]
