@@ -281,30 +281,30 @@ public static partial class EventHandlerTokusei
         if (eventVar == (int)pokeID)
         {
             // Six slots hold every opponent ID that ExpandExistPokeID can return.
-            Span<byte> span = stackalloc byte[6];
+            Span<byte> opponentIDs = stackalloc byte[6];
             IBattleTableProvider battleCalc = HandlerCommon.GetBattleCalc(args);
             PokePosition existFrontPokePos = HandlerCommon.GetExistFrontPokePos(args, pokeID);
             ExPokePos pos = new ExPokePos(ExPosType.EnemyAll, existFrontPokePos);
-            byte b = HandlerCommon.ExpandExistPokeID(args, pos, span);
-            byte b2 = 0;
-            Span<byte> span2 = stackalloc byte[6];
-            for (byte b3 = 0; b3 < b; b3++)
+            byte opponentCount = HandlerCommon.ExpandExistPokeID(args, pos, opponentIDs);
+            byte candidateCount = 0;
+            Span<byte> candidateIDs = stackalloc byte[6];
+            for (byte i = 0; i < opponentCount; i++)
             {
-                BattleUnit unitParam = HandlerCommon.GetUnitParam(args, span[b3]);
+                BattleUnit unitParam = HandlerCommon.GetUnitParam(args, opponentIDs[i]);
                 TokuseiNo tokuseiNo2 = unitParam.GetTokuseiNo();
                 // Opponents whose ability cannot be copied are dropped before the random pick, so
                 // they never reduce the odds of copying a valid one.
                 if (!battleCalc.CheckTraceFailTokusei(tokuseiNo2))
                 {
-                    span2[b2++] = span[b3];
+                    candidateIDs[candidateCount++] = opponentIDs[i];
                 }
             }
 
-            if (b2 > 0)
+            if (candidateCount > 0)
             {
                 // The random draw is skipped when only one candidate remains.
-                byte b4 = (byte)((b2 == 1) ? 0 : HandlerCommon.GetRand(args, b2));
-                BattleUnit unitParam2 = HandlerCommon.GetUnitParam(args, span2[b4]);
+                byte pick = (byte)((candidateCount == 1) ? 0 : HandlerCommon.GetRand(args, candidateCount));
+                BattleUnit unitParam2 = HandlerCommon.GetUnitParam(args, candidateIDs[pick]);
                 tokuseiNo = unitParam2.GetTokuseiNo();
                 pokeID2 = unitParam2.GetID();
             }
@@ -414,8 +414,8 @@ public static partial class EventHandlerTokusei
             return;
         }
 
-        Span<byte> span = stackalloc byte[6];
-        byte allOpponentFrontPokeID = HandlerCommon.GetAllOpponentFrontPokeID(args, (byte)pokeID, span);
+        Span<byte> opponentIDs = stackalloc byte[6];
+        byte allOpponentFrontPokeID = HandlerCommon.GetAllOpponentFrontPokeID(args, (byte)pokeID, opponentIDs);
         // With no opponent in front, no stat is raised.
         if (allOpponentFrontPokeID == 0)
         {
@@ -424,18 +424,18 @@ public static partial class EventHandlerTokusei
 
         // Defence and special defence are summed across all front opponents, and the sums are
         // compared rather than single values.
-        uint num = 0u;
-        uint num2 = 0u;
-        for (byte b = 0; b < allOpponentFrontPokeID; b = (byte)(b + 1))
+        uint totalDefence = 0u;
+        uint totalSpDefence = 0u;
+        for (byte i = 0; i < allOpponentFrontPokeID; i = (byte)(i + 1))
         {
-            BattleUnit unitParam = HandlerCommon.GetUnitParam(args, span[b]);
-            num += unitParam.GetDeffence();
-            num2 += unitParam.GetSPDeffence();
+            BattleUnit unitParam = HandlerCommon.GetUnitParam(args, opponentIDs[i]);
+            totalDefence += unitParam.GetDeffence();
+            totalSpDefence += unitParam.GetSPDeffence();
         }
 
         // Ties favour special attack. For example, totals of 100 against 100 raise special attack,
         // while 100 against 110 raises attack.
-        WazaRankEffect rankType = ((num >= num2) ? WazaRankEffect.SpAttack : WazaRankEffect.Attack);
+        WazaRankEffect rankType = ((totalDefence >= totalSpDefence) ? WazaRankEffect.SpAttack : WazaRankEffect.Attack);
         FromEventRankEffectDescription from;
         FromEventRankEffectDescription from2 = (from = new FromEventRankEffectDescription
         {
@@ -476,63 +476,63 @@ public static partial class EventHandlerTokusei
             return;
         }
 
-        Span<byte> span = stackalloc byte[6];
-        byte allOpponentFrontPokeID = HandlerCommon.GetAllOpponentFrontPokeID(args, (byte)pokeID, span);
-        Span<uint> span2 = stackalloc uint[6];
-        Span<ushort> span3 = stackalloc ushort[6];
-        byte b = 0;
-        byte b2 = 0;
+        Span<byte> opponentIDs = stackalloc byte[6];
+        byte allOpponentFrontPokeID = HandlerCommon.GetAllOpponentFrontPokeID(args, (byte)pokeID, opponentIDs);
+        Span<uint> candidatePokeIDs = stackalloc uint[6];
+        Span<ushort> candidateWazaNos = stackalloc ushort[6];
+        byte maxPri = 0;
+        byte candidateCount = 0;
         IBattleTableProvider battleCalc = HandlerCommon.GetBattleCalc(args);
         // Collects every opponent move with the highest priority value found so far. For example,
         // values 80, 120 and 120 leave two candidates at 120.
-        for (byte b3 = 0; b3 < allOpponentFrontPokeID; b3 = (byte)(b3 + 1))
+        for (byte i = 0; i < allOpponentFrontPokeID; i = (byte)(i + 1))
         {
-            BattleUnit unitParam = HandlerCommon.GetUnitParam(args, span[b3]);
-            byte watazaCount = unitParam.WAZA_GetCount();
-            for (byte b4 = 0; b4 < watazaCount; b4 = (byte)(b4 + 1))
+            BattleUnit unitParam = HandlerCommon.GetUnitParam(args, opponentIDs[i]);
+            byte wazaCount = unitParam.WAZA_GetCount();
+            for (byte wazaIdx = 0; wazaIdx < wazaCount; wazaIdx = (byte)(wazaIdx + 1))
             {
-                WazaNo wazaNo = unitParam.WAZA_GetID(b4);
+                WazaNo wazaNo = unitParam.WAZA_GetID(wazaIdx);
                 byte yotimuWazaPri = GetYotimuWazaPri(battleCalc, wazaNo);
-                if (yotimuWazaPri >= b)
+                if (yotimuWazaPri >= maxPri)
                 {
                     // A strictly higher value discards earlier candidates by resetting the count.
                     // An equal value appends.
-                    if (yotimuWazaPri > b)
+                    if (yotimuWazaPri > maxPri)
                     {
-                        b = yotimuWazaPri;
-                        b2 = 0;
+                        maxPri = yotimuWazaPri;
+                        candidateCount = 0;
                     }
 
                     // At most six candidates are kept. Further ties are silently dropped, so they
                     // can never be picked.
-                    if (b2 >= span2.Length)
+                    if (candidateCount >= candidatePokeIDs.Length)
                     {
                         continue;
                     }
 
-                    span2[b2] = unitParam.GetID();
-                    span3[b2] = (ushort)wazaNo;
-                    b2++;
+                    candidatePokeIDs[candidateCount] = unitParam.GetID();
+                    candidateWazaNos[candidateCount] = (ushort)wazaNo;
+                    candidateCount++;
                 }
             }
         }
 
-        if (b2 == 0)
+        if (candidateCount == 0)
         {
             return;
         }
 
         HandlerCommon.TokuseiWindow_In(args, pokeID);
         // One candidate is chosen at random. The message shows that opponent's ID and move number.
-        byte b5 = (byte)HandlerCommon.GetRand(args, b2);
+        byte pick = (byte)HandlerCommon.GetRand(args, candidateCount);
         FromEventMessageDescription from;
         FromEventMessageDescription from2 = (from = new FromEventMessageDescription
         {
             PokeID = (byte)pokeID
         });
         from.Message.Setup(BattleStringType.Set, 0);
-        from.Message.AddArg((int)span2[b5]);
-        from.Message.AddArg(span3[b5]);
+        from.Message.AddArg((int)candidatePokeIDs[pick]);
+        from.Message.AddArg(candidateWazaNos[pick]);
         HandlerCommon.Message(args, from2);
         HandlerCommon.TokuseiWindow_Out(args, pokeID);
     }
@@ -550,10 +550,10 @@ public static partial class EventHandlerTokusei
         }
 
         // Power is truncated to a byte, so values above 255 wrap before comparison.
-        byte b = (byte)calc.GetWazaPower(waza);
-        if (b != 1)
+        byte power = (byte)calc.GetWazaPower(waza);
+        if (power != 1)
         {
-            return b;
+            return power;
         }
 
         if ((WazaCategory)calc.GetWazaCategory(waza) == WazaCategory.One_Killing)
@@ -561,20 +561,20 @@ public static partial class EventHandlerTokusei
             return 150;
         }
 
-        byte b2;
+        byte pri;
         switch (waza)
         {
             case WazaNo.Kauntaa:
             case WazaNo.Miraakooto:
             case WazaNo.Metarubaasuto:
-                b2 = 120;
+                pri = 120;
                 break;
             default:
-                b2 = 80;
+                pri = 80;
                 break;
         }
 
-        return b2;
+        return pri;
     }
 
     private static (EventHandlerTable[], uint) ADD_KikenYoti()
@@ -635,9 +635,9 @@ public static partial class EventHandlerTokusei
     private static bool CheckKikenYotiPoke(EventHandlerArgs args, BattleUnit unitUser, BattleUnit unitEnemy)
     {
         PokeTypePair pokeType = unitUser.GetPokeType();
-        byte watazaCount = unitEnemy.WAZA_GetCount();
+        byte wazaCount = unitEnemy.WAZA_GetCount();
         IBattleTableProvider battleCalc = HandlerCommon.GetBattleCalc(args);
-        for (byte b = 0; b < watazaCount; b = (byte)(b + 1))
+        for (byte b = 0; b < wazaCount; b = (byte)(b + 1))
         {
             WazaNo wazaNo = unitEnemy.WAZA_GetID(b);
             // One-hit moves count as dangerous regardless of type matchup.
@@ -688,30 +688,30 @@ public static partial class EventHandlerTokusei
             return;
         }
 
-        Span<byte> span = stackalloc byte[6];
-        byte allOpponentFrontPokeID = HandlerCommon.GetAllOpponentFrontPokeID(args, (byte)pokeID, span);
-        Span<ushort> span2 = stackalloc ushort[6];
-        Span<byte> span3 = stackalloc byte[6];
-        byte b = 0;
-        // Items are stored by opponent index. Index list 3 keeps only the opponents actually
+        Span<byte> opponentIDs = stackalloc byte[6];
+        byte allOpponentFrontPokeID = HandlerCommon.GetAllOpponentFrontPokeID(args, (byte)pokeID, opponentIDs);
+        Span<ushort> items = stackalloc ushort[6];
+        Span<byte> holderIdx = stackalloc byte[6];
+        byte holderCount = 0;
+        // Items are stored by opponent index. holderIdx keeps only the opponents actually
         // holding an item, in front order.
-        for (byte b2 = 0; b2 < allOpponentFrontPokeID; b2 = (byte)(b2 + 1))
+        for (byte i = 0; i < allOpponentFrontPokeID; i = (byte)(i + 1))
         {
-            BattleUnit unitParam = HandlerCommon.GetUnitParam(args, span[b2]);
-            span2[b2] = unitParam.GetItem();
-            if (span2[b2] != 0)
+            BattleUnit unitParam = HandlerCommon.GetUnitParam(args, opponentIDs[i]);
+            items[i] = unitParam.GetItem();
+            if (items[i] != 0)
             {
-                span3[b++] = b2;
+                holderIdx[holderCount++] = i;
             }
         }
 
-        if (b == 0)
+        if (holderCount == 0)
         {
             return;
         }
 
         HandlerCommon.TokuseiWindow_In(args, pokeID);
-        for (byte b3 = 0; b3 < b; b3 = (byte)(b3 + 1))
+        for (byte j = 0; j < holderCount; j = (byte)(j + 1))
         {
             FromEventMessageDescription from;
             FromEventMessageDescription from2 = (from = new FromEventMessageDescription
@@ -720,7 +720,7 @@ public static partial class EventHandlerTokusei
             });
             // The first reveal uses the Set message with the owner's ID. Later ones use the Std
             // message without it. Every message then adds the holder's ID and item.
-            if (b3 == 0)
+            if (j == 0)
             {
                 from.Message.Setup(BattleStringType.Set, 0);
                 from.Message.AddArg((int)pokeID);
@@ -730,9 +730,9 @@ public static partial class EventHandlerTokusei
                 from.Message.Setup(BattleStringType.Std, 0);
             }
 
-            byte b4 = span3[b3];
-            from.Message.AddArg(span[b4]);
-            from.Message.AddArg(span2[b4]);
+            byte idx = holderIdx[j];
+            from.Message.AddArg(opponentIDs[idx]);
+            from.Message.AddArg(items[idx]);
             HandlerCommon.Message(args, from2);
         }
 
