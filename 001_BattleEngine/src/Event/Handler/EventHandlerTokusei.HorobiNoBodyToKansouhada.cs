@@ -374,18 +374,17 @@ public static partial class EventHandlerTokusei
             return;
         }
 
-        CureSickDescription cureSickDescription;
         // The target array holds six entries, but only the first is used, with the count set to 1,
         // so only the owner is cured.
-        CureSickDescription from = (cureSickDescription = new CureSickDescription
+        CureSickDescription from = new CureSickDescription
         {
             PokeID = (byte)pokeID,
             TargetPokeID = new byte[6],
             TargetPokeCount = 1,
             Sick = WazaSickExtended.AllPokeSick,
             IsStandardMessageDisable = true
-        });
-        cureSickDescription.TargetPokeID[0] = (byte)pokeID;
+        };
+        from.TargetPokeID[0] = (byte)pokeID;
         HandlerCommon.CureSick(args, from);
     }
 
@@ -436,8 +435,7 @@ public static partial class EventHandlerTokusei
         // Ties favour special attack. For example, totals of 100 against 100 raise special attack,
         // while 100 against 110 raises attack.
         WazaRankEffect rankType = ((totalDefence >= totalSpDefence) ? WazaRankEffect.SpAttack : WazaRankEffect.Attack);
-        FromEventRankEffectDescription from;
-        FromEventRankEffectDescription from2 = (from = new FromEventRankEffectDescription
+        FromEventRankEffectDescription from = new FromEventRankEffectDescription
         {
             PokeID = (byte)pokeID,
             TargetPokeCount = 1,
@@ -445,10 +443,10 @@ public static partial class EventHandlerTokusei
             RankType = rankType,
             RankVolume = 1,
             IsDisplayTokuseiWindow = true
-        });
+        };
         // Only the owner receives the one-stage boost.
         from.TargetPokeID[0] = (byte)pokeID;
-        HandlerCommon.RankEffect(args, from2);
+        HandlerCommon.RankEffect(args, from);
     }
 
     private static (EventHandlerTable[], uint) ADD_Yotimu()
@@ -525,15 +523,14 @@ public static partial class EventHandlerTokusei
         HandlerCommon.TokuseiWindow_In(args, pokeID);
         // One candidate is chosen at random. The message shows that opponent's ID and move number.
         byte pick = (byte)HandlerCommon.GetRand(args, candidateCount);
-        FromEventMessageDescription from;
-        FromEventMessageDescription from2 = (from = new FromEventMessageDescription
+        FromEventMessageDescription from = new FromEventMessageDescription
         {
             PokeID = (byte)pokeID
-        });
+        };
         from.Message.Setup(BattleStringType.Set, 0);
         from.Message.AddArg((int)candidatePokeIDs[pick]);
         from.Message.AddArg(candidateWazaNos[pick]);
-        HandlerCommon.Message(args, from2);
+        HandlerCommon.Message(args, from);
         HandlerCommon.TokuseiWindow_Out(args, pokeID);
     }
 
@@ -604,14 +601,13 @@ public static partial class EventHandlerTokusei
         }
 
         HandlerCommon.TokuseiWindow_In(args, pokeID);
-        FromEventMessageDescription from;
-        FromEventMessageDescription from2 = (from = new FromEventMessageDescription
+        FromEventMessageDescription from = new FromEventMessageDescription
         {
             PokeID = (byte)pokeID
-        });
+        };
         from.Message.Setup(BattleStringType.Set, 0);
         from.Message.AddArg((int)pokeID);
-        HandlerCommon.Message(args, from2);
+        HandlerCommon.Message(args, from);
         HandlerCommon.TokuseiWindow_Out(args, pokeID);
     }
 
@@ -713,11 +709,10 @@ public static partial class EventHandlerTokusei
         HandlerCommon.TokuseiWindow_In(args, pokeID);
         for (byte j = 0; j < holderCount; j = (byte)(j + 1))
         {
-            FromEventMessageDescription from;
-            FromEventMessageDescription from2 = (from = new FromEventMessageDescription
+            FromEventMessageDescription from = new FromEventMessageDescription
             {
                 PokeID = (byte)pokeID
-            });
+            };
             // The first reveal uses the Set message with the owner's ID. Later ones use the Std
             // message without it. Every message then adds the holder's ID and item.
             if (j == 0)
@@ -733,7 +728,7 @@ public static partial class EventHandlerTokusei
             byte idx = holderIdx[j];
             from.Message.AddArg(opponentIDs[idx]);
             from.Message.AddArg(items[idx]);
-            HandlerCommon.Message(args, from2);
+            HandlerCommon.Message(args, from);
         }
 
         HandlerCommon.TokuseiWindow_Out(args, pokeID);
@@ -769,14 +764,13 @@ public static partial class EventHandlerTokusei
         if (HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdDef) == (int)pokeID && HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaMatchFlg, 1))
         {
             HandlerCommon.TokuseiWindow_In(args, pokeID);
-            FromEventMessageDescription from;
-            FromEventMessageDescription from2 = (from = new FromEventMessageDescription
+            FromEventMessageDescription from = new FromEventMessageDescription
             {
                 PokeID = (byte)pokeID
-            });
+            };
             from.Message.Setup(BattleStringType.Set, 0);
             from.Message.AddArg((int)pokeID);
-            HandlerCommon.Message(args, from2);
+            HandlerCommon.Message(args, from);
             HandlerCommon.TokuseiWindow_Out(args, pokeID);
             // Raising the end flag stops further damage processing for this one-hit move.
             HandlerCommon.RewriteEventVar(args, EventVarLabel.DamageprocEndFlag, 1);
@@ -804,14 +798,13 @@ public static partial class EventHandlerTokusei
         }
 
         HandlerCommon.TokuseiWindow_In(args, pokeID);
-        FromEventMessageDescription from;
-        FromEventMessageDescription from2 = (from = new FromEventMessageDescription
+        FromEventMessageDescription from = new FromEventMessageDescription
         {
             PokeID = (byte)pokeID
-        });
+        };
         from.Message.Setup(BattleStringType.Set, 0);
         from.Message.AddArg((int)pokeID);
-        HandlerCommon.Message(args, from2);
+        HandlerCommon.Message(args, from);
         HandlerCommon.TokuseiWindow_Out(args, pokeID);
         // The stored flag is cleared after use so a later hit cannot reuse it.
         HandlerCommon.SetWorkValue(args, 0, 0);
