@@ -48,7 +48,7 @@ namespace BattleEngine.Event.Handler
             HandlerCommon.SetWorkValue(args, 0, rewrote ? 1 : 0);
         }
 
-        private static void Common_RankDownGuard_Fixed(EventHandlerArgs args, uint pokeID, uint tokwinPokeID, ushort strID)
+        private static void Common_RankDownGuard_Fixed(EventHandlerArgs args, uint pokeID, uint tokuseiWindowPokeID, ushort strID)
         {
             if (HandlerCommon.GetEventVar(args, EventVarLabel.PokeId) != (int)pokeID) return;
             // Work slot 0 is set by Common_RankDownGuard_Check, so this must run after it within
@@ -65,7 +65,7 @@ namespace BattleEngine.Event.Handler
             // serial of 0 never matches, so it always shows.
             if (serial != 0 && HandlerCommon.GetWorkValue(args, 1) == serial) return;
 
-            FromEventMessageDescription desc = new FromEventMessageDescription { PokeID = (byte)tokwinPokeID, IsDisplayTokuseiWindow = true };
+            FromEventMessageDescription desc = new FromEventMessageDescription { PokeID = (byte)tokuseiWindowPokeID, IsDisplayTokuseiWindow = true };
             desc.Message.Setup(BattleStringType.Set, strID);
             desc.Message.AddArg((int)pokeID);
             desc.Message.SetFailMsgFlag();

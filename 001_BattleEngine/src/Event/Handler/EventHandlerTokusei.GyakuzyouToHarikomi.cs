@@ -547,7 +547,7 @@ public static partial class EventHandlerTokusei
         return true;
     }
 
-    private static void FlowerGift_FormChange(EventHandlerArgs args, uint pokeID, FormNo nextForm, bool fTokWin)
+    private static void FlowerGift_FormChange(EventHandlerArgs args, uint pokeID, FormNo nextForm, bool isDisplayTokuseiWindow)
     {
         PokeParam pp = HandlerCommon.GetPokeParam(args, pokeID);
         // No form change, and no message, when already in the target form; a null parameter still
@@ -557,7 +557,7 @@ public static partial class EventHandlerTokusei
         var pDesc = new FromEventFormChangeDescription();
         pDesc.PokeID = (byte)pokeID;
         pDesc.FormNo = nextForm;
-        pDesc.IsDisplayTokuseiWindow = fTokWin;
+        pDesc.IsDisplayTokuseiWindow = isDisplayTokuseiWindow;
         pDesc.SuccessMessage.Setup(BattleStringType.Set, 0);
         pDesc.SuccessMessage.AddArg((int)pokeID);
         HandlerCommon.FormChange(args, pDesc);

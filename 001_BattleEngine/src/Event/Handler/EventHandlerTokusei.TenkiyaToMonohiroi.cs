@@ -356,14 +356,14 @@ namespace BattleEngine.Event.Handler
 
             if (waza != WazaNo.Sizennomegumi) { return; }
 
-            bool rewrtieResult = HandlerCommon.RewriteEventVar(
+            bool rewriteResult = HandlerCommon.RewriteEventVar(
                 args,
                 EventVarLabel.ExeStopReason,
                 (int)MoveFailCause.Ability
             );
             // The flag is set only if this handler's stop reason was accepted. In that case
             // ExeFail shows the ability message naming the move.
-            HandlerCommon.SetWorkValue(args, 0x02, rewrtieResult ? (byte)1 : (byte)0);
+            HandlerCommon.SetWorkValue(args, 0x02, rewriteResult ? (byte)1 : (byte)0);
         }
 
         /// <summary>

@@ -633,13 +633,13 @@ namespace BattleEngine.Event.Handler
         static private void Handler_Receiver_DeadAfter(EventHandlerArgs args, uint pokeID)
         {
             // ひんしのポケモン
-            uint pokeHimDeadID = (uint)HandlerCommon.GetEventVar(args, EventVarLabel.PokeId);
+            uint deadAllyID = (uint)HandlerCommon.GetEventVar(args, EventVarLabel.PokeId);
             // Only a fainted ally's ability is taken, never the holder's own.
-            if (pokeHimDeadID == pokeID) { return; }                                                        // 自分には処理を通さない
-            if (HandlerCommon.IsFriendPokeID(args, pokeID, pokeHimDeadID) != true) { return; }              // 自分の仲間しか処理を通さない
+            if (deadAllyID == pokeID) { return; }                                                        // 自分には処理を通さない
+            if (HandlerCommon.IsFriendPokeID(args, pokeID, deadAllyID) != true) { return; }              // 自分の仲間しか処理を通さない
 
-            BattleUnit unitHimDead = HandlerCommon.GetUnitParam(args, pokeHimDeadID);
-            TokuseiNo tokuseino = unitHimDead.GetTokuseiNo();
+            BattleUnit deadAlly = HandlerCommon.GetUnitParam(args, deadAllyID);
+            TokuseiNo tokuseino = deadAlly.GetTokuseiNo();
             // Ability number 0 means no ability, so there is nothing to copy.
             if ((ushort)tokuseino == 0) { return; } // とくせいが未定義
 
@@ -655,7 +655,7 @@ namespace BattleEngine.Event.Handler
             tokuseiDesc.IsDisplayTokuseiWindow = true;
 
             tokuseiDesc.SuccessMessage.Setup(BattleStringType.Set, 0);
-            tokuseiDesc.SuccessMessage.AddArg((int)pokeHimDeadID);
+            tokuseiDesc.SuccessMessage.AddArg((int)deadAllyID);
             tokuseiDesc.SuccessMessage.AddArg((ushort)tokuseino);
 
             HandlerCommon.ChangeTokusei(args, tokuseiDesc);
