@@ -42,14 +42,14 @@ public static partial class EventHandlerItem
         var val = (uint)CommonGetItemParam(args, ItemParamId.Attack);
         // The work value records whether this check succeeded. The Exe handler consumes the item
         // only when it reads 1, so the item is used up only when it actually held on.
-        int win = 0;
+        int heldOn = 0;
         if (IsOccurPer(args, val))
         {
-            // win is 1 only when the roll passes and the defender flag was actually rewritten. A
+            // heldOn is 1 only when the roll passes and the defender flag was actually rewritten. A
             // roll that passes but loses the rewrite leaves the item unconsumed.
-            win = !HandlerCommon.RewriteEventVar(args, EventVarLabel.DefFlag, 3) ? 0 : 1;
+            heldOn = !HandlerCommon.RewriteEventVar(args, EventVarLabel.DefFlag, 3) ? 0 : 1;
         }
-        HandlerCommon.SetWorkValue(args, 0, win);
+        HandlerCommon.SetWorkValue(args, 0, heldOn);
     }
 
     private static void Handler_KiaiNoHachimaki_Exe(EventHandlerArgs args, uint pokeID)
@@ -172,11 +172,11 @@ public static partial class EventHandlerItem
         if ((ushort)sickID != SickBind) return;
 
         // 継続ターンを8に書き換える
-        var oobj = HandlerCommon.GetWorkObject<SickCont[]>(args, EventVarLabel.SickContAdrs);
+        var sickConts = HandlerCommon.GetWorkObject<SickCont[]>(args, EventVarLabel.SickContAdrs);
         // The duration array is optional. When it is null or empty the handler does nothing.
-        if (oobj is { Length: > 0 })
+        if (sickConts is { Length: > 0 })
         {
-            oobj[0] = oobj[0].WithTurn(8);
+            sickConts[0] = sickConts[0].WithTurn(8);
         }
     }
 
@@ -241,11 +241,11 @@ public static partial class EventHandlerItem
         // The item parameter is added to the current turn count, and the same value is also stored
         // as the effect's param.
         var itemInitVal = (byte)CommonGetItemParam(args, ItemParamId.Attack);
-        var oobj = HandlerCommon.GetWorkObject<SickCont[]>(args, EventVarLabel.SickContAdrs);
-        if (oobj is { Length: > 0 })
+        var sickConts = HandlerCommon.GetWorkObject<SickCont[]>(args, EventVarLabel.SickContAdrs);
+        if (sickConts is { Length: > 0 })
         {
-            oobj[0] = oobj[0].WithIncrementedTurn(itemInitVal);
-            oobj[0] = oobj[0].WithParam(itemInitVal);
+            sickConts[0] = sickConts[0].WithIncrementedTurn(itemInitVal);
+            sickConts[0] = sickConts[0].WithParam(itemInitVal);
         }
     }
 
@@ -304,9 +304,9 @@ public static partial class EventHandlerItem
     {
         if (!IsPOKEID(args, pokeID)) return;
 
-        var ppW = HandlerCommon.GetUnitParam(args, pokeID);
+        var holder = HandlerCommon.GetUnitParam(args, pokeID);
         // HP満タンなら処理しない
-        if (ppW.IsHPFull()) return;
+        if (holder.IsHPFull()) return;
 
         // Allows this reaction to run again on a later call within the same event.
         HandlerCommon.SetRecallEnable(args);
@@ -324,16 +324,16 @@ public static partial class EventHandlerItem
     {
         if (!IsPOKEID(args, pokeID)) return;
 
-        var ppW = HandlerCommon.GetUnitParam(args, pokeID);
+        var holder = HandlerCommon.GetUnitParam(args, pokeID);
         // HP満タンなら処理しない
-        if (ppW.IsHPFull()) return;
+        if (holder.IsHPFull()) return;
 
         var itemNo = HandlerCommon.GetSubID(args);
         var param = new RecoverHPDescription
         {
             UserPokeID = (byte)pokeID,
             TargetPokeID = (byte)pokeID,
-            RecoverHP = (ushort)BattleCalcHelpers.QuotMaxHP(ppW.GetOriginalMaxHP(), 16),
+            RecoverHP = (ushort)BattleCalcHelpers.QuotMaxHP(holder.GetOriginalMaxHP(), 16),
             ItemID = itemNo
         };
         param.SuccessMessage.Setup(BattleStringType.Set, 0);
@@ -357,19 +357,19 @@ public static partial class EventHandlerItem
         // Does nothing during the battle's showdown phase.
         if (HandlerCommon.CheckShowDown(args)) return;
 
-        var ppW = HandlerCommon.GetUnitParam(args, pokeID);
+        var holder = HandlerCommon.GetUnitParam(args, pokeID);
 
         var itemNo = HandlerCommon.GetSubID(args);
         // A Poison-type holder heals by max HP divided by the item parameter. Any other holder
         // takes one eighth of max HP as damage instead.
-        if (ppW.GetPokeType().IsMatch(PokeType.Poison))
+        if (holder.GetPokeType().IsMatch(PokeType.Poison))
         {
             var item = (uint)CommonGetItemParam(args, ItemParamId.Attack);
             var param = new RecoverHPDescription
             {
                 UserPokeID = (byte)pokeID,
                 TargetPokeID = (byte)pokeID,
-                RecoverHP = (ushort)BattleCalcHelpers.QuotMaxHP(ppW.GetOriginalMaxHP(), item),
+                RecoverHP = (ushort)BattleCalcHelpers.QuotMaxHP(holder.GetOriginalMaxHP(), item),
                 ItemID = itemNo
             };
             param.SuccessMessage.Setup(BattleStringType.Set, 0);
@@ -383,7 +383,7 @@ public static partial class EventHandlerItem
             {
                 PokeID = (byte)pokeID,
                 TargetPokeID = (byte)pokeID,
-                Damage = (ushort)BattleCalcHelpers.QuotMaxHP(ppW.GetOriginalMaxHP(), 8),
+                Damage = (ushort)BattleCalcHelpers.QuotMaxHP(holder.GetOriginalMaxHP(), 8),
                 DamageCause = DamageCause.BlackSludge,
                 DamageCausePokeID = (byte)pokeID,
                 ExEffectPlayMode = EffectPlayMode.Enable,
@@ -445,10 +445,10 @@ public static partial class EventHandlerItem
         var atkPokeID = GetPOKEID_ATK(args);
 
         // 相手がもちものを持っていたらどうしようもないので調べておく
-        var ppW = HandlerCommon.GetUnitParam(args, atkPokeID);
+        var attacker = HandlerCommon.GetUnitParam(args, atkPokeID);
         // The swap happens only when the attacker has no item. If the attacker holds one, the barb
         // stays where it is.
-        if (ppW.GetItem() != 0) return;
+        if (attacker.GetItem() != 0) return;
 
         var param = new FromEventSwapItemDescription
         {
@@ -463,14 +463,14 @@ public static partial class EventHandlerItem
     {
         if (!IsPOKEID(args, pokeID)) return;
 
-        var ppW = HandlerCommon.GetUnitParam(args, pokeID);
+        var holder = HandlerCommon.GetUnitParam(args, pokeID);
 
         var item = (uint)CommonGetItemParam(args, ItemParamId.Attack);
         var dmgParam = new FromEventDamageDescription
         {
             PokeID = (byte)pokeID,
             TargetPokeID = (byte)pokeID,
-            Damage = (ushort)BattleCalcHelpers.QuotMaxHP(ppW.GetOriginalMaxHP(), item),
+            Damage = (ushort)BattleCalcHelpers.QuotMaxHP(holder.GetOriginalMaxHP(), item),
             DamageCause = DamageCause.StickyBarb,
             DamageCausePokeID = (byte)pokeID,
             ExEffectPlayMode = EffectPlayMode.Enable,

@@ -610,9 +610,9 @@ namespace BattleEngine.Event.Handler
             if (!IsPOKEID_ATK(args, pokeID)) return;
             var unit = HandlerCommon.GetUnitParam(args, pokeID);
             if (!unit.IsDaldedor(DevNo.Ratiasu) && !unit.IsDaldedor(DevNo.Ratiosu)) return;
-            var wt = GetWAZA_TYPE(args);
+            var wazaType = GetWAZA_TYPE(args);
             // The 1.2x power applies only to Dragon or Psychic moves from the two listed species.
-            if (wt == PokeType.Dragon || wt == PokeType.Psychic)
+            if (wazaType == PokeType.Dragon || wazaType == PokeType.Psychic)
                 HandlerCommon.MulEventVar(args, EventVarLabel.WazaPowerRatio, Fx32.FromDouble(1.2));
         }
 
@@ -715,12 +715,12 @@ namespace BattleEngine.Event.Handler
         {
             if (!IsPOKEID_DEF(args, pokeID)) return;
             var unit = HandlerCommon.GetUnitParam(args, pokeID);
-            int wa = 0;
+            int heldOn = 0;
             // Only at full HP is EndureFlag set to 3. Slot 0 records whether the rewrite was
             // accepted, and it is reset to 0 otherwise.
             if (unit.IsHPFull())
-                wa = HandlerCommon.RewriteEventVar(args, EventVarLabel.EndureFlag, 3) ? 1 : 0;
-            HandlerCommon.SetWorkValue(args, 0, wa);
+                heldOn = HandlerCommon.RewriteEventVar(args, EventVarLabel.EndureFlag, 3) ? 1 : 0;
+            HandlerCommon.SetWorkValue(args, 0, heldOn);
         }
     }
 }
