@@ -693,7 +693,7 @@ namespace BattleEngine.Event.Handler
 
             // Set once any target eats a berry; it chooses between the success flag and the
             // failure message.
-            bool natuki = false;
+            bool anyAteBerry = false;
             int targetCount = HandlerCommon.GetEventVar(args, EventVarLabel.TargetPokeCnt);
             for (int i = 0; i < targetCount; i++)
             {
@@ -716,13 +716,13 @@ namespace BattleEngine.Event.Handler
                         UseEffectType = UseEffectType.Normal
                     };
                     HandlerCommon.UseItemForce(args, desc);
-                    natuki = true;
+                    anyAteBerry = true;
                     continue;
                 }
             }
 
             // The failure message is shown only when no target at all ate a berry.
-            if (natuki)
+            if (anyAteBerry)
             {
                 HandlerCommon.RewriteEventVar(args, EventVarLabel.GenFlag, true);
             }

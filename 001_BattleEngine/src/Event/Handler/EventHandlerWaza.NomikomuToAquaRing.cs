@@ -325,25 +325,25 @@ namespace BattleEngine.Event.Handler
             // used every other move while on the field.
             var   myparam = HandlerCommon.GetUnitParam(args, pokeID);
             uint cnt      = myparam.WAZA_GetCount(); // 所持ワザ数
-            uint n        = 0;                       // 使用済みワザ数
-            var   f        = false;
+            uint usedCount = 0;                      // 使用済みワザ数
+            var knowsTotteoki = false;
             for (byte i = 0 ; i < cnt ; i++)
             {
                 // [とっておき]チェック
                 if (myparam.WAZA_GetID(i) == WazaNo.Totteoki)
                 {
-                    // Last Resort itself is never counted as used, so the check needs n == cnt -
-                    // 1. For example, with 4 moves, the other 3 must all be used.
-                    f = true;
+                    // Last Resort itself is never counted as used, so the check needs
+                    // usedCount == cnt - 1. For example, with 4 moves, the other 3 must all be used.
+                    knowsTotteoki = true;
                 }
                 else if (myparam.WAZA_CheckUsedInAlive(i))
                 {
-                    n++;
+                    usedCount++;
                 }
             }
 
             // A user that knows only Last Resort always fails, because cnt >= 2 is required.
-            if (f && cnt >= 2 && n >= (cnt - 1))
+            if (knowsTotteoki && cnt >= 2 && usedCount >= (cnt - 1))
             {
                 // 失敗回避
             }
@@ -434,8 +434,8 @@ namespace BattleEngine.Event.Handler
             var tgcnt = (uint)HandlerCommon.GetEventVar(args, EventVarLabel.TargetPokeCnt);
             if (tgcnt != 0)
             {
-                var tg = (uint)HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdTarget1);
-                flg = Handler_Fuiuti_CheckSuccess(args, tg);
+                var targetPokeID = (uint)HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdTarget1);
+                flg = Handler_Fuiuti_CheckSuccess(args, targetPokeID);
             }
 
             if (!flg)
@@ -463,22 +463,22 @@ namespace BattleEngine.Event.Handler
             else
             {
                 // 行動未実行
-                var pa = HandlerCommon.SearchByPokeID(args, targetPokeID, true);
+                var action = HandlerCommon.SearchByPokeID(args, targetPokeID, true);
 
-                if (pa == null)
+                if (action == null)
                 {
                     // 行動が見つからなかった
                     return false;
                 }
 
-                var wazaNo = pa.GetWazaId();
+                var wazaNo = action.GetWazaId();
 
                 // ワザではない場合
                 if (wazaNo == WazaNo.NULL) { return false; }
 
                 // ダメージワザではない場合
-                var bm = HandlerCommon.GetBattleCalc(args);
-                if (!bm.IsDamage(wazaNo)) { return false; }
+                var battleCalc = HandlerCommon.GetBattleCalc(args);
+                if (!battleCalc.IsDamage(wazaNo)) { return false; }
             }
 
             return true;
@@ -854,11 +854,11 @@ namespace BattleEngine.Event.Handler
             var param = HandlerCommon.GetUnitParam(args, pokeID);
 
             // Bonus money is 5 times the user's level. For example, level 50 adds 250.
-            var v  = param.GetLevel();
-            var nu = v * 5;
+            var level = param.GetLevel();
+            var money = level * 5;
 
             // The message is shown only when the money was actually added.
-            if (HandlerCommon.AddBonusMoney(args, nu))
+            if (HandlerCommon.AddBonusMoney(args, money))
             {
                 var section = new FromEventMessageDescription();
                 section.Message.Setup(BattleStringType.Std, 710);

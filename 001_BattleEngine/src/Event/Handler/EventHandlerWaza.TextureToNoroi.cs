@@ -169,12 +169,12 @@ public static partial class EventHandlerWaza
 		{
 			return;
 		}
-		bool flag = false;
-		bool flag2 = false;
-		bool flag3 = false;
-		bool flag4 = false;
+		bool evasionLowered = false;
+		bool targetSideCleared = false;
+		bool userSideCleared = false;
+		bool terrainRemoved = false;
 		// Only the first target slot is read, so this handler affects a single opponent.
-		uint num = (uint)HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdTarget1);
+		uint targetPokeID = (uint)HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdTarget1);
 		FromEventRankEffectDescription fromEventRankEffectDescription = new FromEventRankEffectDescription
 		{
 			PokeID = (byte)pokeID,
@@ -184,12 +184,12 @@ public static partial class EventHandlerWaza
 			IsSpFailMessageDisplay = true,
 			ByWazaEffect = true
 		};
-		fromEventRankEffectDescription.TargetPokeID[0] = (byte)num;
-		flag = HandlerCommon.RankEffect(args, fromEventRankEffectDescription);
+		fromEventRankEffectDescription.TargetPokeID[0] = (byte)targetPokeID;
+		evasionLowered = HandlerCommon.RankEffect(args, fromEventRankEffectDescription);
 		SideEffectRemoveDescription sideEffectRemoveDescription = new SideEffectRemoveDescription
 		{
 			PokeID = (byte)pokeID,
-			Side = HandlerCommon.PokeIDtoSide(args, num)
+			Side = HandlerCommon.PokeIDtoSide(args, targetPokeID)
 		};
 		// The flag array must be cleared before bits are set. Otherwise leftover bits would remove
 		// effects that are not in the list.
@@ -199,7 +199,7 @@ public static partial class EventHandlerWaza
 		{
 			BitFlagArray.Set(sideEffectRemoveDescription.Flags, (uint)effect);
 		}
-		flag2 = HandlerCommon.RemoveSideEffect(args, sideEffectRemoveDescription);
+		targetSideCleared = HandlerCommon.RemoveSideEffect(args, sideEffectRemoveDescription);
 		// The user's side gets its own description with its own list. The two sides remove
 		// different effect sets.
 		SideEffectRemoveDescription sideEffectRemoveDescription2 = new SideEffectRemoveDescription
@@ -213,17 +213,17 @@ public static partial class EventHandlerWaza
 		{
 			BitFlagArray.Set(sideEffectRemoveDescription2.Flags, (uint)effect2);
 		}
-		flag3 = HandlerCommon.RemoveSideEffect(args, sideEffectRemoveDescription2);
+		userSideCleared = HandlerCommon.RemoveSideEffect(args, sideEffectRemoveDescription2);
 		if (HandlerCommon.CheckFieldEffect(args, FieldEffectType.Ground))
 		{
 			FromEventFieldEffectRemoveDescription fromEventFieldEffectRemoveDescription = new FromEventFieldEffectRemoveDescription
 			{
 				Effect = FieldEffectType.Ground
 			};
-			flag4 = HandlerCommon.RemoveFieldEffect(args, fromEventFieldEffectRemoveDescription);
+			terrainRemoved = HandlerCommon.RemoveFieldEffect(args, fromEventFieldEffectRemoveDescription);
 		}
 		// Any one of the four steps succeeding counts as the move doing something.
-		if (flag || flag3 || flag2 || flag4)
+		if (evasionLowered || userSideCleared || targetSideCleared || terrainRemoved)
 		{
 			HandlerCommon.RewriteEventVar(args, EventVarLabel.TurncheckFlag, 1);
 		}

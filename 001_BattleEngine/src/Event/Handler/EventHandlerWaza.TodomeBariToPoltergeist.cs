@@ -73,7 +73,7 @@ namespace BattleEngine.Event.Handler
 
             uint targetPokeID = (uint)HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdTarget1);
             BattleUnit targetUnit = HandlerCommon.GetUnitParam(args, targetPokeID);
-            bool doit = false;
+            bool anyStageChanged = false;
 
             // Each stage is stored with 6 as neutral, so a stored value s is reflected around 6 as
             // 12 - s. For example, 8 (+2) becomes 4 (-2), and 0 (-6) becomes 12 (+6).
@@ -85,7 +85,7 @@ namespace BattleEngine.Event.Handler
                 // copied into the fields below in that order.
                 ValueID id = (ValueID)(1 + i);
                 rankVal[i] = targetUnit.GetValue(id);
-                // A stage already at neutral is left unchanged. doit only becomes true when at
+                // A stage already at neutral is left unchanged. anyStageChanged only becomes true when at
                 // least one stage differs from 6, so a target with all stages neutral gets no rank
                 // set, no message and no flag.
                 if (rankVal[i] != 6)
@@ -93,10 +93,10 @@ namespace BattleEngine.Event.Handler
                     rankVal[i] -= 6;
                     rankVal[i] *= -1;
                     rankVal[i] += 6;
-                    doit = true;
+                    anyStageChanged = true;
                 }
             }
-            if (doit)
+            if (anyStageChanged)
             {
                 FromEventRankSetDescription desc = new();
                 desc.PokeID = (byte)targetPokeID;
