@@ -80,7 +80,7 @@ namespace BattleEngine.Event.Handler
         private static bool CommonSickcodeMatch(EventHandlerArgs args, uint pokeId, int sickCode)
         {
             var unit = HandlerCommon.GetUnitParam(args, pokeId);
-            var context = HandlerCommon.GetBattleCalc(args);
+            var battleCalc = HandlerCommon.GetBattleCalc(args);
 
             // Codes 45, 46 and 47 are grouped checks; any other code is tested as a single
             // WazaSick value.
@@ -96,7 +96,7 @@ namespace BattleEngine.Event.Handler
                     return (ushort)unit.GetPokeSick() != 0;
 
                 case 47: // mental sick
-                    return context.CheckMentalSick(unit);
+                    return battleCalc.CheckMentalSick(unit);
 
                 default:
                     return unit.CheckSick((WazaSick)sickCode);
@@ -132,7 +132,7 @@ namespace BattleEngine.Event.Handler
         private static bool CommonDamageReactCheckCore(EventHandlerArgs args, uint pokeId, uint n)
         {
             var unit = HandlerCommon.GetUnitParam(args, pokeId);
-            var context = HandlerCommon.GetBattleCalc(args);
+            var battleCalc = HandlerCommon.GetBattleCalc(args);
 
             // With the Kuisinbou ability the divisor is halved when above 2, which raises the HP
             // threshold. For example, n 4 becomes 2, so max 200 fires at HP 100 instead of 50.
@@ -150,7 +150,7 @@ namespace BattleEngine.Event.Handler
             uint hp = unit.GetHP();
             // Fires only when current HP is at or below the quotient of max HP by n (for example
             // max 200, n 4 gives a threshold of 50, so HP 50 triggers and HP 51 does not).
-            if (hp > context.QuotMaxHP_Zero(maxHp, n)) return false;
+            if (hp > battleCalc.QuotMaxHP_Zero(maxHp, n)) return false;
             return true;
         }
 
@@ -238,8 +238,8 @@ namespace BattleEngine.Event.Handler
         {
             if (!IsPOKEID(args, pokeID)) return;
             var unit = HandlerCommon.GetUnitParam(args, pokeID);
-            var context = HandlerCommon.GetBattleCalc(args);
-            if (context.CheckMentalSick(unit)) ItemPushRun(args, pokeID);
+            var battleCalc = HandlerCommon.GetBattleCalc(args);
+            if (battleCalc.CheckMentalSick(unit)) ItemPushRun(args, pokeID);
         }
 
         private static void Handler_MentalHerb_Use(EventHandlerArgs args, uint pokeID)
@@ -584,9 +584,9 @@ namespace BattleEngine.Event.Handler
             // target. The condition's duration comes from the attacker's default.
             uint attacker_id = GetPOKEID_ATK(args);
             var attacker_unit = HandlerCommon.GetUnitParam(args, attacker_id);
-            var context = HandlerCommon.GetBattleCalc(args);
+            var battleCalc = HandlerCommon.GetBattleCalc(args);
 
-            var sick_cont = context.MakeDefaultPokeSickCont(PokeSick.Paralysis, attacker_unit);
+            var sick_cont = battleCalc.MakeDefaultPokeSickCont(PokeSick.Paralysis, attacker_unit);
             var add_desc = new AddSickDescription
             {
                 PokeID = (byte)attacker_id,

@@ -104,9 +104,9 @@ namespace BattleEngine.Event.Handler
             if (!IsPOKEID_ATK(args, pokeID) || !(GetWAZA_TYPE(args) == type)) return;
 
             var waza = (WazaNo)(ushort)HandlerCommon.GetEventVar(args, EventVarLabel.WazaId);
-            var bcalc = HandlerCommon.GetBattleCalc(args);
+            var battleCalc = HandlerCommon.GetBattleCalc(args);
             // Non-damaging moves and combination moves do not use up a gem.
-            if (!bcalc.IsDamage(waza) || bcalc.IsCombiWaza(waza)) return;
+            if (!battleCalc.IsDamage(waza) || battleCalc.IsCombiWaza(waza)) return;
             // A factor already in isolate mode has consumed its gem. Returning here stops a second
             // consumption on the same factor.
             if (args.MyFactor.IsIsolateMode()) return;

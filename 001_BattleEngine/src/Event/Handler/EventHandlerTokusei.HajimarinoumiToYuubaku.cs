@@ -341,9 +341,9 @@ namespace BattleEngine.Event.Handler
 
             // HP8分の1減らす
             var unit = HandlerCommon.GetUnitParam(args, pokeID);
-            var batTable = HandlerCommon.GetBattleCalc(args);
+            var battleCalc = HandlerCommon.GetBattleCalc(args);
 
-            ushort damage = (ushort)batTable.QuotMaxHP(unit.GetOriginalMaxHP(), 8);
+            ushort damage = (ushort)battleCalc.QuotMaxHP(unit.GetOriginalMaxHP(), 8);
 
             HandlerCommon.TokuseiWindow_In(args, pokeID);
 
@@ -968,13 +968,13 @@ namespace BattleEngine.Event.Handler
                     break;
             }
 
-            var batTable = HandlerCommon.GetBattleCalc(args);
+            var battleCalc = HandlerCommon.GetBattleCalc(args);
 
             FromEventDamageDescription desc = new()
             {
                 PokeID = (byte)pokeID,
                 TargetPokeID = (byte)uid,
-                Damage = (ushort)batTable.QuotMaxHP(unit.GetOriginalMaxHP(), 8),
+                Damage = (ushort)battleCalc.QuotMaxHP(unit.GetOriginalMaxHP(), 8),
                 DamageCause = cause,
                 DamageCausePokeID = (byte)pokeID,
                 DisableDeadProcess = true,

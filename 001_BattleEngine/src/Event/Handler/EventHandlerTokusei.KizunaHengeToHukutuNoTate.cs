@@ -237,14 +237,14 @@ namespace BattleEngine.Event.Handler
             formDesc.SuccessMessage.AddArg((int)pokeID);
             HandlerCommon.FormChange(args, formDesc);
 
-            var bt = HandlerCommon.GetBattleCalc(args);
+            var battleCalc = HandlerCommon.GetBattleCalc(args);
             var dmgDesc = new FromEventDamageDescription();
             dmgDesc.PokeID = (byte)pokeID;
             dmgDesc.TargetPokeID = (byte)pokeID;
             // The cost is one eighth of the original max HP. For example, 160 max HP gives 20
             // damage. Using the original max HP keeps the cost fixed even if the current max HP
             // has changed.
-            dmgDesc.Damage = (ushort)bt.QuotMaxHP(unit.GetOriginalMaxHP(), 8);
+            dmgDesc.Damage = (ushort)battleCalc.QuotMaxHP(unit.GetOriginalMaxHP(), 8);
             dmgDesc.DamageCause = damageCause;
             dmgDesc.DamageCausePokeID = (byte)damageCausePokeID;
             // DisableDeadProcess is set on this self-damage, so no faint handling is started from
@@ -505,13 +505,13 @@ namespace BattleEngine.Event.Handler
             fromEventFormChangeDescription.IsDisplayChangeEffect = false;
             HandlerCommon.FormChange(args, fromEventFormChangeDescription);
 
-            var bt = HandlerCommon.GetBattleCalc(args);
+            var battleCalc = HandlerCommon.GetBattleCalc(args);
             var fromEventDamageDescription = new FromEventDamageDescription();
             fromEventDamageDescription.PokeID = (byte)pokeID;
             fromEventDamageDescription.TargetPokeID = (byte)atkPokeId;
             // The retaliation deals one quarter of the attacker's original max HP. For example,
             // 200 max HP gives 50 damage.
-            fromEventDamageDescription.Damage = (ushort)bt.QuotMaxHP(atkUnit.GetOriginalMaxHP(), 4);
+            fromEventDamageDescription.Damage = (ushort)battleCalc.QuotMaxHP(atkUnit.GetOriginalMaxHP(), 4);
             fromEventDamageDescription.DamageCause = DamageCause.Other;
             fromEventDamageDescription.DamageCausePokeID = (byte)pokeID;
             fromEventDamageDescription.DisableDeadProcess = true;
@@ -554,12 +554,12 @@ namespace BattleEngine.Event.Handler
 
         private static FormNo UnoMissile_GetHoldFormNo(EventHandlerArgs args, BattleUnit unit)
         {
-            var bt = HandlerCommon.GetBattleCalc(args);
+            var battleCalc = HandlerCommon.GetBattleCalc(args);
             uint hp = unit.GetHP();
             // Half of the current max HP is the threshold, and the boundary counts as low. For
             // example, with 150 max HP the threshold is 75, so 75 HP gives PowarunRain and 76
             // gives SheimiSky.
-            return hp <= bt.QuotMaxHP_Zero(unit.GetMaxHP(), 2)
+            return hp <= battleCalc.QuotMaxHP_Zero(unit.GetMaxHP(), 2)
                 ? FormNo.PowarunRain
                 : FormNo.SheimiSky;
         }

@@ -19,10 +19,10 @@ namespace BattleEngine.Event.Handler
             if (HandlerCommon.GetEventVar(args, EventVarLabel.PokeId) != pokeID) return;
 
             var bup = HandlerCommon.GetUnitParam(args, pokeID);
-            var cp = HandlerCommon.GetBattleCalc(args);
+            var battleCalc = HandlerCommon.GetBattleCalc(args);
             var weather = HandlerCommon.GetLocalWeather(args, (byte)pokeID);
 
-            if (cp.IsShineWeather(weather))
+            if (battleCalc.IsShineWeather(weather))
             {
                 // 晴れならダメージ
                 HandlerCommon.TokuseiWindow_In(args, pokeID);
@@ -30,21 +30,21 @@ namespace BattleEngine.Event.Handler
                 {
                     PokeID          = (byte)pokeID,
                     TargetPokeID    = (byte)pokeID,
-                    Damage          = (ushort)cp.QuotMaxHP(bup.GetOriginalMaxHP(), 8),
+                    Damage          = (ushort)battleCalc.QuotMaxHP(bup.GetOriginalMaxHP(), 8),
                     DamageCause     = DamageCause.DrySkin,
                     DamageCausePokeID = HandlerCommon.GetWeatherCausePokeID(args),
                 };
                 HandlerCommon.Damage(args, desc);
                 HandlerCommon.TokuseiWindow_Out(args, pokeID);
             }
-            else if (cp.IsRainWeather(weather))
+            else if (battleCalc.IsRainWeather(weather))
             {
                 // 雨なら回復
                 var recDesc = new RecoverHPDescription
                 {
                     UserPokeID          = (byte)pokeID,
                     TargetPokeID        = (byte)pokeID,
-                    RecoverHP           = (ushort)cp.QuotMaxHP(bup.GetOriginalMaxHP(), 8),
+                    RecoverHP           = (ushort)battleCalc.QuotMaxHP(bup.GetOriginalMaxHP(), 8),
                     IsDisplayTokuseiWindow = true,
                 };
                 HandlerCommon.RecoverHP(args, recDesc);
@@ -218,8 +218,8 @@ namespace BattleEngine.Event.Handler
 
             // 攻撃対象になっているワザが音のとき
             var waza = (WazaNo)(ushort)HandlerCommon.GetEventVar(args, EventVarLabel.WazaId);
-            var cp = HandlerCommon.GetBattleCalc(args);
-            if (!cp.IsSound(waza)) return;
+            var battleCalc = HandlerCommon.GetBattleCalc(args);
+            if (!battleCalc.IsSound(waza)) return;
 
             // 無効フラグを立てる
             if (!HandlerCommon.RewriteEventVar(
@@ -307,8 +307,8 @@ namespace BattleEngine.Event.Handler
 
             // 攻撃対象になるワザがダメージワザで、わるあがきではないとき
             var waza = (WazaNo)(ushort)HandlerCommon.GetEventVar(args, EventVarLabel.WazaId);
-            var cp = HandlerCommon.GetBattleCalc(args);
-            if (!cp.IsDamage(waza) || waza == WazaNo.Waruagaki) return;
+            var battleCalc = HandlerCommon.GetBattleCalc(args);
+            if (!battleCalc.IsDamage(waza) || waza == WazaNo.Waruagaki) return;
 
             // 相性が普通以下のとき
             var aff = (BattleTypeAffinity)(byte)HandlerCommon.GetEventVar(args, EventVarLabel.TypeAff);
@@ -586,7 +586,7 @@ namespace BattleEngine.Event.Handler
             byte outNum = HandlerCommon.ExpandExistPokeID(args, epp, outID);
 
             var flag = false;
-            var cp = HandlerCommon.GetBattleCalc(args);
+            var battleCalc = HandlerCommon.GetBattleCalc(args);
             for (byte i = 0; i < outNum; ++i)
             {
                 var bup = HandlerCommon.GetUnitParam(args, outID[i]);
@@ -605,7 +605,7 @@ namespace BattleEngine.Event.Handler
                     {
                         PokeID = (byte)pokeID,
                         TargetPokeID = outID[i],
-                        Damage = (ushort)cp.QuotMaxHP(bup.GetOriginalMaxHP(), 8),
+                        Damage = (ushort)battleCalc.QuotMaxHP(bup.GetOriginalMaxHP(), 8),
                         DamageCause = DamageCause.Nightmare,
                         DamageCausePokeID = (byte)pokeID,
                     };
