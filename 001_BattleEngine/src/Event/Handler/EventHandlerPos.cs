@@ -469,8 +469,8 @@ public static class EventHandlerPos
                 }
             }
 
-            // Only the position effect status is removed here, not the event factor, unlike the
-            // other effects.
+            // RemovePosEffect also removes this effect's event factor, so unlike the other effects
+            // no separate RemoveFactor call follows.
             FromEventRemovePosEffectDescription section3 = new()
             {
                 Pos = (PokePosition)(byte)pokePos,
