@@ -1315,7 +1315,7 @@ namespace BattleEngine.Section
             // showed a message.
             if (target.CheckSick(WazaSick.Ingrain))
             {
-                this._serverCommandPutter.MessageSet(target.GetID(), (ushort)243, target.GetID());
+                this._serverCommandPutter.MessageSet(target.GetID(), BattleMessageId.NeWoHaruStick, target.GetID());
                 result.IsFailMessageDisplayed = true;
                 return true;
             }
@@ -1363,7 +1363,7 @@ namespace BattleEngine.Section
             registerer.Register(inPokeID);
 
             // メッセージ：入場したポケ
-            this._serverCommandPutter.MessageSet(inPokeID, (ushort)226, (int)inPokeID);
+            this._serverCommandPutter.MessageSet(inPokeID, BattleMessageId.PushOutChange, (int)inPokeID);
 
             // 行動完了MSG
             if (desc.SucceedMessage != null && desc.SucceedMessage.IsEnable())
@@ -1549,11 +1549,11 @@ namespace BattleEngine.Section
             // failed-escape record and counter only count the player's own attempts.
             if (clientID == playerClientID)
             {
-                this._serverCommandPutter.MessageStd(unit.GetID(), (ushort)569);
+                this._serverCommandPutter.MessageStd(unit.GetID(), BattleMessageId.EscapeFail);
             }
             else
             {
-                this._serverCommandPutter.MessageSet(unit.GetID(), unit, (ushort)281);
+                this._serverCommandPutter.MessageSet(unit.GetID(), unit, BattleMessageId.EscapeFailed);
             }
 
             if (clientID == playerClientID)

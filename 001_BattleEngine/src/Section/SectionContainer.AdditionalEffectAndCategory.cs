@@ -51,7 +51,7 @@ public partial class SectionContainer : ISectionExecutor
         {
             FromEventMessageDescription msgDesc = new FromEventMessageDescription();
             msgDesc.PokeID = (byte)pokeId;
-            msgDesc.Message.Setup(BattleStringType.Set, 132);
+            msgDesc.Message.Setup(BattleStringType.Set, BattleMessageId.PpAllRecover);
             msgDesc.Message.AddArg((int)pokeId);
             ExecuteFromEventMessage(msgDesc);
         }
@@ -79,7 +79,7 @@ public partial class SectionContainer : ISectionExecutor
                 PokeID = target.GetID(),
                 EffectType = FriendshipEffect.TurnAround,
             };
-            friendDesc.Message.Setup(BattleStringType.Std, 746);
+            friendDesc.Message.Setup(BattleStringType.Std, BattleMessageId.FrItemRecover);
             friendDesc.Message.AddArg(target.GetID());
             friendDesc.Message.AddArg(PokeIDtoClientID(target.GetID()));
             ExecuteFromEventFriendshipEffect(friendDesc);
@@ -101,7 +101,7 @@ public partial class SectionContainer : ISectionExecutor
 
         if (stdMsg)
         {
-            recoverDesc.SuccessMessage.Setup(BattleStringType.Set, 130);
+            recoverDesc.SuccessMessage.Setup(BattleStringType.Set, BattleMessageId.HpRecover);
             recoverDesc.SuccessMessage.AddArg((int)pokeId);
         }
 
@@ -166,7 +166,7 @@ public partial class SectionContainer : ISectionExecutor
 
         if (DamageDrain_Core_Execute(attacker, defender, (ushort)recoverHP, false))
         {
-            _serverCommandPutter.MessageSet(attacker.GetID(), defender, 290);
+            _serverCommandPutter.MessageSet(attacker.GetID(), defender, BattleMessageId.Drain);
         }
     }
 
@@ -598,7 +598,7 @@ public partial class SectionContainer : ISectionExecutor
             uint recoverHP = _eventLauncher.Event_CalcWazaRecoverHP(attacker, target, wazaParam.WazaId);
 
             StrParam defaultMessage = new StrParam();
-            defaultMessage.Setup(BattleStringType.Set, 290);
+            defaultMessage.Setup(BattleStringType.Set, BattleMessageId.HPRecover);
             defaultMessage.AddArg(target.GetID());
 
             _eventLauncher.Event_CheckRecoverMsgCustom(defaultMessage, attacker, target, wazaParam.WazaId);

@@ -839,7 +839,7 @@ public partial class SectionContainer : ISectionExecutor
                 JuryokuCheck_CureSick(p, WazaSick.Telekinesis);
                 // Telekinesis gets an explicit message because its cure runs with the standard
                 // message turned off.
-                _serverCommandPutter.MessageSet(targetId, 346, targetId, 0);
+                _serverCommandPutter.MessageSet(targetId, BattleMessageId.JyuryokuFall, targetId, 0);
             }
         }
     }
@@ -1059,7 +1059,7 @@ public partial class SectionContainer : ISectionExecutor
             if (canAppearTarget)
             {
                 _serverCommandPutter.ActTameWazaHide(targetPoke.GetID(), false);
-                _serverCommandPutter.MessageSet(targetPoke.GetID(), targetPoke, 356);
+                _serverCommandPutter.MessageSet(targetPoke.GetID(), targetPoke, BattleMessageId.FreeFallEnd);
             }
         }
 

@@ -316,7 +316,7 @@ public partial class SectionContainer : ISectionExecutor
         if (unit.MIGAWARI_IsExist())
         {
             // そのポケは既にみがわりを作っている
-            _serverCommandPutter.MessageSet((uint)unit.GetID(), (ushort)134,
+            _serverCommandPutter.MessageSet((uint)unit.GetID(), BattleMessageId.MigawariAlready,
                 (int)unit.GetID()); // MSG_WAZA_MIGAWARI_ALREADY
             return false;
         }
@@ -331,7 +331,7 @@ public partial class SectionContainer : ISectionExecutor
         if (unit.GetHP() <= migawariHP)
         {
             // HPが足りない
-            _serverCommandPutter.MessageSet((uint)unit.GetID(), (ushort)136,
+            _serverCommandPutter.MessageSet((uint)unit.GetID(), BattleMessageId.MigawariFailed,
                 (int)unit.GetID()); // MSG_WAZA_MIGAWARI_HP
             return false;
         }
@@ -351,7 +351,7 @@ public partial class SectionContainer : ISectionExecutor
         // エフェクト
         _serverCommandPutter.ActCreateMigawari(pokePos);
 
-        _serverCommandPutter.MessageSet((uint)unit.GetID(), (ushort)135,
+        _serverCommandPutter.MessageSet((uint)unit.GetID(), BattleMessageId.MigawariCreate,
             (int)unit.GetID()); // MSG_WAZA_MIGAWARI_CREATE
 
         return true;
@@ -366,7 +366,7 @@ public partial class SectionContainer : ISectionExecutor
 
         if (canPutDefaultMessage)
         {
-            _serverCommandPutter.MessageSet((uint)unit.GetID(), (ushort)137,
+            _serverCommandPutter.MessageSet((uint)unit.GetID(), BattleMessageId.MigawariDelete,
                 (int)unit.GetID()); // MSG_WAZA_MIGAWARI_DOWN
         }
 
@@ -801,7 +801,7 @@ public partial class SectionContainer : ISectionExecutor
         }
 
         StrParam strParam = new StrParam();
-        strParam.Setup(BattleStringType.Std, (ushort)577); // STRID_STD_KICKBACK
+        strParam.Setup(BattleStringType.Std, BattleMessageId.ReactionDmg); // STRID_STD_KICKBACK
         strParam.AddArg(attacker.GetID());
 
         SimpleDamage_Execute(attacker, kickbackDamage, DamageCause.MoveRecoil, attacker.GetID(),
@@ -961,7 +961,7 @@ public partial class SectionContainer : ISectionExecutor
     private void Koraeru_OnByDefender(BattleUnit unit)
     {
         uint id = unit.GetID();
-        _serverCommandPutter.MessageSet(id, (ushort)337, (int)id);
+        _serverCommandPutter.MessageSet(id, BattleMessageId.Koraeru_Exe, (int)id);
     }
 
     private void Koraeru_OnByFriendship(BattleUnit unit)

@@ -48,7 +48,7 @@ namespace BattleEngine.Section
             {
                 PokePosition pokePos = this.GetPokePos(target.GetID());
                 this._serverCommandPutter.ActMigawariDelete(pokePos);
-                this._serverCommandPutter.MessageStd(target.GetID(), (ushort)137, (int)target.GetID());
+                this._serverCommandPutter.MessageStd(target.GetID(), BattleMessageId.MigawariDelete, (int)target.GetID());
             }
         }
 
@@ -558,7 +558,7 @@ namespace BattleEngine.Section
                     {
                         if (isForceTokuseiWindow && this._mainModule.IsPokeItemConsumeBattle())
                         {
-                            _serverCommandPutter.MessageStd(userPokeID, (ushort)1000, (int)itemID);
+                            _serverCommandPutter.MessageStd(userPokeID, BattleMessageId.ItemLost, (int)itemID);
                         }
 
                         if (this._sharedData.GetItemChangeCount(unitID) == changeCount)

@@ -219,7 +219,7 @@ public partial class SectionContainer : ISectionExecutor
         {
             if (isFailMsgEnable)
             {
-                _serverCommandPutter.MessageSet(unit.GetID(), 285, (int)unit.GetID());
+                _serverCommandPutter.MessageSet(unit.GetID(), BattleMessageId.KaifukuFujiExe, (int)unit.GetID());
             }
             return true;
         }
@@ -343,7 +343,7 @@ public partial class SectionContainer : ISectionExecutor
 
     private void RankEffect_PutFailMessage_Migawari(uint atkPokeID, BattleUnit target)
     {
-        _serverCommandPutter.MessageSet(atkPokeID, target, 72);
+        _serverCommandPutter.MessageSet(atkPokeID, target, BattleMessageId.NoEffect);
     }
 
     #endregion
@@ -768,7 +768,7 @@ public partial class SectionContainer : ISectionExecutor
         else
         {
             //メッセージが指定されていなければデフォルトメッセージを表示する
-            _serverCommandPutter.MessageSet(pokeParam.GetID(), 159, (int)pokeParam.GetID());
+            _serverCommandPutter.MessageSet(pokeParam.GetID(), BattleMessageId.IllusionBreak, (int)pokeParam.GetID());
         }
 
         result.IsSucceeded = true;
@@ -835,7 +835,7 @@ public partial class SectionContainer : ISectionExecutor
 
         if (FreeFallStart_GetWeight(target) >= 2000)
         {
-            _serverCommandPutter.MessageSet(desc.AttackerID, target, 387);
+            _serverCommandPutter.MessageSet(desc.AttackerID, target, BattleMessageId.FreeFallFail);
             result.IsFailMessageDisplayed = true;
             return result;
         }
@@ -879,7 +879,7 @@ public partial class SectionContainer : ISectionExecutor
     {
         //守られなどの守護ワザに成功した時の処理をそらをとばれた側で行う
         _serverCommandPutter.EffectByPos(target, 118);
-        _serverCommandPutter.MessageSet(attacker.GetID(), 174, (int)target.GetID());
+        _serverCommandPutter.MessageSet(attacker.GetID(), BattleMessageId.Mamoru, (int)target.GetID());
         if (wazaParam != null)
         {
             _eventLauncher.Event_MamoruSuccess(attacker, target, wazaParam.Value);
@@ -936,7 +936,7 @@ public partial class SectionContainer : ISectionExecutor
             if (target != null)
             {
                 _serverCommandPutter.ActTameWazaHide(desc.TargetPokeID, false);
-                _serverCommandPutter.MessageSet(target.GetID(), target, 356);
+                _serverCommandPutter.MessageSet(target.GetID(), target, BattleMessageId.FreeFallEnd);
             }
         }
 

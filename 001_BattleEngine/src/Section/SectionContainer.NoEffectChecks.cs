@@ -253,7 +253,7 @@ namespace BattleEngine.Section
             {
                 if (CheckNotEffect_Affinity_IsNoEffectByType(attacker, target, in wazaParam))
                 {
-                    _serverCommandPutter.MessageSet(attacker.GetID(), 72, target.GetID());     // 72 はワザにはこうかがない
+                    _serverCommandPutter.MessageSet(attacker.GetID(), BattleMessageId.NoEffect, target.GetID());     // 72 はワザにはこうかがない
                     // Removing during the Seek walk is the pattern used by every loop here; the
                     // set keeps its cursor valid across Remove.
                     targets.Remove(target);
@@ -310,7 +310,7 @@ namespace BattleEngine.Section
             // a second failure line from appearing.
             if (!seted && GetActionSharedData().IsWazaFailMessageDisplayed == false && GetActionSharedData().IsWazaFailMessageRoundUp)
             {
-                _serverCommandPutter.MessageStd(attacker.GetID(), 567);      // 成功しなかったメッセージ
+                _serverCommandPutter.MessageStd(attacker.GetID(), BattleMessageId.WazaFail);      // 成功しなかったメッセージ
             }
         }
 
@@ -438,7 +438,7 @@ namespace BattleEngine.Section
                         }
                     case SimpleEffectFailManager.FailCause.Migawari:
                         {
-                            _serverCommandPutter.MessageSet(attacker.GetID(), 72, target.GetID());     // 72 はワザにはこうかがない
+                            _serverCommandPutter.MessageSet(attacker.GetID(), BattleMessageId.NoEffect, target.GetID());     // 72 はワザにはこうかがない
                             GetActionSharedData().IsWazaFailMessageDisplayed = true;
                             break;
                         }
@@ -555,7 +555,7 @@ namespace BattleEngine.Section
                 // one-hit-KO move.
                 if (attackerLevel < targetLevel)
                 {
-                    _serverCommandPutter.MessageSet(attacker.GetID(), target, 74);          // 74 は相手のほうがレベルが高くためにきかなかった
+                    _serverCommandPutter.MessageSet(attacker.GetID(), target, BattleMessageId.NotEffectIchigeki);          // 74 は相手のほうがレベルが高くためにきかなかった
                     targets.Remove(target);
                     continue;
                 }
@@ -640,7 +640,7 @@ namespace BattleEngine.Section
                     {
                         if (fEnableMessage)
                         {
-                            _serverCommandPutter.MessageSet(attacker.GetID(), 72, target.GetID());   // 72 はワザにはこうかがない
+                            _serverCommandPutter.MessageSet(attacker.GetID(), BattleMessageId.NoEffect, target.GetID());   // 72 はワザにはこうかがない
                             GetActionSharedData().IsWazaFailMessageDisplayed = true;
                         }
                     }

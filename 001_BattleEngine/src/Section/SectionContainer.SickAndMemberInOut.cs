@@ -212,7 +212,7 @@ namespace BattleEngine.Section
                     // ハンドラ登録
                     SectionUtil.AddTokuseiHandler(_serverCommandPutter, _eventLauncher, target);
 
-                    _serverCommandPutter.MessageSet((uint)attacker.GetID(), target, 76);
+                    _serverCommandPutter.MessageSet((uint)attacker.GetID(), target, BattleMessageId.ChangeForm);
                 }
             }
         }
@@ -289,7 +289,7 @@ namespace BattleEngine.Section
                     // HP満タンで回復できない
                     if (isDisplayFailMessage_HPFull)
                     {
-                        _serverCommandPutter.MessageSet(userPokeID, targetUnit, 287);
+                        _serverCommandPutter.MessageSet(userPokeID, targetUnit, BattleMessageId.HPFull);
                     }
                     return false;
                 case HpRecoverFailCause.Other:
@@ -321,7 +321,7 @@ namespace BattleEngine.Section
                 else if (itemID != 0)
                 {
                     // アイテムによる回復のメッセージを流す
-                    _serverCommandPutter.MessageSet(userPokeID, 293, (int)targetPokeID,
+                    _serverCommandPutter.MessageSet(userPokeID, BattleMessageId.UseItem_RecoverHP, (int)targetPokeID,
                         (int)itemID);
                 }
             }
@@ -905,7 +905,7 @@ namespace BattleEngine.Section
             // 死亡メッセージを表示
             if (isDeadMessageDisplay)
             {
-                _serverCommandPutter.MessageSet(deadPokeID, 0, (int)deadPokeID);
+                _serverCommandPutter.MessageSet(deadPokeID, BattleMessageId.Dead, (int)deadPokeID);
             }
 
             // The cause ID and cause are read only after the death is recorded and the message

@@ -251,27 +251,27 @@ public partial class SectionContainer : ISectionExecutor
         switch (sick)
         {
             case WazaSick.Sleep:
-                desc.SuccessSpMessage.Setup(BattleStringType.Std, 734);
+                desc.SuccessSpMessage.Setup(BattleStringType.Std, BattleMessageId.FR_CureNemuri);
                 desc.SuccessSpMessage.AddArg((int)pokeID);
                 desc.SuccessSpMessage.AddArg(clientID);
                 break;
             case WazaSick.Poison:
-                desc.SuccessSpMessage.Setup(BattleStringType.Std, 735);
+                desc.SuccessSpMessage.Setup(BattleStringType.Std, BattleMessageId.FR_CureDoku);
                 desc.SuccessSpMessage.AddArg((int)pokeID);
                 desc.SuccessSpMessage.AddArg(clientID);
                 break;
             case WazaSick.Burn:
-                desc.SuccessSpMessage.Setup(BattleStringType.Std, 736);
+                desc.SuccessSpMessage.Setup(BattleStringType.Std, BattleMessageId.FR_CureYakedo);
                 desc.SuccessSpMessage.AddArg((int)pokeID);
                 desc.SuccessSpMessage.AddArg(clientID);
                 break;
             case WazaSick.Paralysis:
-                desc.SuccessSpMessage.Setup(BattleStringType.Std, 737);
+                desc.SuccessSpMessage.Setup(BattleStringType.Std, BattleMessageId.FR_CureMahi);
                 desc.SuccessSpMessage.AddArg((int)pokeID);
                 desc.SuccessSpMessage.AddArg(clientID);
                 break;
             case WazaSick.Freeze:
-                desc.SuccessSpMessage.Setup(BattleStringType.Std, 738);
+                desc.SuccessSpMessage.Setup(BattleStringType.Std, BattleMessageId.FR_CureKoori);
                 desc.SuccessSpMessage.AddArg((int)pokeID);
                 desc.SuccessSpMessage.AddArg(clientID);
                 break;
@@ -401,7 +401,7 @@ public partial class SectionContainer : ISectionExecutor
         switch (weather)
         {
             case BattleWeather.Sandstorm:
-                strParam.Setup(BattleStringType.Set, 68);
+                strParam.Setup(BattleStringType.Set, BattleMessageId.WeatherDmgSand);
                 strParam.AddArg((int)pokeID);
                 break;
             default:
@@ -583,8 +583,8 @@ public partial class SectionContainer : ISectionExecutor
         {
             WazaSick.Poison => BattleMessageId.DokuDamage,
             WazaSick.Burn => BattleMessageId.YakedoDamage,
-            WazaSick.Nightmare => 109,
-            WazaSick.Curse => 127,
+            WazaSick.Nightmare => BattleMessageId.AkumuDamage,
+            WazaSick.Curse => BattleMessageId.NoroiDamage,
             _ => -1,
         };
     }
@@ -612,7 +612,7 @@ public partial class SectionContainer : ISectionExecutor
         {
             PokeID = (byte)pokeID,
         };
-        desc.Message.Setup(BattleStringType.Set, 131);
+        desc.Message.Setup(BattleStringType.Set, BattleMessageId.HorobiCountDown);
         desc.Message.AddArg((int)pokeID);
         desc.Message.AddArg(count);
 
@@ -653,7 +653,7 @@ public partial class SectionContainer : ISectionExecutor
             ExEffectPos_To = _battleEnv.GetBattleEnvUtil().PokeIdToPokePos(unitID),
         };
 
-        desc.SuccessMessage.Setup(BattleStringType.Set, 204);
+        desc.SuccessMessage.Setup(BattleStringType.Set, BattleMessageId.YadorigiTurn);
         desc.SuccessMessage.AddArg((int)unitID);
         var result = ExecuteFromEventDamage(desc);
 
@@ -691,7 +691,7 @@ public partial class SectionContainer : ISectionExecutor
             DamagedPokeID = 0,
             RecoverHP = (ushort)unit.GetOriginalMaxHP().QuotMaxHP(16)
         };
-        desc.SuccessMessage.Setup(BattleStringType.Set, 242);
+        desc.SuccessMessage.Setup(BattleStringType.Set, BattleMessageId.NeWoHaruRecover);
         desc.SuccessMessage.AddArg((int)pokeID);
 
         ExecuteFromEventDrainHP(desc);
@@ -763,7 +763,7 @@ public partial class SectionContainer : ISectionExecutor
             desc.ExEffectPos_From = _battleEnv.GetBattleEnvUtil().PokeIdToPokePos((byte)unitID);
             desc.ExEffectPos_To = PokePosition.Null;
         }
-        desc.SuccessMessage.Setup(BattleStringType.Set, 125);
+        desc.SuccessMessage.Setup(BattleStringType.Set, BattleMessageId.BindDamage);
         desc.SuccessMessage.AddArg((int)unitID);
         desc.SuccessMessage.AddArg((ushort)wazaNo);
 
@@ -784,7 +784,7 @@ public partial class SectionContainer : ISectionExecutor
             DamagedPokeID = 0,
             RecoverHP = (ushort)unit.GetOriginalMaxHP().QuotMaxHP(16)
         };
-        desc.SuccessMessage.Setup(BattleStringType.Set, 244);
+        desc.SuccessMessage.Setup(BattleStringType.Set, BattleMessageId.AquaRingRecover);
         desc.SuccessMessage.AddArg((int)unitID);
         ExecuteFromEventDrainHP(desc);
     }

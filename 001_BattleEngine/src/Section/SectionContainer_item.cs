@@ -170,12 +170,12 @@ namespace BattleEngine.Section
                     var type1 = desc.NextType.Type1;
 
                     // デフォルトの成功メッセージ
-                    _serverCommandPutter.MessageSet(desc.PokeID, 288, desc.PokeID, (byte)type1);
+                    _serverCommandPutter.MessageSet(desc.PokeID, BattleMessageId.ChangePokeType, desc.PokeID, (byte)type1);
                 }
                 else if (desc.IsFailMessageEnable)
                 {
                     // デフォルトの失敗メッセージ
-                    _serverCommandPutter.MessageStd(desc.PokeID, 567);
+                    _serverCommandPutter.MessageStd(desc.PokeID, BattleMessageId.WazaFail);
                 }
             }
 
@@ -222,7 +222,7 @@ namespace BattleEngine.Section
                 if (!unit.IsMatchType(desc.ExType))
                 {
                     _serverCommandPutter.ExPokeType(desc.PokeID, desc.ExType, desc.ExTypeCause);
-                    _serverCommandPutter.MessageSet(desc.PokeID, 289, desc.PokeID, (byte)desc.ExType);
+                    _serverCommandPutter.MessageSet(desc.PokeID, BattleMessageId.ExPokeType, desc.PokeID, (byte)desc.ExType);
 
                     // 成功
                     result.IsSucceeded = true;
@@ -450,7 +450,7 @@ namespace BattleEngine.Section
                 _serverCommandPutter.ActSkillSwap(attacker_id, target_id, user_tok, target_tok);
             }
 
-            _serverCommandPutter.MessageSet(user.GetID(), user, 169);
+            _serverCommandPutter.MessageSet(user.GetID(), user, BattleMessageId.SkillSwap);
 
             // 特性変更直前イベント呼出し
             _eventLauncher.Event_ChangeTokuseiBefore((byte)attacker_id, user_tok, target_tok);
@@ -740,7 +740,7 @@ namespace BattleEngine.Section
 
             if (_mainModule.IsPokeItemConsumeBattle())
             {
-                _serverCommandPutter.MessageStd(user.GetID(), 1000, (int)itemID);
+                _serverCommandPutter.MessageStd(user.GetID(), BattleMessageId.ItemLost, (int)itemID);
             }
 
             this.AfterItemEquip_Execute(user, itemID, !desc.IsKinomiCheckDisable);
@@ -955,11 +955,11 @@ namespace BattleEngine.Section
             var targetPoke = (targetPokeID != 0) ? this.GetUnitParam(targetPokeID) : null;
 
             // The use message is always shown first, whatever the item's outcome.
-            this._serverCommandPutter.MessageStd(unit.GetID(), 517, useClientID, itemID);
+            this._serverCommandPutter.MessageStd(unit.GetID(), BattleMessageId.UseItemSelf, useClientID, itemID);
 
             if (itemID == 846)
             {
-                this._serverCommandPutter.MessageStd(unit.GetID(), 563);
+                this._serverCommandPutter.MessageStd(unit.GetID(), BattleMessageId.UseItemNoEffect);
             }
             else if (ItemDataSystem.IsBall(itemID))
             {
@@ -980,13 +980,13 @@ namespace BattleEngine.Section
                 }
                 else
                 {
-                    this._serverCommandPutter.MessageStd(unit.GetID(), 563);
+                    this._serverCommandPutter.MessageStd(unit.GetID(), BattleMessageId.UseItemNoEffect);
                 }
             }
             else if (!UseItemCore_CanUseItem(itemID, targetArea, targetPos))
             {
                 // 使うことが出来ないイベント
-                this._serverCommandPutter.MessageStd(unit.GetID(), 701);
+                this._serverCommandPutter.MessageStd(unit.GetID(), BattleMessageId.ItemNoEffPos);
             }
             else
             {
@@ -1023,7 +1023,7 @@ namespace BattleEngine.Section
                 }
                 else
                 {
-                    this._serverCommandPutter.MessageStd(unit.GetID(), 563);
+                    this._serverCommandPutter.MessageStd(unit.GetID(), BattleMessageId.UseItemNoEffect);
                 }
             }
         }
@@ -1163,7 +1163,7 @@ namespace BattleEngine.Section
 
                 var desc = new BattleEngine.Section.FromEventMessageDescription();
                 desc.PokeID = 0;
-                desc.Message.Setup(BattleStringType.Std, 639);
+                desc.Message.Setup(BattleStringType.Std, BattleMessageId.SiroiKiri);
                 desc.Message.AddArg((byte)side);
 
                 ExecuteFromEventMessage(desc);
@@ -1188,7 +1188,7 @@ namespace BattleEngine.Section
                 PokeID = (byte)targetID,
                 RecoverHP = (ushort)recoverAmount
             };
-            desc.ReliveMessage.Setup(BattleStringType.Set, 1);
+            desc.ReliveMessage.Setup(BattleStringType.Set, BattleMessageId.Relive);
             desc.ReliveMessage.AddArg((int)targetID);
 
             ExecuteRelive(desc);
@@ -1230,7 +1230,7 @@ namespace BattleEngine.Section
             if (!target.CONTFLAG_Get(BattleEngine.Daldedor.Unit.ContFlag.KiaiDame))
             {
                 _serverCommandPutter.SetContFlag(target, BattleEngine.Daldedor.Unit.ContFlag.KiaiDame);
-                _serverCommandPutter.MessageSet(userPoke.GetID(), 336, target.GetID());
+                _serverCommandPutter.MessageSet(userPoke.GetID(), BattleMessageId.KiaiDame, target.GetID());
                 return true;
             }
             return false;
@@ -1264,7 +1264,7 @@ namespace BattleEngine.Section
                     WazaIdx = actParam,
                     IsDeadPokeEnable = true,
                 };
-                desc.SuccessMessage.Setup(BattleStringType.Set, 131);
+                desc.SuccessMessage.Setup(BattleStringType.Set, BattleMessageId.PpRecover);
                 desc.SuccessMessage.AddArg((int)targetID);
                 desc.SuccessMessage.AddArg((ushort)target.WAZA_GetID_Org(actParam));
                 ExecuteFromEventRecoverPP(desc);
