@@ -21,12 +21,12 @@ namespace BattleEngine.Section
         {
             // Only records marked as decoy hits are handled here; the fighter's own HP is not
             // touched for them.
-            for (byte index = 0; (int)index < (int)dmgResult.GetTargetCount(); ++index)
+            for (byte index = 0; index < (int)dmgResult.GetTargetCount(); ++index)
             {
-                ref DamageCalcResult.HitRecord local = ref dmgResult.Record[(int)index];
+                ref DamageCalcResult.HitRecord local = ref dmgResult.Record[index];
                 if (local.IsMigawari)
                 {
-                    BattleUnit unitParam = this.GetUnitParam((uint)local.PokeId);
+                    BattleUnit unitParam = this.GetUnitParam(local.PokeId);
                     this.FightDamageSide_AddDamageToMigawari(unitParam, wazaParam, local.Damage, local.Affinity);
                 }
             }
@@ -48,7 +48,7 @@ namespace BattleEngine.Section
             {
                 PokePosition pokePos = this.GetPokePos(target.GetID());
                 this._serverCommandPutter.ActMigawariDelete(pokePos);
-                this._serverCommandPutter.MessageStd(target.GetID(), BattleMessageId.MigawariDelete, (int)target.GetID());
+                this._serverCommandPutter.MessageStd(target.GetID(), BattleMessageId.MigawariDelete, target.GetID());
             }
         }
 
@@ -68,14 +68,14 @@ namespace BattleEngine.Section
             // The attacker is checked before the targets only if the pre-target event allows it;
             // the attacker is always checked again at the end.
             this.CheckAttackerDead_Execute(attacker, wazaParam);
-            for (byte idx = 0; (int)idx < (int)dmgResult.GetTargetCount(); ++idx)
+            for (byte idx = 0; idx < (int)dmgResult.GetTargetCount(); ++idx)
             {
-                ref DamageCalcResult.HitRecord localRef = ref dmgResult.Record[(int)idx];
+                ref DamageCalcResult.HitRecord localRef = ref dmgResult.Record[idx];
                 // Hits absorbed by a decoy never knock out the real fighter, so those records are
                 // skipped here.
                 if (!localRef.IsMigawari)
                 {
-                    BattleUnit unitParam = this.GetUnitParam((uint)localRef.PokeId);
+                    BattleUnit unitParam = this.GetUnitParam(localRef.PokeId);
                     PglRecordParam pglRecordParam = new PglRecordParam(attacker, wazaParam.OrgWazaNo);
                     // Only target knockouts carry a record naming the attacker and the original
                     // move; attacker checks pass null.
@@ -94,18 +94,18 @@ namespace BattleEngine.Section
         {
             // A multi-hit move uses one fixed effect for every critical hit instead of the
             // per-attacker effect or the friendship effect.
-            bool isPluralHitWaza = (int)dmgResult.RealHitCount > 1;
-            for (byte index = 0; (int)index < (int)dmgResult.GetTargetCount(); ++index)
+            bool isPluralHitWaza = dmgResult.RealHitCount > 1;
+            for (byte index = 0; index < (int)dmgResult.GetTargetCount(); ++index)
             {
-                ref DamageCalcResult.HitRecord local = ref dmgResult.Record[(int)index];
+                ref DamageCalcResult.HitRecord local = ref dmgResult.Record[index];
                 // Critical hits taken by a decoy get no message, talk check or after-critical
                 // event.
                 if (!local.IsMigawari && local.IsCritical)
                 {
-                    BattleUnit unitParam = this.GetUnitParam((uint)local.PokeId);
+                    BattleUnit unitParam = this.GetUnitParam(local.PokeId);
                     CriticalType criticalType = local.IsCriticalByFriendship ? CriticalType.Friendship : CriticalType.Normal;
                     this.CriticalMsg_PutMessage(attacker, unitParam, criticalType, isPluralHitWaza);
-                    this.CheckBattleTalk(TalkCheckCategory.Critical, (uint)unitParam.GetID());
+                    this.CheckBattleTalk(TalkCheckCategory.Critical, unitParam.GetID());
                     this._eventLauncher.Event_AfterCritical(wazaParam, attacker, unitParam);
                 }
             }
@@ -121,7 +121,7 @@ namespace BattleEngine.Section
             // still shows the multi-hit effect on the target.
             if (isPluralHitWaza)
             {
-                this._serverCommandPutter.EffectByPos(target, (ushort)253);
+                this._serverCommandPutter.EffectByPos(target, 253);
             }
             else if (criticalType == CriticalType.Normal)
             {
@@ -131,7 +131,7 @@ namespace BattleEngine.Section
             else
             {
                 // A friendship critical shows its effect on the attacker, not on the target.
-                this._serverCommandPutter.EffectByPos(attacker, (ushort)254);
+                this._serverCommandPutter.EffectByPos(attacker, 254);
                 this._serverCommandPutter.ActFriendshipEffect(attacker.GetID(), FriendshipEffect.Heart);
             }
         }
@@ -144,19 +144,19 @@ namespace BattleEngine.Section
         private byte CheckRealHitPoke_Execute(in DamageCalcResult dmgResult, DamageProcParams outParams)
         {
             byte num1 = 0;
-            for (byte index = 0; (uint)index < (uint)dmgResult.GetTargetCount(); ++index)
+            for (byte index = 0; index < dmgResult.GetTargetCount(); ++index)
             {
-                ref DamageCalcResult.HitRecord local = ref dmgResult.Record[(int)index];
+                ref DamageCalcResult.HitRecord local = ref dmgResult.Record[index];
                 if (!local.IsMigawari)
                 {
-                    outParams.Unit[(int)num1] = this.GetUnitParam((uint)local.PokeId);
-                    outParams.Dmg[(int)num1] = local.Damage;
-                    outParams.AffAry[(int)num1] = local.Affinity;
-                    outParams.KoraeruCause[(int)num1] = local.SurviveCause;
+                    outParams.Unit[num1] = this.GetUnitParam(local.PokeId);
+                    outParams.Dmg[num1] = local.Damage;
+                    outParams.AffAry[num1] = local.Affinity;
+                    outParams.KoraeruCause[num1] = local.SurviveCause;
                     if (local.IsCritical)
-                        outParams.CriticalTypes[(int)num1] = local.IsCriticalByFriendship ? CriticalType.Friendship : CriticalType.Normal;
+                        outParams.CriticalTypes[num1] = local.IsCriticalByFriendship ? CriticalType.Friendship : CriticalType.Normal;
                     else
-                        outParams.CriticalTypes[(int)num1] = CriticalType.None;
+                        outParams.CriticalTypes[num1] = CriticalType.None;
                     ++num1;
                 }
             }

@@ -72,7 +72,7 @@ namespace BattleEngine.Event.Handler
             // Any other species fails the move.
             if (param.GetHenshinDevNo() != DevNo.Morupeko)
             {
-                HandlerCommon.RewriteEventVar(args, (EventVarLabel)EventVarLabel.FailCause, (int)MoveFailCause.AuraGuruma);
+                HandlerCommon.RewriteEventVar(args, EventVarLabel.FailCause, (int)MoveFailCause.AuraGuruma);
             }
         }
 
@@ -95,7 +95,7 @@ namespace BattleEngine.Event.Handler
             // Dark-type move.
             if (param.GetFormNo() == FormNo.SheimiSky)
             {
-                HandlerCommon.RewriteEventVar(args, (EventVarLabel)EventVarLabel.WazaType, (int)PokeType.Dark);
+                HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaType, (int)PokeType.Dark);
             }
         }
 
@@ -125,7 +125,7 @@ namespace BattleEngine.Event.Handler
             // Any user that is not this transformed species fails the move.
             if (param.GetHenshinDevNo() != DevNo.Daakurai)
             {
-                HandlerCommon.RewriteEventVar(args, (EventVarLabel)EventVarLabel.FailCause, (int)MoveFailCause.DarkVoidNonDarkrai);
+                HandlerCommon.RewriteEventVar(args, EventVarLabel.FailCause, (int)MoveFailCause.DarkVoidNonDarkrai);
             }
         }
 
@@ -209,7 +209,7 @@ namespace BattleEngine.Event.Handler
             {
                 resultType = type.TypeEx;
             }
-            HandlerCommon.RewriteEventVar(args, (EventVarLabel)EventVarLabel.WazaType, (int)resultType);
+            HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaType, (int)resultType);
         }
 
         //============================================================
@@ -253,7 +253,7 @@ namespace BattleEngine.Event.Handler
             BattleUnit unit = HandlerCommon.GetUnitParam(args, pokeID);
             if (unit.CheckSick(WazaSick.HealBlock))
             {
-                HandlerCommon.RewriteEventVar(args, (EventVarLabel)EventVarLabel.FailCause, (int)MoveFailCause.HealBlock);
+                HandlerCommon.RewriteEventVar(args, EventVarLabel.FailCause, (int)MoveFailCause.HealBlock);
             }
         }
 
@@ -514,7 +514,7 @@ namespace BattleEngine.Event.Handler
             BattleUnit target = HandlerCommon.GetUnitParam(args, targetID);
             if (target.IsMatchType(PokeType.Ghost))
             {
-                HandlerCommon.RewriteEventVar(args, (EventVarLabel)EventVarLabel.WazaNoeffectFlag, true);
+                HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaNoeffectFlag, true);
             }
         }
 
@@ -551,7 +551,7 @@ namespace BattleEngine.Event.Handler
             // The move counts as consumed if either of the two conditions was added.
             if (successLight || successHeavy)
             {
-                HandlerCommon.RewriteEventVar(args, (EventVarLabel)EventVarLabel.WazaSyouhiFlag, true);
+                HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaSyouhiFlag, true);
             }
         }
 
@@ -582,7 +582,7 @@ namespace BattleEngine.Event.Handler
                 // Only the target's main status condition is cured. If it has none (zero), nothing
                 // is cured and no heal follows.
                 WazaSickExtended sick = (WazaSickExtended)unit.GetPokeSick();
-                if ((ushort)sick != 0)
+                if (sick != 0)
                 {
                     CureSickDescription desc = new CureSickDescription();
                     desc.PokeID = (byte)pokeID;
@@ -609,7 +609,7 @@ namespace BattleEngine.Event.Handler
             desc2.SuccessMessage.Setup(BattleStringType.Set, 0);
             desc2.SuccessMessage.AddArg((int)pokeID);
             HandlerCommon.RecoverHP(args, desc2);
-            HandlerCommon.RewriteEventVar(args, (EventVarLabel)EventVarLabel.WazaSyouhiFlag, true);
+            HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaSyouhiFlag, true);
         }
 
         //============================================================
@@ -664,7 +664,7 @@ namespace BattleEngine.Event.Handler
                 desc2.SuccessMessage.AddArg((int)pokeID);
                 HandlerCommon.DrainHP(args, desc2);
             }
-            HandlerCommon.RewriteEventVar(args, (EventVarLabel)EventVarLabel.WazaSyouhiFlag, true);
+            HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaSyouhiFlag, true);
         }
 
         //============================================================
@@ -699,7 +699,7 @@ namespace BattleEngine.Event.Handler
             bool success = HandlerCommon.AddSick(args, desc);
             if (success)
             {
-                HandlerCommon.RewriteEventVar(args, (EventVarLabel)EventVarLabel.WazaSyouhiFlag, true);
+                HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaSyouhiFlag, true);
             }
         }
 
@@ -749,7 +749,7 @@ namespace BattleEngine.Event.Handler
                 desc.Message.AddArg((int)pokeID);
                 HandlerCommon.Message(args, desc);
             }
-            HandlerCommon.RewriteEventVar(args, (EventVarLabel)EventVarLabel.WazaSyouhiFlag, true);
+            HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaSyouhiFlag, true);
         }
 
         //============================================================
@@ -783,7 +783,7 @@ namespace BattleEngine.Event.Handler
             BattleUnit unit = HandlerCommon.GetUnitParam(args, pokeID);
             if (!unit.IsMatchType(PokeType.Fire))
             {
-                HandlerCommon.RewriteEventVar(args, (EventVarLabel)EventVarLabel.FailFlag, true);
+                HandlerCommon.RewriteEventVar(args, EventVarLabel.FailFlag, true);
             }
         }
 
@@ -796,7 +796,7 @@ namespace BattleEngine.Event.Handler
             BattleUnit unit = HandlerCommon.GetUnitParam(args, pokeID);
             if (!unit.IsMatchType(PokeType.Fire))
             {
-                HandlerCommon.RewriteEventVar(args, (EventVarLabel)EventVarLabel.FailCause, (int)MoveFailCause.WazaMelt);
+                HandlerCommon.RewriteEventVar(args, EventVarLabel.FailCause, (int)MoveFailCause.WazaMelt);
             }
         }
 
