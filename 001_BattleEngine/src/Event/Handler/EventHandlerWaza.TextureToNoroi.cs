@@ -194,8 +194,7 @@ public static partial class EventHandlerWaza
 		// The flag array must be cleared before bits are set. Otherwise leftover bits would remove
 		// effects that are not in the list.
 		BitFlagArray.Construct(sideEffectRemoveDescription.Flags, (byte)sideEffectRemoveDescription.Flags.Length);
-		BtlSideEffect[] kiribaraiDefenderSideEffects = KiribaraiDefenderSideEffects;
-		foreach (BtlSideEffect effect in kiribaraiDefenderSideEffects)
+		foreach (BtlSideEffect effect in KiribaraiDefenderSideEffects)
 		{
 			BitFlagArray.Set(sideEffectRemoveDescription.Flags, (uint)effect);
 		}
@@ -208,8 +207,7 @@ public static partial class EventHandlerWaza
 			Side = HandlerCommon.PokeIDtoSide(args, pokeID)
 		};
 		BitFlagArray.Construct(sideEffectRemoveDescription2.Flags, (byte)sideEffectRemoveDescription2.Flags.Length);
-		BtlSideEffect[] kiribaraiAttackerSideEffects = KiribaraiAttackerSideEffects;
-		foreach (BtlSideEffect effect2 in kiribaraiAttackerSideEffects)
+		foreach (BtlSideEffect effect2 in KiribaraiAttackerSideEffects)
 		{
 			BitFlagArray.Set(sideEffectRemoveDescription2.Flags, (uint)effect2);
 		}
