@@ -188,7 +188,7 @@ public partial class SectionContainer : ISectionExecutor
         PokePosition posFrom = GetPokePos(id);
         if (isEffectEnable && posFrom != PokePosition.Null)
         {
-            _serverCommandPutter.EffectByPos(posFrom, 51);
+            _serverCommandPutter.EffectByPos(posFrom, BattleEffectNo.HpRecover);
         }
 
         _serverCommandPutter.SimpleHp(unit, recoverHP, DamageCause.Other, 0, isEffectEnable);
@@ -878,7 +878,7 @@ public partial class SectionContainer : ISectionExecutor
     private void MamoruSuccess_Execute(BattleUnit attacker, BattleUnit target, WazaParam? wazaParam)
     {
         //守られなどの守護ワザに成功した時の処理をそらをとばれた側で行う
-        _serverCommandPutter.EffectByPos(target, 118);
+        _serverCommandPutter.EffectByPos(target, BattleEffectNo.Guard);
         _serverCommandPutter.MessageSet(attacker.GetID(), BattleMessageId.Mamoru, (int)target.GetID());
         if (wazaParam != null)
         {

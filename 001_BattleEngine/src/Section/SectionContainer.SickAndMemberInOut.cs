@@ -68,31 +68,31 @@ namespace BattleEngine.Section
             switch (sick)
             {
                 case WazaSick.Poison:
-                    _serverCommandPutter.EffectByPos(target, 43);
+                    _serverCommandPutter.EffectByPos(target, BattleEffectNo.Doku);
                     break;
 
                 case WazaSick.Burn:
-                    _serverCommandPutter.EffectByPos(target, 44);
+                    _serverCommandPutter.EffectByPos(target, BattleEffectNo.Yakedo);
                     break;
 
                 case WazaSick.Paralysis:
-                    _serverCommandPutter.EffectByPos(target, 46);
+                    _serverCommandPutter.EffectByPos(target, BattleEffectNo.Mahi);
                     break;
 
                 case WazaSick.Freeze:
-                    _serverCommandPutter.EffectByPos(target, 45);
+                    _serverCommandPutter.EffectByPos(target, BattleEffectNo.Koori);
                     break;
 
                 case WazaSick.Sleep:
-                    _serverCommandPutter.EffectByPos(target, 42);
+                    _serverCommandPutter.EffectByPos(target, BattleEffectNo.Nemuri);
                     break;
 
                 case WazaSick.Confusion:
-                    _serverCommandPutter.EffectByPos(target, 47);
+                    _serverCommandPutter.EffectByPos(target, BattleEffectNo.Konran);
                     break;
 
                 case WazaSick.Infatuation:
-                    _serverCommandPutter.EffectByPos(target, 48);
+                    _serverCommandPutter.EffectByPos(target, BattleEffectNo.Meromero);
                     break;
             }
         }

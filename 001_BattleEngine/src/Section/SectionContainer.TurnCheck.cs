@@ -388,7 +388,7 @@ public partial class SectionContainer : ISectionExecutor
         if (canPutMessage)
             TurnCheck_Weather_Message(weather, target.GetID());
 
-        ViewEffect_Execute(124, _battleEnv.GetBattleEnvUtil().PokeIdToPokePos(target.GetID()), PokePosition.Null, isQueueReserved: false, 0);
+        ViewEffect_Execute(BattleEffectNo.WeatherDamage, _battleEnv.GetBattleEnvUtil().PokeIdToPokePos(target.GetID()), PokePosition.Null, isQueueReserved: false, 0);
 
         var pokeid_cause = _battleEnv.GetFieldStatus().GetWeatherCausePokeID();
         // The damage is credited to whichever unit set the weather.
@@ -539,16 +539,16 @@ public partial class SectionContainer : ISectionExecutor
         switch (sick)
         {
             case WazaSick.Poison:
-                _serverCommandPutter.EffectByPos(unit, 43);
+                _serverCommandPutter.EffectByPos(unit, BattleEffectNo.Doku);
                 break;
             case WazaSick.Burn:
-                _serverCommandPutter.EffectByPos(unit, 44);
+                _serverCommandPutter.EffectByPos(unit, BattleEffectNo.Yakedo);
                 break;
             case WazaSick.Curse:
-                _serverCommandPutter.EffectByPos(unit, 179);
+                _serverCommandPutter.EffectByPos(unit, BattleEffectNo.Noroi);
                 break;
             case WazaSick.Nightmare:
-                _serverCommandPutter.EffectByPos(unit, 180);
+                _serverCommandPutter.EffectByPos(unit, BattleEffectNo.Akumu);
                 break;
         }
     }
@@ -648,7 +648,7 @@ public partial class SectionContainer : ISectionExecutor
             DamageCause = DamageCause.LeechSeed,
             DamageCausePokeID = pokeID,
             ExEffectPlayMode = EffectPlayMode.Enable,
-            ExEffectNo = 181,
+            ExEffectNo = BattleEffectNo.Yadorigi,
             ExEffectPos_From = pos,
             ExEffectPos_To = _battleEnv.GetBattleEnvUtil().PokeIdToPokePos(unitID),
         };
