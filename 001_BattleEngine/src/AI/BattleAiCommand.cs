@@ -88,10 +88,10 @@ public class BattleAiCommand
     /// </summary>
     public int GetDaldedorRandomlyTokusei(byte pokeID)
     {
-        var obj = GetUnitParam(pokeID);
-        if (obj == null) return 0;
+        var unit = GetUnitParam(pokeID);
+        if (unit == null) return 0;
 
-        int tokuseiNo = (int)obj.GetEffectiveTokuseiNo();
+        int tokuseiNo = (int)unit.GetEffectiveTokuseiNo();
         byte pokeClientID = _battleEnv.GetBattleEnvUtil().PokeIdToClientId(pokeID);
 
         if (_battleEnv.GetBattleEnvUtil().IsFriendClientId(_aiJudge.GetClientID(), pokeClientID))
@@ -105,25 +105,25 @@ public class BattleAiCommand
         if (tokuseiNo is 23 or 42 or 71)
             return tokuseiNo;
 
-        if (obj is PokeParam poke)
+        if (unit is PokeParam poke)
         {
             // The buffer holds three slots, so the candidate list is assumed to have at most three
             // entries. Zero entries are empty slots and are skipped.
             TokuseiNo[] seiCandidates = new TokuseiNo[3];
-            int num = 0;
+            int candidateCount = 0;
             var candidates = PersonalDataSystem.GetPossibleTokusei(poke.GetDevNo(), poke.GetFormNo());
             foreach (var candidate in candidates)
             {
                 if ((ushort)candidate != 0)
-                    seiCandidates[num++] = candidate;
+                    seiCandidates[candidateCount++] = candidate;
             }
 
             // With no non-zero candidate the real ability is returned unchanged.
-            if (num > 0)
+            if (candidateCount > 0)
             {
-                // The draw is used as an index, so it falls in 0..num-1. For example, with num 2
-                // the index is 0 or 1.
-                int index = (int)_random.GetValue((ulong)num);
+                // The draw is used as an index, so it falls in 0..candidateCount-1. For example, with
+                // candidateCount 2 the index is 0 or 1.
+                int index = (int)_random.GetValue((ulong)candidateCount);
                 tokuseiNo = (ushort)seiCandidates[index];
             }
         }
@@ -140,9 +140,9 @@ public class BattleAiCommand
 
     public int GetDaldedorHpRatio(byte pokeID)
     {
-        var obj = GetUnitParam(pokeID);
+        var unit = GetUnitParam(pokeID);
         // Drops the 12 fractional bits of the fixed-point ratio. For example, Raw 204800 gives 50.
-        return obj.GetHPRatio().Raw >> 12;
+        return unit.GetHPRatio().Raw >> 12;
     }
 
     public int GetDaldedorAttack(byte pokeID) => GetUnitParam(pokeID).GetAttack();
@@ -166,18 +166,18 @@ public class BattleAiCommand
     /// </summary>
     public bool HaveDaldedorWaza(byte pokeID, int wazano)
     {
-        var obj = GetUnitParam(pokeID);
+        var unit = GetUnitParam(pokeID);
 
         var pokeClientId = _battleEnv.GetBattleEnvUtil().PokeIdToClientId(pokeID);
         bool isFriend = _battleEnv.GetBattleEnvUtil().IsFriendClientId(_aiJudge.GetClientID(), pokeClientId);
 
         if (isFriend)
-            return obj.WAZA_IsUsable((WazaNo)wazano);
+            return unit.WAZA_IsUsable((WazaNo)wazano);
 
-        var index = obj.WAZA_SearchIdx((WazaNo)wazano);
+        var index = unit.WAZA_SearchIdx((WazaNo)wazano);
         // The index < 4 test also covers a search that found nothing, before the used flag is
         // read.
-        return index < 4 && obj.WAZA_CheckUsed(index);
+        return index < 4 && unit.WAZA_CheckUsed(index);
     }
 
     /// <summary>
@@ -185,16 +185,16 @@ public class BattleAiCommand
     /// </summary>
     public bool HaveDaldedorDamageWaza(byte pokeID, int wazano)
     {
-        var obj = GetUnitParam(pokeID);
+        var unit = GetUnitParam(pokeID);
 
-        uint num = obj.WAZA_GetCount();
+        uint wazaCount = unit.WAZA_GetCount();
         byte pokeClientId = _battleEnv.GetBattleEnvUtil().PokeIdToClientId(pokeID);
         bool isFriend = _battleEnv.GetBattleEnvUtil().IsFriendClientId(_aiJudge.GetClientID(), pokeClientId);
 
-        for (byte i = 0; i < num; i++)
+        for (byte i = 0; i < wazaCount; i++)
         {
-            if (!isFriend && !obj.WAZA_CheckUsed(i)) continue;
-            if (_wazaData.GetPower(obj.WAZA_GetID(i)) > 0) return true;
+            if (!isFriend && !unit.WAZA_CheckUsed(i)) continue;
+            if (_wazaData.GetPower(unit.WAZA_GetID(i)) > 0) return true;
         }
 
         return false;
@@ -210,16 +210,16 @@ public class BattleAiCommand
     /// </summary>
     public int GetDaldedorHorobiNoUtaTurnMax(byte pokeID)
     {
-        var obj = GetUnitParam(pokeID);
-        if (!obj.CheckSick(WazaSick.PerishSong)) return 0;
-        return obj.GetSickCont(WazaSick.PerishSong).GetTurnMax();
+        var unit = GetUnitParam(pokeID);
+        if (!unit.CheckSick(WazaSick.PerishSong)) return 0;
+        return unit.GetSickCont(WazaSick.PerishSong).GetTurnMax();
     }
 
     public int GetDaldedorHorobiNoUtaTurnNow(byte pokeID)
     {
-        var obj = GetUnitParam(pokeID);
-        if (!obj.CheckSick(WazaSick.PerishSong)) return 0;
-        return obj.GetSickTurnCount(WazaSick.PerishSong);
+        var unit = GetUnitParam(pokeID);
+        if (!unit.CheckSick(WazaSick.PerishSong)) return 0;
+        return unit.GetSickTurnCount(WazaSick.PerishSong);
     }
 
     /// <summary>
@@ -228,9 +228,9 @@ public class BattleAiCommand
     /// </summary>
     public int GetDaldedorKodawariWaza(byte pokeID)
     {
-        var obj = GetUnitParam(pokeID);
-        if (!obj.CheckSick(WazaSick.ChoiceLock)) return 0;
-        return obj.GetSickCont(WazaSick.ChoiceLock).Param;
+        var unit = GetUnitParam(pokeID);
+        if (!unit.CheckSick(WazaSick.ChoiceLock)) return 0;
+        return unit.GetSickCont(WazaSick.ChoiceLock).Param;
     }
 
     public bool CheckDaldedorContFlag(byte pokeID, int contFlag) => GetUnitParam(pokeID).CONTFLAG_Get((ContFlag)(byte)contFlag);
@@ -243,9 +243,9 @@ public class BattleAiCommand
     /// </summary>
     public bool CheckDaldedorTotteoki(byte pokeID)
     {
-        var obj = GetUnitParam(pokeID);
-        uint wazaCount = obj.WAZA_GetCount();
-        return obj.WAZA_GetUsedCountInAlive() >= wazaCount - 1 && wazaCount > 1;
+        var unit = GetUnitParam(pokeID);
+        uint wazaCount = unit.WAZA_GetCount();
+        return unit.WAZA_GetUsedCountInAlive() >= wazaCount - 1 && wazaCount > 1;
     }
 
     public int GetDaldedorCounter(byte pokeID, int counter) => GetUnitParam(pokeID).COUNTER_Get((Counter)(byte)counter);
@@ -256,12 +256,12 @@ public class BattleAiCommand
 
     public int GetDaldedorDamageWazaAtPrevTurn(byte pokeID)
     {
-        var obj = GetUnitParam(pokeID);
-        if (obj == null) return 0;
+        var unit = GetUnitParam(pokeID);
+        if (unit == null) return 0;
 
         // Reads the first damage record from one turn back. Any absent record, or a missing unit,
         // gives 0.
-        if (obj.WAZADMGREC_Get(1, 0, out WazaDamageRecord wazaDamageRecord))
+        if (unit.WAZADMGREC_Get(1, 0, out WazaDamageRecord wazaDamageRecord))
             return (int)wazaDamageRecord.WazaID;
 
         return 0;
@@ -269,10 +269,10 @@ public class BattleAiCommand
 
     public int GetDaldedorDamageDaldedorAtPrevTurn(byte pokeID)
     {
-        var obj = GetUnitParam(pokeID);
-        if (obj == null) return 0;
+        var unit = GetUnitParam(pokeID);
+        if (unit == null) return 0;
 
-        if (obj.WAZADMGREC_Get(1, 0, out WazaDamageRecord wazaDamageRecord))
+        if (unit.WAZADMGREC_Get(1, 0, out WazaDamageRecord wazaDamageRecord))
             return wazaDamageRecord.PokeID;
 
         return 0;
@@ -283,15 +283,15 @@ public class BattleAiCommand
     /// </summary>
     public bool HaveWazaAiSeqNo(byte pokeID, int aiSeqNo)
     {
-        var obj = GetUnitParam(pokeID);
-        uint num = obj.WAZA_GetCount();
+        var unit = GetUnitParam(pokeID);
+        uint wazaCount = unit.WAZA_GetCount();
         byte pokeClientId = _battleEnv.GetBattleEnvUtil().PokeIdToClientId(pokeID);
         bool isFriend = _battleEnv.GetBattleEnvUtil().IsFriendClientId(_aiJudge.GetClientID(), pokeClientId);
 
-        for (byte i = 0; i < num; i++)
+        for (byte i = 0; i < wazaCount; i++)
         {
-            if (!isFriend && !obj.WAZA_CheckUsed(i)) continue;
-            WazaNo wazano = obj.WAZA_GetID(i);
+            if (!isFriend && !unit.WAZA_CheckUsed(i)) continue;
+            WazaNo wazano = unit.WAZA_GetID(i);
             if (_wazaData.GetAISeqNo(wazano) == aiSeqNo) return true;
         }
 
@@ -519,8 +519,8 @@ public class BattleAiCommand
     /// </summary>
     public bool CheckWazaUsable(int wazano, byte pokeID)
     {
-        var obj = GetUnitParam(pokeID);
-        return obj.WAZA_IsUsable((WazaNo)wazano) && obj.WAZA_GetPP_ByNumber((WazaNo)wazano) > 0;
+        var unit = GetUnitParam(pokeID);
+        return unit.WAZA_IsUsable((WazaNo)wazano) && unit.WAZA_GetPP_ByNumber((WazaNo)wazano) > 0;
     }
 
     /// <summary>
@@ -541,13 +541,13 @@ public class BattleAiCommand
     {
         var attacker = GetUnitParam(attackerID);
         int wazaCount = attacker.WAZA_GetCount();
-        int num = CalcWazaDamage(attackerID, targetID, wazano, isRandomDamage);
+        int damage = CalcWazaDamage(attackerID, targetID, wazano, isRandomDamage);
 
         for (byte i = 0; i < wazaCount; i++)
         {
             WazaNo wazaID = attacker.WAZA_GetID(i);
             int calcDamage = CalcWazaDamage(attackerID, targetID, (int)wazaID, isRandomDamage);
-            if (num < calcDamage) return false;
+            if (damage < calcDamage) return false;
         }
 
         return true;
