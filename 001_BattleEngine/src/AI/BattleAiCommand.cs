@@ -486,7 +486,7 @@ public class BattleAiCommand
         var expoPos = new ExPokePos(ExPosType.FriendSide, pos);
         int expandedPokeID = expoPos.ExpandExistPokeID(_battleEnv.GetRule(), _battleEnv.GetMultiMode(), GetPokeCon(), ids);
 
-        return index >= expandedPokeID ? (int)0 : ids[index];
+        return index >= expandedPokeID ? 0 : ids[index];
     }
 
     public int GetEnemyPokeNum(byte pokeID)
@@ -511,7 +511,7 @@ public class BattleAiCommand
         var expoPos = new ExPokePos(ExPosType.RivalSide, pos);
         int expandedPokeID = expoPos.ExpandExistPokeID(_battleEnv.GetRule(), _battleEnv.GetMultiMode(), GetPokeCon(), ids);
 
-        return index >= expandedPokeID ? (int)0 : ids[index];
+        return index >= expandedPokeID ? 0 : ids[index];
     }
 
     /// <summary>

@@ -187,7 +187,7 @@ namespace BattleEngine.Daldedor
             uint ev     = EVs[0];
             // Integer division truncates. Example: base 100, IV 31, EV 0 at level 50 gives (200 +
             // 31 + 0) * 50 / 100 = 115, plus 50 + 10 = 175.
-            MaxHp = (uint)((2 * baseHp + iv + ev / 4) * Level / 100 + Level + 10);
+            MaxHp = (2 * baseHp + iv + ev / 4) * Level / 100 + Level + 10;
             // Recalculating always refills HP to the new maximum. Callers that must keep the
             // current HP save it first and write it back.
             CurrentHp = MaxHp;
@@ -201,7 +201,7 @@ namespace BattleEngine.Daldedor
                 uint ep = EVs[i];
                 // Same form as HP but adds 5 instead of Level + 10. Base 100, IV 31, EV 0 at level
                 // 50 gives 120.
-                uint stat = (uint)((2 * bp + ip + ep / 4) * Level / 100 + 5);
+                uint stat = (2 * bp + ip + ep / 4) * Level / 100 + 5;
                 double nature = GetNatureModifier(Nature, (StatId)i);
                 // The nature factor is applied after the integer formula and the result is
                 // truncated: 120 becomes 132 when raised and 108 when lowered.

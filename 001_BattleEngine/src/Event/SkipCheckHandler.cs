@@ -9,13 +9,13 @@ public static class SkipCheckHandler {
     private static readonly SkipCheckFunc?[] _checkFunctions = new SkipCheckFunc?[7];
 
     public static void RegisterCheck(SkipCheckHandlerID id, SkipCheckFunc func) {
-        _checkFunctions[(int)(ushort)id] = func;
+        _checkFunctions[(int)id] = func;
     }
 
     public static bool Check(SkipCheckHandlerID id, in SkipCheckArgs args) {
         if (id == SkipCheckHandlerID.Invalid) return false;
 
-        int index = (int)(ushort)id;
+        int index = (int)id;
         // A registered function takes precedence over the built-in check for the same id.
         if (index < _checkFunctions.Length && _checkFunctions[index] is { } func)
             return func(in args);

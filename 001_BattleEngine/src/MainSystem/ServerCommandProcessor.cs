@@ -782,7 +782,7 @@ public class ServerCommandProcessor
         dummyParams[2] = args[6];
         dummyParams[3] = args[7];
 
-        _executor.AddPosHandler(posEffect, pos, (uint)priority, dummyParams, (byte)subid);
+        _executor.AddPosHandler(posEffect, pos, priority, dummyParams, subid);
     }
 
     private void scProc_OP_AddSideHandler(int[] args)

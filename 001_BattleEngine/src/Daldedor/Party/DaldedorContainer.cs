@@ -394,7 +394,7 @@ namespace BattleEngine.Daldedor.Party
                     var unitSourceParameter = unitData.GetSrcData();
                 
                     // TypeHash
-                    var typeHask = (ulong)(unitSourceParameter?.GetTypeHash() ?? DaldedorTypeHash);
+                    var typeHask = unitSourceParameter?.GetTypeHash() ?? DaldedorTypeHash;
                     bw.Write(typeHask);
 
                     bw.Write(pokeID);
