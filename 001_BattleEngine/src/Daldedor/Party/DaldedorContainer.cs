@@ -394,8 +394,8 @@ namespace BattleEngine.Daldedor.Party
                     var unitSourceParameter = unitData.GetSrcData();
                 
                     // TypeHash
-                    var typeHask = unitSourceParameter?.GetTypeHash() ?? DaldedorTypeHash;
-                    bw.Write(typeHask);
+                    var typeHash = unitSourceParameter?.GetTypeHash() ?? DaldedorTypeHash;
+                    bw.Write(typeHash);
 
                     bw.Write(pokeID);
                     bw.Write(clientId);
