@@ -529,8 +529,7 @@ public class BattleAiCommand
     /// </summary>
     public bool CheckOccurWithPercentage(int percentage)
     {
-        ulong num = _random.GetValue(100);
-        return num < (ulong)percentage;
+        return _random.GetValue(100) < (ulong)percentage;
     }
 
     /// <summary>

@@ -20,7 +20,6 @@ public class BattleAiPokechange : AiFbJudge
 
     public override void Execute()
     {
-        var exec = GetExecParam();
         byte clientID = GetClientID();
 
         var party = GetBattleEnv().GetPokeCon().GetPartyData(clientID);

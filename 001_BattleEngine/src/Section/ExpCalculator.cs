@@ -113,7 +113,6 @@ public static class ExpCalculator
             return;
 
         byte playerClientId = battleEnv.GetBattleEnvUtil().PokeIdToClientId(unit.GetID());
-        BattleCompetitor competitor = mainModule.GetCompetitor();
 
         // The cap comes from the main module for this client and may limit the level used below
         // the opponent's real level.
