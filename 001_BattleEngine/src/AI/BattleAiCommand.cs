@@ -1,4 +1,5 @@
 using BattleEngine.BattleEnv;
+using BattleEngine.Core.Math;
 using BattleEngine.Core.Types;
 using BattleEngine.Event;
 using BattleEngine.Field;
@@ -102,7 +103,7 @@ public class BattleAiCommand
             return tokuseiNo;
 
         // These ability numbers are always reported as they are, even when not yet revealed.
-        if (tokuseiNo is 23 or 42 or 71)
+        if (tokuseiNo is (int)TokuseiNo.Kagehumi or (int)TokuseiNo.Ziryoku or (int)TokuseiNo.Arizigoku)
             return tokuseiNo;
 
         if (unit is PokeParam poke)
@@ -114,7 +115,7 @@ public class BattleAiCommand
             var candidates = PersonalDataSystem.GetPossibleTokusei(poke.GetDevNo(), poke.GetFormNo());
             foreach (var candidate in candidates)
             {
-                if ((ushort)candidate != 0)
+                if (candidate != TokuseiNo.Null)
                     seiCandidates[candidateCount++] = candidate;
             }
 
@@ -142,7 +143,7 @@ public class BattleAiCommand
     {
         var unit = GetUnitParam(pokeID);
         // Drops the 12 fractional bits of the fixed-point ratio. For example, Raw 204800 gives 50.
-        return unit.GetHPRatio().Raw >> 12;
+        return unit.GetHPRatio().Raw >> Fx32.Shift;
     }
 
     public int GetDaldedorAttack(byte pokeID) => GetUnitParam(pokeID).GetAttack();
@@ -393,7 +394,7 @@ public class BattleAiCommand
 
         if (btlSideEffect == BtlSideEffect.Max)
         {
-            for (int i = 0; i < 19; ++i)
+            for (int i = 0; i < (int)BtlSideEffect.Max; ++i)
             {
                 var status = _battleEnv.GetSideEffectStatus(side, (BtlSideEffect)i);
                 if (status != null && status.IsEffective()) return false;
@@ -566,7 +567,7 @@ public class BattleAiCommand
     }
 
     public int CalcAgility(byte pokeID) => (int)_battleSimulator.CalcAgility(pokeID);
-    public int GetTurn() => (int)_battleEnv.GetBattleCounter().Get((BattleCounter.UniqueCounter)0);
+    public int GetTurn() => (int)_battleEnv.GetBattleCounter().Get(BattleCounter.UniqueCounter.BattleTurnCount);
     public bool CheckItemKinomi(int itemNo) => ItemDataSystem.IsNuts((ushort)itemNo);
 
     /// <summary>

@@ -163,7 +163,7 @@ namespace BattleEngine.Daldedor
                 ps.Moves[i] = moves[i];
                 // Move number 0 marks an empty slot: nothing is looked up, and its PP and MaxPP
                 // stay 0.
-                if ((ushort)moves[i] != 0)
+                if (moves[i] != WazaNo.Null)
                 {
                     var waza = registry.GetWaza(moves[i]);
                     byte bp = (byte)waza.BasePP;

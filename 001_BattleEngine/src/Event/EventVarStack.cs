@@ -41,7 +41,7 @@ public class EventVarStack {
     public void Pop() {
         if (_sp <= 0) return;
         int tmp = _sp;
-        while (tmp < StackDepth && (ushort)_variables[tmp].GetLabel() != 0) {
+        while (tmp < StackDepth && _variables[tmp].GetLabel() != EventVarLabel.Invalid) {
             _variables[tmp].SetLabel(EventVarLabel.Invalid);
             tmp++;
         }

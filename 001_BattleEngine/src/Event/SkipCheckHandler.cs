@@ -1,3 +1,5 @@
+using BattleEngine.Field;
+
 namespace BattleEngine.Event;
 
 public static class SkipCheckHandler {
@@ -33,11 +35,11 @@ public static class SkipCheckHandler {
     private static bool SurinukeCheck(in SkipCheckArgs args) {
         if (args.FactorType != EventFactorType.Side) return false;
         return args.SubId switch {
-            0 => true,
-            1 => true,
-            2 => true,
-            3 => true,
-            17 => true,
+            (ushort)BtlSideEffect.Reflector => true,
+            (ushort)BtlSideEffect.LightScreen => true,
+            (ushort)BtlSideEffect.Safeguard => true,
+            (ushort)BtlSideEffect.Mist => true,
+            (ushort)BtlSideEffect.AuroraVeil => true,
             _ => false
         };
     }
@@ -48,9 +50,9 @@ public static class SkipCheckHandler {
     private static bool KawarawariCheck(in SkipCheckArgs args) {
         if (args.FactorType != EventFactorType.Side) return false;
         return args.SubId switch {
-            0 => true,
-            1 => true,
-            17 => true,
+            (ushort)BtlSideEffect.Reflector => true,
+            (ushort)BtlSideEffect.LightScreen => true,
+            (ushort)BtlSideEffect.AuroraVeil => true,
             _ => false
         };
     }

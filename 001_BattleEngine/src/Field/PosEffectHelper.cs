@@ -86,6 +86,6 @@ public static class PosEffectHelper
     {
         // Values of 5 and up get None rather than reading past the table, whose order must follow
         // the enum numbering.
-        return (int)posEffect < 5 ? ParamTypeTable[(int)posEffect] : PosEffectParamType.None;
+        return (int)posEffect < (int)BtlPosEffect.Max ? ParamTypeTable[(int)posEffect] : PosEffectParamType.None;
     }
 }

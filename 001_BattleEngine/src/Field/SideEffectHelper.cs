@@ -8,7 +8,7 @@ public static class SideEffectHelper
     public static uint GetMaxAddCount(BtlSideEffect sideEffect)
     {
         // Values of 19 and up report a limit of 0 instead of reading past the table.
-        return (int)sideEffect < 19 ? MaxAddCounts[(int)sideEffect] : 0;
+        return (int)sideEffect < (int)BtlSideEffect.Max ? MaxAddCounts[(int)sideEffect] : 0;
     }
 
     /// <summary>

@@ -172,7 +172,7 @@ public sealed class BattleTableProvider : IBattleTableProvider
     public uint QuotMaxHP_Zero(uint maxHP, uint denom) => BattleCalcHelpers.QuotMaxHP_Zero(maxHP, denom);
 
     /// <summary>精神的状態異常チェック</summary>
-    public bool CheckMentalSick(BattleUnit unit) => (ushort)BattleSickSystem.CheckMentalSick(unit) != 0;
+    public bool CheckMentalSick(BattleUnit unit) => BattleSickSystem.CheckMentalSick(unit) != WazaSick.None;
 
     /// <summary>指定した状態異常が精神的状態異常テーブルに含まれるか判定する</summary>
     public bool IsMentalSickID(WazaSick sickId) => BattleTables.IsMentalSickID(sickId);
@@ -202,7 +202,7 @@ public sealed class BattleTableProvider : IBattleTableProvider
         // gives liked 1 and disliked 2. Values of 25 or more fall outside this grid and are
         // treated as neutral.
         byte seikaku = (byte)unit.GetSeikaku();
-        if (seikaku >= 25) return TasteJudge.Normal;
+        if (seikaku >= (byte)Seikaku.Count) return TasteJudge.Normal;
 
         int seikakuTaste = seikaku / 5;
         int seikakuTypeRaw = seikaku % 5;

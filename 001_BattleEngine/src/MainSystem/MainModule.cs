@@ -350,8 +350,8 @@ public class MainModule : Section.IMainModuleQuery, BattleEnv.IMainModuleQuery, 
         _regularMoney *= moneyDoubleUpRatio;
         _regularMoney *= _setupParam.MoneyRate;
         // The cap keeps the payout at no more than 999999.
-        if (_regularMoney > 999999)
-            _regularMoney = 999999;
+        if (_regularMoney > BattleConstants.RegularMoneyMax)
+            _regularMoney = BattleConstants.RegularMoneyMax;
         _getMoneyFixed = true;
         return _regularMoney;
     }

@@ -58,7 +58,7 @@ namespace BattleEngine.MainSystem
         {
             // A zero on either side makes the result zero before any arithmetic, so immune
             // defenders stay immune.
-            if ((byte)aff1 == 0 || aff2 == BattleTypeAffinity.Times0)
+            if (aff1 == BattleTypeAffinity.Times0 || aff2 == BattleTypeAffinity.Times0)
             {
                 return BattleTypeAffinity.Times0;
             }

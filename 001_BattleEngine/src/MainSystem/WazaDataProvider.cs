@@ -260,7 +260,7 @@ public sealed class WazaDataProvider : IWazaDataProvider
     /// <summary>
     /// Validity is a raw zero test and does not check that the registry holds the move.
     /// </summary>
-    public bool IsValid(WazaNo waza) => (ushort)waza != 0;
+    public bool IsValid(WazaNo waza) => waza != WazaNo.Null;
 
     public bool IsMustCritical(WazaNo waza)
     {

@@ -188,7 +188,7 @@ public class PokeParam : BattleUnit
     {
         uint curLevel = GetLevel();
         // Level 100 is the cap; no experience is added from there.
-        if (curLevel >= 100) return false;
+        if (curLevel >= BattleConstants.MaxPokeLevel) return false;
         uint curExp = GetExp();
         uint newExp = curExp + exp;
         var src = _coreParam.UnitSourceParameter;
