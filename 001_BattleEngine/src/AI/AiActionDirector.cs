@@ -71,13 +71,13 @@ public class AiActionDirector
         }
 
         // 同分随机选
-        int b = 0;
+        int chosen = 0;
         // The draw is taken only on a tie, so a lone winner uses no random value.
         if (bestJudges.Count > 1)
         {
-            b = (int)_random.GetValue((ulong)bestJudges.Count);
+            chosen = (int)_random.GetValue((ulong)bestJudges.Count);
         }
 
-        bestJudges[b].SetActionParam(ref param);
+        bestJudges[chosen].SetActionParam(ref param);
     }
 }

@@ -216,8 +216,8 @@ public static class AiDataLoader
             for (int i = 0; i < vecLen; i++)
             {
                 int elemPos = vecStart + i * 4;
-                int tableOffset2 = reader.ReadIndirect(elemPos);
-                set.FuncCalls.Add(ReadFuncCall(reader, tableOffset2));
+                int callTableOffset = reader.ReadIndirect(elemPos);
+                set.FuncCalls.Add(ReadFuncCall(reader, callTableOffset));
             }
         }
 
