@@ -17,7 +17,7 @@ public static partial class MoveFactories
     /// Each entry stores a factory, not a finished object, so every call of a factory builds a fresh
     /// script. State a script keeps during one use of a move is therefore never shared with another
     /// user of the same move, or with another move that uses the same class. The factories are the
-    /// entries of ScriptFactories (MoveFactories.2.cs) and then of DelegateSlots (MoveFactories.3.cs),
+    /// entries of ScriptFactories and then of DelegateSlots (one partial file each),
     /// taken in the same order as the calls below; each call names its own MoveId.
     /// </summary>
     public static void RegisterMoveScripts()
