@@ -7,7 +7,7 @@ using MoveEffects4;
 namespace MoveScripts3
 {
     // =========================================================================
-    // MoveScripts.cs — Per-move battle effect system.
+    // SubstituteToTrickRoom.cs — Per-move battle effect system.
     //
     // Each move effect is implemented as a subclass of MoveScript.
     // Override only the hooks that apply.
