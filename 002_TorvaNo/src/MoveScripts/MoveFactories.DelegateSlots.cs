@@ -49,11 +49,7 @@ namespace MoveScripts
             internal global::TorvaNo.Battle.MoveScript CreateChargeWithMessageMove() => new MoveEffects2.ChargeWithMessageMove();
             internal global::TorvaNo.Battle.MoveScript CreateChargeMessageMove() => new MoveEffects3.ChargeMessageMove();
             internal global::TorvaNo.Battle.MoveScript CreateNoEffectScript() => new MoveEffects.NoEffectScript();
-            /// <summary>
-            /// Despite its name, this factory builds BreakScreenMove. Callers get that type, not a
-            /// generic default.
-            /// </summary>
-            internal global::TorvaNo.Battle.MoveScript CreateDefaultMove() => new BreakScreenMove();
+            internal global::TorvaNo.Battle.MoveScript CreateBreakScreenMove() => new BreakScreenMove();
             internal global::TorvaNo.Battle.MoveScript CreateSuckerPunchMove() => new MoveScripts3.SuckerPunchMove();
             internal global::TorvaNo.Battle.MoveScript CreateVolatileToggleMove() => new MoveEffects4.VolatileToggleMove();
             internal global::TorvaNo.Battle.MoveScript CreateSpeedDropMove() => new MoveEffects2.SpeedDropMove();
@@ -61,10 +57,7 @@ namespace MoveScripts
             internal global::TorvaNo.Battle.MoveScript CreateDigHitScript() => new MoveEffects.DigHitScript();
             internal global::TorvaNo.Battle.MoveScript CreateHeavySlamMove() => new MoveEffects4.HeavySlamMove();
             internal global::TorvaNo.Battle.MoveScript CreateStompMove() => new MoveEffects4.StompMove();
-            /// <summary>
-            /// Despite its name, this factory builds RandomMoveCopyMove.
-            /// </summary>
-            internal global::TorvaNo.Battle.MoveScript CreateBasicMove() => new RandomMoveCopyMove();
+            internal global::TorvaNo.Battle.MoveScript CreateRandomMoveCopyMove() => new RandomMoveCopyMove();
             internal global::TorvaNo.Battle.MoveScript CreateConfusionSecondaryEffect() => new MoveEffects.ConfusionSecondaryEffect();
             internal global::TorvaNo.Battle.MoveScript CreateSeedDamageScript() => new MoveEffects2.SeedDamageScript();
             internal global::TorvaNo.Battle.MoveScript CreateFusionFlareBoostMove() => new MoveEffects2.FusionFlareBoostMove();
@@ -240,8 +233,8 @@ namespace MoveScripts
             internal global::TorvaNo.Battle.MoveScript CreateSemiInvulnerableStrikeMove() => new MoveEffects4.SemiInvulnerableStrikeMove();
             internal global::TorvaNo.Battle.MoveScript CreatePlainMoveAlt() => new MoveEffects4.PlainMove();
             internal global::TorvaNo.Battle.MoveScript CreateStandardMove() => new MoveEffects4.StandardMove();
-            internal global::TorvaNo.Battle.MoveScript CreateBasicMoveAlt() => new MoveEffects4.BasicMove();
-            internal global::TorvaNo.Battle.MoveScript CreateDefaultMoveAlt() => new MoveEffects4.DefaultMove();
+            internal global::TorvaNo.Battle.MoveScript CreateBasicMove() => new MoveEffects4.BasicMove();
+            internal global::TorvaNo.Battle.MoveScript CreateDefaultMove() => new MoveEffects4.DefaultMove();
             internal global::TorvaNo.Battle.MoveScript CreateWaitMove() => new MoveEffects4.WaitMove();
             internal global::TorvaNo.Battle.MoveScript CreateShellMove() => new MoveEffects4.ShellMove();
             internal global::TorvaNo.Battle.MoveScript CreateBareMoveThird() => new MoveEffects4.BareMove();

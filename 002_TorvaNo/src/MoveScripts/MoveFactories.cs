@@ -416,7 +416,7 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.FreezeShock, Slots.CreateChargeWithMessageMove);
         MoveScriptRegistry.Register(Data.MoveId.IceBurn, Slots.CreateChargeMessageMove);
         MoveScriptRegistry.Register(Data.MoveId.LeechLife, Slots.CreateNoEffectScript);
-        MoveScriptRegistry.Register(Data.MoveId.BrickBreak, Slots.CreateDefaultMove);
+        MoveScriptRegistry.Register(Data.MoveId.BrickBreak, Slots.CreateBreakScreenMove);
         MoveScriptRegistry.Register(Data.MoveId.SuckerPunch, Slots.CreateSuckerPunchMove);
         MoveScriptRegistry.Register(Data.MoveId.SacredSword, Slots.CreateVolatileToggleMove);
         MoveScriptRegistry.Register(Data.MoveId.HammerArm, Slots.CreateSpeedDropMove);
@@ -424,7 +424,7 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.Earthquake, Slots.CreateDigHitScript);
         MoveScriptRegistry.Register(Data.MoveId.Stomp, Slots.CreateHeavySlamMove);
         MoveScriptRegistry.Register(Data.MoveId.Steamroller, Slots.CreateStompMove);
-        MoveScriptRegistry.Register(Data.MoveId.Assist, Slots.CreateBasicMove);
+        MoveScriptRegistry.Register(Data.MoveId.Assist, Slots.CreateRandomMoveCopyMove);
         MoveScriptRegistry.Register(Data.MoveId.Chatter, Slots.CreateConfusionSecondaryEffect);
         MoveScriptRegistry.Register(Data.MoveId.FlameBurst, Slots.CreateSeedDamageScript);
         MoveScriptRegistry.Register(Data.MoveId.FusionBolt, Slots.CreateFusionFlareBoostMove);
@@ -591,8 +591,8 @@ public static partial class MoveFactories
         MoveScriptRegistry.Register(Data.MoveId.SkyUppercut, Slots.CreateSemiInvulnerableStrikeMove);
         MoveScriptRegistry.Register(Data.MoveId.Slam, Slots.CreatePlainMoveAlt);
         MoveScriptRegistry.Register(Data.MoveId.Sludge, Slots.CreateStandardMove);
-        MoveScriptRegistry.Register(Data.MoveId.SludgeBomb, Slots.CreateBasicMoveAlt);
-        MoveScriptRegistry.Register(Data.MoveId.SludgeWave, Slots.CreateDefaultMoveAlt);
+        MoveScriptRegistry.Register(Data.MoveId.SludgeBomb, Slots.CreateBasicMove);
+        MoveScriptRegistry.Register(Data.MoveId.SludgeWave, Slots.CreateDefaultMove);
         MoveScriptRegistry.Register(Data.MoveId.Smog, Slots.CreateWaitMove);
         MoveScriptRegistry.Register(Data.MoveId.Snarl, Slots.CreateShellMove);
         MoveScriptRegistry.Register(Data.MoveId.Spark, Slots.CreateBareMoveThird);
