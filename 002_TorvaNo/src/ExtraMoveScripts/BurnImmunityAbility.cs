@@ -8,7 +8,7 @@ namespace ExtraMoveScripts;
 /// </summary>
 public class BurnImmunityAbility : AbilityScript
 {
-    public bool __nabfbd10daf8965c8860b3582() => true;
+    public bool IsEnabled() => true;
 
     /// <summary>
     /// Only a burn is cured on entry. Other statuses stay, and no events are added when there is no

@@ -8,7 +8,7 @@ namespace ExtraMoveScripts;
 /// </summary>
 public class ContactStatShiftAbility : AbilityScript
 {
-    public bool __nabfbd10daf8965c8860b3582() => true;
+    public bool IsEnabled() => true;
 
     /// <summary>
     /// Only physical hits on a Daldedor that has not fainted trigger this. Special and status moves

@@ -9,7 +9,7 @@ namespace ExtraMoveScripts;
 /// </summary>
 public class ElectricAbsorbAbility : AbilityScript
 {
-    public bool __nabfbd10daf8965c8860b3582() => true;
+    public bool IsEnabled() => true;
 
     /// <summary>
     /// Returning true marks the Daldedor immune. Any type other than Electric returns false and adds

@@ -8,7 +8,7 @@ namespace ExtraMoveScripts;
 /// </summary>
 public class FireIceResistAbility : AbilityScript
 {
-    public bool __nabfbd10daf8965c8860b3582() => true;
+    public bool IsEnabled() => true;
 
     /// <summary>
     /// Moves with no type context leave the value unchanged. Integer halving rounds down, so 101

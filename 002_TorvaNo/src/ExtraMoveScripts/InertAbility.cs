@@ -8,5 +8,5 @@ namespace ExtraMoveScripts;
 /// </summary>
 public class InertAbility : AbilityScript
 {
-    public bool __nabfbd10daf8965c8860b3582() => false;
+    public bool IsEnabled() => false;
 }

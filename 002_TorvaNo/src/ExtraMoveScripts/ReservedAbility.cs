@@ -8,5 +8,5 @@ namespace ExtraMoveScripts;
 /// </summary>
 public class ReservedAbility : AbilityScript
 {
-    public bool __nabfbd10daf8965c8860b3582() => true;
+    public bool IsEnabled() => true;
 }

@@ -8,7 +8,7 @@ namespace ExtraMoveScripts;
 /// </summary>
 public class ResistHitBlockAbility : AbilityScript
 {
-    public bool __nabfbd10daf8965c8860b3582() => false;
+    public bool IsEnabled() => false;
 
     /// <summary>
     /// Status moves always get through. Damaging moves get through only when effectiveness is above

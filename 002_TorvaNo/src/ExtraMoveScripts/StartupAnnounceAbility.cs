@@ -11,7 +11,7 @@ public class StartupAnnounceAbility : AbilityScript
     /// <summary>
     /// The override returns false. Otherwise the class only adds the entry announcement.
     /// </summary>
-    public bool __nabfbd10daf8965c8860b3582() => false;
+    public bool IsEnabled() => false;
 
     /// <summary>
     /// Adds two events on entry, the activation and then the message. It changes no battle state.

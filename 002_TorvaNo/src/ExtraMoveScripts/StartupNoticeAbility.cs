@@ -11,7 +11,7 @@ public class StartupNoticeAbility : AbilityScript
     /// <summary>
     /// The override returns false. Otherwise the class only adds the entry announcement.
     /// </summary>
-    public bool __nabfbd10daf8965c8860b3582() => false;
+    public bool IsEnabled() => false;
 
 
     /// <summary>

@@ -9,7 +9,7 @@ namespace ExtraMoveScripts;
 /// </summary>
 public class WaterAbsorbAbility : AbilityScript
 {
-    public bool __nabfbd10daf8965c8860b3582() => true;
+    public bool IsEnabled() => true;
 
     /// <summary>
     /// Same flow as the Electric version. Returning true marks the Daldedor immune, and other types
