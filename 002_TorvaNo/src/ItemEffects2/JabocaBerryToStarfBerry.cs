@@ -145,24 +145,24 @@ namespace ItemEffects2
         public override void OnResidual(ItemContext ctx)
         {
             if (IsBerryBlocked(ctx)) return;
-            DecreasePP(ctx);
+            RestoreEmptyMove(ctx);
         }
         public override void OnAfterMove(ItemContext ctx)
         {
             if (IsBerryBlocked(ctx)) return;
-            DecreasePP(ctx);
+            RestoreEmptyMove(ctx);
         }
         public override void OnSwitchIn(ItemContext ctx)
         {
             if (IsBerryBlocked(ctx)) return;
-            DecreasePP(ctx);
+            RestoreEmptyMove(ctx);
         }
 
         /// <summary>
-        /// Restores PP despite its name; the last-used move is preferred, and the loop afterwards
+        /// Restores PP; the last-used move is preferred, and the loop afterwards
         /// picks the first empty slot in move order.
         /// </summary>
-        private void DecreasePP(ItemContext ctx)
+        private void RestoreEmptyMove(ItemContext ctx)
         {
             var holder = ctx.Holder;
             var moves = holder.Instance.Moves;
