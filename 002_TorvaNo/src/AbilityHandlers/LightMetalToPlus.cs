@@ -198,13 +198,13 @@ string d=DataManager.Instance?.GetItem(item)?.Name??item;
 a.Events.Add(new AbilityActivateEvent{IsPlayer=p.SideIndex==0,SlotIndex=p.SlotIndex,DaldedorName=p.DisplayName,AbilityName=StringDecryptor.GetString726()});
 a.Events.Add(new MessageEvent{IsPlayer=p.SideIndex==0,SlotIndex=p.SlotIndex,Message=p.DisplayName+StringDecryptor.GetString727()+d+StringDecryptor.GetString290()});}}
 
-public class LowHpTypeBoost:AbilityScript{private readonly DaldedorType hT;private readonly string dn;
-public LowHpTypeBoost(DaldedorType t,string n){hT=t;dn=n;}
+public class LowHpTypeBoost:AbilityScript{private readonly DaldedorType boostedType;private readonly string abilityName;
+public LowHpTypeBoost(DaldedorType t,string n){boostedType=t;abilityName=n;}
 
 public override int OnBasePower(AbilityContext a,int b)
 {var p=a.Daldedor;if(p.CurrentHp*3>p.MaxHp)return b;
-if(a.MoveType!=hT)return b;
-a.Events.Add(new AbilityActivateEvent{IsPlayer=p.SideIndex==0,SlotIndex=p.SlotIndex,DaldedorName=p.DisplayName,AbilityName=dn});
+if(a.MoveType!=boostedType)return b;
+a.Events.Add(new AbilityActivateEvent{IsPlayer=p.SideIndex==0,SlotIndex=p.SlotIndex,DaldedorName=p.DisplayName,AbilityName=abilityName});
 // Base power 60 becomes 90; odd values round down, 65 becomes 97.
 return b*3/2;}}
 
