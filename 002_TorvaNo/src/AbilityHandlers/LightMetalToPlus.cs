@@ -78,7 +78,7 @@ public override void OnResidual(AbilityContext a)
 var up=new List<StatType>();var dn=new List<StatType>();
 // A stat at +6 cannot be raised and one at -6 cannot be lowered; pairs require the raised and
 // lowered stat to differ.
-foreach(var s in Stats){if(atk.GetStage(s)<6)up.Add(s);if(atk.GetStage(s)>-6)dn.Add(s);}
+foreach(var s in Stats){if(atk.GetStage(s)<GameConstants.MaxStatStage)up.Add(s);if(atk.GetStage(s)>-GameConstants.MaxStatStage)dn.Add(s);}
 var pairs=new List<(StatType,StatType)>();
 if(up.Count>0&&dn.Count>0)
 foreach(var u in up)foreach(var d in dn)if(u!=d)pairs.Add((u,d));

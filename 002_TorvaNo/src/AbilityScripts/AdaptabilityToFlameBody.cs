@@ -89,7 +89,7 @@ namespace AbilityScripts
 
             // Sets the stage outright rather than adding to it, so any earlier drops are
             // overwritten as well.
-            ctx.Daldedor.AtkStage = 6; // max
+            ctx.Daldedor.AtkStage = GameConstants.MaxStatStage;
             ctx.Events.Add(new AbilityActivateEvent
             {
                 IsPlayer = ctx.Daldedor.SideIndex == 0,

@@ -630,7 +630,7 @@ namespace ItemEffects2
             foreach (var stat in BoostableStats)
             {
                 // Stat stages top out at +6; a stat already there is left out of the candidates.
-                if (ctx.Holder.GetStage(stat) < 6)
+                if (ctx.Holder.GetStage(stat) < GameConstants.MaxStatStage)
                     candidates.Add(stat);
             }
             // If every stat is at +6 the berry is kept rather than wasted.

@@ -60,7 +60,7 @@ public class AcupressureMove : MoveScript
 		StatType[] buffable = { StatType.Attack, StatType.Defense, StatType.SpAttack, StatType.SpDefense, StatType.Speed, StatType.Accuracy, StatType.Evasion };
 		foreach (StatType stat in buffable)
 		{
-			if (target.GetStage(stat) < 6)
+			if (target.GetStage(stat) < TorvaNo.Data.GameConstants.MaxStatStage)
 			{
 				allowed.Add(stat);
 			}

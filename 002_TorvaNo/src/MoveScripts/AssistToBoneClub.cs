@@ -319,7 +319,7 @@ public class BellyDrumMove : MoveScript
 	{
 		// Requires more than half HP so paying half cannot faint the user; already at +6 fails
 		// too.
-		if (ctx.Attacker.CurrentHp <= ctx.Attacker.MaxHp / 2 || ctx.Attacker.GetStage(StatType.Attack) >= 6)
+		if (ctx.Attacker.CurrentHp <= ctx.Attacker.MaxHp / 2 || ctx.Attacker.GetStage(StatType.Attack) >= GameConstants.MaxStatStage)
 		{
 			ctx.Events.Add(new MessageEvent
 			{
@@ -345,7 +345,7 @@ public class BellyDrumMove : MoveScript
 		});
 		// Sets Attack straight to the +6 cap instead of adding stages; the event reports 12 as the
 		// largest possible jump.
-		ctx.Attacker.SetStage(StatType.Attack, 6);
+		ctx.Attacker.SetStage(StatType.Attack, GameConstants.MaxStatStage);
 		ctx.Events.Add(new StatChangeEvent
 		{
 			IsPlayer = ctx.Attacker.SideIndex == 0,
