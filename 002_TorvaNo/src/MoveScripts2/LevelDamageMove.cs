@@ -14,7 +14,7 @@ namespace MoveScripts2
 			// Level 40 gives a range of 20 to 60; the lower bound is at least 1 for levels 0 and
 			// 1.
 			int minRange = Math.Max(1, lvl / 2);
-			int maxRange = (int)((float)lvl * 1.5f);
+			int maxRange = (int)(lvl * 1.5f);
 			return Math.Max(1, BattleUtils.RandomInt(minRange, maxRange));
 		}
 	}

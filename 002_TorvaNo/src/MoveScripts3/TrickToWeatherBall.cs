@@ -696,7 +696,7 @@ namespace MoveScripts3
             {
                 // Sun heals two thirds: 300 max HP heals 200. Rain, sandstorm and hail heal a
                 // quarter (75), and any other weather heals half (150).
-                num = (double)(attacker.MaxHp * 2) / 3.0;
+                num = attacker.MaxHp * 2 / 3.0;
             }
             else
             {
@@ -705,10 +705,10 @@ namespace MoveScripts3
                     case Weather.Rain:
                     case Weather.Sandstorm:
                     case Weather.Hail:
-                        num = (double)attacker.MaxHp / 4.0;
+                        num = attacker.MaxHp / 4.0;
                         break;
                     default:
-                        num = (double)attacker.MaxHp / 2.0;
+                        num = attacker.MaxHp / 2.0;
                         break;
                 }
             }

@@ -341,7 +341,7 @@ namespace ItemEffects2
             }
             if (context.MoveType == DaldedorType.Dragon || context.MoveType == DaldedorType.Steel)
             {
-                return (int)((float)damage * 1.2f);
+                return (int)(damage * 1.2f);
             }
             return damage;
         }
