@@ -231,17 +231,17 @@ namespace MoveScripts3
         public override int BasePowerCallback(MoveContext context)
         {
             MoveSlot[] moves = context.Attacker.Instance.Moves;
-            // If no Trump Card slot is found, num stays 0 and the move gets the 200 power case.
-            int num = 0;
+            // If no Trump Card slot is found, remainingPp stays 0 and the move gets the 200 power case.
+            int remainingPp = 0;
             for (int i = 0; i < moves.Length; i++)
             {
                 if (moves[i] != null && moves[i].MoveEnum == MoveId.TrumpCard)
                 {
-                    num = moves[i].CurrentPp;
+                    remainingPp = moves[i].CurrentPp;
                     break;
                 }
             }
-            switch (num)
+            switch (remainingPp)
             {
                 case 3:
                     return 50;
@@ -690,13 +690,13 @@ namespace MoveScripts3
                 context.Failed = true;
                 return;
             }
-            double num;
+            double healAmount;
             Weather effectiveWeather = BattleUtils.GetEffectiveWeather(context.State);
             if (effectiveWeather == Weather.Sun)
             {
                 // Sun heals two thirds: 300 max HP heals 200. Rain, sandstorm and hail heal a
                 // quarter (75), and any other weather heals half (150).
-                num = attacker.MaxHp * 2 / 3.0;
+                healAmount = attacker.MaxHp * 2 / 3.0;
             }
             else
             {
@@ -705,17 +705,17 @@ namespace MoveScripts3
                     case Weather.Rain:
                     case Weather.Sandstorm:
                     case Weather.Hail:
-                        num = attacker.MaxHp / 4.0;
+                        healAmount = attacker.MaxHp / 4.0;
                         break;
                     default:
-                        num = attacker.MaxHp / 2.0;
+                        healAmount = attacker.MaxHp / 2.0;
                         break;
                 }
             }
             // At least 1 HP is always healed, even at very low max HP. The value is then truncated
             // to an int.
-            num = Math.Max(1.0, num);
-            int healed = attacker.Heal((int)num);
+            healAmount = Math.Max(1.0, healAmount);
+            int healed = attacker.Heal((int)healAmount);
             context.Events.Add(new HealEvent
             {
                 IsPlayer = attacker.SideIndex == 0,

@@ -73,8 +73,8 @@ namespace MoveScripts3
             }
             // Assumes RandomInt has an inclusive upper bound, so Count - 1 is the last valid
             // index.
-            int num = BattleUtils.RandomInt(0, benchedAllies.Count - 1);
-            int switchPartyIndex = benchedAllies[num];
+            int benchIndex = BattleUtils.RandomInt(0, benchedAllies.Count - 1);
+            int switchPartyIndex = benchedAllies[benchIndex];
             context.Events.Add(new ForceSwitchEvent
             {
                 IsPlayer = defender.SideIndex == 0,
