@@ -293,13 +293,13 @@ public static class Tex3dsDecoder
         int blocksY = (height + 3) / 4;
 
         // 3DS PICA/ETC1: 2x2 block groups stored in Morton order
-        int groupsX_ = (blocksX + 1) / 2;
-        int groupsY_ = (blocksY + 1) / 2;
-        int _blockIdx = 0;
+        int groupsX = (blocksX + 1) / 2;
+        int groupsY = (blocksY + 1) / 2;
+        int blockIdx = 0;
 
-        for (int gy = 0; gy < groupsY_; gy++)
+        for (int gy = 0; gy < groupsY; gy++)
         {
-            for (int gx = 0; gx < groupsX_; gx++)
+            for (int gx = 0; gx < groupsX; gx++)
             {
                 for (int mt = 0; mt < 4; mt++)
                 {
@@ -313,11 +313,11 @@ public static class Tex3dsDecoder
                         // Blocks outside the image still occupy a slot in the data, so the index
                         // advances anyway. Example: width 12 gives 3 blocks per row and 2 groups
                         // per row, so each right-hand group skips two slots.
-                        _blockIdx++;
+                        blockIdx++;
                         continue;
                     }
 
-                    int offset = _blockIdx * blockBytes;
+                    int offset = blockIdx * blockBytes;
                     // Truncated data stops decoding here; blocks not reached stay transparent.
                     if (offset + blockBytes > data.Length) return;
 
@@ -333,7 +333,7 @@ public static class Tex3dsDecoder
                     }
 
                     DecodeETC1Block(BitConverter.ToUInt64(data, colorOffset), alpha, hasAlpha, pixels, width, height, blockX * 4, blockY * 4);
-                    _blockIdx++;
+                    blockIdx++;
                 }
             }
         }
@@ -344,7 +344,7 @@ public static class Tex3dsDecoder
     {
         // Bit 32 chooses the split between the two halves: set gives top and bottom (rows 0-1
         // against 2-3), clear gives left and right.
-        bool diffBit = ((block >> 32) & 1) == 1;
+        bool flipBit = ((block >> 32) & 1) == 1;
 
         int r1, g1, b1, r2, g2, b2;
         // Bit 33 selects differential mode, a 5-bit base plus a signed 3-bit delta for the second
@@ -384,7 +384,7 @@ public static class Tex3dsDecoder
                 int pixelX = bx + x, pixelY = by + y;
                 if (pixelX >= w || pixelY >= h) continue;
 
-                bool useSub2 = diffBit ? y >= 2 : x >= 2;
+                bool useSub2 = flipBit ? y >= 2 : x >= 2;
                 int r = useSub2 ? r2 : r1;
                 int g = useSub2 ? g2 : g1;
                 int b = useSub2 ? b2 : b1;
