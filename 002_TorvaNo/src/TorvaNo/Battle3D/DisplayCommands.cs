@@ -27,19 +27,19 @@ public static class DisplayCommands
         slot.ShakeOffset = new Vector3(0, 0, shake);
     }
 
-    /// <summary>DisplayNo=303 BackColorFlag: 背景色フラグの設定と背景色の即時変更。param[0]=hogeType, param[1-4]=rgba。</summary>
+    /// <summary>DisplayNo=303 BackColorFlag: 背景色フラグの設定と背景色の即時変更。param[0]=flag, param[1-4]=rgba。</summary>
     public static void BackColorFlag(BseqCommand cmd, Battle3DArena arena)
     {
         var reader = new ParamReader(cmd.Parameters);
-        var hogeType = reader.ReadInt32();
+        var flag = reader.ReadInt32();
         var r = reader.ReadFloat();
         var g = reader.ReadFloat();
         var blue = reader.ReadFloat();
         var a = reader.ReadFloat();
 
         // A type of 0 turns the back colour off and leaves the stored colour as it was.
-        arena.BackColorEnabled = hogeType != 0;
-        if (hogeType != 0)
+        arena.BackColorEnabled = flag != 0;
+        if (flag != 0)
             arena.BackColor = new Color(r, g, blue, a);
     }
     public static void BackColorSet(BseqCommand cmd, Battle3DArena arena, float t)
