@@ -159,9 +159,9 @@ public static class ParticleCommands
 
         var slot = arena.GetTarget(target);
         Vector3 center = slot.GetCenterPosition();
-        Vector3 scaledOffset = slot.RotateOffset(offset);
+        Vector3 rotatedOffset = slot.RotateOffset(offset);
 
-        Vector3 targetPos = center + scaledOffset;
+        Vector3 targetPos = center + rotatedOffset;
 
         // A zero-duration command snaps to the target and never captures an origin.
         if (cmd.Duration == 0)
@@ -194,8 +194,8 @@ public static class ParticleCommands
         var slot = arena.GetTarget(target);
         Vector3 center = slot.GetCenterPosition();
 
-        Vector3 scaledOffset = slot.RotateOffset(offset);
-        Vector3 targetPos = center + scaledOffset;
+        Vector3 rotatedOffset = slot.RotateOffset(offset);
+        Vector3 targetPos = center + rotatedOffset;
 
         if (cmd.Duration == 0)
         {
@@ -259,9 +259,9 @@ public static class ParticleCommands
 
         var slot = arena.GetTarget(target);
         Vector3 center = slot.GetCenterPosition();
-        Vector3 scaledOffset = slot.RotateOffset(offset);
+        Vector3 rotatedOffset = slot.RotateOffset(offset);
 
-        Vector3 targetPos = center + scaledOffset;
+        Vector3 targetPos = center + rotatedOffset;
 
         if (cmd.Duration == 0)
         {
