@@ -396,10 +396,10 @@ public static class EffectFactory
         if (Mathf.Abs(emitterRot[0]) > 0.001f || Mathf.Abs(emitterRot[1]) > 0.001f || Mathf.Abs(emitterRot[2]) > 0.001f)
         {
             // Rotations are applied as X × Y × Z, with the angles in radians as stored.
-            Basis u = new Basis(Vector3.Right, emitterRot[0]);
-            Basis rb = new Basis(Vector3.Up, emitterRot[1]);
-            Basis nb = new Basis(Vector3.Back, emitterRot[2]);
-            emitterRotationBasis = u * rb * nb;
+            Basis rotX = new Basis(Vector3.Right, emitterRot[0]);
+            Basis rotY = new Basis(Vector3.Up, emitterRot[1]);
+            Basis rotZ = new Basis(Vector3.Back, emitterRot[2]);
+            emitterRotationBasis = rotX * rotY * rotZ;
         }
 
         // Emitter translate
