@@ -417,23 +417,20 @@ public static class EffectFactory
         };
 
         // Emission start/span: delay or stop emission via timers created by the caller.
-        bool emInfinite = emissionInfinite;
-        float emStart = emissionStart;
-        float emSpan = emissionSpan;
         // emission_start is in frames. 15 frames delays emission by 0.5 s through the timer that
         // CreateFromDefinition adds.
-        if (emStart > 0f)
+        if (emissionStart > 0f)
         {
             // Convert emission_start from frames to seconds
-            float emStartSec = emStart / ORAS_FPS;
+            float emStartSec = emissionStart / ORAS_FPS;
             // Temporarily disable emission; a scene timer will re-enable it later
             gpu.Emitting = false;
             gpu.SetMeta("emission_delay", emStartSec);
         }
-        if (!emInfinite)
+        if (!emissionInfinite)
         {
             // Convert emission end (start + span) from frames to seconds
-            float emSpanSec = (emStart + emSpan) / ORAS_FPS;
+            float emSpanSec = (emissionStart + emissionSpan) / ORAS_FPS;
             gpu.SetMeta("emission_stop", emSpanSec);
         }
 
