@@ -527,7 +527,7 @@ public static class EffectFactory
         // direction sign is taken only from velocity_power, above.
         float vPower = Mathf.Abs(velocityPower) + Mathf.Abs(velocityYPower);
         // Per-frame speed × 30 gives units per second. A power of 2 gives 60, ±20% → 48..72.
-        float godotVelocity = vPower * 30f;              // same unit conversion as gravity
+        float godotVelocity = vPower * ORAS_FPS;            // same unit conversion as gravity
 
         pp.InitialVelocityMin = godotVelocity * 0.8f;
         pp.InitialVelocityMax = godotVelocity * 1.2f;
@@ -535,7 +535,7 @@ public static class EffectFactory
         GD.Print($"[EffectFactory] Layer \"{name}\": dir={pp.Direction} vel={godotVelocity:F0} spread={pp.Spread:F1}° scale={baseScale:F1} amount={amount} life={avgLife:F2}s");
 
         // ── Gravity & Deceleration ──
-        float gMag = gravityPower * 30f;                // units/frame → units/s
+        float gMag = gravityPower * ORAS_FPS;              // units/frame → units/s
 
         pp.Gravity = new Vector3(
             gravityDir[0] * gMag,
