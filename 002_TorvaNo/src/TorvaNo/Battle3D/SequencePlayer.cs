@@ -111,8 +111,8 @@ public partial class SequencePlayer : Node
 			if (cmd.Frame != _currentFrame)
 				continue;
 
-			// Labels are skipped before the fire-once check, so a number in both lists (116) never
-			// executes.
+			// Labels are skipped before the fire-once check, so an id in both lists (LabelEffectSp)
+			// never executes.
 			if (IsLabelCommand(cmd.CommandNo))
 				continue;
 
@@ -184,32 +184,34 @@ public partial class SequencePlayer : Node
 	/// </summary>
 	private static bool IsFireOnceCommand(ushort commandNo)
 	{
-		return commandNo switch
+		return (SeqCommandId)commandNo switch
 		{
-			43 or 172 => true,
-			44 or 195 => true,
-			55 or 56 or 57 => true,
-			58 => true,
-			59 or 60 => true,
-			63 or 64 => true,
-			194 => true,
-			74 => true,
-			75 or 76 or 77 => true,
-			78 => true,
-			79 or 80 or 81 or 82 or 83 or 84 or 85 or 86 or 87 => true,
-			88 or 90 or 91 => true,
-			123 => true,
-			4 => true,
-			9 or 10 or 11 => true,
-			12 or 13 => true,
-			14 or 18 => true,
-			26 or 27 => true,
-			34 => true,
-			93 or 98 => true,
-			110 or 111 => true,
-			112 or 113 => true,
-			116 => true,
-			119 => true,
+			SeqCommandId.ParticleCreate or SeqCommandId.ParticleCreateContest => true,
+			SeqCommandId.ParticleStop or SeqCommandId.ParticleDelete => true,
+			SeqCommandId.ParticleFollowCamera or SeqCommandId.ParticleFollowModel or SeqCommandId.ParticleFollowPoke => true,
+			SeqCommandId.ParticleLockDisp => true,
+			SeqCommandId.ParticleSetAutoRotate or SeqCommandId.ParticleSpMoveReset => true,
+			SeqCommandId.ModelCreate or SeqCommandId.ModelBallCreate => true,
+			SeqCommandId.ModelDelete => true,
+			SeqCommandId.ModelVisible => true,
+			SeqCommandId.ModelFollowCamera or SeqCommandId.ModelFollowModel or SeqCommandId.ModelFollowPoke => true,
+			SeqCommandId.ModelSetAutoRotate => true,
+			SeqCommandId.ModelSetConstancColor or SeqCommandId.ModelSetDaeMotion or SeqCommandId.ModelChangeDaeMotion
+				or SeqCommandId.ModelSetTexAnime or SeqCommandId.ModelSetVisibleAnime or SeqCommandId.ModelSetShaderAnime
+				or SeqCommandId.ModelSetAnimeSpeed or SeqCommandId.ModelSetLightDir or SeqCommandId.ModelSetBallLightDir => true,
+			SeqCommandId.ModelSpMoveReset or SeqCommandId.ModelLockDisp or SeqCommandId.ModelReplaceTextureSS => true,
+			SeqCommandId.ClusterCreate => true,
+			SeqCommandId.DaldedorMoveReset => true,
+			SeqCommandId.DaldedorVisible or SeqCommandId.DaldedorNoTargetVisible or SeqCommandId.DaldedorShadowVisible => true,
+			SeqCommandId.DaldedorMotion or SeqCommandId.DaldedorAttackMotion => true,
+			SeqCommandId.DaldedorSetAnimeSpeed or SeqCommandId.DaldedorSpMoveReset => true,
+			SeqCommandId.CameraReset or SeqCommandId.CameraSetDepth => true,
+			SeqCommandId.CameraAnimetionEnd => true,
+			SeqCommandId.PlaySE or SeqCommandId.PlayVoice => true,
+			SeqCommandId.GaugeDisp or SeqCommandId.GaugeDispAll => true,
+			SeqCommandId.GaugeDamage or SeqCommandId.GaugeDamageAll => true,
+			SeqCommandId.LabelEffectSp => true,
+			SeqCommandId.EffDispBg => true,
 			_ => false,
 		};
 	}
@@ -219,8 +221,10 @@ public partial class SequencePlayer : Node
 	/// </summary>
 	private static bool IsLabelCommand(ushort commandNo)
 	{
-		return commandNo is 0 or 20 or 42 or 62 or 92 or 109
-			or 116 or 122 or 140 or 150 or 159 or 171 or 188 or 204 or 211;
+		return (SeqCommandId)commandNo is SeqCommandId.LabelDaldedor or SeqCommandId.LabelCamera or SeqCommandId.LabelParticle or SeqCommandId.LabelModel
+			or SeqCommandId.LabelSound or SeqCommandId.LabelDisp or SeqCommandId.LabelEffectSp or SeqCommandId.LabelCluster
+			or SeqCommandId.LabelSpecial or SeqCommandId.LabelTrainer or SeqCommandId.LabelLayout or SeqCommandId.LabelContest
+			or SeqCommandId.LabelTest or SeqCommandId.LabelDustBox or SeqCommandId.DummyLabel;
 	}
 
 	private bool PassesGroupFilter(BseqCommand cmd)
