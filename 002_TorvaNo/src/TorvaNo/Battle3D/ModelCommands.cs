@@ -291,7 +291,7 @@ public static class ModelCommands
     /// <summary>ModelNo=500: モデルを削除する。</summary>
     public static void Delete(BseqCommand cmd, Battle3DArena arena)
     {
-        _lastShake.Remove((int)cmd.GroupNo);
+        _lastShake.Remove(cmd.GroupNo);
         arena.RemoveModel(cmd.GroupNo);
     }
 
@@ -320,13 +320,13 @@ public static class ModelCommands
 
         // Last frame's shake is subtracted first, so the offsets never pile up and any other
         // movement this frame is kept.
-        if (_lastShake.TryGetValue((int)cmd.GroupNo, out var prev))
+        if (_lastShake.TryGetValue(cmd.GroupNo, out var prev))
             model.Position -= prev;
 
         model.Position += shakeVec;
         // Stored per group and cleared by ClearState or Delete, so a later shake on the same model
         // starts by removing the final offset of the previous one.
-        _lastShake[(int)cmd.GroupNo] = shakeVec;
+        _lastShake[cmd.GroupNo] = shakeVec;
     }
 
     /// <summary>放物線軌道でモデルを移動する。

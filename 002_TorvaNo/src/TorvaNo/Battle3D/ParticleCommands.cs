@@ -66,7 +66,7 @@ public static class ParticleCommands
         r.ReadInt32(); // unk2
 
         // Clean up shake tracking when creating a new effect on this group
-        _lastShake.Remove((int)cmd.GroupNo);
+        _lastShake.Remove(cmd.GroupNo);
 
         // These are set before CreateParticleEffect so the factory reads the current move when it
         // builds the effect.
@@ -95,14 +95,14 @@ public static class ParticleCommands
     /// <summary>Stop particles.</summary>
     public static void Stop(BseqCommand cmd, Battle3DArena arena)
     {
-        _lastShake.Remove((int)cmd.GroupNo);
+        _lastShake.Remove(cmd.GroupNo);
         arena.RemoveParticle(cmd.GroupNo);
     }
 
     /// <summary>Delete particles.</summary>
     public static void Delete(BseqCommand cmd, Battle3DArena arena)
     {
-        _lastShake.Remove((int)cmd.GroupNo);
+        _lastShake.Remove(cmd.GroupNo);
         arena.RemoveParticle(cmd.GroupNo);
     }
 
@@ -456,7 +456,7 @@ public static class ParticleCommands
     /// <summary>SPMoveReset: reset particle shake offset.</summary>
     public static void SpMoveReset(BseqCommand cmd, Battle3DArena arena)
     {
-        if (_lastShake.Remove((int)cmd.GroupNo, out var offset))
+        if (_lastShake.Remove(cmd.GroupNo, out var offset))
         {
             var node = arena.GetParticle(cmd.GroupNo);
             // The last shake offset is subtracted, so any move applied since the shake is kept.
@@ -492,9 +492,9 @@ public static class ParticleCommands
 
         // The previous offset is undone before the new one is applied, so shakes never accumulate
         // into drift.
-        if (_lastShake.TryGetValue((int)cmd.GroupNo, out Vector3 last))
+        if (_lastShake.TryGetValue(cmd.GroupNo, out Vector3 last))
             node.Position -= last;
         node.Position += newOffset;
-        _lastShake[(int)cmd.GroupNo] = newOffset;
+        _lastShake[cmd.GroupNo] = newOffset;
     }
 }
