@@ -22,7 +22,7 @@ public static partial class DaldedorConverter
 
         var dm = DataManager.Instance;
         var source = DaldedorSource.Create(registry, (DevNo)instance.SpeciesDexNumber, (byte)instance.Level, moves,
-            (Seikaku)(int)instance.Nature, (TokuseiNo)dm.ResolveAbilityId(instance.AbilityName),
+            (Seikaku)instance.Nature, (TokuseiNo)dm.ResolveAbilityId(instance.AbilityName),
             (ushort)dm.ResolveItemId(instance.HeldItemId));
 
         int[] ivs = { instance.IVs.Hp, instance.IVs.Attack, instance.IVs.Defense, instance.IVs.SpAttack, instance.IVs.SpDefense, instance.IVs.Speed };

@@ -89,7 +89,7 @@ public static partial class DaldedorConverter
             {
                 if (instance.Moves[i] != null)
                 {
-                    instance.Moves[i].CurrentPp = (int)unit.WAZA_GetPP(i);
+                    instance.Moves[i].CurrentPp = unit.WAZA_GetPP(i);
                 }
             }
         }
@@ -102,7 +102,7 @@ public static partial class DaldedorConverter
         {
             // An unknown engine item ID leaves the previous HeldItemId in place rather than
             // clearing it.
-            var itemData = DataManager.Instance?.GetItem((int)engineItem);
+            var itemData = DataManager.Instance?.GetItem(engineItem);
             if (itemData != null) instance.HeldItemId = itemData.Id;
         }
 

@@ -267,7 +267,7 @@ public class StateTracker
                 Level = unit.GetLevel()
             };
             for (byte i = 0; i < 4; i++)
-                s.PP[i] = (byte)unit.WAZA_GetPP(i);
+                s.PP[i] = unit.WAZA_GetPP(i);
             return s;
         }
     }
