@@ -186,7 +186,7 @@ public class BattleEndOfTurn
             // the seeder as damage instead of healing it.
             if (pkmn.Ability == AbilityId.LiquidOoze)
             {
-                int ozeDamage = seedTarget.ApplyDamage(actualDrain);
+                int oozeDamage = seedTarget.ApplyDamage(actualDrain);
                 events.Add(new MessageEvent
                 {
                     IsPlayer = seedTarget.SideIndex == 0,
@@ -197,7 +197,7 @@ public class BattleEndOfTurn
                 {
                     IsPlayer = seedTarget.SideIndex == 0,
                     SlotIndex = seedTarget.SlotIndex,
-                    Damage = ozeDamage,
+                    Damage = oozeDamage,
                     NewHp = seedTarget.CurrentHp,
                     MaxHp = seedTarget.MaxHp,
                 });
