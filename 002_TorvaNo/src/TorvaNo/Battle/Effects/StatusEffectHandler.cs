@@ -87,8 +87,8 @@ namespace TorvaNo.Battle.Effects
             // Status reactions fire only when another fighter caused the status.
             if (attacker != null && attacker != target && abilityProcessor != null)
             {
-                var sta = abilityProcessor.OnStatusReceived(target, attacker, statusCond);
-                if (sta != null) events.AddRange(sta);
+                var abilityEvents = abilityProcessor.OnStatusReceived(target, attacker, statusCond);
+                if (abilityEvents != null) events.AddRange(abilityEvents);
             }
 
             return events;
