@@ -1103,11 +1103,11 @@ namespace TorvaNo.Battle
                 var pkmn = side.Team[i];
                 // Level 100 members are skipped here and again on the next line, so they never
                 // gain experience or EVs.
-                if (pkmn.CurrentHp <= 0 && pkmn.Level >= 100)
+                if (pkmn.CurrentHp <= 0 && pkmn.Level >= GameConstants.MaxLevel)
                     continue; // dead & already max level — skip
 
                 // Cap check
-                if (pkmn.Level >= 100) continue;
+                if (pkmn.Level >= GameConstants.MaxLevel) continue;
 
                 bool isActive = (pkmn == activePl);
                 if (!isActive && !scalingEXP)
@@ -1172,7 +1172,7 @@ namespace TorvaNo.Battle
                 // an endless loop if the table gives 0.
                 while (pkmn.CurrentExp >= pkmn.ExpToNextLevel
                     && pkmn.ExpToNextLevel > 0
-                    && pkmn.Level < 100)
+                    && pkmn.Level < GameConstants.MaxLevel)
                 {
                     pkmn.CurrentExp -= pkmn.ExpToNextLevel;
                     pkmn.Level++;

@@ -56,7 +56,7 @@ public static class ExperienceCalculator
 
         // A zero ExpToNextLevel would loop forever, so it stops; leftover EXP rolls into the next
         // level and the loop ends at level 100.
-        while (pkmn.ExpToNextLevel > 0 && pkmn.CurrentExp >= pkmn.ExpToNextLevel && pkmn.Level < 100)
+        while (pkmn.ExpToNextLevel > 0 && pkmn.CurrentExp >= pkmn.ExpToNextLevel && pkmn.Level < GameConstants.MaxLevel)
         {
             pkmn.CurrentExp -= pkmn.ExpToNextLevel;
             pkmn.Level++;
