@@ -373,7 +373,7 @@ public class BattleDaldedor
         int currentStage = GetStage(stat);
         // Example: at +5, a +2 change clamps to +6 and returns 1, which lets the caller report a
         // partial change.
-        int newStage = Math.Clamp(currentStage + stages, -6, 6);
+        int newStage = Math.Clamp(currentStage + stages, -GameConstants.MaxStatStage, GameConstants.MaxStatStage);
         int actualChange = newStage - currentStage;
 
         SetStage(stat, newStage);
@@ -387,7 +387,7 @@ public class BattleDaldedor
     {
         // Accepts out-of-range values and clamps them; CritStage and other stats are not handled
         // here and are ignored.
-        value = Math.Clamp(value, -6, 6);
+        value = Math.Clamp(value, -GameConstants.MaxStatStage, GameConstants.MaxStatStage);
         switch (stat)
         {
             case StatType.Attack: AtkStage = value; break;
