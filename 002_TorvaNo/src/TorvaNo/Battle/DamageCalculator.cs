@@ -39,10 +39,10 @@ public static class DamageCalculator
 
         // These numeric IDs switch the special branch to the physical Defense stat and skip the
         // sandstorm Rock boost below.
-        bool ignoresBurn = move.NumericId > 0 && (move.NumericId == 473 || move.NumericId == 540 || move.NumericId == 548);
+        bool hitsPhysicalDefense = move.NumericId > 0 && (move.NumericId == 473 || move.NumericId == 540 || move.NumericId == 548);
         bool attackerIgnoresStages = attacker.HasVolatile("ignore_def_stages");
         // With this ID the Attack is read from the defender's stat instead of the attacker's.
-        bool ignoresDefenderStages = move.NumericId > 0 && move.NumericId == 492;
+        bool usesTargetAttack = move.NumericId > 0 && move.NumericId == 492;
         bool attackerIgnoresOpponentStages = attacker.Ability == AbilityId.Unaware;
         bool defenderIgnoresOpponentStages = defender.Ability == AbilityId.Unaware;
 
@@ -51,7 +51,7 @@ public static class DamageCalculator
         if (move.Category == MoveCategory.Physical)
         {
             // The defender's Unaware check zeroes the attacker's Attack stages in either case.
-            atk = ignoresDefenderStages ? GetAttackStat(defender, StatType.Attack, isCrit, defenderIgnoresOpponentStages) : GetAttackStat(attacker, StatType.Attack, isCrit, defenderIgnoresOpponentStages);
+            atk = usesTargetAttack ? GetAttackStat(defender, StatType.Attack, isCrit, defenderIgnoresOpponentStages) : GetAttackStat(attacker, StatType.Attack, isCrit, defenderIgnoresOpponentStages);
             def = GetDefenseStat(defender, isWonderRoom ? StatType.SpDefense : StatType.Defense, isCrit, attackerIgnoresOpponentStages, attackerIgnoresStages);
         }
         else
@@ -59,14 +59,14 @@ public static class DamageCalculator
             atk = GetAttackStat(attacker, StatType.SpAttack, isCrit, defenderIgnoresOpponentStages);
             // Wonder Room swaps the defense stat; for the moves flagged above the swap is
             // inverted, so they read Defense outside Wonder Room.
-            def = GetDefenseStat(defender, (ignoresBurn ? !isWonderRoom : isWonderRoom) ? StatType.Defense : StatType.SpDefense, isCrit, attackerIgnoresOpponentStages, attackerIgnoresStages);
+            def = GetDefenseStat(defender, (hitsPhysicalDefense ? !isWonderRoom : isWonderRoom) ? StatType.Defense : StatType.SpDefense, isCrit, attackerIgnoresOpponentStages, attackerIgnoresStages);
         }
 
         // Item modifiers are percentages; 100 is no change and the integer division truncates.
         if (atkItemMod != 100) atk = atk * atkItemMod / 100;
         if (defItemMod != 100) def = def * defItemMod / 100;
         if (state.CurrentWeather == Weather.Sandstorm && move.Category == MoveCategory.Special
-            && defender.HasType(DaldedorType.Rock) && !ignoresBurn) def = def * 3 / 2;
+            && defender.HasType(DaldedorType.Rock) && !hitsPhysicalDefense) def = def * 3 / 2;
 
         int level = attacker.Instance.Level;
         // Operators run left to right, so each division truncates. Example: level 50, power 80,
