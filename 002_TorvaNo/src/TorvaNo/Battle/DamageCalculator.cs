@@ -37,12 +37,12 @@ public static class DamageCalculator
 
         var moveType = moveTypeOverride ?? move.Type;
 
-        // These numeric IDs switch the special branch to the physical Defense stat and skip the
+        // These moves switch the special branch to the physical Defense stat and skip the
         // sandstorm Rock boost below.
-        bool hitsPhysicalDefense = move.NumericId > 0 && (move.NumericId == 473 || move.NumericId == 540 || move.NumericId == 548);
+        bool hitsPhysicalDefense = move.NumericId > 0 && (move.NumericId == (int)MoveId.Psyshock || move.NumericId == (int)MoveId.Psystrike || move.NumericId == (int)MoveId.SecretSword);
         bool attackerIgnoresStages = attacker.HasVolatile("ignore_def_stages");
-        // With this ID the Attack is read from the defender's stat instead of the attacker's.
-        bool usesTargetAttack = move.NumericId > 0 && move.NumericId == 492;
+        // With this move the Attack is read from the defender's stat instead of the attacker's.
+        bool usesTargetAttack = move.NumericId > 0 && move.NumericId == (int)MoveId.FoulPlay;
         bool attackerIgnoresOpponentStages = attacker.Ability == AbilityId.Unaware;
         bool defenderIgnoresOpponentStages = defender.Ability == AbilityId.Unaware;
 
@@ -91,7 +91,7 @@ public static class DamageCalculator
         damage = damage * randomFactor / 100;
 
         // Struggle gets no same-type bonus and is always treated as neutral.
-        bool isStruggle = move.NumericId > 0 && move.NumericId == 165;
+        bool isStruggle = move.NumericId > 0 && move.NumericId == (int)MoveId.Struggle;
         if (!isStruggle && attacker.HasType(moveType))
         {
             damage = attacker.Ability == AbilityId.Adaptability ? damage * 2 : damage * 3 / 2;
