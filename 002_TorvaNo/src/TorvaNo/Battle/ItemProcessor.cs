@@ -41,7 +41,7 @@ namespace TorvaNo.Battle
 
         private ItemContext CreateContext(BattleDaldedor holder, List<BattleEvent> events, BattleDaldedor attacker = null, MoveData move = null, int damage = 0, float effectiveness = 1.0f, bool isCrit = false)
         {
-            var ctx = new ItemContext
+            return new ItemContext
             {
                 Holder = holder,
                 Attacker = attacker,
@@ -54,7 +54,6 @@ namespace TorvaNo.Battle
                 MoveType = move?.Type ?? DaldedorType.Normal,
                 MoveCategory = move?.Category ?? MoveCategory.Physical,
             };
-            return ctx;
         }
 
         /// <summary>
