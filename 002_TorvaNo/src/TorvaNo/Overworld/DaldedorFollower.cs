@@ -167,8 +167,8 @@ public partial class DaldedorFollower : Node2D
 		// Trimmed textures are placed at their content offset scaled like the sprite, so cropping
 		// keeps the drawn body in place.
 		_sprite.Position = new Vector2(
-			BaseOffsetX + (float)contentBounds.Position.X * SpriteScale,
-			BaseOffsetY + (float)contentBounds.Position.Y * SpriteScale
+			BaseOffsetX + contentBounds.Position.X * SpriteScale,
+			BaseOffsetY + contentBounds.Position.Y * SpriteScale
 		);
 	}
 

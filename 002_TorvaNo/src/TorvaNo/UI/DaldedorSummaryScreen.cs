@@ -442,7 +442,7 @@ namespace TorvaNo.UI
 
             // Bar length is the base stat over 255, clamped so values above 255 fill the bar
             // without overflowing. Example: base 100 fills 100 / 255, about 39%, of barMaxW.
-            float barPct = Mathf.Clamp((float)baseStat / 255f, 0f, 1f);
+            float barPct = Mathf.Clamp(baseStat / 255f, 0f, 1f);
             float barW = barMaxW * barPct;
             var barBorder = new ColorRect { Color = UITheme.HpBorder, Position = new Vector2(barCol - 1, row + 3), Size = new Vector2(barMaxW + 2, 10) };
             panel.AddChild(barBorder);

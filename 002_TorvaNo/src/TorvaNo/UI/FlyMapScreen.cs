@@ -316,7 +316,7 @@ public partial class FlyMapScreen : UIScreen
         _mapSprite?.QueueFree();
         _mapSprite = null;
         foreach (var child in _mapContainer.GetChildren())
-            (child as Node)?.QueueFree();
+            child.QueueFree();
 
         string regionName = RegionNames[_regionIndex];
         bool isCurrentRegion = _regionIndex == _playerRegionIndex;

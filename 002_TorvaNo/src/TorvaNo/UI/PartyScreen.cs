@@ -619,7 +619,7 @@ public partial class PartyScreen : UIScreen
             }
         }
 
-        if ((object)_giveCursor != null)
+        if (_giveCursor != null)
         {
             int cursorRow = _giveIndex - _giveScroll;
             // The scroll logic keeps the selected item inside the visible window, so this row is
@@ -656,11 +656,11 @@ public partial class PartyScreen : UIScreen
             _hpBars[i].SetHp(pkmn.HpPercent, false);
 
             // Species icon
-            if ((object)_iconRects[i] != null)
+            if (_iconRects[i] != null)
                 _iconRects[i].Texture = Systems.BattleSpriteCache.Instance?.GetIcon(pkmn.SpeciesDexNumber);
 
             // Held item
-            if ((object)_itemLabels[i] != null)
+            if (_itemLabels[i] != null)
             {
                 if (!string.IsNullOrEmpty(pkmn.HeldItemId))
                 {
@@ -965,7 +965,7 @@ public partial class PartyScreen : UIScreen
 
     private void UpdateCursor()
     {
-        if ((object)_cursor == null) return;
+        if (_cursor == null) return;
         // _cancelPanel is read here, so BuildUI creates it before the first UpdateCursor call.
         if (_selectedSlot >= _partyCount)
             // CANCEL selected
@@ -978,7 +978,7 @@ public partial class PartyScreen : UIScreen
 
     private void SetInfo(string text)
     {
-        if ((object)_infoLabel != null)
+        if (_infoLabel != null)
             _infoLabel.Text = string.IsNullOrEmpty(text) ? DefaultFooterHints : text;
     }
 

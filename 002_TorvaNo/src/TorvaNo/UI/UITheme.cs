@@ -524,7 +524,7 @@ public static class UITheme
             // Alpha drops linearly to a quarter of the intensity: with the default 0.03, the
             // layers get 0.03, 0.0225, 0.015 and 0.0075. There is no layer at zero alpha, so the
             // bottom band is still faintly tinted.
-            float alpha = intensity * (1f - (float)i / 4f);
+            float alpha = intensity * (1f - i / 4f);
             var rect = new ColorRect
             {
                 Color = new Color(1f, 1f, 1f, alpha),
@@ -549,7 +549,7 @@ public static class UITheme
         {
             // The alpha steps are 0.25, about 0.167 and about 0.083 from top to bottom. With the
             // default height of 6, each band is 2px tall.
-            float alpha = 0.25f * (1f - (float)i / 3f);
+            float alpha = 0.25f * (1f - i / 3f);
             var rect = new ColorRect
             {
                 Color = new Color(primary.R, primary.G, primary.B, alpha),
