@@ -216,7 +216,7 @@ public class GymPuzzleManager
             foreach (var tile in sw.ToggleTiles)
             {
                 if (tile.Length >= 2)
-                    chunk.SetCollision(tile[0], tile[1], !wasActive);
+                    chunk.SetWalkable(tile[0], tile[1], !wasActive);
             }
         }
 
@@ -240,7 +240,7 @@ public class GymPuzzleManager
                 foreach (var tile in sw.ToggleTiles)
                 {
                     if (tile.Length >= 2)
-                        chunk.SetCollision(tile[0], tile[1], true);
+                        chunk.SetWalkable(tile[0], tile[1], true);
                 }
             }
         }

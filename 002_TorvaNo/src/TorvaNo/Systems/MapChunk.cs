@@ -960,7 +960,7 @@ public partial class MapChunk : Node2D
         CollisionGrid[tileY * MapData.Width + tileX] &= unchecked((byte)~1); // clear collision bit 0 only
     }
 
-    public void SetCollision(int tileX, int tileY, bool walkable)
+    public void SetWalkable(int tileX, int tileY, bool walkable)
     {
         if (tileX < 0 || tileX >= MapData.Width || tileY < 0 || tileY >= MapData.Height) return;
         int idx = tileY * MapData.Width + tileX;
