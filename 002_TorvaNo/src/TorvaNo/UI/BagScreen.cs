@@ -196,9 +196,9 @@ namespace TorvaNo.UI
                     // shown either way.
                     if (saOk)
                     {
-                        var bag2 = OverworldScene.Player?.Bag;
-                        var cat2 = UIConstants.PocketCategories[_selectedPocket];
-                        bag2?.RemoveItem(cat2, itemId, 1);
+                        var bag = OverworldScene.Player?.Bag;
+                        var cat = UIConstants.PocketCategories[_selectedPocket];
+                        bag?.RemoveItem(cat, itemId, 1);
                         RefreshPocket();
                     }
                     _descLabel.Text = saMsg;
