@@ -225,8 +225,8 @@ public partial class MainWindow : Window
 
             Log("Update complete!");
 
-            var gameExePath = Environment.ProcessPath ?? "";
-            var pending = gameExePath + ".update";
+            var launcherPath = Environment.ProcessPath ?? "";
+            var pending = launcherPath + ".update";
             if (File.Exists(pending))
             {
                 Log("Launcher update detected — restarting...");
