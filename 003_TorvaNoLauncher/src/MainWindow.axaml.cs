@@ -89,7 +89,7 @@ public partial class MainWindow : Window
                 VersionLabel.Text = $"Installed: Build #{_localManifest.BuildNumber}";
             });
 
-            var manifestUrl = _updateUrl + "/manifest.json";
+            var manifestUrl = _updateUrl + "/" + ManifestFile;
             string remoteJson;
             try
             {
