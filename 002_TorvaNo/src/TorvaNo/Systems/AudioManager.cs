@@ -20,7 +20,7 @@ public partial class AudioManager : Node
 
     // SFX pool — 4 simultaneous channels
     private const int SfxPoolSize = 4;
-    private readonly AudioStreamPlayer[] _sfxPool = new AudioStreamPlayer[4];
+    private readonly AudioStreamPlayer[] _sfxPool = new AudioStreamPlayer[SfxPoolSize];
     private int _sfxPoolIndex;
 
     // SE cry player

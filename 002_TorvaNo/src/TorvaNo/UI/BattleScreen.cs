@@ -913,9 +913,9 @@ namespace TorvaNo.UI
             titleLabel.Position = new Vector2(8, 2);
             _bagPanel.AddChild(titleLabel);
 
-            _bagItemLabels = new Label[6];
-            _bagQtyLabels = new Label[6];
-            for (int i = 0; i < 6; i++)
+            _bagItemLabels = new Label[BagVisibleItems];
+            _bagQtyLabels = new Label[BagVisibleItems];
+            for (int i = 0; i < BagVisibleItems; i++)
             {
                 _bagItemLabels[i] = UITheme.CreateLabel("", 8);
                 _bagItemLabels[i].Position = new Vector2(18, 18 + i * 20);

@@ -206,7 +206,7 @@ public partial class PCBoxScreen : UIScreen
 
     private void ShowOptions()
     {
-        bool isParty = _cursorRow >= 5;
+        bool isParty = _cursorRow >= BoxRows;
         var options = isParty ? PartyContextOptions : ContextOptions;
         _state = BoxState.Options;
         _menuIndex = 0;
@@ -217,7 +217,7 @@ public partial class PCBoxScreen : UIScreen
     {
         // The option list is chosen from the cursor row again, so it must match the list
         // ShowOptions used; the cursor does not move while the menu is open.
-        bool isParty = _cursorRow >= 5;
+        bool isParty = _cursorRow >= BoxRows;
         var options = isParty ? PartyContextOptions : ContextOptions;
 
         if (@event.IsActionPressed("move_up"))
@@ -419,7 +419,7 @@ public partial class PCBoxScreen : UIScreen
 
     private void MoveCursor(int dc, int dr)
     {
-        int maxRow = 5; // 0-4 box rows + 5 party row
+        int maxRow = BoxRows; // 0-4 box rows + 5 party row
         int newCol = _cursorCol + dc;
         int newRow = _cursorRow + dr;
 
@@ -432,13 +432,13 @@ public partial class PCBoxScreen : UIScreen
         if (newRow > maxRow) newRow = maxRow;
 
         // Clamp column for party row
-        if (newRow == 5)
+        if (newRow == BoxRows)
         {
             int partyCount = OverworldScene.Player?.Party?.Count ?? 0;
             // With an empty party Max keeps the limit at column 0 instead of -1.
             int maxPartyCol = Math.Max(partyCount - 1, 0);
             // When holding and landing empty, allow one-past-end to place
-            if (_state == BoxState.Holding && partyCount < 6)
+            if (_state == BoxState.Holding && partyCount < GameConstants.MaxPartySize)
                 maxPartyCol = partyCount;
             if (newCol > maxPartyCol) newCol = maxPartyCol;
         }
@@ -469,7 +469,7 @@ public partial class PCBoxScreen : UIScreen
         if (daldedor == null) return;
 
         // Prevent removing last party member
-        bool isParty = _cursorRow >= 5;
+        bool isParty = _cursorRow >= BoxRows;
         // A party of one can never be emptied; this check runs before anything is removed, so a
         // refused pickup leaves the state unchanged.
         if (isParty && party != null && party.Count <= 1) return;
@@ -507,7 +507,7 @@ public partial class PCBoxScreen : UIScreen
         var box = OverworldScene.Player?.Box;
         var targetDaldedor = GetAtCursor(); // Might be null (empty) or occupied
 
-        bool placingInParty = _cursorRow >= 5;
+        bool placingInParty = _cursorRow >= BoxRows;
 
         if (!placingInParty)
         {
@@ -535,7 +535,7 @@ public partial class PCBoxScreen : UIScreen
                     // may be a box slot in another box or a party index.
                     PutBack(replaced);
                 }
-                else if (party.Count < 6)
+                else if (party.Count < GameConstants.MaxPartySize)
                 {
                     // Append to end
                     party.Add(_heldDaldedor);
@@ -568,7 +568,7 @@ public partial class PCBoxScreen : UIScreen
 
     private void PutBack(DaldedorInstance pkmn)
     {
-        if (_heldFromRow < 5)
+        if (_heldFromRow < BoxRows)
         {
             var box = OverworldScene.Player?.Box;
             box?.Set(_heldFromBox, _heldFromCol, _heldFromRow, pkmn);
@@ -596,7 +596,7 @@ public partial class PCBoxScreen : UIScreen
 
         // Party members cannot be released here; the party context menu offers no RELEASE entry
         // anyway.
-        if (_cursorRow >= 5)
+        if (_cursorRow >= BoxRows)
         {
             // Can't release party members directly — move to box first
             _state = BoxState.Browse;
@@ -685,7 +685,7 @@ public partial class PCBoxScreen : UIScreen
 
     private DaldedorInstance GetAtCursor()
     {
-        if (_cursorRow < 5)
+        if (_cursorRow < BoxRows)
             return GetGridDaldedor(_cursorCol, _cursorRow);
         else
         {
@@ -819,7 +819,7 @@ public partial class PCBoxScreen : UIScreen
     private void RefreshCursor()
     {
         float cx, cy;
-        if (_cursorRow < 5)
+        if (_cursorRow < BoxRows)
         {
             cx = GridX + _cursorCol * CellW;
             cy = GridY + _cursorRow * CellH;
@@ -855,7 +855,7 @@ public partial class PCBoxScreen : UIScreen
         if (daldedor == null)
         {
             _infoSprite.Texture = null;
-            _infoName.Text = _cursorRow < 5 ? "Empty" : "Party";
+            _infoName.Text = _cursorRow < BoxRows ? "Empty" : "Party";
             _infoLevel.Text = "";
             _infoTypes.Text = "";
             _infoNature.Text = "";

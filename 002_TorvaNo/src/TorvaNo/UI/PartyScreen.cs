@@ -172,7 +172,7 @@ public partial class PartyScreen : UIScreen
         _currentActions.Add("CANCEL");
 
         // Show only relevant labels
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < MaxActionOptions; i++)
         {
             if (i < _currentActions.Count)
             {
@@ -759,12 +759,12 @@ public partial class PartyScreen : UIScreen
     {
         // The panel is built tall enough for the full five actions, and ShowActionMenu shrinks it
         // to the actual count.
-        _actionPanel = CreateMenuPanel(370, 60, 100, 5 * 18 + 12);
+        _actionPanel = CreateMenuPanel(370, 60, 100, MaxActionOptions * 18 + 12);
         _actionPanel.Visible = false;
         AddChild(_actionPanel);
 
-        _actionLabels = new Label[5];
-        for (int i = 0; i < 5; i++)
+        _actionLabels = new Label[MaxActionOptions];
+        for (int i = 0; i < MaxActionOptions; i++)
         {
             _actionLabels[i] = UITheme.CreateLabel("", 10);
             _actionLabels[i].Position = new Vector2(16, 6 + i * 18);
@@ -798,7 +798,7 @@ public partial class PartyScreen : UIScreen
         _givePanel = new Panel();
         _givePanel.Position = new Vector2(8, 40);
         // 6 rows * 18 px + 12 px padding = 120 px, which fits GiveVisible rows.
-        _givePanel.Size = new Vector2(464, 6 * 18 + 12);
+        _givePanel.Size = new Vector2(464, GiveVisible * 18 + 12);
         _givePanel.AddThemeStyleboxOverride("panel", UITheme.CreatePanelStyle());
         _givePanel.Visible = false;
         AddChild(_givePanel);
