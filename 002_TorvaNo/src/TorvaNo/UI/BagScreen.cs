@@ -391,7 +391,7 @@ namespace TorvaNo.UI
                 _descLabel.Text = message;
 
                 // Rare Candy may trigger evolution
-                if (success && DataManager.Instance.ResolveItemId(usedItemId) == 50) // RareCandy
+                if (success && DataManager.Instance.ResolveItemId(usedItemId) == (int)ItemId.RareCandy)
                 {
                     // Runs after Apply, so the check sees the level the candy produced.
                     int evoTarget = EvolutionChecker.CheckLevelUp(target);
