@@ -349,7 +349,7 @@ namespace TorvaNo.Overworld
             {
                 Color = new Color(0f, 0f, 0f, 0f),
                 Position = Vector2.Zero,
-                Size = new Vector2(480, 270),
+                Size = new Vector2(GameConstants.ViewportWidth, GameConstants.ViewportHeight),
                 MouseFilter = Control.MouseFilterEnum.Ignore
             };
             fadeLayer.AddChild(_fadeRect);
@@ -361,7 +361,7 @@ namespace TorvaNo.Overworld
             {
                 Color = Colors.White,
                 Position = Vector2.Zero,
-                Size = new Vector2(480, 270),
+                Size = new Vector2(GameConstants.ViewportWidth, GameConstants.ViewportHeight),
                 MouseFilter = Control.MouseFilterEnum.Ignore,
                 Visible = false,
             };
@@ -507,7 +507,7 @@ void fragment() {
             {
                 Color = TimeSystem.OverlayColor,
                 Position = Vector2.Zero,
-                Size = new Vector2(480, 270),
+                Size = new Vector2(GameConstants.ViewportWidth, GameConstants.ViewportHeight),
                 MouseFilter = Control.MouseFilterEnum.Ignore
             };
             dayNightLayer.AddChild(_dayNightOverlay);

@@ -523,7 +523,7 @@ public class DialogueScriptRunner
         var overlay = new ColorRect
         {
             Color = new Color(0, 0, 0, 0),
-            Size = new Vector2(480, 270),
+            Size = new Vector2(GameConstants.ViewportWidth, GameConstants.ViewportHeight),
         };
         effectLayer.AddChild(overlay);
         root.AddChild(effectLayer);

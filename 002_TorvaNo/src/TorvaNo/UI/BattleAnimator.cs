@@ -326,7 +326,7 @@ public class BattleAnimator
         for (var i = 0; i < 12; i++)
         {
             // Twelve particles spaced 40 px apart across the 480 px width.
-            var x = i / 12f * 480;
+            var x = i / 12f * UITheme.ViewportW;
             _ = SpawnWeatherParticle(new Vector2(x, -5), weatherTint, evt.Weather);
         }
 
@@ -847,7 +847,7 @@ public class BattleAnimator
         var color = ParseShowdownColor(cmd.Color, opacity);
 
         // Simple full-screen color rect
-        var flash = new ColorRect { Position = Vector2.Zero, Size = new Vector2(480, 270), Color = color };
+        var flash = new ColorRect { Position = Vector2.Zero, Size = new Vector2(UITheme.ViewportW, UITheme.ViewportH), Color = color };
         _owner.AddChild(flash);
 
         // Hold at visible state first, then fade
@@ -1174,7 +1174,7 @@ public class BattleAnimator
         var flash = new ColorRect
         {
             Position = Vector2.Zero,
-            Size = new Vector2(480, 270),
+            Size = new Vector2(UITheme.ViewportW, UITheme.ViewportH),
             Color = new Color(color.R, color.G, color.B, 0.7f),
         };
         _owner.AddChild(flash);
@@ -1825,7 +1825,7 @@ public class BattleAnimator
     private async Task FxScreenDim()
     {
         if (!IsValid) return;
-        var dim = new ColorRect { Position = Vector2.Zero, Size = new Vector2(480, 270), Color = new Color(0, 0, 0, 0.5f) };
+        var dim = new ColorRect { Position = Vector2.Zero, Size = new Vector2(UITheme.ViewportW, UITheme.ViewportH), Color = new Color(0, 0, 0, 0.5f) };
         _owner.AddChild(dim);
         await Delay(0.3f);
         await FadeAndFree(dim, 0.15f);

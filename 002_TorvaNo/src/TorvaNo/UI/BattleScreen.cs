@@ -188,7 +188,7 @@ namespace TorvaNo.UI
             {
                 Color = UITheme.ScreenBg,
                 Position = Vector2.Zero,
-                Size = new Vector2(480, 270),
+                Size = new Vector2(UITheme.ViewportW, UITheme.ViewportH),
             };
             AddChild(bg);
 

@@ -20,7 +20,7 @@ namespace TorvaNo.UI
             {
                 Color = new Color(1f, 1f, 1f, 0f),
                 Position = Vector2.Zero,
-                Size = new Vector2(480, 270),
+                Size = new Vector2(UITheme.ViewportW, UITheme.ViewportH),
             };
             AddChild(_flashRect);
 
@@ -29,7 +29,7 @@ namespace TorvaNo.UI
             {
                 Color = new Color(0f, 0f, 0f, 0f),
                 Position = Vector2.Zero,
-                Size = new Vector2(480, 270),
+                Size = new Vector2(UITheme.ViewportW, UITheme.ViewportH),
             };
             AddChild(_wipeRect);
 

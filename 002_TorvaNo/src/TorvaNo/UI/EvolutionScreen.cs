@@ -95,7 +95,7 @@ public partial class EvolutionScreen : UIScreen
         {
             Color = new Color(1, 1, 1, 0),
             Position = Vector2.Zero,
-            Size = new Vector2(480, 270),
+            Size = new Vector2(UITheme.ViewportW, UITheme.ViewportH),
         };
         AddChild(_flashRect);
 

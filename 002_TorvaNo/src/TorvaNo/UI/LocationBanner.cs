@@ -24,7 +24,7 @@ namespace TorvaNo.UI
 
             float w = 160, h = 24;
             // Centres the banner across a 480-wide layout: (480 - 160) / 2 = 80.
-            float xPos = (480 - w) / 2;
+            float xPos = (UITheme.ViewportW - w) / 2;
 
             _banner = new Panel();
             // Starts one full height above the top edge, so it is off screen until the tween

@@ -396,7 +396,7 @@ namespace TorvaNo.UI
             float panelHeight = 246 - panelTop - 4 - 22;
             float detailX = 232;
             // Fills the rest of the 480 px width with an 8 px right margin: 480 - 232 - 8 = 240.
-            float detailW = 480 - detailX - 8;
+            float detailW = UITheme.ViewportW - detailX - 8;
 
             _newMovePanel = CreatePanel(detailX, panelTop, detailW, panelHeight);
             AddChild(_newMovePanel);

@@ -156,7 +156,7 @@ public partial class MoveSelectScreen : UIScreen
         float detailLeft = 8 + 240 + 4;
         // The detail panel fills the width left of a 480-pixel layout after the list panel and the
         // margins: 480 - 252 - 8 = 220.
-        float detailWidth = 480 - detailLeft - 8;
+        float detailWidth = UITheme.ViewportW - detailLeft - 8;
 
         _detailPanel = CreatePanel(detailLeft, panelTop, detailWidth, panelBottom);
         AddChild(_detailPanel);

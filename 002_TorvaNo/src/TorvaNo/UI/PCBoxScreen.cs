@@ -915,7 +915,7 @@ public partial class PCBoxScreen : UIScreen
         float h = vis * 18 + 14;
         float w = 140;
         _menuPanel.Size = new Vector2(w, h);
-        _menuPanel.Position = new Vector2((480 - w) / 2, (270 - h) / 2);
+        _menuPanel.Position = new Vector2((UITheme.ViewportW - w) / 2, (UITheme.ViewportH - h) / 2);
 
         // Remove old menu cursor and labels
         foreach (Node child in _menuPanel.GetChildren())

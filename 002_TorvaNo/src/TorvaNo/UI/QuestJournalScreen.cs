@@ -63,7 +63,7 @@ namespace TorvaNo.UI
         public override void TransitionIn()
         {
             // Starts one screen width (480) to the right and slides in to x = 0.
-            Position = new Vector2(480, 0);
+            Position = new Vector2(UITheme.ViewportW, 0);
             var tween = CreateTween();
             tween.TweenProperty(this, "position:x", 0f, 0.12).SetTrans(Tween.TransitionType.Quad).SetEase(Tween.EaseType.Out);
         }

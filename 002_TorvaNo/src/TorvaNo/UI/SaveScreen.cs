@@ -57,7 +57,7 @@ public partial class SaveScreen : UIScreen
         float upperWidth = 200f;
         float upperHeight = 90f;
         // Centered on a 480px-wide layout: (480 - 200) / 2 = 140.
-        float upperX = (480f - upperWidth) / 2f;
+        float upperX = (UITheme.ViewportW - upperWidth) / 2f;
         // Placed so the box bottom sits 16px above y=218: 218 - 90 - 16 = 112.
         float upperY = 218f - upperHeight - 16f;
 

@@ -611,7 +611,7 @@ namespace TorvaNo.UI
             float menuH = MenuOptions.Length * 18 + 14;
             _menuPanel = new Panel();
             // Centred on a 480x270 canvas and raised 20 px.
-            _menuPanel.Position = new Vector2((480 - menuW) / 2, (270 - menuH) / 2 - 20);
+            _menuPanel.Position = new Vector2((UITheme.ViewportW - menuW) / 2, (UITheme.ViewportH - menuH) / 2 - 20);
             _menuPanel.Size = new Vector2(menuW, menuH);
             _menuPanel.AddThemeStyleboxOverride("panel", UITheme.CreateMenuStyle());
             AddChild(_menuPanel);
@@ -632,7 +632,7 @@ namespace TorvaNo.UI
             float listW = 464;
             float listH = 124;
             _listPanel = new Panel();
-            _listPanel.Position = new Vector2((480 - listW) / 2, 40);
+            _listPanel.Position = new Vector2((UITheme.ViewportW - listW) / 2, 40);
             _listPanel.Size = new Vector2(listW, listH);
             _listPanel.AddThemeStyleboxOverride("panel", UITheme.CreatePanelStyle());
             _listPanel.ClipContents = true;
@@ -673,7 +673,7 @@ namespace TorvaNo.UI
             float pickerW = 150;
             float pickerH = 66;
             _qtyPanel = new Panel();
-            _qtyPanel.Position = new Vector2((480 - pickerW) / 2, (270 - pickerH) / 2);
+            _qtyPanel.Position = new Vector2((UITheme.ViewportW - pickerW) / 2, (UITheme.ViewportH - pickerH) / 2);
             _qtyPanel.Size = new Vector2(pickerW, pickerH);
             _qtyPanel.AddThemeStyleboxOverride("panel", UITheme.CreateMenuStyle());
             // Draws above the list and description panels while the picker is open.

@@ -46,7 +46,7 @@ public partial class StartMenuScreen : UIScreen
     public override void TransitionIn()
     {
         // Slide in from the right
-        Position = new Vector2(480, 0);
+        Position = new Vector2(UITheme.ViewportW, 0);
         var tween = CreateTween();
         tween.TweenProperty(this, "position:x", 0.0f, 0.12)
              .SetTrans(Tween.TransitionType.Quad)

@@ -46,14 +46,14 @@ public partial class StarterSelectionScreen : UIScreen
         _titleLabel = UITheme.CreateLabel("Choose your Daldedor!", 12);
         _titleLabel.HorizontalAlignment = HorizontalAlignment.Center;
         _titleLabel.Position = new Vector2(0, CardSpacing);
-        _titleLabel.Size = new Vector2(480f, 24);
+        _titleLabel.Size = new Vector2(UITheme.ViewportW, 24);
         _titleLabel.AddThemeColorOverride("font_color", Colors.White);
         AddChild(_titleLabel);
 
         // Three 120-wide cards plus two 16-wide gaps give 392, so startX is (480 - 392) / 2 = 44
         // and the row is centred on a 480-wide screen.
         float totalW = Starters.Length * CardW + (Starters.Length - 1) * CardSpacing;
-        float startX = (480f - totalW) / 2;
+        float startX = (UITheme.ViewportW - totalW) / 2;
         float cardY = 52;
 
         _cards = new Panel[Starters.Length];

@@ -59,8 +59,8 @@ public partial class TrainerCardScreen : UIScreen
         float h = 250;
         // Centers the panel in a 480x270 view: x = (480 - 310) / 2 = 85 and y = (270 - 250) / 2 =
         // 10.
-        float x = (480f - w) / 2f;
-        float y = (270f - h) / 2f;
+        float x = (UITheme.ViewportW - w) / 2f;
+        float y = (UITheme.ViewportH - h) / 2f;
 
         var panel = new Panel();
         panel.Position = new Vector2(x, y);

@@ -49,7 +49,7 @@ public abstract partial class UIScreen : Control
     /// </summary>
     public virtual void TransitionIn()
     {
-        int startX = 480;
+        int startX = UITheme.ViewportW;
         Position = new Vector2(startX, 0);
         Modulate = new Color(1, 1, 1, 0);
         // SetParallel makes both tweeners start together instead of running one after the other.
@@ -66,7 +66,7 @@ public abstract partial class UIScreen : Control
     public virtual void TransitionOut()
     {
         Tween tw = CreateTween().SetParallel();
-        tw.TweenProperty(this, "position", new Vector2(480, 0), 0.1f).SetTrans(Tween.TransitionType.Quad).SetEase(Tween.EaseType.In);
+        tw.TweenProperty(this, "position", new Vector2(UITheme.ViewportW, 0), 0.1f).SetTrans(Tween.TransitionType.Quad).SetEase(Tween.EaseType.In);
         tw.TweenProperty(this, "modulate:a", 0.0f, 0.07f).SetTrans(Tween.TransitionType.Quad).SetEase(Tween.EaseType.In);
     }
 
@@ -99,7 +99,7 @@ public abstract partial class UIScreen : Control
         {
             Color = customColor ?? UITheme.ScreenBg,
             Position = Vector2.Zero,
-            Size = new Vector2(480, 270)
+            Size = new Vector2(UITheme.ViewportW, UITheme.ViewportH)
         };
         AddChild(bg);
         return bg;
