@@ -97,7 +97,7 @@ public partial class BattleInitiator : Node
                     break;
 
                 // Tiles are 16 pixels, so tile (3,2) sits at chunk origin + (48,32).
-                var worldPos = chunk.Position + new Vector2(nextTile.X * 16, nextTile.Y * 16);
+                var worldPos = chunk.Position + new Vector2(nextTile.X * GameConstants.TileSize, nextTile.Y * GameConstants.TileSize);
                 npc.MoveToTile(worldPos, nextTile, 0.2f);
                 // Wait for movement to complete
                 while (npc.IsMoving)

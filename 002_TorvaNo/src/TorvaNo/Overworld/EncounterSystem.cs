@@ -215,7 +215,7 @@ public partial class EncounterSystem : Node
         if (!chunk.IsGrass(localTile.X, localTile.Y))
             return;
 
-        var worldPos = chunk.Position + new Vector2(localTile.X * 16, localTile.Y * 16);
+        var worldPos = chunk.Position + new Vector2(localTile.X * GameConstants.TileSize, localTile.Y * GameConstants.TileSize);
         var fx = new GrassEffect { Position = worldPos };
         _entityLayer.AddChild(fx);
     }
@@ -241,7 +241,7 @@ public partial class EncounterSystem : Node
         if (!chunk.IsGrass(localTile.X, localTile.Y))
             return;
 
-        var worldPos = chunk.Position + new Vector2(localTile.X * 16, localTile.Y * 16);
+        var worldPos = chunk.Position + new Vector2(localTile.X * GameConstants.TileSize, localTile.Y * GameConstants.TileSize);
         var fx = new GrassEffect { Position = worldPos };
         _activeEntityLayer.AddChild(fx);
     }
@@ -249,7 +249,7 @@ public partial class EncounterSystem : Node
     public async void TryFish(string rodId)
     {
         // Check if player is facing water
-        var facingPos = _player.Position + new Vector2(_player.Facing.X * 16, _player.Facing.Y * 16) + new Vector2(8, 8);
+        var facingPos = _player.Position + new Vector2(_player.Facing.X * GameConstants.TileSize, _player.Facing.Y * GameConstants.TileSize) + new Vector2(8, 8);
         if (!_world.TryGetTileInfo(facingPos, out var facingChunkCoord, out var facingLocal, out var facingChunk))
             return;
 

@@ -116,7 +116,7 @@ public partial class FieldMoveSystem : Node
     {
         // Tiles are 16 px. The +8,+8 offset moves from the tile corner to the centre of the faced
         // tile, e.g. a player at (32,48) facing right checks (56,56).
-        var facingWorldPos = _player.Position + new Vector2(_player.Facing.X * 16, _player.Facing.Y * 16) + new Vector2(8, 8);
+        var facingWorldPos = _player.Position + new Vector2(_player.Facing.X * GameConstants.TileSize, _player.Facing.Y * GameConstants.TileSize) + new Vector2(8, 8);
 
         if (!_worldManager.TryGetTileInfo(facingWorldPos, out var chunkCoord, out var tile, out var chunk))
             return false;
@@ -359,7 +359,7 @@ public partial class FieldMoveSystem : Node
         var effect = new HMObstacleEffect();
         effect.Setup(type);
         // The effect is placed at the tile centre in world space: chunk origin + tile*16 + 8.
-        effect.Position = chunk.Position + new Vector2(tile.X * 16 + 8, tile.Y * 16 + 8);
+        effect.Position = chunk.Position + new Vector2(tile.X * GameConstants.TileSize + 8, tile.Y * GameConstants.TileSize + 8);
         _entityLayer.AddChild(effect);
     }
 

@@ -92,7 +92,7 @@ namespace TorvaNo.Overworld
                 Vector2I facing = _activePlayerController.Facing;
                 // The follower starts one 16-pixel tile behind the player, opposite the facing.
                 // Facing right (1,0) puts it at x − 16.
-                Vector2 followerStartPos = _activePlayerController.Position + new Vector2(-facing.X * 16, -facing.Y * 16);
+                Vector2 followerStartPos = _activePlayerController.Position + new Vector2(-facing.X * GameConstants.TileSize, -facing.Y * GameConstants.TileSize);
                 follower.Initialize(Player.Party[0].SpeciesDexNumber, followerStartPos, facing);
                 GD.Print($"Follower lazy-created: dex #{Player.Party[0].SpeciesDexNumber}");
             }
@@ -906,7 +906,7 @@ void fragment() {
                 int lead = Player.Party[0].SpeciesDexNumber;
                 // Position behind the player based on current facing direction
                 Vector2I facing = _player.Facing;
-                Vector2 followerStartPos = _player.Position + new Vector2(-facing.X * 16, -facing.Y * 16);
+                Vector2 followerStartPos = _player.Position + new Vector2(-facing.X * GameConstants.TileSize, -facing.Y * GameConstants.TileSize);
                 _follower.Initialize(lead, followerStartPos, facing);
                 GD.Print($"Daldedor follower: dex #{lead} ({Player.Party[0].SpeciesName})");
             }

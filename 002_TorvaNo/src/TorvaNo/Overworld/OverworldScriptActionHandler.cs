@@ -264,8 +264,8 @@ public class OverworldScriptActionHandler : IScriptActionHandler
             {
                 // Pixel position is the chunk's entry origin plus 16 pixels per tile, e.g. tile
                 // (5,3) with entry (320,160) gives (400,208).
-                float npcX = entry.Px + npcTileX * 16;
-                float npcY = entry.Py + npcTileY * 16;
+                float npcX = entry.Px + npcTileX * GameConstants.TileSize;
+                float npcY = entry.Py + npcTileY * GameConstants.TileSize;
                 selfNpc.Position = new Vector2(npcX, npcY);
                 selfNpc.TilePos = new Vector2I(npcTileX, npcTileY);
             }

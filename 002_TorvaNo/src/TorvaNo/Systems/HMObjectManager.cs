@@ -302,8 +302,8 @@ public class HMObjectManager
                 {
                     // Tiles are 16 pixels; +8 centres the sprite, e.g. tile 3 sits at 56 pixels
                     // from the chunk origin.
-                    var targetPos = chunkPosition + new Godot.Vector2(toX * 16 + 8,
-                        toY * 16 + 8);
+                    var targetPos = chunkPosition + new Godot.Vector2(toX * Data.GameConstants.TileSize + 8,
+                        toY * Data.GameConstants.TileSize + 8);
                     var tween = os.Sprite.CreateTween();
                     tween.TweenProperty(os.Sprite, "position", targetPos, 0.25f)
                         .SetTrans(Godot.Tween.TransitionType.Linear);
@@ -352,8 +352,8 @@ public class HMObjectManager
 
             var sprite = CreateObstacleSprite(obj.Type);
             sprite.Position = chunk.Position +
-                new Godot.Vector2(obj.X * 16 + 8,
-                                  obj.Y * 16 + 8);
+                new Godot.Vector2(obj.X * Data.GameConstants.TileSize + 8,
+                                  obj.Y * Data.GameConstants.TileSize + 8);
             sprite.ZIndex = 3;
 
             _parent.AddChild(sprite);

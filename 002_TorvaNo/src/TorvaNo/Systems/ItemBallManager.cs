@@ -139,7 +139,7 @@ public class ItemBallManager
                 sprite = CreatePokeballSprite();
                 // Tiles are 16 px; adding 8 centres the sprite, so tile (2,1) lands at chunk
                 // position plus (40,24).
-                sprite.Position = chunk.Position + new Vector2(def.TileX * 16 + 8f, def.TileY * 16 + 8f);
+                sprite.Position = chunk.Position + new Vector2(def.TileX * Data.GameConstants.TileSize + 8f, def.TileY * Data.GameConstants.TileSize + 8f);
                 sprite.ZIndex = 2;
                 _parent.AddChild(sprite);
             }
@@ -232,7 +232,7 @@ public class ItemBallManager
         foreach (var def in balls)
         {
             var marker = CreateShowcaseMarker(def.Hidden);
-            marker.Position = chunk.Position + new Vector2(def.TileX * 16 + 8f, def.TileY * 16 + 8f);
+            marker.Position = chunk.Position + new Vector2(def.TileX * Data.GameConstants.TileSize + 8f, def.TileY * Data.GameConstants.TileSize + 8f);
             // Drawn above the ball sprites, which sit at Z 2.
             marker.ZIndex = 15;
             _parent.AddChild(marker);

@@ -90,7 +90,7 @@ public class NpcManager
             // NPC tiles are 16 pixels and local to the chunk: tile (3,2) in a chunk at (480,320)
             // lands at (528,352).
             Vector2 worldPos = chunk.Position
-                + new Vector2(npcDef.TileX * 16, npcDef.TileY * 16);
+                + new Vector2(npcDef.TileX * GameConstants.TileSize, npcDef.TileY * GameConstants.TileSize);
 
             var npc = new NpcEntity();
             npc.Initialize(npcDef, mapData.Dialog, worldPos);

@@ -77,7 +77,7 @@ public static class NpcMovementSystem
         npc.FaceDirection(dir);
         // Target is a local tile, so the world position is built from this chunk's origin, using
         // the same 16-pixel tile as NpcManager.
-        var targetWorldPos = chunk.Position + new Vector2(target.X * 16, target.Y * 16);
+        var targetWorldPos = chunk.Position + new Vector2(target.X * GameConstants.TileSize, target.Y * GameConstants.TileSize);
         // Stepping takes 0.35 seconds; IsMoving then skips this NPC until the step ends.
         npc.MoveToTile(targetWorldPos, target, 0.35f);
     }

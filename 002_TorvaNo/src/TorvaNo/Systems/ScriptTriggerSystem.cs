@@ -202,14 +202,14 @@ public class ScriptTriggerSystem
         {
             // Px and Py are the chunk's world origin, so tile (2,3) over an origin of (240,0)
             // gives (272,48).
-            worldPosX = triggerEntry.Px + spawnTile.X * 16;
-            worldPosY = triggerEntry.Py + spawnTile.Y * 16;
+            worldPosX = triggerEntry.Px + spawnTile.X * GameConstants.TileSize;
+            worldPosY = triggerEntry.Py + spawnTile.Y * GameConstants.TileSize;
         }
         else
         {
             // Fallback — use player's local coords.
-            worldPosX = _player.Position.X + (spawnTile.X - _player.LocalTile.X) * 16;
-            worldPosY = _player.Position.Y + (spawnTile.Y - _player.LocalTile.Y) * 16;
+            worldPosX = _player.Position.X + (spawnTile.X - _player.LocalTile.X) * GameConstants.TileSize;
+            worldPosY = _player.Position.Y + (spawnTile.Y - _player.LocalTile.Y) * GameConstants.TileSize;
         }
 
         GD.Print($"[ScriptTriggerSystem] Spawning NPC '{trigger.NpcName}' " +

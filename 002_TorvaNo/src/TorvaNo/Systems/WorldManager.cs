@@ -668,8 +668,8 @@ public partial class WorldManager : Node
 
         // The tile size is fixed at 16px here and does not use the map's TileWidth. A pixel at
         // chunk-local (-1, 20) gives tile (-1, 1), which is out of bounds.
-        int tileX = Mathf.FloorToInt(chunkLocal.X / 16f);
-        int tileY = Mathf.FloorToInt(chunkLocal.Y / 16f);
+        int tileX = Mathf.FloorToInt(chunkLocal.X / GameConstants.TileSize);
+        int tileY = Mathf.FloorToInt(chunkLocal.Y / GameConstants.TileSize);
 
         if (tileX < 0 || tileX >= chunk.MapData.Width || tileY < 0 || tileY >= chunk.MapData.Height)
         {
