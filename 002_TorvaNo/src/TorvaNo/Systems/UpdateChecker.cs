@@ -33,7 +33,7 @@ public static class UpdateChecker
             if (manifest == null) return null;
 
             // Only a strictly greater build counts as an update; a missing buildNumber reads as 0.
-            bool updateAvailable = manifest.BuildNumber > 14;
+            bool updateAvailable = manifest.BuildNumber > Data.GameConstants.AppVersion.BuildNumber;
             return new UpdateInfo
             {
                 UpdateAvailable = updateAvailable,

@@ -31,7 +31,7 @@ public partial class UpdateNotificationScreen : UIScreen
         panel.AddChild(title);
 
         var msg = UITheme.CreateLabel($"Build #{_latestBuild} is available.\n" +
-                                      $"Current: Build #{14}", 10);
+                                      $"Current: Build #{Data.GameConstants.AppVersion.BuildNumber}", 10);
         msg.Position = new Vector2(16, 36);
         msg.AutowrapMode = TextServer.AutowrapMode.Word;
         msg.Size = new Vector2(268, 40);
