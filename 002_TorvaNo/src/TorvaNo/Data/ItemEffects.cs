@@ -168,7 +168,7 @@ namespace TorvaNo.Data
                 case ItemId.RareCandy:
                     // Level 100 is the cap. ApplyRareCandy clamps to it as well, so a candy can
                     // never go past 100.
-                    return !target.IsFainted && target.Level < 100;
+                    return !target.IsFainted && target.Level < GameConstants.MaxLevel;
 
                 // HP/Stat vitamins
                 case ItemId.HpUp:
@@ -430,7 +430,7 @@ namespace TorvaNo.Data
             // Max HP is captured before the stats are recalculated so the new difference can be
             // added to current HP. For example, MaxHp 40 rising to 43 heals 3.
             int oldMaxHp = p.MaxHp;
-            p.Level = Math.Min(p.Level + 1, 100);
+            p.Level = Math.Min(p.Level + 1, GameConstants.MaxLevel);
 
             // Recalculate stats
             DaldedorFactory.CalculateStats(p);

@@ -129,7 +129,7 @@ public partial class EncounterSystem : Node
         level += DebugSettings.Instance.WildLevelBoost;
         // Clamped after the repel check, so the debug boost never affects repel filtering; there
         // is no lower clamp if the boost is negative.
-        if (level > 100) level = 100;
+        if (level > GameConstants.MaxLevel) level = GameConstants.MaxLevel;
 
         var wild = DaldedorFactory.CreateWild(species.Id, level);
         GD.Print($"Wild encounter: {wild.SpeciesName} Lv.{level}");
