@@ -173,7 +173,7 @@ public class PlayerData
 			bool placed = false;
 			// Searches boxes 0 to 17. Each inner scan starts from the current box, not from the
 			// last slot used.
-			for (; boxIndex < 18; boxIndex++)
+			for (; boxIndex < BoxStorage.BoxCount; boxIndex++)
 			{
 				int slot = Box.FirstEmptySlot(boxIndex);
 				if (slot >= 0)

@@ -127,9 +127,9 @@ public static class SaveManager
         if (player.Box != null)
         {
             // Box is walked as 18 boxes of 30 slots each.
-            for (int b = 0; b < 18; b++)
+            for (int b = 0; b < BoxStorage.BoxCount; b++)
             {
-                for (int s = 0; s < 30; s++)
+                for (int s = 0; s < BoxStorage.SlotsPerBox; s++)
                 {
                     var pkmn = player.Box.Get(b, s);
                     if (pkmn != null)

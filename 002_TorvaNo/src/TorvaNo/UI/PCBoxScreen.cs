@@ -454,7 +454,7 @@ public partial class PCBoxScreen : UIScreen
     {
         // Adding 18 before the modulo keeps the result non-negative, so box 0 with direction -1
         // wraps to 17.
-        _currentBox = (_currentBox + direction + 18) % 18;
+        _currentBox = (_currentBox + direction + BoxStorage.BoxCount) % BoxStorage.BoxCount;
         RefreshAll();
     }
 
@@ -747,7 +747,7 @@ public partial class PCBoxScreen : UIScreen
         var box = OverworldScene.Player?.Box;
         _boxNameLabel.Text = box?.BoxNames[_currentBox] ?? $"BOX {_currentBox + 1}";
         int count = box?.Count(_currentBox) ?? 0;
-        _countLabel.Text = $"{count}/30";
+        _countLabel.Text = $"{count}/{BoxStorage.SlotsPerBox}";
 
         _filterLabel.Text = _filterMode switch
         {
