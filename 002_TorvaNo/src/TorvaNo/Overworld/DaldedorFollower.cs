@@ -36,7 +36,7 @@ public partial class DaldedorFollower : Node2D
 		_dexNumber = dexNumber;
 		_facing = facing;
 		Position = startPos;
-		ZIndex = 4;
+		ZIndex = Data.ZLayers.Follower;
 		CreateSprite();
 		SetStandingFrame();
 	}
@@ -73,7 +73,7 @@ public partial class DaldedorFollower : Node2D
 
 		Position = worldPos;
 		_facing = facing;
-		ZIndex = 4;
+		ZIndex = Data.ZLayers.Follower;
 		SetStandingFrame();
 	}
 
@@ -103,7 +103,7 @@ public partial class DaldedorFollower : Node2D
 		if (_level > 0 && TorvaNo.Systems.MapChunk.PlayerLevel < _level)
 			ZIndex = 9;
 		else
-			ZIndex = 4;
+			ZIndex = Data.ZLayers.Follower;
 	}
 
 	private void StartNextMove()

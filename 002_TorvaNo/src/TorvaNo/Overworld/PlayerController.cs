@@ -94,7 +94,7 @@ public partial class PlayerController : Node2D
         _world = world;
         ChunkCoord = chunkCoord;
         LocalTile = localTile;
-        ZIndex = 5;
+        ZIndex = ZLayers.Player;
 
         SnapToCurrentTile();
         CreateSprite();

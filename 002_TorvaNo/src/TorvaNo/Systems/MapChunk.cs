@@ -308,7 +308,7 @@ public partial class MapChunk : Node2D
         _wbDrawer = new WalkBehindDrawer
         {
             Name = "WalkBehindDraw",
-            ZIndex = 10, // render above player
+            ZIndex = ZLayers.WalkBehind, // render above player
             Chunk = this,
             TextureFilter = TextureFilterEnum.Nearest,
         };
