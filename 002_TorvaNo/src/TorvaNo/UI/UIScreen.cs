@@ -54,7 +54,7 @@ public abstract partial class UIScreen : Control
         Modulate = new Color(1, 1, 1, 0);
         // SetParallel makes both tweeners start together instead of running one after the other.
         Tween tw = CreateTween().SetParallel();
-        tw.TweenProperty(this, "position", Vector2.Zero, 0.12f).SetTrans(Tween.TransitionType.Quad).SetEase(Tween.EaseType.Out);
+        tw.TweenProperty(this, "position", Vector2.Zero, UITheme.SlideInDuration).SetTrans(Tween.TransitionType.Quad).SetEase(Tween.EaseType.Out);
         tw.TweenProperty(this, "modulate:a", 1.0f, 0.096f).SetTrans(Tween.TransitionType.Quad).SetEase(Tween.EaseType.Out);
     }
 
@@ -66,7 +66,7 @@ public abstract partial class UIScreen : Control
     public virtual void TransitionOut()
     {
         Tween tw = CreateTween().SetParallel();
-        tw.TweenProperty(this, "position", new Vector2(UITheme.ViewportW, 0), 0.1f).SetTrans(Tween.TransitionType.Quad).SetEase(Tween.EaseType.In);
+        tw.TweenProperty(this, "position", new Vector2(UITheme.ViewportW, 0), UITheme.SlideOutDuration).SetTrans(Tween.TransitionType.Quad).SetEase(Tween.EaseType.In);
         tw.TweenProperty(this, "modulate:a", 0.0f, 0.07f).SetTrans(Tween.TransitionType.Quad).SetEase(Tween.EaseType.In);
     }
 
