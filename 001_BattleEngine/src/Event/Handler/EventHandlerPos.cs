@@ -134,8 +134,8 @@ public static class EventHandlerPos
             return;
         }
 
-        var (array, num) = GetEventHandlerTable(effect);
-        if (array == null)
+        var (table, tableLength) = GetEventHandlerTable(effect);
+        if (table == null)
         {
             return;
         }
@@ -143,7 +143,7 @@ public static class EventHandlerPos
         // Position factors are keyed by the position byte, and the effect is stored as the sub id
         // that GetEventFactor matches on.
         var eventFactor = eventSystem.AddFactor(EventFactorType.Pos, (ushort)effect, EventPriority.Pos, 0u, (byte)pos,
-            array, num);
+            table, tableLength);
         if (eventFactor != null)
         {
             for (byte b = 0; b < param.Length; b++)
@@ -151,7 +151,7 @@ public static class EventHandlerPos
                 eventFactor.SetWorkValue(b, param[b]);
             }
 
-            eventFactor.SetWorkValue(6, (int)pokeID);
+            eventFactor.SetWorkValue(WorkIdxUserPokeId, (int)pokeID);
         }
     }
 
@@ -225,12 +225,12 @@ public static class EventHandlerPos
         // The first turn check only records the turn; healing waits for a later turn, so the
         // effect never resolves in the turn it was set. For example, set at turn 3, it heals at
         // the check where the turn count exceeds 3.
-        if (HandlerCommon.GetWorkValue(args, 1) == 0)
+        if (HandlerCommon.GetWorkValue(args, WorkIdxFirstTurnFlag) == 0)
         {
-            HandlerCommon.SetWorkValue(args, 1, 1);
-            HandlerCommon.SetWorkValue(args, 2, turnCount);
+            HandlerCommon.SetWorkValue(args, WorkIdxFirstTurnFlag, 1);
+            HandlerCommon.SetWorkValue(args, WorkIdxTurn, turnCount);
         }
-        else if (HandlerCommon.GetWorkValue(args, 2) < turnCount)
+        else if (HandlerCommon.GetWorkValue(args, WorkIdxTurn) < turnCount)
         {
             var btlPokePos = (PokePosition)(byte)pokePos;
             Negaigoto_RecoverHP(args, btlPokePos);
@@ -254,32 +254,32 @@ public static class EventHandlerPos
             return;
         }
 
-        var workValue = HandlerCommon.GetWorkValue(args, 6);
-        var unitParam2 = HandlerCommon.GetUnitParam(args, (uint)workValue);
+        var userPokeId = HandlerCommon.GetWorkValue(args, WorkIdxUserPokeId);
+        var userParam = HandlerCommon.GetUnitParam(args, (uint)userPokeId);
         RecoverHPDescription section = new()
         {
-            UserPokeID = (byte)workValue,
+            UserPokeID = (byte)userPokeId,
             TargetPokeID = frontPokeID,
-            RecoverHP = (ushort)BattleCalcHelpers.QuotMaxHP(unitParam2.GetOriginalMaxHP(), 2u),
-            IsSkipFailCheckSP = HandlerCommon.GetWorkValue(args, 0) != 0
+            RecoverHP = (ushort)BattleCalcHelpers.QuotMaxHP(userParam.GetOriginalMaxHP(), 2u),
+            IsSkipFailCheckSP = HandlerCommon.GetWorkValue(args, WorkIdxSkipSpFailCheck) != 0
         };
         section.SuccessMessage.Setup(BattleStringType.Set, 0);
-        section.SuccessMessage.AddArg(workValue);
+        section.SuccessMessage.AddArg(userPokeId);
         HandlerCommon.RecoverHP(args, section);
     }
 
     private static void Handler_Pos_MikadukiNoMai(EventHandlerArgs args, uint pokePos)
     {
-        var eventVar = HandlerCommon.GetEventVar(args, EventVarLabel.PokeId);
+        var pokeID = HandlerCommon.GetEventVar(args, EventVarLabel.PokeId);
         var btlPokePos = (PokePosition)(byte)pokePos;
         // MemberIn and AfterMove fire for any creature; only the one now at this position may use
         // the effect.
-        if (HandlerCommon.PokeIDtoPokePos(args, (uint)eventVar) != btlPokePos)
+        if (HandlerCommon.PokeIDtoPokePos(args, (uint)pokeID) != btlPokePos)
         {
             return;
         }
 
-        var unitParam = HandlerCommon.GetUnitParam(args, (uint)eventVar);
+        var unitParam = HandlerCommon.GetUnitParam(args, (uint)pokeID);
         // If nothing needs restoring the effect stays, waiting for a later creature that does need
         // it.
         if (!MikadukiNoMai_Check(unitParam))
@@ -287,7 +287,7 @@ public static class EventHandlerPos
             return;
         }
 
-        MikadukiNoMai_Recover(args, (uint)eventVar, unitParam, btlPokePos);
+        MikadukiNoMai_Recover(args, (uint)pokeID, unitParam, btlPokePos);
         Common_RemovePosEffect(args, btlPokePos);
     }
 
@@ -303,11 +303,11 @@ public static class EventHandlerPos
             return true;
         }
 
-        var b = unit.WAZA_GetCount();
+        var wazaCount = unit.WAZA_GetCount();
         // Any move with PP missing counts as something to restore.
-        for (byte b2 = 0; b2 < b; b2 = (byte)(b2 + 1))
+        for (byte wazaIdx = 0; wazaIdx < wazaCount; wazaIdx = (byte)(wazaIdx + 1))
         {
-            if (unit.WAZA_GetPPShort(b2) > 0)
+            if (unit.WAZA_GetPPShort(wazaIdx) > 0)
             {
                 return true;
             }
@@ -354,19 +354,19 @@ public static class EventHandlerPos
             HandlerCommon.CureSick(args, section3);
         }
 
-        var num = unit.WAZA_GetCount();
-        for (byte b = 0; b < num; b = (byte)(b + 1))
+        var wazaCount = unit.WAZA_GetCount();
+        for (byte wazaIdx = 0; wazaIdx < wazaCount; wazaIdx = (byte)(wazaIdx + 1))
         {
             // WAZA_GetPPShort gives how much PP is missing for that move, so recovering that
             // amount tops it up to full.
-            var b2 = unit.WAZA_GetPPShort(b);
-            if (b2 > 0)
+            var ppShort = unit.WAZA_GetPPShort(wazaIdx);
+            if (ppShort > 0)
             {
                 FromEventRecoverPPDescription section4 = new()
                 {
                     PokeID = (byte)pokeID,
-                    Volume = b2,
-                    WazaIdx = b
+                    Volume = ppShort,
+                    WazaIdx = wazaIdx
                 };
                 HandlerCommon.RecoverPP(args, section4);
             }
@@ -375,52 +375,52 @@ public static class EventHandlerPos
 
     private static void Handler_Pos_IyasiNoNegai(EventHandlerArgs args, uint pokePos)
     {
-        var eventVar = HandlerCommon.GetEventVar(args, EventVarLabel.PokeId);
-        if (HandlerCommon.PokeIDtoPokePos(args, (uint)eventVar) != (PokePosition)(byte)pokePos)
+        var pokeID = HandlerCommon.GetEventVar(args, EventVarLabel.PokeId);
+        if (HandlerCommon.PokeIDtoPokePos(args, (uint)pokeID) != (PokePosition)(byte)pokePos)
         {
             return;
         }
 
-        var unitParam = HandlerCommon.GetUnitParam(args, (uint)eventVar);
-        var flag = !unitParam.IsHPFull();
-        var flag2 = unitParam.GetPokeSick() != 0;
+        var unitParam = HandlerCommon.GetUnitParam(args, (uint)pokeID);
+        var hpShort = !unitParam.IsHPFull();
+        var hasSick = unitParam.GetPokeSick() != 0;
         // Unlike the full-restore effect above, PP is not checked, so a creature missing only PP
         // leaves this effect in place.
-        if (!flag && !flag2)
+        if (!hpShort && !hasSick)
         {
             return;
         }
 
         FromEventAddViewEffectDescription section = new()
         {
-            TargetPokeID = (byte)eventVar,
+            TargetPokeID = (byte)pokeID,
             EffectNo = BtlEffIyasiNoNegaiKaihuku,
-            Pos_From = HandlerCommon.PokeIDtoPokePos(args, (uint)eventVar),
+            Pos_From = HandlerCommon.PokeIDtoPokePos(args, (uint)pokeID),
             Pos_To = PokePosition.Null
         };
         section.AfterMessage.Setup(BattleStringType.Set, MsgIdIyasiNoNegai);
-        section.AfterMessage.AddArg(eventVar);
+        section.AfterMessage.AddArg(pokeID);
         HandlerCommon.AddViewEffect(args, section);
-        if (flag)
+        if (hpShort)
         {
             RecoverHPDescription section2 = new()
             {
-                TargetPokeID = (byte)eventVar,
-                UserPokeID = (byte)eventVar,
+                TargetPokeID = (byte)pokeID,
+                UserPokeID = (byte)pokeID,
                 RecoverHP = (ushort)(unitParam.GetMaxHP() - unitParam.GetHP())
             };
             HandlerCommon.RecoverHP(args, section2);
         }
 
-        if (flag2)
+        if (hasSick)
         {
             CureSickDescription section3 = new()
             {
-                PokeID = (byte)eventVar,
+                PokeID = (byte)pokeID,
                 Sick = WazaSickExtended.AllPokeSick,
                 TargetPokeCount = 1
             };
-            section3.TargetPokeID[0] = (byte)eventVar;
+            section3.TargetPokeID[0] = (byte)pokeID;
             HandlerCommon.CureSick(args, section3);
         }
 
@@ -438,32 +438,32 @@ public static class EventHandlerPos
         var turnCount = HandlerCommon.GetTurnCount(args);
         // Work slot 0 holds the turn count at which the attack lands; earlier checks only bump the
         // stored parameter.
-        if (turnCount >= HandlerCommon.GetWorkValue(args, 0))
+        if (turnCount >= HandlerCommon.GetWorkValue(args, WorkIdxDelayTurn))
         {
             var battleEnv = (BattleEnv.BattleEnv)args.BattleEnv;
             var frontPokeID = battleEnv.GetPokeCon().GetFrontPokeID((PokePosition)(byte)pokePos);
-            var workValue = HandlerCommon.GetWorkValue(args, 6);
+            var attackerPokeId = HandlerCommon.GetWorkValue(args, WorkIdxUserPokeId);
             // The hit is skipped when the position is empty, holds the attacker itself, or holds a
             // fainted creature; the effect is removed in every one of these cases.
-            if (frontPokeID != 0 && frontPokeID != (byte)workValue)
+            if (frontPokeID != 0 && frontPokeID != (byte)attackerPokeId)
             {
                 var unitParam = HandlerCommon.GetUnitParam(args, frontPokeID);
                 if (!unitParam.IsDead())
                 {
                     FromEventMessageDescription section = new()
                     {
-                        PokeID = (byte)workValue
+                        PokeID = (byte)attackerPokeId
                     };
                     section.Message.Setup(BattleStringType.Set, MsgIdDelayAttack);
                     section.Message.AddArg(frontPokeID);
-                    section.Message.AddArg(HandlerCommon.GetWorkValue(args, 1));
+                    section.Message.AddArg(HandlerCommon.GetWorkValue(args, WorkIdxDelayWazaId));
                     HandlerCommon.Message(args, section);
                     FromEventDelayWazaDamageDescription section2 = new()
                     {
-                        AttackerPokeID = (byte)workValue,
+                        AttackerPokeID = (byte)attackerPokeId,
                         TargetPokeID = frontPokeID,
-                        AttackerPos = (PokePosition)(byte)HandlerCommon.GetWorkValue(args, 2),
-                        WazaID = (WazaNo)(ushort)HandlerCommon.GetWorkValue(args, 1)
+                        AttackerPos = (PokePosition)(byte)HandlerCommon.GetWorkValue(args, WorkIdxDelayAtkPos),
+                        WazaID = (WazaNo)(ushort)HandlerCommon.GetWorkValue(args, WorkIdxDelayWazaId)
                     };
                     HandlerCommon.DelayWazaDamage(args, section2);
                 }
@@ -482,8 +482,8 @@ public static class EventHandlerPos
         {
             var pos = (PokePosition)(byte)pokePos;
             var effect = (BtlPosEffect)(byte)HandlerCommon.GetSubID(args);
-            var battleEnv2 = (BattleEnv.BattleEnv)args.BattleEnv;
-            var posEffectStatus = battleEnv2.GetPosEffectStatus(pos, effect);
+            var battleEnv = (BattleEnv.BattleEnv)args.BattleEnv;
+            var posEffectStatus = battleEnv.GetPosEffectStatus(pos, effect);
             // If no status is stored, a default parameter is used and the counter starts from it.
             var posEffectParam = posEffectStatus != null ? posEffectStatus.GetEffectParam() : default;
             posEffectParam.DelayAttackExecTurnCount += 1;
@@ -499,18 +499,18 @@ public static class EventHandlerPos
 
     private static void Handler_Pos_BatonTouch(EventHandlerArgs args, uint pokePos)
     {
-        var eventVar = HandlerCommon.GetEventVar(args, EventVarLabel.PokeId);
+        var pokeID = HandlerCommon.GetEventVar(args, EventVarLabel.PokeId);
         var btlPokePos = (PokePosition)(byte)pokePos;
         // Baton pass applies only to the creature that has just come in at this position.
-        if ((byte)eventVar != HandlerCommon.GetFrontPokeID(args, btlPokePos))
+        if ((byte)pokeID != HandlerCommon.GetFrontPokeID(args, btlPokePos))
         {
             return;
         }
 
         FromEventBattonTouchDescription section = new()
         {
-            UserPokeID = (byte)HandlerCommon.GetWorkValue(args, 6),
-            TargetPokeID = (byte)eventVar
+            UserPokeID = (byte)HandlerCommon.GetWorkValue(args, WorkIdxUserPokeId),
+            TargetPokeID = (byte)pokeID
         };
         HandlerCommon.BattonTouch(args, section);
         Common_RemovePosEffect(args, btlPokePos);
