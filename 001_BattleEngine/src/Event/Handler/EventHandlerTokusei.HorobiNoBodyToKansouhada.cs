@@ -26,16 +26,16 @@ public static partial class EventHandlerTokusei
             return;
         }
 
-        uint num = (uint)HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdAtk);
-        BattleUnit unitParam2 = HandlerCommon.GetUnitParam(args, num);
+        uint atkPokeID = (uint)HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdAtk);
+        BattleUnit atkParam = HandlerCommon.GetUnitParam(args, atkPokeID);
         IBattleTableProvider battleCalc = HandlerCommon.GetBattleCalc(args);
         // Damage is a quarter of the attacker's original max HP, not its current max. For example,
         // 200 original max HP gives 50 damage.
         FromEventDamageDescription from = new FromEventDamageDescription
         {
             PokeID = (byte)pokeID,
-            TargetPokeID = (byte)num,
-            Damage = (ushort)battleCalc.QuotMaxHP(unitParam2.GetOriginalMaxHP(), 4u),
+            TargetPokeID = (byte)atkPokeID,
+            Damage = (ushort)battleCalc.QuotMaxHP(atkParam.GetOriginalMaxHP(), 4u),
             DamageCause = DamageCause.Aftermath,
             DamageCausePokeID = (byte)pokeID,
             IsDisplayTokuseiWindow = true,
@@ -44,7 +44,7 @@ public static partial class EventHandlerTokusei
         };
         // The message argument is the attacker's ID, the unit that takes the damage.
         from.SuccessMessage.Setup(BattleStringType.Set, 0);
-        from.SuccessMessage.AddArg((int)num);
+        from.SuccessMessage.AddArg((int)atkPokeID);
         HandlerCommon.Damage(args, from);
     }
 
@@ -72,14 +72,14 @@ public static partial class EventHandlerTokusei
             return;
         }
 
-        uint num = (uint)HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdAtk);
-        BattleUnit unitParam = HandlerCommon.GetUnitParam(args, num);
-        BattleUnit unitParam2 = HandlerCommon.GetUnitParam(args, pokeID);
+        uint atkPokeID = (uint)HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdAtk);
+        BattleUnit atkParam = HandlerCommon.GetUnitParam(args, atkPokeID);
+        BattleUnit ownerParam = HandlerCommon.GetUnitParam(args, pokeID);
         // The attacker is processed first. The owner is affected only if that step succeeded, so a
         // failure on the attacker leaves both untouched and shows no message.
-        if (Common_Horobinouta(args, pokeID, unitParam))
+        if (Common_Horobinouta(args, pokeID, atkParam))
         {
-            Common_Horobinouta(args, pokeID, unitParam2);
+            Common_Horobinouta(args, pokeID, ownerParam);
             FromEventMessageDescription from = new FromEventMessageDescription
             {
                 PokeID = (byte)pokeID,
@@ -157,10 +157,10 @@ public static partial class EventHandlerTokusei
             return;
         }
 
-        uint num = (uint)HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdAtk);
+        uint atkPokeID = (uint)HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdAtk);
         // Skips status with no attacker (ID 0) and status the owner caused itself, so the handler
         // cannot bounce a status back onto its own source.
-        if (num == pokeID || num == 0)
+        if (atkPokeID == pokeID || atkPokeID == 0)
         {
             return;
         }
@@ -170,7 +170,7 @@ public static partial class EventHandlerTokusei
         AddSickDescription from = new AddSickDescription
         {
             PokeID = (byte)pokeID,
-            TargetPokeID = (byte)num,
+            TargetPokeID = (byte)atkPokeID,
             SickID = (WazaSick)pokeSick,
             IsFailResultDisplay = true,
             IsDisplayTokuseiWindow = true
@@ -240,8 +240,8 @@ public static partial class EventHandlerTokusei
         {
             // Work value 0 records whether the type rewrite succeeded. The power step in
             // Common_Skin_WazaPow depends on that stored result.
-            bool flag = HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaType, 0);
-            HandlerCommon.SetWorkValue(args, 0, flag ? 1 : 0);
+            bool typeRewritten = HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaType, 0);
+            HandlerCommon.SetWorkValue(args, 0, typeRewritten ? 1 : 0);
         }
     }
 
@@ -275,10 +275,10 @@ public static partial class EventHandlerTokusei
     /// </summary>
     private static void Handler_Trace(EventHandlerArgs args, uint pokeID)
     {
-        int eventVar = HandlerCommon.GetEventVar(args, EventVarLabel.PokeId);
-        uint pokeID2 = 0u;
+        int enteredPokeID = HandlerCommon.GetEventVar(args, EventVarLabel.PokeId);
+        uint sourcePokeID = 0u;
         TokuseiNo tokuseiNo = TokuseiNo.Null;
-        if (eventVar == (int)pokeID)
+        if (enteredPokeID == (int)pokeID)
         {
             // Six slots hold every opponent ID that ExpandExistPokeID can return.
             Span<byte> opponentIDs = stackalloc byte[6];
@@ -306,7 +306,7 @@ public static partial class EventHandlerTokusei
                 byte pick = (byte)((candidateCount == 1) ? 0 : HandlerCommon.GetRand(args, candidateCount));
                 BattleUnit unitParam2 = HandlerCommon.GetUnitParam(args, candidateIDs[pick]);
                 tokuseiNo = unitParam2.GetTokuseiNo();
-                pokeID2 = unitParam2.GetID();
+                sourcePokeID = unitParam2.GetID();
             }
             else
             {
@@ -315,13 +315,13 @@ public static partial class EventHandlerTokusei
                 HandlerCommon.SetWorkValue(args, 0, 1);
             }
         }
-        else if (!HandlerCommon.IsFriendPokeID(args, (uint)eventVar, pokeID) && HandlerCommon.GetWorkValue(args, 0) == 1)
+        else if (!HandlerCommon.IsFriendPokeID(args, (uint)enteredPokeID, pokeID) && HandlerCommon.GetWorkValue(args, 0) == 1)
         {
-            PokePosition pokePosition = HandlerCommon.PokeIDtoPokePos(args, (uint)eventVar);
+            PokePosition pokePosition = HandlerCommon.PokeIDtoPokePos(args, (uint)enteredPokeID);
             // A unit without a battle position is ignored.
             if (pokePosition != PokePosition.Null)
             {
-                BattleUnit unitParam3 = HandlerCommon.GetUnitParam(args, (uint)eventVar);
+                BattleUnit unitParam3 = HandlerCommon.GetUnitParam(args, (uint)enteredPokeID);
                 TokuseiNo tokuseiNo3 = unitParam3.GetTokuseiNo();
                 if (HandlerCommon.GetBattleCalc(args).CheckTraceFailTokusei(tokuseiNo3))
                 {
@@ -329,7 +329,7 @@ public static partial class EventHandlerTokusei
                 }
 
                 tokuseiNo = tokuseiNo3;
-                pokeID2 = (uint)eventVar;
+                sourcePokeID = (uint)enteredPokeID;
             }
         }
 
@@ -349,7 +349,7 @@ public static partial class EventHandlerTokusei
         };
         from.SuccessMessage.Setup(BattleStringType.Set, 0);
         // Message arguments are the source unit's ID followed by the copied ability number.
-        from.SuccessMessage.AddArg((int)pokeID2);
+        from.SuccessMessage.AddArg((int)sourcePokeID);
         from.SuccessMessage.AddArg((ushort)tokuseiNo);
         HandlerCommon.ChangeTokusei(args, from);
     }
@@ -613,13 +613,13 @@ public static partial class EventHandlerTokusei
 
     private static bool CheckKikenYotiEnemys(EventHandlerArgs args, uint pokeID)
     {
-        Span<byte> span = stackalloc byte[6];
-        byte allOpponentFrontPokeID = HandlerCommon.GetAllOpponentFrontPokeID(args, (byte)pokeID, span);
+        Span<byte> opponentIDs = stackalloc byte[6];
+        byte opponentCount = HandlerCommon.GetAllOpponentFrontPokeID(args, (byte)pokeID, opponentIDs);
         BattleUnit unitParam = HandlerCommon.GetUnitParam(args, pokeID);
-        for (byte b = 0; b < allOpponentFrontPokeID; b = (byte)(b + 1))
+        for (byte i = 0; i < opponentCount; i = (byte)(i + 1))
         {
-            BattleUnit unitParam2 = HandlerCommon.GetUnitParam(args, span[b]);
-            if (CheckKikenYotiPoke(args, unitParam, unitParam2))
+            BattleUnit enemyParam = HandlerCommon.GetUnitParam(args, opponentIDs[i]);
+            if (CheckKikenYotiPoke(args, unitParam, enemyParam))
             {
                 return true;
             }
@@ -633,9 +633,9 @@ public static partial class EventHandlerTokusei
         PokeTypePair pokeType = unitUser.GetPokeType();
         byte wazaCount = unitEnemy.WAZA_GetCount();
         IBattleTableProvider battleCalc = HandlerCommon.GetBattleCalc(args);
-        for (byte b = 0; b < wazaCount; b = (byte)(b + 1))
+        for (byte wazaIdx = 0; wazaIdx < wazaCount; wazaIdx = (byte)(wazaIdx + 1))
         {
-            WazaNo wazaNo = unitEnemy.WAZA_GetID(b);
+            WazaNo wazaNo = unitEnemy.WAZA_GetID(wazaIdx);
             // One-hit moves count as dangerous regardless of type matchup.
             if ((WazaCategory)battleCalc.GetWazaCategory(wazaNo) == WazaCategory.One_Killing)
             {
@@ -905,8 +905,8 @@ public static partial class EventHandlerTokusei
         if (sickID == WazaSick.Burn)
         {
             // Burn damage is halved by integer division before rounding. For example, 7 becomes 3.
-            int num = BattleMath.Roundup(HandlerCommon.GetEventVar(args, EventVarLabel.Damage) / 2, 1);
-            HandlerCommon.RewriteEventVar(args, EventVarLabel.SickDamage, num);
+            int halfDamage = BattleMath.Roundup(HandlerCommon.GetEventVar(args, EventVarLabel.Damage) / 2, 1);
+            HandlerCommon.RewriteEventVar(args, EventVarLabel.SickDamage, halfDamage);
         }
     }
 
