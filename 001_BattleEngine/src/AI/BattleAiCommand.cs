@@ -176,9 +176,9 @@ public class BattleAiCommand
             return unit.WAZA_IsUsable((WazaNo)wazano);
 
         var index = unit.WAZA_SearchIdx((WazaNo)wazano);
-        // The index < 4 test also covers a search that found nothing, before the used flag is
-        // read.
-        return index < 4 && unit.WAZA_CheckUsed(index);
+        // The index < WazaSlotMax test also covers a search that found nothing, before the used
+        // flag is read.
+        return index < BattleUnit.WazaSlotMax && unit.WAZA_CheckUsed(index);
     }
 
     /// <summary>

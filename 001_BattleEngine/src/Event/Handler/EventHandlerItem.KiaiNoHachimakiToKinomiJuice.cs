@@ -581,7 +581,7 @@ public static partial class EventHandlerItem
         if (!IsPOKEID(args, pokeID)) return;
 
         // PPがなくなるワザがない時は処理しない
-        if (Common_Himeri_LastWazaIdx(args, pokeID) != 4)
+        if (Common_Himeri_LastWazaIdx(args, pokeID) != BattleUnit.WazaSlotMax)
         {
             ItemPushRun(args, pokeID);
         }
@@ -598,7 +598,7 @@ public static partial class EventHandlerItem
         if ((val & ItemReactionWaza) != 0)
         {
             // PPが回復できるワザがない時は処理しない
-            if (Common_Himeri_EnableWazaIdx(args, pokeID) != 4)
+            if (Common_Himeri_EnableWazaIdx(args, pokeID) != BattleUnit.WazaSlotMax)
             {
                 ItemPushRun(args, pokeID);
             }
@@ -610,7 +610,7 @@ public static partial class EventHandlerItem
         if (!IsPOKEID(args, pokeID)) return;
 
         // 持ち物が反応するとき、回復できるワザがない時は処理しない
-        if (Common_Himeri_EnableWazaIdx(args, pokeID) != 4)
+        if (Common_Himeri_EnableWazaIdx(args, pokeID) != BattleUnit.WazaSlotMax)
         {
             ItemPushRun(args, pokeID);
         }
@@ -621,7 +621,7 @@ public static partial class EventHandlerItem
         if (!IsPOKEID(args, pokeID)) return;
 
         // PPが減るワザが残っていないか調べて、なければ処理しない
-        if (Common_Himeri_LastWazaIdx(args, pokeID) != 4)
+        if (Common_Himeri_LastWazaIdx(args, pokeID) != BattleUnit.WazaSlotMax)
         {
             // Sets the skip flag only when the last move is at zero PP, so the handling that
             // normally follows is bypassed for a move that has run dry.
@@ -651,24 +651,24 @@ public static partial class EventHandlerItem
 
     /// <summary>
     /// Returns the slot of the move used last only when that move is still in the move set and its
-    /// PP is zero. 4 means no such slot, and every caller checks for 4.
+    /// PP is zero. WazaSlotMax means no such slot, and every caller checks for it.
     /// </summary>
     private static uint Common_Himeri_LastWazaIdx(EventHandlerArgs args, uint pokeID)
     {
         var pp = HandlerCommon.GetUnitParam(args, pokeID);
         var waza = pp.GetPrevOrgWazaID();
         var idx = pp.WAZA_SearchIdx(waza);
-        if (idx != 4 && pp.WAZA_GetPP(idx) == 0)
+        if (idx != BattleUnit.WazaSlotMax && pp.WAZA_GetPP(idx) == 0)
         {
             return idx;
         }
 
-        return 4;
+        return BattleUnit.WazaSlotMax;
     }
 
     /// <summary>
-    /// Returns the first slot whose PP is zero, scanning only the slots the unit actually has. 4
-    /// means every slot still has PP.
+    /// Returns the first slot whose PP is zero, scanning only the slots the unit actually has.
+    /// WazaSlotMax means every slot still has PP.
     /// </summary>
     private static uint Common_Himeri_EnableWazaIdx(EventHandlerArgs args, uint pokeID)
     {
@@ -684,13 +684,13 @@ public static partial class EventHandlerItem
             }
         }
 
-        return 4;
+        return BattleUnit.WazaSlotMax;
     }
 
     private static bool Handler_HimeriNomi_Common(EventHandlerArgs args, uint pokeID, bool fDouble, bool fUseTmp)
     {
         var idx = Handler_HimeriNomi_GetTargetWazaIndex(args, pokeID, fUseTmp);
-        if (idx == 4) return false;
+        if (idx == BattleUnit.WazaSlotMax) return false;
 
         // The restore amount doubles when the berry effect is boosted, for example 10 PP becomes
         // 20.
@@ -716,20 +716,20 @@ public static partial class EventHandlerItem
 
     /// <summary>
     /// Picks the slot to restore in this order: the last move if it ran dry, then any slot at zero
-    /// PP, then (only when fUseTmp is set) the first slot whose PP is below its maximum. Returns 4
-    /// when nothing qualifies.
+    /// PP, then (only when fUseTmp is set) the first slot whose PP is below its maximum. Returns
+    /// WazaSlotMax when nothing qualifies.
     /// </summary>
     private static byte Handler_HimeriNomi_GetTargetWazaIndex(EventHandlerArgs args, uint pokeID, bool fUseTmp)
     {
         // ラストワザ優先
         var idx = (byte)Common_Himeri_LastWazaIdx(args, pokeID);
-        if (idx != 4) return idx;
+        if (idx != BattleUnit.WazaSlotMax) return idx;
 
         // PPが0のワザ
         idx = (byte)Common_Himeri_EnableWazaIdx(args, pokeID);
-        if (idx != 4) return idx;
+        if (idx != BattleUnit.WazaSlotMax) return idx;
 
-        if (!fUseTmp) return 4;
+        if (!fUseTmp) return BattleUnit.WazaSlotMax;
 
         // PPが減っているワザ
         var pp = HandlerCommon.GetUnitParam(args, pokeID);
@@ -742,7 +742,7 @@ public static partial class EventHandlerItem
             }
         }
 
-        return 4;
+        return BattleUnit.WazaSlotMax;
     }
 
     // オレンのみ

@@ -898,7 +898,7 @@ namespace BattleEngine.Event.Handler
             // 攻撃相手の持ち物をチェック
             int tmpitem = HandlerCommon.GetUsableItem(args, uid);
 
-            if (tmpitem == 650) return;
+            if (tmpitem == (ushort)ItemNo.BOUZINGOOGURU) return;
 
             // 状態異常を付加する
             WazaSick type;

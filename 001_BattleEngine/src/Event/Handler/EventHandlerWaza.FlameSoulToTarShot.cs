@@ -509,9 +509,9 @@ namespace BattleEngine.Event.Handler
 
             //wazaIdxをもとめる
             byte wazaIdx = targetParam.WAZA_SearchIdx(wazaNo);
-            // Index 4 means the move was not found among the target's four move slots, for example
+            // Index WazaSlotMax means the move was not found among the target's four move slots, for example
             // a move it called through another effect.
-            if (wazaIdx == 4) return;
+            if (wazaIdx == BattleUnit.WazaSlotMax) return;
 
             // A move with no PP left is not re-run.
             if (targetParam.WAZA_GetPP(wazaIdx) == 0) return;          // ppが足りない

@@ -308,10 +308,10 @@ public static partial class EventHandlerWaza
         var pokeAtk = HandlerCommon.GetUnitParam(args, pokeIDAtk);
         var waza = (WazaNo)(ushort)HandlerCommon.GetEventVar(args, EventVarLabel.WazaId);
 
-        // WAZA_SearchIdx returns 4 when the attacker no longer knows the move, so there is no move
+        // WAZA_SearchIdx returns WazaSlotMax when the attacker no longer knows the move, so there is no move
         // slot whose PP could be drained.
         var wazaIdx = pokeAtk.WAZA_SearchIdx(waza);
-        if (wazaIdx == 4)
+        if (wazaIdx == BattleUnit.WazaSlotMax)
             return;
 
         // Volume is the slot's entire remaining PP, so a successful decrement leaves that move at

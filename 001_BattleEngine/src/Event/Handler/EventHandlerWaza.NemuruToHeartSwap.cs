@@ -604,9 +604,9 @@ namespace BattleEngine.Event.Handler
             WazaNo prevOrgWaza = targetUnit.GetPrevOrgWazaID();
             byte wazaIdx = targetUnit.WAZA_SearchIdx(prevOrgWaza);
 
-            // An index of 4 means the last move is not among the target's move slots, and there is
+            // An index of WazaSlotMax means the last move is not among the target's move slots, and there is
             // nothing to drain.
-            if (wazaIdx == 4) {
+            if (wazaIdx == BattleUnit.WazaSlotMax) {
                 return;
             }
 
@@ -665,7 +665,7 @@ namespace BattleEngine.Event.Handler
             WazaNo prevOrgWaza = targetUnit.GetPrevOrgWazaID();
             byte wazaIdx = targetUnit.WAZA_SearchIdx(prevOrgWaza);
 
-            if (wazaIdx == 4) {
+            if (wazaIdx == BattleUnit.WazaSlotMax) {
                 return;
             }
 

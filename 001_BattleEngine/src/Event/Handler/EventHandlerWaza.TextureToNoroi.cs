@@ -379,11 +379,9 @@ public static partial class EventHandlerWaza
 				Side = battleSide
 			};
 			BitFlagArray.Construct(sideEffectRemoveDescription.Flags, (byte)sideEffectRemoveDescription.Flags.Length);
-			// Bits 0, 1 and 17 are set directly instead of through enum values. They must stay in
-			// step with the BtlSideEffect numbers of the three screens checked above.
-			BitFlagArray.Set(sideEffectRemoveDescription.Flags, 0u);
-			BitFlagArray.Set(sideEffectRemoveDescription.Flags, 1u);
-			BitFlagArray.Set(sideEffectRemoveDescription.Flags, 17u);
+			BitFlagArray.Set(sideEffectRemoveDescription.Flags, (uint)BtlSideEffect.Reflector);
+			BitFlagArray.Set(sideEffectRemoveDescription.Flags, (uint)BtlSideEffect.LightScreen);
+			BitFlagArray.Set(sideEffectRemoveDescription.Flags, (uint)BtlSideEffect.AuroraVeil);
 			HandlerCommon.RemoveSideEffect(args, sideEffectRemoveDescription);
 			FromEventSetWazaEffectIndexDescription fromEventSetWazaEffectIndexDescription = new FromEventSetWazaEffectIndexDescription
 			{
@@ -467,12 +465,12 @@ public static partial class EventHandlerWaza
 			{
 				prevWazaID = prevOrgWazaID;
 			}
-			// Index 4 from WAZA_SearchIdx means "not found". So the copied move must not already
-			// be known, and the move being used must still sit in a slot.
-			if ((ushort)prevWazaID != 0 && !HandlerCommon.GetBattleCalc(args).IsMatchMonomaneFail(prevWazaID) && unitParam.WAZA_SearchIdx(prevWazaID) == 4)
+			// Index WazaSlotMax from WAZA_SearchIdx means "not found". So the copied move must not
+			// already be known, and the move being used must still sit in a slot.
+			if ((ushort)prevWazaID != 0 && !HandlerCommon.GetBattleCalc(args).IsMatchMonomaneFail(prevWazaID) && unitParam.WAZA_SearchIdx(prevWazaID) == BattleUnit.WazaSlotMax)
 			{
 				byte b = unitParam.WAZA_SearchIdx((WazaNo)HandlerCommon.GetSubID(args));
-				if (b != 4)
+				if (b != BattleUnit.WazaSlotMax)
 				{
 					FromEventUpdateWazaDescription fromEventUpdateWazaDescription = new FromEventUpdateWazaDescription
 					{
@@ -526,7 +524,7 @@ public static partial class EventHandlerWaza
 		WazaNo wazaNo2 = Sketch_GetTargetWaza(unitParam2);
 		// Fails on no prior move, Suketti itself, Waruagaki or Osyaberi. It also fails if the move
 		// is already usable, if HENSIN_Check is true, or if this move's slot was not found.
-		if (wazaNo2 != WazaNo.Null && wazaNo2 != WazaNo.Suketti && wazaNo2 != WazaNo.Waruagaki && wazaNo2 != WazaNo.Osyaberi && !unitParam.WAZA_IsUsable(wazaNo2) && !unitParam.HENSIN_Check() && delID != 4)
+		if (wazaNo2 != WazaNo.Null && wazaNo2 != WazaNo.Suketti && wazaNo2 != WazaNo.Waruagaki && wazaNo2 != WazaNo.Osyaberi && !unitParam.WAZA_IsUsable(wazaNo2) && !unitParam.HENSIN_Check() && delID != BattleUnit.WazaSlotMax)
 		{
 			FromEventUpdateWazaDescription fromEventUpdateWazaDescription = new FromEventUpdateWazaDescription
 			{
@@ -663,13 +661,13 @@ public static partial class EventHandlerWaza
 
 	/// <summary>
 	/// Redirection is skipped for attackers that are Grass type, that have the Bouzin ability, or
-	/// whose usable item is 650.
+	/// whose usable item is BOUZINGOOGURU.
 	/// </summary>
 	private static void Handler_Ikarinokona_TemptTarget(EventHandlerArgs args, uint pokeID)
 	{
 		uint num = (uint)HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdAtk);
 		BattleUnit unitParam = HandlerCommon.GetUnitParam(args, num);
-		if (!unitParam.IsMatchType(PokeType.Grass) && unitParam.GetEffectiveTokuseiNo() != TokuseiNo.Bouzin && HandlerCommon.GetUsableItem(args, num) != 650)
+		if (!unitParam.IsMatchType(PokeType.Grass) && unitParam.GetEffectiveTokuseiNo() != TokuseiNo.Bouzin && HandlerCommon.GetUsableItem(args, num) != (ushort)ItemNo.BOUZINGOOGURU)
 		{
 			Handler_KonoyubiTomare_TemptTarget(args, pokeID);
 		}
