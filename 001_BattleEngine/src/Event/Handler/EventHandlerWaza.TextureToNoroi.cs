@@ -42,7 +42,7 @@ public static partial class EventHandlerWaza
 			return;
 		}
 		// The turn-check flag is set only when the type change takes effect.
-		bool flag = false;
+		bool typeChanged = false;
 		BattleUnit unitParam = HandlerCommon.GetUnitParam(args, pokeID);
 		WazaNo wazaID = unitParam.WAZA_GetID(0);
 		PokeType wazaType = HandlerCommon.GetBattleCalc(args).GetWazaType(wazaID);
@@ -54,9 +54,9 @@ public static partial class EventHandlerWaza
 				NextType = PokeTypePair.MakePure(wazaType),
 				ExTypeCause = ExTypeCause.None
 			};
-			flag = HandlerCommon.ChangeType(args, fromEventChangePokeTypeDescription);
+			typeChanged = HandlerCommon.ChangeType(args, fromEventChangePokeTypeDescription);
 		}
-		if (flag)
+		if (typeChanged)
 		{
 			HandlerCommon.RewriteEventVar(args, EventVarLabel.TurncheckFlag, 1);
 		}
@@ -84,7 +84,7 @@ public static partial class EventHandlerWaza
 		{
 			return;
 		}
-		bool flag = false;
+		bool effectChanged = false;
 		// When the effect is already active, no new duration is set. The move ends it, so using it
 		// twice in a row cancels it.
 		if (!HandlerCommon.CheckFieldEffect(args, FieldEffectType.TrickRoom))
@@ -97,7 +97,7 @@ public static partial class EventHandlerWaza
 			};
 			fieldEffectAddDescription.SuccessMessage.Setup(BattleStringType.Set, 0);
 			fieldEffectAddDescription.SuccessMessage.AddArg((int)pokeID);
-			flag = HandlerCommon.AddFieldEffect(args, fieldEffectAddDescription);
+			effectChanged = HandlerCommon.AddFieldEffect(args, fieldEffectAddDescription);
 		}
 		else
 		{
@@ -105,9 +105,9 @@ public static partial class EventHandlerWaza
 			{
 				Effect = FieldEffectType.TrickRoom
 			};
-			flag = HandlerCommon.RemoveFieldEffect(args, fromEventFieldEffectRemoveDescription);
+			effectChanged = HandlerCommon.RemoveFieldEffect(args, fromEventFieldEffectRemoveDescription);
 		}
-		if (flag)
+		if (effectChanged)
 		{
 			HandlerCommon.RewriteEventVar(args, EventVarLabel.TurncheckFlag, 1);
 		}
@@ -131,7 +131,7 @@ public static partial class EventHandlerWaza
 		// the turn-check flag unset.
 		if (HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdAtk) == (int)pokeID && !HandlerCommon.CheckFieldEffect(args, FieldEffectType.Gravity))
 		{
-			bool flag = false;
+			bool gravityAdded = false;
 			FieldEffectAddDescription fieldEffectAddDescription = new FieldEffectAddDescription
 			{
 				PokeID = (byte)pokeID,
@@ -139,8 +139,8 @@ public static partial class EventHandlerWaza
 				Cont = SickCont.MakeTurn(pokeID, 5)
 			};
 			fieldEffectAddDescription.SuccessMessage.Setup(BattleStringType.Std, 0);
-			flag = HandlerCommon.AddFieldEffect(args, fieldEffectAddDescription);
-			if (flag)
+			gravityAdded = HandlerCommon.AddFieldEffect(args, fieldEffectAddDescription);
+			if (gravityAdded)
 			{
 				HandlerCommon.RewriteEventVar(args, EventVarLabel.TurncheckFlag, 1);
 			}
@@ -369,8 +369,8 @@ public static partial class EventHandlerWaza
 		{
 			return;
 		}
-		uint num = (uint)HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdDef);
-		BattleSide battleSide = HandlerCommon.PokeIDtoSide(args, num);
+		uint defPokeID = (uint)HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdDef);
+		BattleSide battleSide = HandlerCommon.PokeIDtoSide(args, defPokeID);
 		if (EventHandlerSide.IsExist(args.EventSystem, battleSide, BtlSideEffect.Reflector) || EventHandlerSide.IsExist(args.EventSystem, battleSide, BtlSideEffect.LightScreen) || EventHandlerSide.IsExist(args.EventSystem, battleSide, BtlSideEffect.AuroraVeil))
 		{
 			SideEffectRemoveDescription sideEffectRemoveDescription = new SideEffectRemoveDescription
@@ -455,10 +455,10 @@ public static partial class EventHandlerWaza
 		// A unit for which HENSIN_Check is true cannot copy.
 		if (!unitParam.HENSIN_Check())
 		{
-			uint num = (uint)HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdTarget1);
-			BattleUnit unitParam2 = HandlerCommon.GetUnitParam(args, num);
-			WazaNo prevWazaID = unitParam2.GetPrevWazaID();
-			WazaNo prevOrgWazaID = unitParam2.GetPrevOrgWazaID();
+			uint targetPokeID = (uint)HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdTarget1);
+			BattleUnit targetParam = HandlerCommon.GetUnitParam(args, targetPokeID);
+			WazaNo prevWazaID = targetParam.GetPrevWazaID();
+			WazaNo prevOrgWazaID = targetParam.GetPrevOrgWazaID();
 			// If the target's last move differs from its original move, the original one is
 			// copied.
 			if (prevOrgWazaID != prevWazaID)
@@ -469,13 +469,13 @@ public static partial class EventHandlerWaza
 			// already be known, and the move being used must still sit in a slot.
 			if ((ushort)prevWazaID != 0 && !HandlerCommon.GetBattleCalc(args).IsMatchMonomaneFail(prevWazaID) && unitParam.WAZA_SearchIdx(prevWazaID) == BattleUnit.WazaSlotMax)
 			{
-				byte b = unitParam.WAZA_SearchIdx((WazaNo)HandlerCommon.GetSubID(args));
-				if (b != BattleUnit.WazaSlotMax)
+				byte monomaneIdx = unitParam.WAZA_SearchIdx((WazaNo)HandlerCommon.GetSubID(args));
+				if (monomaneIdx != BattleUnit.WazaSlotMax)
 				{
 					FromEventUpdateWazaDescription fromEventUpdateWazaDescription = new FromEventUpdateWazaDescription
 					{
 						PokeID = (byte)pokeID,
-						WazaIdx = b,
+						WazaIdx = monomaneIdx,
 						Waza = prevWazaID,
 						PpMax = 0,
 						IsPermanent = false
@@ -519,9 +519,9 @@ public static partial class EventHandlerWaza
 		BattleUnit unitParam = HandlerCommon.GetUnitParam(args, pokeID);
 		WazaNo wazaNo = (WazaNo)HandlerCommon.GetSubID(args);
 		byte delID = unitParam.WAZA_SearchIdx(wazaNo);
-		uint num = (uint)HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdTarget1);
-		BattleUnit unitParam2 = HandlerCommon.GetUnitParam(args, num);
-		WazaNo wazaNo2 = Sketch_GetTargetWaza(unitParam2);
+		uint targetPokeID = (uint)HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdTarget1);
+		BattleUnit targetParam = HandlerCommon.GetUnitParam(args, targetPokeID);
+		WazaNo wazaNo2 = Sketch_GetTargetWaza(targetParam);
 		// Fails on no prior move, Suketti itself, Waruagaki or Osyaberi. It also fails if the move
 		// is already usable, if HENSIN_Check is true, or if this move's slot was not found.
 		if (wazaNo2 != WazaNo.Null && wazaNo2 != WazaNo.Suketti && wazaNo2 != WazaNo.Waruagaki && wazaNo2 != WazaNo.Osyaberi && !unitParam.WAZA_IsUsable(wazaNo2) && !unitParam.HENSIN_Check() && delID != BattleUnit.WazaSlotMax)
@@ -665,9 +665,9 @@ public static partial class EventHandlerWaza
 	/// </summary>
 	private static void Handler_Ikarinokona_TemptTarget(EventHandlerArgs args, uint pokeID)
 	{
-		uint num = (uint)HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdAtk);
-		BattleUnit unitParam = HandlerCommon.GetUnitParam(args, num);
-		if (!unitParam.IsMatchType(PokeType.Grass) && unitParam.GetEffectiveTokuseiNo() != TokuseiNo.Bouzin && HandlerCommon.GetUsableItem(args, num) != (ushort)ItemNo.BOUZINGOOGURU)
+		uint atkPokeID = (uint)HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdAtk);
+		BattleUnit unitParam = HandlerCommon.GetUnitParam(args, atkPokeID);
+		if (!unitParam.IsMatchType(PokeType.Grass) && unitParam.GetEffectiveTokuseiNo() != TokuseiNo.Bouzin && HandlerCommon.GetUsableItem(args, atkPokeID) != (ushort)ItemNo.BOUZINGOOGURU)
 		{
 			Handler_KonoyubiTomare_TemptTarget(args, pokeID);
 		}
@@ -699,8 +699,8 @@ public static partial class EventHandlerWaza
 		{
 			return;
 		}
-		uint num = (uint)HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdDef);
-		BattleUnit unitParam = HandlerCommon.GetUnitParam(args, num);
+		uint defPokeID = (uint)HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdDef);
+		BattleUnit unitParam = HandlerCommon.GetUnitParam(args, defPokeID);
 		if (unitParam.IsMatchType(PokeType.Ghost))
 		{
 			HandlerCommon.RewriteEventVar(args, EventVarLabel.eve_work0, true);
@@ -713,8 +713,8 @@ public static partial class EventHandlerWaza
 		{
 			return;
 		}
-		uint num = (uint)HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdTarget1);
-		BattleUnit unitParam = HandlerCommon.GetUnitParam(args, num);
+		uint targetPokeID = (uint)HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdTarget1);
+		BattleUnit unitParam = HandlerCommon.GetUnitParam(args, targetPokeID);
 		// Already-trapped targets and Ghost types are skipped. The trap lasts as long as the user
 		// stays in, using a daldedor-bound continuation on the user.
 		if (!unitParam.CheckSick(WazaSick.Trapped) && !unitParam.IsMatchType(PokeType.Ghost))
@@ -722,12 +722,12 @@ public static partial class EventHandlerWaza
 			AddSickDescription addSickDescription = new AddSickDescription
 			{
 				PokeID = (byte)pokeID,
-				TargetPokeID = (byte)num,
+				TargetPokeID = (byte)targetPokeID,
 				SickID = WazaSick.Trapped,
 				SickCont = SickCont.MakePoke(pokeID, pokeID)
 			};
 			addSickDescription.SpecialMessage.Setup(BattleStringType.Set, 0);
-			addSickDescription.SpecialMessage.AddArg((int)num);
+			addSickDescription.SpecialMessage.AddArg((int)targetPokeID);
 			if (HandlerCommon.AddSick(args, addSickDescription))
 			{
 				HandlerCommon.RewriteEventVar(args, EventVarLabel.TurncheckFlag, 1);
