@@ -127,7 +127,7 @@ public static class EventHandlerField
         // Only damaging moves are cancelled; status moves of the matching type still run.
         if (damageType is WazaDamageType.Physic or WazaDamageType.Special)
         {
-            HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaExeFailCause, 27);
+            HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaExeFailCause, (int)MoveFailCause.HeavyRainFireMove);
         }
     }
 
@@ -140,7 +140,7 @@ public static class EventHandlerField
         var damageType = (WazaDamageType)(byte)HandlerCommon.GetEventVar(args, EventVarLabel.DamageType);
         if (damageType is WazaDamageType.Physic or WazaDamageType.Special)
         {
-            HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaExeFailCause, 28);
+            HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaExeFailCause, (int)MoveFailCause.HarshSunlightWaterMove);
         }
     }
 

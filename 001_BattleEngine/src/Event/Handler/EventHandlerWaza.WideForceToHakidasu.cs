@@ -630,10 +630,10 @@ namespace BattleEngine.Event.Handler
             if (HandlerCommon.GetEventVar(args, EventVarLabel.PokeId) != (int)pokeID) return;
 
             BattleUnit poke = HandlerCommon.GetUnitParam(args, pokeID);
-            // At 3 or more stockpiles, the execute check fails with cause 36.
+            // At 3 or more stockpiles, the execute check fails with cause Other.
             if (poke.COUNTER_Get(Counter.Takuwaeru) >= 3)
             {
-                HandlerCommon.RewriteEventVar(args, EventVarLabel.FailCause, 36);
+                HandlerCommon.RewriteEventVar(args, EventVarLabel.FailCause, (int)MoveFailCause.Other);
             }
         }
         private static void Handler_Takuwaeru(EventHandlerArgs args, uint pokeID)
@@ -733,10 +733,10 @@ namespace BattleEngine.Event.Handler
             if (HandlerCommon.GetEventVar(args, EventVarLabel.PokeId) != (int)pokeID) return;
 
             BattleUnit poke = HandlerCommon.GetUnitParam(args, pokeID);
-            // With no stockpiles the move fails with the same cause, 36, used for the cap.
+            // With no stockpiles the move fails with the same cause, Other, used for the cap.
             if (poke.COUNTER_Get(Counter.Takuwaeru) == 0)
             {
-                HandlerCommon.RewriteEventVar(args, EventVarLabel.FailCause, 36);
+                HandlerCommon.RewriteEventVar(args, EventVarLabel.FailCause, (int)MoveFailCause.Other);
             }
         }
         private static void Handler_Hakidasu_Pow(EventHandlerArgs args, uint pokeID)
