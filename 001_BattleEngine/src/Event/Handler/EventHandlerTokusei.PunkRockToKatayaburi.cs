@@ -353,11 +353,11 @@ namespace BattleEngine.Event.Handler
             if (HandlerCommon.GetWorkValue(args, 0) != 0)
             {
                 // なまけるターンなのでワザを失敗させる
-                var b = HandlerCommon.RewriteEventVar(args, EventVarLabel.FailCause, 19);
+                var causeAccepted = HandlerCommon.RewriteEventVar(args, EventVarLabel.FailCause, (int)MoveFailCause.Ability);
                 // Slot 1 is set only if this handler's fail cause was accepted.
                 // Handler_Namake_Failed checks it so the loafing message is not shown when some
                 // other cause made the move fail.
-                HandlerCommon.SetWorkValue(args, 1, b ? 1 : 0);
+                HandlerCommon.SetWorkValue(args, 1, causeAccepted ? 1 : 0);
                 HandlerCommon.SetWorkValue(args, 0, 0);
             }
             else
@@ -447,7 +447,7 @@ namespace BattleEngine.Event.Handler
             if (fc != MoveFailCause.None) return;
 
             // 失敗原因を書き換える
-            var r = HandlerCommon.RewriteEventVar(args, EventVarLabel.FailCause, 19);
+            var r = HandlerCommon.RewriteEventVar(args, EventVarLabel.FailCause, (int)MoveFailCause.Ability);
             HandlerCommon.SetWorkValue(args, 0, r ? 1 : 0);
             // The blocked move id is stored so the message can name it later.
             HandlerCommon.SetWorkValue(args, 1, (ushort)waza);
@@ -585,7 +585,7 @@ namespace BattleEngine.Event.Handler
             Span<byte> outID = stackalloc byte[6];
             byte outNum = HandlerCommon.ExpandExistPokeID(args, epp, outID);
 
-            var flag = false;
+            var windowShown = false;
             var battleCalc = HandlerCommon.GetBattleCalc(args);
             for (byte i = 0; i < outNum; ++i)
             {
@@ -596,9 +596,9 @@ namespace BattleEngine.Event.Handler
                 {
                     // The tokusei window opens lazily on the first sleeping foe, so nothing is
                     // shown when no foe is asleep, and it closes once after the loop.
-                    if (!flag)
+                    if (!windowShown)
                     {
-                        flag = true;
+                        windowShown = true;
                         HandlerCommon.TokuseiWindow_In(args, pokeID);
                     }
                     var damageDesc = new FromEventDamageDescription
@@ -614,7 +614,7 @@ namespace BattleEngine.Event.Handler
                     HandlerCommon.Damage(args, damageDesc);
                 }
             }
-            if (flag)
+            if (windowShown)
             {
                 HandlerCommon.TokuseiWindow_Out(args, pokeID);
             }

@@ -567,7 +567,7 @@ namespace BattleEngine.Event.Handler
             
             for(int i = 0; i < battlePartyMemberCount; i++)
             {
-                bool b = false;
+                bool eligible = false;
                 
                 BattleUnit battleUnit = battlePartyData.GetMemberDataConst((byte)i);
                 
@@ -575,17 +575,17 @@ namespace BattleEngine.Event.Handler
                 // at least the user to draw on.
                 if(battleUnit.GetID() == myPokeID)
                 {
-                    b = true;
+                    eligible = true;
                 }
                 else
                 {
                     if(battleUnit.IsFightEnable() && battleUnit.GetPokeSick() == PokeSick.None)
                     {
-                        b = true;
+                        eligible = true;
                     }
                 }
                 
-                if(b)
+                if(eligible)
                 {
                     if(idx == 0)
                         return battleUnit;
@@ -979,17 +979,17 @@ namespace BattleEngine.Event.Handler
                 return;
 
             int targetDaldedor = HandlerCommon.GetEventVar(args, EventVarLabel.TargetPokeCnt);
-            bool b = false;
+            bool anyHelped = false;
 
             for (int i = 0; i < targetDaldedor; i++)
             {
                 uint targetPokeID = GetEventVarTarget(args, i);
                 // Results are OR-ed so that the move succeeds if any one target was helped. Every
                 // target is still processed, as there is no short-circuit.
-                b |= JungleHeal_Heal(args, pokeID, targetPokeID);
+                anyHelped |= JungleHeal_Heal(args, pokeID, targetPokeID);
             }
             
-            if(b)
+            if(anyHelped)
             {
                 HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaFlag, true);
             }

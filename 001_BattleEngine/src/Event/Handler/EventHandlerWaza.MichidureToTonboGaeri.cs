@@ -124,7 +124,7 @@ public static partial class EventHandlerWaza
         bool canWriteGenFlag)
     {
         var party = HandlerCommon.GetPartyDataByPokeID(args, pokeID);
-        var num = party.GetMemberCount();
+        var memberCount = party.GetMemberCount();
         var changed = false;
 
         // Targets are stored in consecutive event variables starting at TargetPokeIdBasePlusOne,
@@ -133,7 +133,7 @@ public static partial class EventHandlerWaza
         var targetCount = HandlerCommon.GetEventVar(args, EventVarLabel.TargetPokeCnt);
         var targetBase = EventVarLabel.TargetPokeIdBasePlusOne;
 
-        for (byte i = 0; i < num; i++)
+        for (byte i = 0; i < memberCount; i++)
         {
             var member = party.GetMemberDataConst(i);
             // A party slot may be empty; it is skipped.

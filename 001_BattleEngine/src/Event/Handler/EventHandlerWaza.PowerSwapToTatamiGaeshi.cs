@@ -1041,11 +1041,11 @@ namespace BattleEngine.Event.Handler
                 Cont = cont,
             };
 
-            var flag = HandlerCommon.SideEffectAdd(args, wazaParam);
+            var added = HandlerCommon.SideEffectAdd(args, wazaParam);
 
             // On failure the method returns without a message and without setting
             // SkipRemainHandler.
-            if (!flag)
+            if (!added)
                 return;
 
 
