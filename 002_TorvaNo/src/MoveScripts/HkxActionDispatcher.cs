@@ -406,11 +406,10 @@ namespace MoveScripts
         {
             var reader = new BufferReader(cmd.Payload);
             Vector3 angles = reader.ReadVector3();
-            int duration = reader.ReadInt();
-            // Only angles.Y is used, in degrees, and the int named duration is passed as the
-            // easing mode. For example, Y 90 with the ease at 0.5 gives 45 degrees, about 0.785
-            // rad.
-            float rotAngle = Easing.Ease(t, (Facing2)duration) * angles.Y * Mathf.Pi / 180f;
+            int moveType = reader.ReadInt();
+            // Only angles.Y is used, in degrees, and the int is passed as the easing mode. For
+            // example, Y 90 with the ease at 0.5 gives 45 degrees, about 0.785 rad.
+            float rotAngle = Easing.Ease(t, (Facing2)moveType) * angles.Y * Mathf.Pi / 180f;
 
             // This starts from the cached start state, so each call sets the total turn rather
             // than adding to the previous one.
@@ -435,20 +434,20 @@ namespace MoveScripts
         public static void Oscillate(ActionEntry cmd, Battle3DArena arena, float t)
         {
             var reader = new BufferReader(cmd.Payload);
-            float startFov = reader.ReadFloat();
-            float endFov = reader.ReadFloat();
-            float unk = reader.ReadFloat();
-            int duration = reader.ReadInt();
+            float startAmplitude = reader.ReadFloat();
+            float endAmplitude = reader.ReadFloat();
+            float cycles = reader.ReadFloat();
+            int axis = reader.ReadInt();
 
             // This lerped value scales the shake; FieldOfView is not touched.
-            float currentFov = Mathf.Lerp(startFov, endFov, t);
-            // The sine completes unk full cycles as t runs from 0 to 1. For example, unk 3 at t
-            // 0.5 gives 540 degrees, whose sine is 0, so there is no offset.
-            float shake = Mathf.Sin(Mathf.DegToRad(unk * 360f * t)) * currentFov;
+            float amplitude = Mathf.Lerp(startAmplitude, endAmplitude, t);
+            // The sine completes that many full cycles as t runs from 0 to 1. For example, 3 cycles
+            // at t 0.5 give 540 degrees, whose sine is 0, so there is no offset.
+            float shake = Mathf.Sin(Mathf.DegToRad(cycles * 360f * t)) * amplitude;
 
             // Axis selector: 0 is X, 1 is Y and any other value is Z. Drift is replaced, not added
             // to.
-            arena.Drift = duration switch
+            arena.Drift = axis switch
             {
                 0 => new Vector3(shake, 0f, 0f),
                 1 => new Vector3(0f, shake, 0f),
