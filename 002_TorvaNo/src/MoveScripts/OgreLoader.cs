@@ -127,12 +127,12 @@ public static class NodeTransformTweens
     public static void SnapToNode(EffectContext cmd, Battle3DArena e)
     {
         var r = new ParamReader(cmd.Data);
-        int unknown = r.ReadInt();
+        int actorId = r.ReadInt();
 
         ParticleEffectFactory.SetTintName(e.Title);
         var mi = ParticleEffectFactory.CreateSphereMarker(0);
 
-        var actor = e.GetSquadByIndex(unknown);
+        var actor = e.GetSquadByIndex(actorId);
         mi.Position = actor.GetAnchor();
 
         e.AddToGroupB((int)cmd.TargetId, mi);
@@ -166,7 +166,7 @@ public static class NodeTransformTweens
     public static void LerpToNodeOffset(EffectContext cmd, Battle3DArena e, float t)
     {
         var r = new ParamReader(cmd.Data);
-        int unknown = r.ReadInt();
+        int parentId = r.ReadInt();
         r.ReadInt();
         var pos = r.ReadVector3();
         r.ReadInt();
@@ -174,7 +174,7 @@ public static class NodeTransformTweens
         var obj = e.GetLastInGroupB((int)cmd.TargetId);
         if (obj == null) return;
 
-        var parent = e.GetSquadByIndex(unknown);
+        var parent = e.GetSquadByIndex(parentId);
         var parentPos = parent.GetAnchor();
         var posOffset = parent.TransformOffset(pos);
         var newPos = parentPos + posOffset;
@@ -195,7 +195,7 @@ public static class NodeTransformTweens
         var r = new ParamReader(cmd.Data);
         var pos1 = r.ReadVector3();
         var pos2 = r.ReadVector3();
-        int unknown = r.ReadInt();
+        int spin = r.ReadInt();
 
         var obj = e.GetLastInGroupB((int)cmd.TargetId);
         if (obj == null) return;
@@ -204,7 +204,7 @@ public static class NodeTransformTweens
         // one full Y turn over the step.
         obj.Position = pos1.Lerp(pos2, t);
 
-        if (unknown != 0)
+        if (spin != 0)
         {
             obj.RotationDegrees = new Godot.Vector3(0, t * 360.0f, 0);
         }
@@ -320,11 +320,11 @@ public static class NodeTransformTweens
     public static void SetPositionFromNode(EffectContext cmd, Battle3DArena e)
     {
         var r = new ParamReader(cmd.Data);
-        int unknown = r.ReadInt();
+        int parentSlot = r.ReadInt();
         var pos = r.ReadVector3();
 
         var obj = e.GetLastInGroupB((int)cmd.TargetId);
-        var parent = e.GetLastInGroupB(unknown);
+        var parent = e.GetLastInGroupB(parentSlot);
         if (obj != null && parent != null)
         {
             obj.Position = parent.Position + pos;
@@ -334,11 +334,11 @@ public static class NodeTransformTweens
     public static void SetPositionFromNodeOffset(EffectContext cmd, Battle3DArena e)
     {
         var r = new ParamReader(cmd.Data);
-        int unknown = r.ReadInt();
+        int parentId = r.ReadInt();
         var pos1 = r.ReadVector3();
 
         var obj = e.GetLastInGroupB((int)cmd.TargetId);
-        var parent = e.GetSquadByIndex(unknown);
+        var parent = e.GetSquadByIndex(parentId);
         if (obj != null && parent != null)
         {
             obj.Position = parent.GetAnchor() + parent.TransformOffset(pos1);
@@ -497,7 +497,7 @@ public static class NodeMotionTweens
     public static void LerpToTargetNode(EffectContext cmd, Battle3DArena e, float t)
     {
         var r = new ParamReader(cmd.Data);
-        int unknown = r.ReadInt();
+        int parentId = r.ReadInt();
         r.ReadInt();
         var pos = r.ReadVector3();
         r.ReadInt();
@@ -505,7 +505,7 @@ public static class NodeMotionTweens
         var obj = e.GetLastInGroupA((int)cmd.TargetId);
         if (obj == null) return;
 
-        var parent = e.GetSquadByIndex(unknown);
+        var parent = e.GetSquadByIndex(parentId);
         var parentPos = parent.GetAnchor();
         var posOffset = parent.TransformOffset(pos);
         var newPos = parentPos + posOffset;
@@ -523,7 +523,7 @@ public static class NodeMotionTweens
     public static void LerpToNodeOffsetAndSpin(EffectContext cmd, Battle3DArena e, float t)
     {
         var r = new ParamReader(cmd.Data);
-        int unknown = r.ReadInt();
+        int parentId = r.ReadInt();
         r.ReadInt();
         var pos = r.ReadVector3();
         float rot = r.ReadFloat();
@@ -532,7 +532,7 @@ public static class NodeMotionTweens
         var obj = e.GetLastInGroupA((int)cmd.TargetId);
         if (obj == null) return;
 
-        var parent = e.GetSquadByIndex(unknown);
+        var parent = e.GetSquadByIndex(parentId);
         var parentPos = parent.GetAnchor();
         var posOffset = parent.TransformOffset(pos);
         var newPos = parentPos + posOffset;
@@ -611,11 +611,11 @@ public static class NodeMotionTweens
     public static void LerpBetweenNodes(EffectContext cmd, Battle3DArena e, float t)
     {
         var r = new ParamReader(cmd.Data);
-        int unknown = r.ReadInt();
+        int parentSlot = r.ReadInt();
         var pos1 = r.ReadVector3();
 
         var obj = e.GetLastInGroupA((int)cmd.TargetId);
-        var parent = e.GetLastInGroupB(unknown);
+        var parent = e.GetLastInGroupB(parentSlot);
         if (obj != null && parent != null)
         {
             // No baseline is used: the node is offset from the group B node's current position by
@@ -659,7 +659,7 @@ public static class NodeMotionTweens
     public static void AimAtNode(EffectContext cmd, Battle3DArena e, float t)
     {
         var r = new ParamReader(cmd.Data);
-        int unknown = r.ReadInt();
+        int parentId = r.ReadInt();
         r.ReadInt();
         r.ReadInt();
         r.ReadInt();
@@ -667,7 +667,7 @@ public static class NodeMotionTweens
         var obj = e.GetLastInGroupA((int)cmd.TargetId);
         if (obj == null) return;
 
-        var parent = e.GetSquadByIndex(unknown);
+        var parent = e.GetSquadByIndex(parentId);
         var parentPos = parent.GetAnchor();
         var dirFlat = parentPos - obj.Position;
         // Skips the aim when the node sits on the anchor, because Atan2 of a near-zero vector
@@ -700,11 +700,11 @@ public static class NodeMotionTweens
     public static void SetPositionFromNodeTracked(EffectContext cmd, Battle3DArena e)
     {
         var r = new ParamReader(cmd.Data);
-        int unknown = r.ReadInt();
+        int parentSlot = r.ReadInt();
         var pos = r.ReadVector3();
 
         var obj = e.GetLastInGroupA((int)cmd.TargetId);
-        var parent = e.GetLastInGroupB(unknown);
+        var parent = e.GetLastInGroupB(parentSlot);
         if (obj != null && parent != null)
         {
             obj.Position = parent.Position + pos;
@@ -714,12 +714,12 @@ public static class NodeMotionTweens
     public static void SetPositionFromNodeOffsetTracked(EffectContext cmd, Battle3DArena e)
     {
         var r = new ParamReader(cmd.Data);
-        int unknown = r.ReadInt();
+        int parentId = r.ReadInt();
         r.ReadInt();
         var pos1 = r.ReadVector3();
 
         var obj = e.GetLastInGroupA((int)cmd.TargetId);
-        var parent = e.GetSquadByIndex(unknown);
+        var parent = e.GetSquadByIndex(parentId);
         if (obj != null && parent != null)
         {
             obj.Position = parent.GetAnchor() + parent.TransformOffset(pos1);
@@ -889,13 +889,13 @@ public static class ValueTweens
     {
         var r = new ParamReader(cmd.Data);
         int actorId = r.ReadInt();
-        int unknown = r.ReadInt();
+        int parentId = r.ReadInt();
         r.ReadInt();
         var pos = r.ReadVector3();
         r.ReadInt();
 
         var a = e.GetSquadByIndex(actorId);
-        var parent = e.GetSquadByIndex(unknown);
+        var parent = e.GetSquadByIndex(parentId);
         var posOffset = parent.TransformOffset(pos);
         // The desired offset puts this squad at the other squad's current world position (base
         // plus offset) plus that squad's transformed offset, expressed relative to this squad's
