@@ -984,18 +984,18 @@ public static class ValueTweens
         float g = r.ReadFloat();
         float b = r.ReadFloat();
         float a1 = r.ReadFloat();
-        float r2 = r.ReadFloat();
+        float targetStrength = r.ReadFloat();
         r.ReadInt();
 
         var a = e.GetSquadByIndex(actorId);
-        var colorFrom = new Godot.Color(r1, g, b, a1);
-        var currentColor = GetBaseline(cmd, a.GetTint());
+        var targetColor = new Godot.Color(r1, g, b, a1);
+        var startColor = GetBaseline(cmd, a.GetTint());
         // Shares its key with the colour baseline above, but lives in a separate float dictionary,
         // so the two do not collide.
-        var currentF1 = GetBaseline(cmd, a.GetTintStrength());
+        var startStrength = GetBaseline(cmd, a.GetTintStrength());
 
-        a.SetTint(currentColor.Lerp(colorFrom, t));
-        a.SetTintStrength(Godot.Mathf.Lerp(currentF1, r2, t));
+        a.SetTint(startColor.Lerp(targetColor, t));
+        a.SetTintStrength(Godot.Mathf.Lerp(startStrength, targetStrength, t));
     }
 
     public static void PulseDirectional(EffectContext cmd, Battle3DArena e, float t)
