@@ -443,9 +443,9 @@ public static class NodeMotionTweens
         ParticleEffectFactory.SetTintName(e.Title);
         ParticleEffectFactory.SetStage(e.Step);
 
-        var Q = e.LeftSquad.GetAnchor();
-        var P = e.RightSquad.GetAnchor();
-        var forward = P - Q;
+        var leftAnchor = e.LeftSquad.GetAnchor();
+        var rightAnchor = e.RightSquad.GetAnchor();
+        var forward = rightAnchor - leftAnchor;
         // Guards Normalized against a near-zero vector when both anchors coincide. In that case
         // ForwardAxis keeps its previous value.
         if (forward.LengthSquared() > 0.001f)

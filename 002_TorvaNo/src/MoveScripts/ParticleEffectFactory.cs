@@ -595,15 +595,15 @@ public static class ParticleEffectFactory
 
             float startDur = GetFloat(scaleProp, StringDecryptor.GetString175(), 0.5f);
             float endDur = GetFloat(scaleProp, StringDecryptor.GetString176(), 0.5f);
-            float fadeInZ2 = Mathf.Clamp(startDur / (startDur + endDur + 0.001f), 0.1f, 0.9f);
+            float fadeInProportion = Mathf.Clamp(startDur / (startDur + endDur + 0.001f), 0.1f, 0.9f);
 
             var scaleTex = new Godot.CurveTexture();
-            var curveZ = new Godot.Curve();
+            var curve = new Godot.Curve();
 
-            curveZ.AddPoint(new Godot.Vector2(0, avgstart / avgPeak), 0, 0, Godot.Curve.TangentMode.Free, Godot.Curve.TangentMode.Free);
-            curveZ.AddPoint(new Godot.Vector2(fadeInZ2, avgmid / avgPeak), 0, 0, Godot.Curve.TangentMode.Free, Godot.Curve.TangentMode.Free);
-            curveZ.AddPoint(new Godot.Vector2(1, avgend / avgPeak), 0, 0, Godot.Curve.TangentMode.Free, Godot.Curve.TangentMode.Free);
-            scaleTex.Curve = curveZ;
+            curve.AddPoint(new Godot.Vector2(0, avgstart / avgPeak), 0, 0, Godot.Curve.TangentMode.Free, Godot.Curve.TangentMode.Free);
+            curve.AddPoint(new Godot.Vector2(fadeInProportion, avgmid / avgPeak), 0, 0, Godot.Curve.TangentMode.Free, Godot.Curve.TangentMode.Free);
+            curve.AddPoint(new Godot.Vector2(1, avgend / avgPeak), 0, 0, Godot.Curve.TangentMode.Free, Godot.Curve.TangentMode.Free);
+            scaleTex.Curve = curve;
             pm.ScaleCurve = scaleTex;
             pm.ScaleMin = avgPeak * 0.8f;
             pm.ScaleMax = avgPeak * 1.2f;
