@@ -386,7 +386,7 @@ namespace MoveScripts3
     // ---- Item steal ----
     public class TrickMove : MoveScript
     {
-        private static bool WillGiveMonItem(BattleDaldedor poke)
+        private static bool HoldsSignatureItem(BattleDaldedor poke)
         {
             var item = poke.HeldItem;
             if (item == ItemId.None) return false;
@@ -408,7 +408,7 @@ namespace MoveScripts3
             if (!string.IsNullOrEmpty(attacker.HeldItemString)) return;
             if (string.IsNullOrEmpty(defender.HeldItemString)) return;
             if (defender.Ability == AbilityId.StickyHold) return;
-            if (WillGiveMonItem(defender)) return;
+            if (HoldsSignatureItem(defender)) return;
             string itemRaw = defender.HeldItemString!;
             attacker.SetBattleItem(itemRaw);
             defender.SetBattleItem(null);

@@ -43,7 +43,7 @@ namespace MoveScripts3
         /// Checks whether the item this creature already holds is bound to its species by dex
         /// number, so taking it away is not allowed.
         /// </summary>
-        private static bool IsGriseousHazard(BattleDaldedor daldedor)
+        private static bool HoldsSignatureItem(BattleDaldedor daldedor)
         {
             // A creature holding nothing can never block the swap through this check.
             if (daldedor.HeldItem == ItemId.None)
@@ -75,7 +75,7 @@ namespace MoveScripts3
         /// Same species test as above, but for an item the creature would receive. It stops a
         /// form-bound item from landing on its matching species.
         /// </summary>
-        private static bool IsGriseousHazard(BattleDaldedor daldedor, ItemId item)
+        private static bool IsSignatureItem(BattleDaldedor daldedor, ItemId item)
         {
             if (item == ItemId.None)
                 return false;
@@ -161,7 +161,7 @@ namespace MoveScripts3
             }
             // All four directions are checked, losing and gaining for each side, so either party
             // can block the swap.
-            if (IsGriseousHazard(attacker) || IsGriseousHazard(defender) || IsGriseousHazard(attacker, defender.HeldItem) || IsGriseousHazard(defender, attacker.HeldItem))
+            if (HoldsSignatureItem(attacker) || HoldsSignatureItem(defender) || IsSignatureItem(attacker, defender.HeldItem) || IsSignatureItem(defender, attacker.HeldItem))
             {
                 context.Events.Add(new MessageEvent
                 {
