@@ -435,15 +435,15 @@ namespace ItemEffects2
             if (volatileName == VolatileId.Taunt || volatileName == VolatileId.Encore ||
                 volatileName == VolatileId.Disable || volatileName == VolatileId.HealBlock || volatileName == VolatileId.Torment ||
                 volatileName == VolatileId.Attract)
-            { StrongReset(ctx); }
+            { CureMentalEffects(ctx); }
         }
         public override void OnSwitchIn(ItemContext ctx)
         {
             // The bool overload checks for lingering effects present on entry; only then is the
             // consuming overload run.
-            if (StrongReset(ctx.Holder)) { StrongReset(ctx); }
+            if (HasMentalEffect(ctx.Holder)) { CureMentalEffects(ctx); }
         }
-        private bool StrongReset(BattleDaldedor p)
+        private bool HasMentalEffect(BattleDaldedor p)
         {
             // Attract is not checked here, so on switch-in Attract alone does not trigger the
             // reset.
@@ -454,7 +454,7 @@ namespace ItemEffects2
         /// Consumes the item after clearing the listed effects; Encore and Heal Block are cleared
         /// by zeroing their turn counters.
         /// </summary>
-        private void StrongReset(ItemContext ctx)
+        private void CureMentalEffects(ItemContext ctx)
         {
             var holder = ctx.Holder;
             holder.RemoveVolatile(VolatileId.Taunt);
