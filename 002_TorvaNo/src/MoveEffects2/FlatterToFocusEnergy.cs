@@ -99,14 +99,14 @@ namespace MoveEffects2
             var defender = context.Defender;
             if (defender == null || defender.IsFainted)
                 return;
-            ApplyRapidSpinBlockingEffect(context.Attacker.HeldItem, defender, context);
+            ApplyThrownItemEffect(context.Attacker.HeldItem, defender, context);
         }
 
         /// <summary>
         /// Some thrown items add a side effect; type immunities and an existing status block the
         /// status ones.
         /// </summary>
-        private static void ApplyRapidSpinBlockingEffect(ItemId itemId, BattleDaldedor defender,
+        private static void ApplyThrownItemEffect(ItemId itemId, BattleDaldedor defender,
             MoveContext context)
         {
             switch (itemId)
