@@ -11,7 +11,7 @@ namespace ItemEffects2
     {
         public override void OnAfterDamage(ItemContext ctx)
         {
-            // No berry-block check here, unlike the other berry scripts.
+            // No berry-block check: this script is registered for Snowball, which is not a berry.
             if (ctx.MoveType != DaldedorType.Ice) return;
             BoostStatAndConsume(ctx, StatType.Attack, 1);
         }

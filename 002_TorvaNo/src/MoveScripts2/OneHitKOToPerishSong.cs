@@ -222,7 +222,7 @@ namespace MoveScripts2
     {
         /// <summary>
         /// The doubled power is used only when the target has already moved this turn. Otherwise 0
-        /// is returned.
+        /// is returned, which the move processor reads as the move's own power.
         /// </summary>
         public override int BasePowerCallback(MoveContext context)
         {
