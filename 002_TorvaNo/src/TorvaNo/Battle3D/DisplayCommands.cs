@@ -37,7 +37,7 @@ public static class DisplayCommands
         var blue = reader.ReadFloat();
         var a = reader.ReadFloat();
 
-        // A type of 0 turns the back colour off and leaves the stored colour as it was.
+        // A flag of 0 turns the back colour off and leaves the stored colour as it was.
         arena.BackColorEnabled = flag != 0;
         if (flag != 0)
             arena.BackColor = new Color(r, g, blue, a);
