@@ -686,7 +686,7 @@ namespace TorvaNo.Battle
         private BattleUnit GetActiveUnit(byte clientId)
         {
             var party = _ctx.BattleEnv.GetPokeCon().GetPartyData(clientId);
-            return party.GetMemberDataConst((byte)0);
+            return party.GetMemberDataConst(0);
         }
 
         public void SyncLearnedMove(int partyIndex, int moveSlot, MoveSlot newMove)
