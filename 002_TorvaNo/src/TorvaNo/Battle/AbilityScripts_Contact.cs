@@ -17,8 +17,7 @@ public static class AbilityScripts_Contact
     private static bool IsContactMove(MoveData? move)
     {
         if (move == null) return false;
-        if (move.Contact) return true;
-        return false;
+        return move.Contact;
     }
 
     public static void Register()
