@@ -423,6 +423,9 @@ public partial class MainWindow : Window
                 ct.ThrowIfCancellationRequested();
 
                 var filePath = Path.Combine(_gameDir, entry.Path.Replace('/', Path.DirectorySeparatorChar));
+                // The launcher's own new build waits in its .update file until the restart.
+                if (IsOwnExecutable(filePath) && File.Exists(filePath + ".update"))
+                    filePath += ".update";
                 if (!File.Exists(filePath))
                 {
                     Log("  MISSING: " + entry.Path);
