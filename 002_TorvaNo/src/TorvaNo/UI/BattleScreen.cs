@@ -15,7 +15,7 @@ namespace TorvaNo.UI
     /// <summary>
     /// Gen 1-style battle screen with async event-driven animations.
     /// Uses the pure-data BattleEngine for turn resolution, then animates results sequentially.
-    /// Supports both wild battles (Phase 8b) and trainer battles (Phase 9a).
+    /// Supports both wild battles and trainer battles.
     /// </summary>
     public partial class BattleScreen : UIScreen
     {
@@ -690,7 +690,7 @@ namespace TorvaNo.UI
                 // A null or empty-PP slot does nothing, and the screen stays in MoveSelect.
                 if (move != null && move.CurrentPp > 0)
                 {
-                    // Phase 16: better move lock enforcement
+                    // Move lock enforcement
                     var pkmn = SelectingBattler;
 
                     // Disable: cannot use the disabled move
@@ -1570,7 +1570,7 @@ namespace TorvaNo.UI
             await ToSignal(GetTree().CreateTimer(seconds), SceneTreeTimer.SignalName.Timeout);
         }
 
-        /// <summary>Phase 30d: Shift Style switch cooperation prompt.</summary>
+        /// <summary>Shift Style switch cooperation prompt.</summary>
         private async Task HandleShiftSwitchPrompt(ShiftSwitchPromptEvent e)
         {
             var prefs = OverworldScene.Player?.Options;
