@@ -315,8 +315,7 @@ namespace TorvaNo.UI
         private void DrawFooter()
         {
             float py = 222;
-            // 190 repeats PanelW; change both together.
-            float contentW = 190 - 16; // panel width minus padding
+            float contentW = PanelW - 16; // panel width minus padding
 
             bool[] badges = GetRegionBadges(OverworldScene.Player, _selectedRegion);
             int count = 0;
