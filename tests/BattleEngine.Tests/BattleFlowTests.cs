@@ -210,6 +210,30 @@ public class BattleFlowTests
     }
 
     [Fact]
+    public void ForcedSwitchesPutTheBenchMemberInTheFrontSlot()
+    {
+        var b = NewBattle(BattleCompetitor.Trainer, 5,
+            new[] { Mon(Zenigame, 20, WazaNo.Hataku), Mon(DevNo.Pikachu, 20, WazaNo.Hataku) },
+            new[] { Mon(DevNo.Pikachu, 20, WazaNo.Hataku), Mon(DevNo.Karakara, 20, WazaNo.Hataku) });
+        b.Start();
+        byte first = b.Front(1).GetID();
+
+        // A blown-out opponent is replaced by its bench member in the opponent's front slot.
+        var section = b.Ctx.Driver.GetSectionContainer();
+        Assert.True(section.ExecutePushOut(new PushOutDescription { AttackerID = b.Front(0).GetID(), TargetID = first }).IsSucceeded);
+        var second = b.Front(1);
+        Assert.NotEqual(first, second.GetID());
+        Assert.Equal(PokePosition.Pos2nd0, b.Ctx.BattleEnv.GetPosPoke().GetPokeExistPos(second.GetID()));
+        Assert.False(b.Ctx.BattleEnv.GetPosPoke().IsExist(first));
+
+        // A member an event sends out asks for a change at the position it left.
+        Assert.True(section.ExecuteFromEventMemberChange(new FromEventMemberChangeDescription { OutPokeID = b.Front(0).GetID() }).IsSucceeded);
+        var request = b.Server.GetBattleDriver().GetPokeChangeRequest();
+        Assert.Equal(1, request.GetCount());
+        Assert.Equal(PokePosition.Pos1st0, request.GetRequest(0));
+    }
+
+    [Fact]
     public void EscapeFromAWildBattle()
     {
         // A faster member always gets away, and the battle ends as Run.
@@ -307,5 +331,17 @@ public class BattleFlowTests
         int critical = TakenFromCertainCritical(false);
         int spared = TakenFromCertainCritical(true);
         Assert.True(critical > spared * 5 / 4, $"{critical} vs {spared}");
+
+        // A delayed hit that lands while its target is on the field deals the move's damage.
+        var delayed = NewBattle(BattleCompetitor.Trainer, 9,
+            new[] { Mon(Zenigame, 30, WaterGun) }, new[] { Mon(DevNo.Karakara, 30, Growl) });
+        delayed.Start();
+        ushort before = delayed.Front(1).GetHP();
+        delayed.Ctx.Driver.GetSectionContainer().ExecuteFromEventDelayWazaDamage(new FromEventDelayWazaDamageDescription
+        {
+            AttackerPokeID = delayed.Front(0).GetID(), TargetPokeID = delayed.Front(1).GetID(),
+            AttackerPos = PokePosition.Pos1st0, WazaID = WaterGun,
+        });
+        Assert.True(delayed.Front(1).GetHP() < before);
     }
 }
