@@ -21,13 +21,13 @@ namespace BattleEngine.Section
         {
             // Only records marked as decoy hits are handled here; the fighter's own HP is not
             // touched for them.
-            for (byte index = 0; index < (int)dmgResult.GetTargetCount(); ++index)
+            for (byte index = 0; index < dmgResult.GetTargetCount(); ++index)
             {
-                ref DamageCalcResult.HitRecord local = ref dmgResult.Record[index];
-                if (local.IsMigawari)
+                ref DamageCalcResult.HitRecord record = ref dmgResult.Record[index];
+                if (record.IsMigawari)
                 {
-                    BattleUnit unitParam = this.GetUnitParam(local.PokeId);
-                    this.FightDamageSide_AddDamageToMigawari(unitParam, wazaParam, local.Damage, local.Affinity);
+                    BattleUnit unitParam = this.GetUnitParam(record.PokeId);
+                    this.FightDamageSide_AddDamageToMigawari(unitParam, wazaParam, record.Damage, record.Affinity);
                 }
             }
         }
@@ -41,10 +41,9 @@ namespace BattleEngine.Section
             // The hit animation is queued before the damage is applied, so it plays even when this
             // hit breaks the decoy.
             this._serverCommandPutter.ActMigawariDamage(target.GetID(), affinity, wazaParam.WazaId);
-            ushort num = damage;
             // The decoy keeps the damage through the ref argument; a true result means it broke,
             // so the removal animation and the message are sent only then.
-            if (target.MIGAWARI_AddDamage(ref num))
+            if (target.MIGAWARI_AddDamage(ref damage))
             {
                 PokePosition pokePos = this.GetPokePos(target.GetID());
                 this._serverCommandPutter.ActMigawariDelete(pokePos);
@@ -68,14 +67,14 @@ namespace BattleEngine.Section
             // The attacker is checked before the targets only if the pre-target event allows it;
             // the attacker is always checked again at the end.
             this.CheckAttackerDead_Execute(attacker, wazaParam);
-            for (byte idx = 0; idx < (int)dmgResult.GetTargetCount(); ++idx)
+            for (byte idx = 0; idx < dmgResult.GetTargetCount(); ++idx)
             {
-                ref DamageCalcResult.HitRecord localRef = ref dmgResult.Record[idx];
+                ref DamageCalcResult.HitRecord record = ref dmgResult.Record[idx];
                 // Hits absorbed by a decoy never knock out the real fighter, so those records are
                 // skipped here.
-                if (!localRef.IsMigawari)
+                if (!record.IsMigawari)
                 {
-                    BattleUnit unitParam = this.GetUnitParam(localRef.PokeId);
+                    BattleUnit unitParam = this.GetUnitParam(record.PokeId);
                     PglRecordParam pglRecordParam = new PglRecordParam(attacker, wazaParam.OrgWazaNo);
                     // Only target knockouts carry a record naming the attacker and the original
                     // move; attacker checks pass null.
@@ -95,15 +94,15 @@ namespace BattleEngine.Section
             // A multi-hit move uses one fixed effect for every critical hit instead of the
             // per-attacker effect or the friendship effect.
             bool isPluralHitWaza = dmgResult.RealHitCount > 1;
-            for (byte index = 0; index < (int)dmgResult.GetTargetCount(); ++index)
+            for (byte index = 0; index < dmgResult.GetTargetCount(); ++index)
             {
-                ref DamageCalcResult.HitRecord local = ref dmgResult.Record[index];
+                ref DamageCalcResult.HitRecord record = ref dmgResult.Record[index];
                 // Critical hits taken by a decoy get no message, talk check or after-critical
                 // event.
-                if (!local.IsMigawari && local.IsCritical)
+                if (!record.IsMigawari && record.IsCritical)
                 {
-                    BattleUnit unitParam = this.GetUnitParam(local.PokeId);
-                    CriticalType criticalType = local.IsCriticalByFriendship ? CriticalType.Friendship : CriticalType.Normal;
+                    BattleUnit unitParam = this.GetUnitParam(record.PokeId);
+                    CriticalType criticalType = record.IsCriticalByFriendship ? CriticalType.Friendship : CriticalType.Normal;
                     this.CriticalMsg_PutMessage(attacker, unitParam, criticalType, isPluralHitWaza);
                     this.CheckBattleTalk(TalkCheckCategory.Critical, unitParam.GetID());
                     this._eventLauncher.Event_AfterCritical(wazaParam, attacker, unitParam);
@@ -125,8 +124,7 @@ namespace BattleEngine.Section
             }
             else if (criticalType == CriticalType.Normal)
             {
-                ushort num = this._eventLauncher.Event_CheckCriticalEffectNo(attacker);
-                this._serverCommandPutter.EffectByPos(target, num);
+                this._serverCommandPutter.EffectByPos(target, this._eventLauncher.Event_CheckCriticalEffectNo(attacker));
             }
             else
             {
@@ -143,24 +141,24 @@ namespace BattleEngine.Section
         /// </summary>
         private byte CheckRealHitPoke_Execute(in DamageCalcResult dmgResult, DamageProcParams outParams)
         {
-            byte num1 = 0;
+            byte realHitCount = 0;
             for (byte index = 0; index < dmgResult.GetTargetCount(); ++index)
             {
-                ref DamageCalcResult.HitRecord local = ref dmgResult.Record[index];
-                if (!local.IsMigawari)
+                ref DamageCalcResult.HitRecord record = ref dmgResult.Record[index];
+                if (!record.IsMigawari)
                 {
-                    outParams.Unit[num1] = this.GetUnitParam(local.PokeId);
-                    outParams.Dmg[num1] = local.Damage;
-                    outParams.AffAry[num1] = local.Affinity;
-                    outParams.KoraeruCause[num1] = local.SurviveCause;
-                    if (local.IsCritical)
-                        outParams.CriticalTypes[num1] = local.IsCriticalByFriendship ? CriticalType.Friendship : CriticalType.Normal;
+                    outParams.Unit[realHitCount] = this.GetUnitParam(record.PokeId);
+                    outParams.Dmg[realHitCount] = record.Damage;
+                    outParams.AffAry[realHitCount] = record.Affinity;
+                    outParams.KoraeruCause[realHitCount] = record.SurviveCause;
+                    if (record.IsCritical)
+                        outParams.CriticalTypes[realHitCount] = record.IsCriticalByFriendship ? CriticalType.Friendship : CriticalType.Normal;
                     else
-                        outParams.CriticalTypes[num1] = CriticalType.None;
-                    ++num1;
+                        outParams.CriticalTypes[realHitCount] = CriticalType.None;
+                    ++realHitCount;
                 }
             }
-            return num1;
+            return realHitCount;
         }
 
         public FromEventSetTurnFlagResult ExecuteFromEventSetTurnFlag(FromEventSetTurnFlagDescription desc)
@@ -342,8 +340,8 @@ namespace BattleEngine.Section
 
         public FromEventDrainHPResult ExecuteFromEventDrainHP(FromEventDrainHPDescription desc)
         {
-            FromEventDrainHPResult result0 = new FromEventDrainHPResult();
-            result0.IsSucceeded = false;
+            FromEventDrainHPResult result = new FromEventDrainHPResult();
+            result.IsSucceeded = false;
 
             var damagedPoke = default(BattleUnit);
             // An ID of 0 means there is no damaged fighter, and the drain is computed with a null
@@ -368,12 +366,12 @@ namespace BattleEngine.Section
                             _serverCommandPutter.Message(desc.RecoverPokeID, desc.SuccessMessage);
                         }
 
-                        result0.IsSucceeded = true;
+                        result.IsSucceeded = true;
                     }
                 }
             }
 
-            return result0;
+            return result;
         }
 
         public FromEventShiftHPResult ExecuteFromEventShiftHP(FromEventShiftHPDescription desc)
