@@ -670,7 +670,7 @@ public partial class SectionContainer : ISectionExecutor
         if (actuallyHitCount >= 2 && _eventLauncher.Event_CheckHitcountMessage(attacker))
         {
             _serverCommandPutter.MessageStd((uint)attacker.GetID(),
-                (ushort)573, (int)actuallyHitCount); // STRID_STD_PLURALCOUNT
+                BattleMessageId.HitPluralTimes, (int)actuallyHitCount); // STRID_STD_PLURALCOUNT
         }
 
         if (actuallyHitCount > 0)

@@ -120,7 +120,7 @@ namespace BattleEngine.Section
             // still shows the multi-hit effect on the target.
             if (isPluralHitWaza)
             {
-                this._serverCommandPutter.EffectByPos(target, 253);
+                this._serverCommandPutter.EffectByPos(target, BtlEffCriticalHitPlural);
             }
             else if (criticalType == CriticalType.Normal)
             {
@@ -129,7 +129,7 @@ namespace BattleEngine.Section
             else
             {
                 // A friendship critical shows its effect on the attacker, not on the target.
-                this._serverCommandPutter.EffectByPos(attacker, 254);
+                this._serverCommandPutter.EffectByPos(attacker, BtlEffCriticalHitKawaigari);
                 this._serverCommandPutter.ActFriendshipEffect(attacker.GetID(), FriendshipEffect.Heart);
             }
         }
