@@ -531,17 +531,17 @@ public partial class SectionContainer : ISectionExecutor
         byte targetCount = (byte)targets.GetCount();
         Fx32 damageRatio = FightDamage_SingleCount_GetDamageRatioByTargetCount(targetCount);
 
-        PokeSet firendTargets = new PokeSet();
+        PokeSet friendTargets = new PokeSet();
         PokeSet enemyTargets = new PokeSet();
-        targets.CopyFriends(GetBattleEnvUtil(), attacker, firendTargets);
+        targets.CopyFriends(GetBattleEnvUtil(), attacker, friendTargets);
         targets.CopyEnemys(GetBattleEnvUtil(), attacker, enemyTargets);
 
         DamageCalcResult enemyResult = DamageCalcResult.Create();
-        DamageCalcResult firendResult = DamageCalcResult.Create();
+        DamageCalcResult friendResult = DamageCalcResult.Create();
 
         // ダメージ計算
         if (enemyTargets.GetCount() != 0) CalcDamage_Execute(attacker, wazaParam, enemyTargets, damageRatio, ref enemyResult);
-        if (firendTargets.GetCount() != 0) CalcDamage_Execute(attacker, wazaParam, firendTargets, damageRatio, ref firendResult);
+        if (friendTargets.GetCount() != 0) CalcDamage_Execute(attacker, wazaParam, friendTargets, damageRatio, ref friendResult);
 
         // エフェクト予約
         WazaEffectReservedPos reservedPos = default;
@@ -555,9 +555,9 @@ public partial class SectionContainer : ISectionExecutor
             FightDamageSide_Execute(attacker, wazaParam, actionDesc, dmgAffRec, enemyTargets, in enemyResult, 0, hitCheckParam);
         }
 
-        if (firendResult.GetTargetCount() != 0)
+        if (friendResult.GetTargetCount() != 0)
         {
-            FightDamageSide_Execute(attacker, wazaParam, actionDesc, dmgAffRec, firendTargets, in firendResult, 0, hitCheckParam);
+            FightDamageSide_Execute(attacker, wazaParam, actionDesc, dmgAffRec, friendTargets, in friendResult, 0, hitCheckParam);
         }
 
         // ダメージ結果を PokeSet に反映
@@ -567,9 +567,9 @@ public partial class SectionContainer : ISectionExecutor
             BattleUnit unit = GetUnitParam((uint)rec.PokeId);
             if (unit != null) targets.AddWithDamage(unit, rec.Damage, rec.IsMigawari);
         }
-        for (uint i = 0; i < firendResult.GetTargetCount(); i++)
+        for (uint i = 0; i < friendResult.GetTargetCount(); i++)
         {
-            ref var rec = ref firendResult.Record[i];
+            ref var rec = ref friendResult.Record[i];
             BattleUnit unit = GetUnitParam((uint)rec.PokeId);
             if (unit != null) targets.AddWithDamage(unit, rec.Damage, rec.IsMigawari);
         }
