@@ -1358,7 +1358,7 @@ namespace BattleEngine.Section
 
             // 入場
             var registerer = new PokeIDRegister();
-            this.GetBattleEnvUtil().BtlPosToClientIdAndPosIdx(pos, out byte posClientID, out byte posIdx);
+            this.GetBattleEnvUtil().BtlPosToClientIdAndPosIdx(pos, out _, out byte posIdx);
             uint inPokeID = this.MemberIn_Execute(clientID, posIdx, nextPokeIdx, true);
             registerer.Register(inPokeID);
 

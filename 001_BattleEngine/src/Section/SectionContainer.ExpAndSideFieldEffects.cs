@@ -806,7 +806,7 @@ public partial class SectionContainer : ISectionExecutor
         byte numCount = 0;
         BattleUnit front;
         while (numCount < idArray.Length && frontAccessor.GetNext(out front))
-            idArray[numCount++] = (byte)front.GetID();
+            idArray[numCount++] = front.GetID();
 
         for (int i = 0; i < numCount; i++)
         {

@@ -188,20 +188,20 @@ namespace BattleEngine.Section
 
         private void SortActionOrder_Sort(PokeActionContainer actionContainer)
         {
-            uint num = actionContainer.GetCount();
-            // num is unsigned, so without this early return num - 1 would wrap to the maximum
-            // value on an empty container and the loop would read far past the end.
-            if (num == 0) return;
+            uint actionCount = actionContainer.GetCount();
+            // actionCount is unsigned, so without this early return actionCount - 1 would wrap to
+            // the maximum value on an empty container and the loop would read far past the end.
+            if (actionCount == 0) return;
 
             // Selection-style pass: each slot i is compared with every later slot j, and the pair
             // is swapped when j sorts higher. Equal priorities are swapped on a coin flip, so ties
             // between identical speeds and priorities are broken randomly rather than by the order
             // actions were stored. Because a swap changes what sits in slot i, a and b are fetched
             // again on every inner step.
-            for (uint i = 0; i < num - 1; i++)
+            for (uint i = 0; i < actionCount - 1; i++)
             {
                 uint j = i + 1;
-                while (j < num)
+                while (j < actionCount)
                 {
                     PokeAction a = actionContainer.Get((byte)i);
                     PokeAction b = actionContainer.Get((byte)j);

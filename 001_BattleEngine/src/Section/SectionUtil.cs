@@ -117,8 +117,8 @@ namespace BattleEngine.Section
             putter.AddTokuseiHandler(unit.GetID(), unit.GetTokuseiNo());
 
             var additional = new ushort[2];
-            byte num = eventLauncher.Event_GetAdditionalTokusei(unit.GetID(), additional);
-            for (byte i = 0; i < num && i < additional.Length; i++)
+            byte additionalCount = eventLauncher.Event_GetAdditionalTokusei(unit.GetID(), additional);
+            for (byte i = 0; i < additionalCount && i < additional.Length; i++)
             {
                 if ((TokuseiNo)additional[i] != unit.GetTokuseiNo())
                     putter.AddTokuseiHandler(unit.GetID(), (TokuseiNo)additional[i]);
