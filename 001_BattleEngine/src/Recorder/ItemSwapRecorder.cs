@@ -88,13 +88,13 @@ namespace BattleEngine.Recorder
                 // giving B→A; B passes it to C, and B→A is replaced by C→A. If the item returns to
                 // its first owner, nothing is stored; otherwise any earlier entry for pokeId is
                 // overwritten.
-                byte tmp = item.OrgPokeId;
+                byte firstOwnerId = item.OrgPokeId;
                 _swapTable.Remove(orgPokeId);
-                if (tmp == pokeId)
+                if (firstOwnerId == pokeId)
                     return;
                 
                 // 次の処理への置き換え
-                orgPokeId = tmp;
+                orgPokeId = firstOwnerId;
             }
 
             // 格納
