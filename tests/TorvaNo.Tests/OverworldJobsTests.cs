@@ -389,6 +389,7 @@ public class OverworldJobsTests
         w.Press(Key.Z);
         Assert.Equal(2800, P.Money);
         Assert.Equal(1, P.Bag.GetItemCount(ItemCategory.Pokeballs, "poke_ball"));
+        Assert.Contains("Here you are! Thank you!", w.Text());
 
         w.Press(Key.X);
         w.Press(Key.Down);
@@ -396,6 +397,7 @@ public class OverworldJobsTests
         for (int i = 0; i < 6 && !w.Text().Contains("POKé BALLS"); i++) w.Press(Key.Right);
         w.Press(Key.Z);
         w.Press(Key.Z);
+        Assert.Contains("Turned over the", w.Text());
         w.Press(Key.Z);
         Assert.Equal(2900, P.Money);
         Assert.Equal(0, P.Bag.GetItemCount(ItemCategory.Pokeballs, "poke_ball"));

@@ -482,8 +482,8 @@ namespace TorvaNo.UI
             player.Bag.AddItem(item.Category, item.Id, _quantity);
             _qtyPanel.Visible = false;
             _state = ShopState.BuyList;
-            _descLabel.Text = "Here you are! Thank you!";
             RefreshBuyList();
+            _descLabel.Text = "Here you are! Thank you!";
         }
 
         private void CompleteSale()
@@ -500,7 +500,6 @@ namespace TorvaNo.UI
             player.Bag.RemoveItem(UIConstants.PocketCategories[_sellPocket], id, _quantity);
             _qtyPanel.Visible = false;
             _state = ShopState.SellList;
-            _descLabel.Text = $"Turned over the {item.Name} for ${total:N0}.";
             // The sell list is rebuilt after removal, so a stack sold to zero drops out and later
             // rows move up.
             RefreshSellItems();
@@ -510,6 +509,7 @@ namespace TorvaNo.UI
             // The + 1 counts the CANCEL row.
             ClampScroll(_sellItems.Count + 1);
             RefreshSellList();
+            _descLabel.Text = $"Turned over the {item.Name} for ${total:N0}.";
         }
 
         // ── Helpers ──────────────────────────────────────────────────
