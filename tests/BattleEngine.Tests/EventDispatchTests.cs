@@ -208,6 +208,13 @@ public class EventDispatchTests
         Assert.Equal(1, HpAfterEarthquake(0, ItemNo.KIAINOTASUKI));
         Assert.Equal(-1, HpAfterEarthquake(TokuseiNo.Huyuu, 0));
         Assert.Equal(-1, HpAfterEarthquake(0, ItemNo.HUUSEN));
+        // Emergency Exit finds its holder in the target list (TargetPokeId_00): Earthquake drops it
+        // below half and the turn stops for its switch.
+        var exit = Mon(Zenigame, 30, Growl);
+        exit.Ability = TokuseiNo.Kikikaihi;
+        var e = NewBattle(BattleCompetitor.Trainer, 5, new[] { Mon(DevNo.Karakara, 40, WazaNo.Zisin) }, new[] { exit, Mon(DevNo.Pikachu, 12, WazaNo.Hataku) });
+        e.Start();
+        Assert.Equal(InterruptCode.PokeChange, e.Turn(Use(WazaNo.Zisin, PokePosition.Pos2nd0), Use(Growl, PokePosition.Pos1st0)).InterruptCode);
 
         // Protect (an uncategorised move) shields its user from Pound that turn.
         var b = NewBattle(BattleCompetitor.Trainer, 3, new[] { Mon(DevNo.Pikachu, 30, WazaNo.Mamoru) }, new[] { Mon(DevNo.Karakara, 30, WazaNo.Hataku) });
