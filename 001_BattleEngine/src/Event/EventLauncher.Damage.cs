@@ -595,6 +595,8 @@ namespace BattleEngine.Event
             SetConst(EventVarLabel.Damage, damage);
             SetConst(EventVarLabel.CriticalFlag, isCritical);
             SetConst(EventVarLabel.MigawariFlag, isMigawari);
+            // りんぷんが前段で立て、どくしゅが読む
+            Set(EventVarLabel.RinpunguardFlg, false);
             CallHandlers(EventID.WazaDmgReactionPrev);
             CallHandlers(EventID.WazaDmgReaction);
             CallHandlers(EventID.WazaDmgReactionL2);
