@@ -309,6 +309,9 @@ public class EventDispatchTests
         Assert.Empty(Turn(WazaNo.Hataku, (x, id) => x.AddFieldHandler(FieldEffectType.PlasmaShower, 0), DevNo.Karakara).Records(ServerCommandType.ActWazaDmg));
         // A rainbow on the user's side doubles Headbutt's flinch chance (SHRINK_DOUBLE_FLAG): on seed 1 Zenigame flinches and cannot Growl.
         Assert.Equal(6, Turn((WazaNo)29, (x, id) => x.AddSideHandler(BattleSide.Side1st, BtlSideEffect.Rainbow, SickCont.MakeTurn(id, 4)), seed: 1).Front(0).GetValue(ValueID.AttackRank));
+        // Reflect and Aurora Veil on the foe's side halve Pound once, as Reflect alone does (WallEffectFlagPhysic).
+        int HpAfterPound(params BtlSideEffect[] walls) => Turn(WazaNo.Hataku, (x, id) => { foreach (var wall in walls) x.AddSideHandler(BattleSide.Side2nd, wall, SickCont.MakeTurn(id, 5)); }).Front(1).GetHP();
+        Assert.Equal(HpAfterPound(BtlSideEffect.Reflector), HpAfterPound(BtlSideEffect.Reflector, BtlSideEffect.AuroraVeil));
         // Healer cures only allies: on seed 5 the paralysed foe stays paralysed.
         Assert.Equal(PokeSick.Paralysis, Turn(WazaNo.Denziha, (x, id) => { }, ability: TokuseiNo.Iyasinokokoro, seed: 5).Front(1).GetPokeSick());
     }

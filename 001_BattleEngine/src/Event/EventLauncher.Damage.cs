@@ -531,6 +531,8 @@ namespace BattleEngine.Event
 
             // 最終補正 (道具・特性・壁)
             SetMul(EventVarLabel.Ratio, Fx32.One, RatioMin, RatioMax);
+            Set(EventVarLabel.WallEffectFlagPhysic, false);
+            Set(EventVarLabel.WallEffectFlagSpecial, false);
             CallHandlers(EventID.WazaDmgProc3);
             dmg = MulRatio(dmg, GetFx(EventVarLabel.Ratio));
 
