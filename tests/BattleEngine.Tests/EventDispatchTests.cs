@@ -314,5 +314,17 @@ public class EventDispatchTests
         Assert.Equal(HpAfterPound(BtlSideEffect.Reflector), HpAfterPound(BtlSideEffect.Reflector, BtlSideEffect.AuroraVeil));
         // Healer cures only allies: on seed 5 the paralysed foe stays paralysed.
         Assert.Equal(PokeSick.Paralysis, Turn(WazaNo.Denziha, (x, id) => { }, ability: TokuseiNo.Iyasinokokoro, seed: 5).Front(1).GetPokeSick());
+        // Shield Dust raises its guard in the step before the hit (DamageprocEndHitPrev), where the
+        // added effects run on the hit (Spirit Shackle, Eerie Spell ...) read it (RinpunguardFlg).
+        var q = Turn(WazaNo.Hataku, (x, id) => { });
+        var launcher = new EventLauncher(null!, null!, new Context(), null!, null!);
+        EventHandlerTokusei.Add(launcher.Sys, q.Front(1), TokuseiNo.Rinpun);
+        int guard = -1;
+        Add(launcher.Sys, EventFactorType.Waza, (ushort)WazaNo.Hataku, EventPriority.Waza, 0, q.Front(0).GetID(),
+            Table(EventID.DamageprocEndHitReal, (args, id) => guard = HandlerCommon.GetEventVar(args, EventVarLabel.RinpunguardFlg)));
+        var targets = new PokeSet();
+        targets.Add(q.Front(1));
+        launcher.Event_DamageProcEndSub(q.Front(0), targets, new BattleEngine.Action.ActionDesc(), new WazaParam { WazaId = WazaNo.Hataku }, false, true, EventID.DamageprocEndHitReal);
+        Assert.Equal(1, guard);
     }
 }

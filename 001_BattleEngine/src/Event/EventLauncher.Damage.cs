@@ -640,6 +640,13 @@ namespace BattleEngine.Event
             SetConst(EventVarLabel.GenFlag, isReal);
             SetConst(EventVarLabel.OiutiInterruptFlag, actionDesc.IsOiutiInterruptAction);
             SetConst(EventVarLabel.Damage, (int)targets.GetDamage());
+            if (eventID == EventID.DamageprocEndHitReal)
+            {
+                // りんぷん・ちからずくが前段で立て、当たった段の追加効果が読む
+                Set(EventVarLabel.RinpunguardFlg, false);
+                Set(EventVarLabel.TikarazukuFlg, false);
+                CallHandlers(EventID.DamageprocEndHitPrev);
+            }
             CallHandlers(eventID);
             Pop();
         }
