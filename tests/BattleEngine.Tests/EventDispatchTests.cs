@@ -326,5 +326,17 @@ public class EventDispatchTests
         targets.Add(q.Front(1));
         launcher.Event_DamageProcEndSub(q.Front(0), targets, new BattleEngine.Action.ActionDesc(), new WazaParam { WazaId = WazaNo.Hataku }, false, true, EventID.DamageprocEndHitReal);
         Assert.Equal(1, guard);
+        // Neutralizing Gas ends when its holder's ability is replaced (ChangeTokuseiBeforeForce):
+        // the foe's Shield Dust, off under the gas, is on again.
+        var shielded = Mon(DevNo.Pikachu, 30, WazaNo.Hataku);
+        shielded.Ability = TokuseiNo.Rinpun;
+        var holder = Mon(Zenigame, 30, Growl);
+        holder.Ability = TokuseiNo.Kagakuhenkagasu;
+        var gas = NewBattle(BattleCompetitor.Trainer, 3, new[] { shielded }, new[] { holder });
+        gas.Start();
+        var change = new FromEventChangeTokuseiDescription { TargetPokeID = gas.Front(1).GetID(), TokuseiID = TokuseiNo.Rinpun };
+        Assert.True(gas.Front(0).IsTokuseiDisabledByKagakuHenkaGas());
+        Assert.True(gas.Ctx.Driver.GetSectionContainer().ExecuteFromEventChangeTokusei(change).IsChanged);
+        Assert.False(gas.Front(0).IsTokuseiDisabledByKagakuHenkaGas());
     }
 }

@@ -211,6 +211,7 @@ namespace BattleEngine.Event
             SetConst(EventVarLabel.TokuseiPrev, (int)prevTokusei);
             SetConst(EventVarLabel.TokuseiNext, (int)nextTokusei);
             CallHandlers(EventID.ChangeTokuseiBefore);
+            CallHandlers(EventID.ChangeTokuseiBeforeForce);
             Pop();
         }
 
