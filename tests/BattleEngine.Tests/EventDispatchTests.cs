@@ -312,6 +312,10 @@ public class EventDispatchTests
         // Reflect and Aurora Veil on the foe's side halve Pound once, as Reflect alone does (WallEffectFlagPhysic).
         int HpAfterPound(params BtlSideEffect[] walls) => Turn(WazaNo.Hataku, (x, id) => { foreach (var wall in walls) x.AddSideHandler(BattleSide.Side2nd, wall, SickCont.MakeTurn(id, 5)); }).Front(1).GetHP();
         Assert.Equal(HpAfterPound(BtlSideEffect.Reflector), HpAfterPound(BtlSideEffect.Reflector, BtlSideEffect.AuroraVeil));
+        // Sand Veil (Flag, read as the weather reaction Temp0) keeps the sandstorm off Pikachu.
+        int SandstormDamage(TokuseiNo ability) { var b = Turn(Growl, (x, id) => x.StartWeather(BattleWeather.Sandstorm, 5, 0, id), ability: ability); return b.Front(0).GetMaxHP() - b.Front(0).GetHP(); }
+        Assert.NotEqual(0, SandstormDamage(0));
+        Assert.Equal(0, SandstormDamage(TokuseiNo.Sunagakure));
         // Healer cures only allies: on seed 5 the paralysed foe stays paralysed.
         Assert.Equal(PokeSick.Paralysis, Turn(WazaNo.Denziha, (x, id) => { }, ability: TokuseiNo.Iyasinokokoro, seed: 5).Front(1).GetPokeSick());
         // Shield Dust raises its guard in the step before the hit (DamageprocEndHitPrev), where the
