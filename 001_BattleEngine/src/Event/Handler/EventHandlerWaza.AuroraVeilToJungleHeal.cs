@@ -654,7 +654,7 @@ namespace BattleEngine.Event.Handler
             // 9 gives 5 + 0 = 5.
             basicAttack = 5U + basicAttack / 10U;
             
-            HandlerCommon.RewriteEventVar(args, EventVarLabel.Power, unchecked((int)basicAttack));
+            HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaPower, unchecked((int)basicAttack));
         }
 
         /// <summary>
@@ -743,7 +743,7 @@ namespace BattleEngine.Event.Handler
                 wazaPower = 40;
             }
 
-            HandlerCommon.RewriteEventVar(args, EventVarLabel.Power, unchecked((int)wazaPower));
+            HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaPower, unchecked((int)wazaPower));
         }
 
         /// <summary>
