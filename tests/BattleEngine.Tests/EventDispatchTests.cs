@@ -185,6 +185,9 @@ public class EventDispatchTests
         // Pound lands a critical hit, except on Shell Armor (CONTINUE_FLAG).
         Assert.Equal(1, CriticalEffects(Turn(WazaNo.Hataku, 0, 0)));
         Assert.Equal(0, CriticalEffects(Turn(WazaNo.Hataku, 0, TokuseiNo.Kabutoaamaa)));
+        // Magic Mirror bounces Growl back and opens its ability window (it reacts once it may write TargetId).
+        var mirror = Turn(Growl, 0, TokuseiNo.Mazikkumiraa);
+        Assert.Contains(mirror.Records(ServerCommandType.TokWinIn), r => r.Args[0] == (int)mirror.Front(1).GetID());
         // Clear Body (Temp0 in the last rank check) keeps Growl from lowering attack.
         Assert.Equal(5, Turn(WazaNo.Hataku, 0, 0).Front(0).GetValue(ValueID.AttackRank));
         Assert.Equal(6, Turn(WazaNo.Hataku, TokuseiNo.Kuriabodhi, 0).Front(0).GetValue(ValueID.AttackRank));

@@ -398,8 +398,9 @@ namespace BattleEngine.Event
             SetConst(EventVarLabel.PokeId, attacker.GetID());
             SetWazaParamVars(wazaParam);
             Set(EventVarLabel.CanAimTarget, false);
+            Set(EventVarLabel.GenFlag, false);
             CallHandlers(EventID.CheckAimTargetEnable);
-            bool result = GetBool(EventVarLabel.CanAimTarget);
+            bool result = GetBool(EventVarLabel.CanAimTarget) || GetBool(EventVarLabel.GenFlag);
             Pop();
             return result;
         }
@@ -467,8 +468,10 @@ namespace BattleEngine.Event
             SetConst(EventVarLabel.PokeIdAtk, attacker.GetID());
             SetConst(EventVarLabel.PokeIdDef, defaultTarget.GetID());
             SetOnce(EventVarLabel.GenFlag, false);
+            // ドラゴンアローは Outvalue で答える
+            SetOnce(EventVarLabel.Outvalue, false);
             CallHandlers(EventID.CheckWazaTargetIncrease);
-            bool result = GetBool(EventVarLabel.GenFlag);
+            bool result = GetBool(EventVarLabel.GenFlag) || GetBool(EventVarLabel.Outvalue);
             Pop();
             return result;
         }
@@ -546,6 +549,9 @@ namespace BattleEngine.Event
             SetConst(EventVarLabel.PokeId, robber.GetID());
             SetConst(EventVarLabel.PokeIdDef, target.GetID());
             SetConst(EventVarLabel.WazaId, (int)waza);
+            // マジックコート (ExcuseHit)・マジックミラー (TargetId) はこれを書き換えられたときだけ反応を出す
+            Set(EventVarLabel.ExcuseHit, false);
+            Set(EventVarLabel.TargetId, false);
             CallHandlers(EventID.WazaseqRefrect);
             Pop();
         }
