@@ -325,7 +325,6 @@ namespace BattleEngine.Event
         FlagForceCriticalRank1,
         FusiginaMamori,
         Hide,
-        HitCheck,
         HitSDFlag,
         IgnoreFlag,
         IgnoreImpossibleWazaFail,
@@ -456,5 +455,6 @@ namespace BattleEngine.Event
         Flag = Temp0,
         GetRankeffValue_RankHosyou = Volume,
         IsSickFailStdMessageSkip = GenFlag,
+        HitCheck = TikarazukuFlg,
     }
 }
