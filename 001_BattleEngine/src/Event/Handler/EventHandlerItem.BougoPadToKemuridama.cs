@@ -64,9 +64,9 @@ namespace BattleEngine.Event.Handler
             if (!success)
                 return;
 
-            HandlerCommon.RewriteEventVar(args, (EventVarLabel)123, true);
+            HandlerCommon.RewriteEventVar(args, EventVarLabel.NeedItemConsumeMessageDisplay, true);
 
-            HandlerCommon.RewriteEventVar(args, (EventVarLabel)80, true);
+            HandlerCommon.RewriteEventVar(args, EventVarLabel.ItemuseFlag, true);
         }
         #endregion
 
@@ -104,7 +104,7 @@ namespace BattleEngine.Event.Handler
                 {
                     // The guard is recorded only when the rewrite is accepted. A rejected rewrite
                     // leaves both work slots untouched, so no message follows.
-                    if (HandlerCommon.RewriteEventVar(args, (EventVarLabel)89, false))
+                    if (HandlerCommon.RewriteEventVar(args, EventVarLabel.GenFlag, false))
                         BougoPadGuard(args, guard);
                     // Causes are unique in the table, so the loop stops at the first match.
                     break;
@@ -168,7 +168,7 @@ namespace BattleEngine.Event.Handler
             {
                 if (rank == rankEffectCause)
                 {
-                    if (HandlerCommon.RewriteEventVar(args, (EventVarLabel)72, true))
+                    if (HandlerCommon.RewriteEventVar(args, EventVarLabel.FailFlag, true))
                         BougoPadGuard(args, guard);
                     break;
                 }
@@ -194,7 +194,7 @@ namespace BattleEngine.Event.Handler
             // Only these two ability-change causes are blocked, and both always show the message.
             if (tokuseiChangeCause == AbilityChangeCause.Mummy || tokuseiChangeCause == AbilityChangeCause.WanderingSpirit)
             {
-                if (HandlerCommon.RewriteEventVar(args, (EventVarLabel)72, true))
+                if (HandlerCommon.RewriteEventVar(args, EventVarLabel.FailFlag, true))
                     BougoPadGuard(args, true);
             }
         }
@@ -261,7 +261,7 @@ namespace BattleEngine.Event.Handler
             {
                 case DamageCause.WazaDmageSpikes:
                 case DamageCause.WazaDmageStoneEdge:
-                    HandlerCommon.RewriteEventVar(args, (EventVarLabel)89, false);
+                    HandlerCommon.RewriteEventVar(args, EventVarLabel.GenFlag, false);
                     break;
             }
         }
@@ -277,7 +277,7 @@ namespace BattleEngine.Event.Handler
 
             var sickCause = (StatusCause)HandlerCommon.GetEventVar(args, EventVarLabel.SickCause);
             if (sickCause == StatusCause.ToxicSpikes)
-                HandlerCommon.RewriteEventVar(args, (EventVarLabel)72, true);
+                HandlerCommon.RewriteEventVar(args, EventVarLabel.FailFlag, true);
         }
 
         /// <summary>
@@ -291,7 +291,7 @@ namespace BattleEngine.Event.Handler
             int rankCause = HandlerCommon.GetEventVar(args, EventVarLabel.RankeffectCause);
             var rankEffectCause = (RankEffectCause)rankCause;
             if (rankEffectCause == RankEffectCause.StickyWeb)
-                HandlerCommon.RewriteEventVar(args, (EventVarLabel)72, true);
+                HandlerCommon.RewriteEventVar(args, EventVarLabel.FailFlag, true);
         }
         #endregion
 
@@ -335,7 +335,7 @@ namespace BattleEngine.Event.Handler
             // This is a plain rewrite, not a multiply. The item's parameter replaces whatever
             // value the event carried before.
             int power = CommonGetItemParam(args, ItemParamId.Attack);
-            HandlerCommon.RewriteEventVar(args, (EventVarLabel)39, power);
+            HandlerCommon.RewriteEventVar(args, EventVarLabel.TurnCount, power);
         }
         #endregion
 
@@ -476,7 +476,7 @@ namespace BattleEngine.Event.Handler
             // leaves the event as it was.
             bool success = HandlerCommon.AddSick(args, in fromEvent);
             if (success)
-                HandlerCommon.RewriteEventVar(args, (EventVarLabel)80, true);
+                HandlerCommon.RewriteEventVar(args, EventVarLabel.ItemuseFlag, true);
         }
         #endregion
 
