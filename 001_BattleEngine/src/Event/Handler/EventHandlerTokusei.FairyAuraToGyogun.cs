@@ -624,7 +624,7 @@ namespace BattleEngine.Event.Handler
                 // it, so that count must stay at six or less.
                 Span<byte> targets = stackalloc byte[6];
                 int count = GetEventVar(args, EventVarLabel.TargetPokeCnt);
-                int baseLabel = 6;
+                int baseLabel = (int)EventVarLabel.PokeIdTarget1;
 
                 for (int i = 0; i < count; i++)
                 {

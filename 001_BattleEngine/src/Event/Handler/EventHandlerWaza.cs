@@ -386,12 +386,12 @@ public static partial class EventHandlerWaza
     }
 
     /// <summary>
-    /// Target labels are taken as consecutive enum values starting at 6, so n selects the nth
-    /// target. Example: n = 2 reads label 8. The value is narrowed to byte.
+    /// Target labels are taken as consecutive enum values starting at PokeIdTarget1, so n selects
+    /// the nth target. Example: n = 2 reads PokeIdTarget3. The value is narrowed to byte.
     /// </summary>
     private static byte GetEventVarTarget(EventHandlerArgs args, int n)
     {
-        ushort targetBaseLabel = 6;
+        ushort targetBaseLabel = (ushort)EventVarLabel.PokeIdTarget1;
         return (byte)HandlerCommon.GetEventVar(args, (EventVarLabel)(ushort)(targetBaseLabel + n));
     }
 
