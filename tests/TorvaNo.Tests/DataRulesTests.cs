@@ -118,6 +118,21 @@ public class DataRulesTests
     }
 
     [Fact]
+    public void TheRockSmashRockOnRoute1CanDropItsOranBerry()
+    {
+        // The rock's one drop comes at 50 %: over 40 smashes it drops at least once.
+        var hm = new TorvaNo.Systems.HMObjectManager();
+        hm.Initialize(new Godot.Node2D());
+        bool dropped = false;
+        for (int i = 0; i < 40 && !dropped; i++)
+        {
+            dropped = hm.RemoveObject(new Godot.Vector2I(3, 0), 36, 30).Contains(("oran_berry", 1));
+            hm.ResetRemovals();
+        }
+        Assert.True(dropped);
+    }
+
+    [Fact]
     public void AMissingOrMalformedFileEmptiesOnlyItsOwnTable()
     {
         string dir = Path.Combine(Path.GetTempPath(), "torvano-data-" + Guid.NewGuid().ToString("N"));
