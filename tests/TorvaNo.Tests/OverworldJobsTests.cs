@@ -225,6 +225,19 @@ public class OverworldJobsTests
         w.Press(Key.Z);
         w.Talk();
         Assert.Equal(P.Party[0].MaxHp, P.Party[0].CurrentHp);
+
+        // A script's refresh_npcs brings in an NPC whose spawn condition has come true.
+        var npcs = w.Get<NpcManager>("_npcManager");
+        var lab = npcs.GetMapData(new Vector2I(-48, -14));
+        npcs.SetMapData(new Vector2I(-48, -14), new MapNpcData { Dialog = lab.Dialog,
+            Npcs = lab.Npcs.Append(new NpcDefinition { Name = "Visitor", TileX = 3, TileY = 6, SpawnCondition = "flag:visitor_came" }).ToArray() });
+        P.EventFlags.Add("visitor_came");
+        var handler = new OverworldScriptActionHandler(w.Player, npcs, w.Get<StoryManager>("_storyManager"),
+            w.Get<WorldManager>("_worldManager"), w.Get<Camera2D>("_camera"), w.Get<ColorRect>("_fadeRect"));
+        var refresh = new DialogueScript { Id = "refresh", Steps = { new ScriptStep { Id = "s1", Type = "action", Action = "refresh_npcs" } } };
+        w.Run(() => _ = new DialogueScriptRunner().Run(refresh, null, handler, w.Tree));
+        w.Step(2);
+        Assert.Contains(npcs.ActiveNpcs, n => n.Definition.Name == "Visitor");
     }
 
     [Fact]

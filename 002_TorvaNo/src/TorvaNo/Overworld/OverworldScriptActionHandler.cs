@@ -200,6 +200,7 @@ public class OverworldScriptActionHandler : IScriptActionHandler
     public void RefreshNpcs()
     {
         GD.Print("[ScriptAction] NPC refresh requested");
+        _npcManager.SpawnNpcsForAllChunks(_worldManager.GetLoadedChunks());
     }
 
     public void HealParty()
