@@ -14,7 +14,7 @@ public partial class UpdateNotificationScreen : UIScreen
 
     public override void OnPushed()
     {
-        ApplyScreenBackground();
+        ApplyScreenBackground().Name = "ScreenBg";
 
         var panel = new Panel();
         var style = UITheme.CreateDialogStyle();
