@@ -11,10 +11,10 @@ public class LeechSeedScript : MoveScript
     public override void OnHit(MoveContext ctx)
     {
         // Add locked-on volatile to attacker
-        ctx.Attacker.AddVolatile("LockedOn");
+        ctx.Attacker.AddVolatile("lock_on");
 
         // Store target reference
-        ctx.Attacker.SetVolatileData("target", ctx.Defender);
+        ctx.Attacker.SetVolatileData("lock_on_target", ctx.Defender);
 
         ctx.Events.Add(new MessageEvent
         {
