@@ -17,7 +17,7 @@ public class Harvest : AbilityScript {
         }
         // The berry's item string is stored under this key; with no stored string there is nothing
         // to restore.
-        string volatileData = daldedor.GetVolatileData<string>("harvest_consumed");
+        string volatileData = daldedor.GetVolatileData<string>("last_consumed_item");
         if (string.IsNullOrEmpty(volatileData)) {
             return;
         }
@@ -30,7 +30,7 @@ public class Harvest : AbilityScript {
         }
         daldedor.SetBattleItem(volatileData);
         // Clearing the record allows only one regrowth per eaten berry.
-        daldedor.RemoveVolatile("harvest_consumed");
+        daldedor.RemoveVolatile("last_consumed_item");
         context.Events.Add(new AbilityActivateEvent{IsPlayer=(daldedor.SideIndex == 0),SlotIndex=daldedor.SlotIndex,DaldedorName=daldedor.DisplayName,AbilityName="Harvest"});
         context.Events.Add(new MessageEvent{IsPlayer=(daldedor.SideIndex == 0),SlotIndex=daldedor.SlotIndex,Message=daldedor.DisplayName + " harvested a berry!"});
     }
