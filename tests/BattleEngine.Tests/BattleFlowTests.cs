@@ -290,6 +290,10 @@ public class BattleFlowTests
                 Assert.Empty(b.Records(ServerCommandType.ActWazaDmg));
             }
             b.Turn(Use(WaterGun, PokePosition.Pos2nd0), Use(Growl, PokePosition.Pos1st0));
+            // The hit is on record for its target (as Counter and the AI read it), last turn's by now.
+            Assert.True(enemy.WAZADMGREC_Get(1, 0, out var rec));
+            Assert.Equal((b.Front(0).GetID(), WaterGun, PokePosition.Pos1st0, full - enemy.GetHP()),
+                (rec.PokeID, rec.WazaID, rec.PokePos, (int)rec.Damage));
             return full - enemy.GetHP();
         }
 

@@ -748,6 +748,11 @@ public partial class SectionContainer
             // recorded hit.
             var defUnit = GetUnitParam(rec.PokeId);
             targets.AddWithDamage(defUnit, rec.Damage, rec.IsMigawari);
+            if (!rec.IsMigawari)
+            {
+                _serverCommandPutter.AddWazaDamageRecord(rec.PokeId, attacker.GetID(), GetPokePos(attacker.GetID()),
+                    wazaParam.WazaType, wazaParam.DamageType, wazaParam.WazaId, rec.Damage);
+            }
         }
     }
 }

@@ -97,6 +97,7 @@ public interface IServerCommandPutter
     void SetWazaUsedFlag(uint pokeID, byte wazaIdx);
     void IncWazaUsedCount(uint pokeID, byte wazaIdx);
     void IncWazaKillCount(uint pokeID, byte wazaIdx);
+    void AddWazaDamageRecord(uint defPokeID, uint atkPokeID, PokePosition atkPos, PokeType wazaType, WazaDamageType damageType, WazaNo waza, ushort damage);
     void UpdateWazaNo(uint pokeID, byte wazaIdx, WazaNo waza, byte ppMax, byte isPermanent);
     void UpdateWazaProcResult(uint pokeID, PokePosition targetPos, PokeType wazaType, bool isEffective, WazaNo waza, WazaNo orgWaza);
     void RankEffect(uint atkPokeID, BattleUnit target, WazaRankEffect effect, int volume, ushort itemID, bool isStdMsg, RankEffectViewType viewType);

@@ -442,6 +442,13 @@ public class ServerCommandPutter : IServerCommandPutter, IWazaCommandPutter
         Put(ServerCommandType.OpWazaKillCountInc, (int)pokeID, wazaIdx);
     }
 
+    /// <summary>Args {defPokeID, atkPokeID, atkPos, wazaType, damageType, waza, damage}.</summary>
+    public void AddWazaDamageRecord(uint defPokeID, uint atkPokeID, PokePosition atkPos, PokeType wazaType, WazaDamageType damageType, WazaNo waza, ushort damage)
+    {
+        _executor.AddWazaDamageRecord(defPokeID, atkPokeID, atkPos, wazaType, damageType, waza, damage);
+        Put(ServerCommandType.OpWazaDmgRec, (int)defPokeID, (int)atkPokeID, (int)atkPos, (int)wazaType, (int)damageType, (int)waza, damage);
+    }
+
     /// <summary>Args {pokeID, wazaIdx, ppMax, isPermanent, waza}.</summary>
     public void UpdateWazaNo(uint pokeID, byte wazaIdx, WazaNo waza, byte ppMax, byte isPermanent)
     {
