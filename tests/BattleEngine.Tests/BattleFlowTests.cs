@@ -234,6 +234,21 @@ public class BattleFlowTests
     }
 
     [Fact]
+    public void AnItemTheAiChoosesIsUsedOnItsTarget()
+    {
+        var b = NewBattle(BattleCompetitor.Trainer, 4, new[] { Mon(Zenigame, 20, WazaNo.Hataku) }, new[] { Mon(DevNo.Pikachu, 20, Growl) });
+        b.Start();
+        var enemy = b.Front(1);
+        b.Turn(Use(WazaNo.Hataku, PokePosition.Pos2nd0), ci =>
+        {
+            var param = new BattleActionParam();
+            BattleActionParam.SetItemParam(ref param, enemy.GetID(), (ushort)ItemNo.PURASUPAWAA, enemy.GetID(), 0);
+            BattleEngine.AI.AiActionConverter.ApplyToInstruction(in param, ci);
+        });
+        Assert.Equal(7, enemy.GetValue(ValueID.AttackRank));   // X Attack: attack +1 from the neutral 6
+    }
+
+    [Fact]
     public void EscapeFromAWildBattle()
     {
         // A faster member always gets away, and the battle ends as Run.

@@ -10,7 +10,7 @@ public static class AiActionConverter
 {
     /// <summary>
     /// Only the fields for the chosen action are written. Other command fields keep whatever inst
-    /// already held. Item and Escape set only PokeID and Command.
+    /// already held. Escape sets only PokeID and Command.
     /// </summary>
     public static void ApplyToInstruction(in BattleActionParam param, ClientInstruction inst)
     {
@@ -33,6 +33,9 @@ public static class AiActionConverter
 
             case BattleAction.Item:
                 inst.Command = BattleAction.Item;
+                inst.ItemNumber = BattleActionParam.GetItemNumber(param);
+                inst.ItemParam = BattleActionParam.GetItemParam(param);
+                inst.ItemTargetID = BattleActionParam.GetItemTargetID(param);
                 break;
 
             case BattleAction.Escape:

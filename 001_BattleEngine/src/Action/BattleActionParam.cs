@@ -127,6 +127,10 @@ public struct BattleActionParam
         p._raw |= (ulong)targetId << 32;
     }
 
+    public static ushort GetItemNumber(in BattleActionParam p) => p.Cmd == BattleAction.Item ? (ushort)((p._raw & ItemNumberMask) >> ItemNumberShift) : (ushort)0;
+    public static byte GetItemParam(in BattleActionParam p) => p.Cmd == BattleAction.Item ? (byte)((p._raw & ItemParamMask) >> ItemParamShift) : (byte)0;
+    public static uint GetItemTargetID(in BattleActionParam p) => p.Cmd == BattleAction.Item ? (uint)((p._raw & ItemTargetIdMask) >> ItemTargetIdShift) : 0u;
+
     /// <summary>
     /// Each index keeps only its low 4 bits, so memberIdx 17 is stored as 1. PokeID is not reset.
     /// </summary>
