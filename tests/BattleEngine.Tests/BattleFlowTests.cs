@@ -248,6 +248,28 @@ public class BattleFlowTests
         Assert.Equal(7, enemy.GetValue(ValueID.AttackRank));   // X Attack: attack +1 from the neutral 6
     }
 
+    private sealed class TalkTable : BattleEngine.BattleEnv.IBattleTalkDataTable
+    {
+        public BattleEngine.BattleEnv.TalkDataEntry[] Rows = Array.Empty<BattleEngine.BattleEnv.TalkDataEntry>();
+        public int TalkDataCount => Rows.Length;
+        public BattleEngine.BattleEnv.TalkDataEntry GetTalkData(int index) => Rows[index];
+    }
+
+    [Fact]
+    public void TrainerTalksOnceWhenItsMemberFallsToTheHpLine()
+    {
+        // The row: client 1's first member (index 0) at or under 99% HP, checked after each hit.
+        var b = NewBattle(BattleCompetitor.Trainer, 4,
+            new[] { Mon(Zenigame, 20, WazaNo.Hataku), Mon(DevNo.Pikachu, 20, WazaNo.Hataku) }, new[] { Mon(DevNo.Karakara, 20, Growl) });
+        b.Ctx.BattleEnv.GetBattleTalk().SetTalkData(new TalkTable { Rows = new[] { new BattleEngine.BattleEnv.TalkDataEntry
+            { EventName = "pinch", CheckType = BattleEngine.BattleEnv.TalkCheckCategory.HpCheck, CheckValA = 1, CheckValB = 99, CheckValC = 0 } } });
+        b.Start();
+        b.Turn(Use(WazaNo.Hataku, PokePosition.Pos2nd0), Use(Growl, PokePosition.Pos1st0));
+        Assert.Equal(0, Assert.Single(b.Records(ServerCommandType.ActBattleTalk)).Args[0]);
+        b.Turn(Use(WazaNo.Hataku, PokePosition.Pos2nd0), Use(Growl, PokePosition.Pos1st0));
+        Assert.Empty(b.Records(ServerCommandType.ActBattleTalk));
+    }
+
     [Fact]
     public void EscapeFromAWildBattle()
     {

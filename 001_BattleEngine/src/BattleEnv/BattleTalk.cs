@@ -166,7 +166,7 @@ namespace BattleEngine.BattleEnv
             // Layout: A is the client, B the HP percent, C the party index.
             byte index = (byte)data.CheckValC;                  // ポケモンIndex
 
-            byte targetPokeId = _envQuery.GetClientPokeId(index, clientId);
+            byte targetPokeId = _envQuery.GetClientPokeId((byte)clientId, index);
             // A battler id of 0 means no battler at that slot, so the row cannot fire.
             if (targetPokeId == 0) return false;
 
