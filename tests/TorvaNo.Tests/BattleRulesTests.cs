@@ -192,6 +192,12 @@ public class BattleRulesTests
         Assert.DoesNotContain(Use(engine, 0), e => e is AbilityActivateEvent { IsPlayer: true });
         charmander.CurrentHp = charmander.MaxHp / 3;
         Assert.Contains(Use(engine, 0), e => e is AbilityActivateEvent { IsPlayer: true });
+
+        // A lead's switch-in item acts as the battle starts, and the opening shows it.
+        var hurt = Mon(7, 20, "Tackle");
+        hurt.HeldItemId = "oran_berry";
+        hurt.CurrentHp = hurt.MaxHp / 2;
+        Assert.Contains(Wild(Mon(1, 5, "Growl"), hurt).GetOpeningEvents(), e => e is HealEvent { IsPlayer: true, Amount: 10 });
     }
 
     [Fact]

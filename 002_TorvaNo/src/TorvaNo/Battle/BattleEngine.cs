@@ -22,6 +22,9 @@ namespace TorvaNo.Battle
 
         private bool _openingProcessed;
 
+        /// <summary>What the leads' switch-in abilities and items did as the battle was set up.</summary>
+        private List<BattleEvent> _switchInEvents = new List<BattleEvent>();
+
         /// <summary>
         /// Item and ability processors need the move processor, which in turn needs both of them,
         /// so it is built after them and assigned back through properties. Any processor that uses
@@ -62,7 +65,7 @@ namespace TorvaNo.Battle
             var engine = new BattleEngine(state);
             // Active slots are filled from the parties here, before the engine is returned.
             // Callers can therefore read PlayerActive and EnemyActive straight away.
-            engine._switchHandler.InitializeActiveSlots();
+            engine._switchInEvents = engine._switchHandler.InitializeActiveSlots();
             return engine;
         }
 
@@ -85,12 +88,13 @@ namespace TorvaNo.Battle
             };
 
             var engine = new BattleEngine(state);
-            engine._switchHandler.InitializeActiveSlots();
+            engine._switchInEvents = engine._switchHandler.InitializeActiveSlots();
             return engine;
         }
 
         /// <summary>
-        /// Process opening events (initial weather). Call once after battle starts.
+        /// Process opening events (initial weather, then the leads' switch-in abilities and items).
+        /// Call once after battle starts.
         /// </summary>
         public List<BattleEvent> GetOpeningEvents()
         {
@@ -112,6 +116,7 @@ namespace TorvaNo.Battle
                 });
             }
 
+            events.AddRange(_switchInEvents);
             return events;
         }
 
