@@ -112,6 +112,13 @@ public class BattleJobsTests
         Assert.Contains("Charmander used Ember!", seen.ToString());
         Assert.True(wild.IsFainted);
         Assert.IsNotType<BattleScreen>(w.Screen);
+
+        // Lass Ann's doubles: both slots of each side are on the panels from the start.
+        var doubles = Battle.BattleEngine.StartTrainerBattle(new List<DaldedorInstance> { Mon(4, 12, "Ember"), Mon(7, 12, "Tackle") },
+            new List<DaldedorInstance> { Mon(16, 4, "Tackle"), Mon(129, 5, "Splash") }, "Lass Ann", new BattleFormat { ActivePerSide = 2 });
+        w.Run(() => UIManager.Instance.PushScreen(new BattleScreen(doubles)));
+        Assert.Contains("Squirtle", w.Text());
+        Assert.Contains("Magikarp", w.Text());
     }
 
     /// <summary>

@@ -1308,7 +1308,8 @@ namespace TorvaNo.UI
                 // Load sprites
                 LoadSprites();
 
-                // Update info panels
+                // Update info panels (every active slot, then slot 0's with its gender symbol)
+                InitAllSlotDisplays();
                 UpdatePlayerInfo();
                 UpdateEnemyInfo();
 
