@@ -45,7 +45,7 @@ namespace TorvaNo.UI
                     break;
                 case StatusEvent s:
                     await _animator.AnimateStatus(s);
-                    UpdateStatusLabel(s.IsPlayer);
+                    UpdateStatusLabel(s.IsPlayer, s.SlotIndex);
                     if (!s.Cured) await ShowMessage(GetStatusMessage(s.DaldedorName, s.Status));
                     break;
                 case StatChangeEvent sc:

@@ -1710,13 +1710,11 @@ namespace TorvaNo.UI
             UpdateStatusLabel(false);
         }
 
-        private void UpdateStatusLabel(bool isPlayer)
+        private void UpdateStatusLabel(bool isPlayer, int slotIndex = 0)
         {
-            var pkmn = isPlayer
-                ? _engine.State.PlayerActive.Instance
-                : _engine.State.EnemyActive.Instance;
+            var pkmn = _engine.State.Sides[isPlayer ? 0 : 1].ActiveSlots[slotIndex].Instance;
 
-            var label = isPlayer ? _playerStatusLabel : _enemyStatusLabel;
+            var label = (isPlayer ? _playerStatusLabels : _enemyStatusLabels)[slotIndex];
             // With no status the text is cleared, and the last colour override is left as it was.
             if (pkmn.Status == StatusCondition.None)
             {
