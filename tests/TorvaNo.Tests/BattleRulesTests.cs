@@ -201,6 +201,21 @@ public class BattleRulesTests
     }
 
     [Fact]
+    public void Scripts_ForceSwitchInDoublesBringsInTheBenchedMemberNotTheActivePartner()
+    {
+        var engine = Battle.BattleEngine.StartTrainerBattle(new List<DaldedorInstance> { Mon(4, 20, "Ember"), Mon(7, 20, "Tackle") },
+            new List<DaldedorInstance> { Mon(16, 20, "Tackle"), Mon(129, 20, "Splash"), Mon(1, 20, "Growl") }, "Lass Ann", new BattleFormat { ActivePerSide = 2 });
+        MoveContext Hit() => new() { Attacker = engine.State.PlayerActive, Defender = engine.State.Sides[1].ActiveSlots[0], State = engine.State, Events = new List<BattleEvent>() };
+        for (int i = 0; i < 20; i++)
+        {
+            // The partner in slot 1 stays, the bench member at party index 2 comes in.
+            var whirlwind = Hit();
+            new MoveScripts3.ForceSwitchMove().OnHit(whirlwind);
+            Assert.Equal(2, whirlwind.Events.OfType<ForceSwitchEvent>().Single().PartyIndex);
+        }
+    }
+
+    [Fact]
     public void Faint_IsReportedOnceWhileTheBattlerWaitsForItsReplacement()
     {
         var weak = WithStats(Mon(4, 5, "Splash"), 10, 10, 10, 10, 10);

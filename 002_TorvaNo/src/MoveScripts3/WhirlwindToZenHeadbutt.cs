@@ -50,12 +50,12 @@ namespace MoveScripts3
                 return;
             }
             // Indexes are collected from the party, so PartyIndex refers to a Team position and
-            // not a field slot.
+            // not a field slot. Members already on the field (the target among them) are left out.
             BattleSide side = context.State.Sides[defender.SideIndex];
             List<int> benchedAllies = new List<int>();
             for (int i = 0; i < side.Team.Count; i++)
             {
-                if (side.Team[i].CurrentHp > 0 && side.Team[i] != defender.Instance)
+                if (side.Team[i].CurrentHp > 0 && !Array.Exists(side.ActiveSlots, slot => slot != null && slot.Instance == side.Team[i]))
                 {
                     benchedAllies.Add(i);
                 }
