@@ -41,9 +41,9 @@ namespace MoveEffects
             var candidates = new List<int>();
             for (int i = 0; i < side.Team.Count; i++)
             {
-                // Excludes the defender's own instance so a switch always brings in a different
-                // member.
-                if (side.Team[i].CurrentHp > 0 && side.Team[i] != defender.Instance)
+                // Excludes every member already on the field, the defender's own instance among
+                // them, so a switch always brings in a benched member.
+                if (side.Team[i].CurrentHp > 0 && !Array.Exists(side.ActiveSlots, slot => slot != null && slot.Instance == side.Team[i]))
                     candidates.Add(i);
             }
 
