@@ -208,13 +208,16 @@ public class BattleRulesTests
         MoveContext Hit() => new() { Attacker = engine.State.PlayerActive, Defender = engine.State.Sides[1].ActiveSlots[0], State = engine.State, Events = new List<BattleEvent>() };
         for (int i = 0; i < 20; i++)
         {
-            // Whirlwind's form and the damaging form alike: the partner in slot 1 stays, the bench member at party index 2 comes in.
+            // Whirlwind's form, the damaging form and the plain forced switch alike: the partner in slot 1 stays, the bench member at party index 2 comes in.
             var whirlwind = Hit();
             new MoveScripts3.ForceSwitchMove().OnHit(whirlwind);
             Assert.Equal(2, whirlwind.Events.OfType<ForceSwitchEvent>().Single().PartyIndex);
             var dragonTail = Hit();
             new MoveEffects.ForceRandomSwitchScript().OnAfterHit(dragonTail);
             Assert.Equal(2, dragonTail.Events.OfType<ForceSwitchEvent>().Single().PartyIndex);
+            var forced = Hit();
+            new MoveEffects.ForceTargetSwitch().OnAfterHit(forced);
+            Assert.Equal(2, forced.Events.OfType<ForceSwitchEvent>().Single().PartyIndex);
         }
     }
 

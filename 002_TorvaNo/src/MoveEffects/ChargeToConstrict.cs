@@ -111,9 +111,9 @@ namespace MoveEffects
             var eligible = new System.Collections.Generic.List<int>();
             for (int i = 0; i < side.Team.Count; i++)
             {
-                // Only living party members are eligible, and the target's own party entry is
-                // skipped.
-                if (side.Team[i].CurrentHp > 0 && side.Team[i] != defender.Instance)
+                // Only living party members are eligible, and members already on the field (the
+                // target among them) are skipped.
+                if (side.Team[i].CurrentHp > 0 && !System.Array.Exists(side.ActiveSlots, slot => slot != null && slot.Instance == side.Team[i]))
                     eligible.Add(i);
             }
             // When no other member can come in, the move does nothing and sends no message.
