@@ -37,9 +37,9 @@ public sealed class TextureCache : IDisposable
         {
             primaryDir = Path.Combine(baseDir, "DX11");
             fallbackDir = Path.Combine(baseDir, "x86");
-            // Variant lookups use the same directory as primary ones; only the caption fallback
-            // reads from the other directory.
-            variantDir = Path.Combine(baseDir, "DX11");
+            // Variant files are listed in the manifest's x86 section and so live in the x86 directory,
+            // where the caption fallback reads too.
+            variantDir = Path.Combine(baseDir, "x86");
             string json = Path.Combine(baseDir, "manifest.json");
             if (!File.Exists(json))
             {
