@@ -443,6 +443,22 @@ public class OverworldJobsTests
         w.Step(400);
         Assert.Equal((new Vector2I(3, 1), new Vector2I(15, 15)), (w.Player.ChunkCoord, w.Player.LocalTile));
         Assert.Null(w.Screen);
+
+        // The fly key with a Fly-knowing member offers the recorded spots only: Viridian (visited) flies,
+        // Pallet Town (never recorded) stays locked.
+        P.Party.Add(DaldedorFactory.Create(16, 20, new[] { "Fly" }));
+        w.Press(Key.F);
+        Assert.IsType<FlyMapScreen>(w.Screen);
+        for (int i = 0; i < 20 && !w.Text().Contains("Viridian City"); i++) w.Press(Key.Up);
+        w.Press(Key.Z);
+        w.Step(400);
+        Assert.Equal(new Vector2I(3, -1), w.Player.ChunkCoord);
+        w.Press(Key.F);
+        for (int i = 0; i < 20 && !w.Text().Contains("Pallet Town"); i++) w.Press(Key.Down);
+        w.Press(Key.Z);
+        w.Step(400);
+        Assert.Equal(new Vector2I(3, -1), w.Player.ChunkCoord);
+        Assert.IsType<FlyMapScreen>(w.Screen);
     }
 
     [Fact]

@@ -119,9 +119,8 @@ namespace TorvaNo.Overworld
 
         public static void OpenFlyMap()
         {
-            // Opens the map with every destination listed; the argument is not read by
-            // OpenFlyMapInternal.
-            _instance?.OpenFlyMapInternal(true);
+            // Opens the map with the player's recorded fly spots, as the fly key does.
+            _instance?.OpenFlyMapInternal(false);
         }
 
         private static OverworldScene _instance;
@@ -559,16 +558,16 @@ void fragment() {
                 if (hasFly) break;
             }
             if (!hasFly) return;
-            OpenFlyMapInternal(true);
+            OpenFlyMapInternal(false);
         }
 
         private void OpenFlyMapInternal(bool debugUnlockAll)
         {
-            // The list is copied so the screen does not hold the shared database list. Every spot
-            // is shown, whatever has been visited.
-            var dests = new List<FlySpotData>(FlyDatabase.All);
+            // The list is copied so the screen does not hold the shared database list. Only the
+            // debug key shows every spot; otherwise the visited spots recorded on the player.
+            var dests = debugUnlockAll ? new List<FlySpotData>(FlyDatabase.All) : Player.GetFlyDestinations();
             var curChunk = _player.ChunkCoord;
-            var flyMap = new FlyMapScreen(dests, curChunk, debugUnlockAll: true, viewOnly: false);
+            var flyMap = new FlyMapScreen(dests, curChunk, debugUnlockAll: debugUnlockAll, viewOnly: false);
             flyMap.DestinationSelected += OnFlyDestinationSelected;
             UIManager.Instance.PushScreen(flyMap);
         }
