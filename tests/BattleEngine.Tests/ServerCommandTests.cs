@@ -102,6 +102,19 @@ public class ServerCommandTests
             Assert.Equal(5, b.Player.GetItem());
             Assert.True(b.Ctx.BattleEnv.GetSideEffectStatus(BattleSide.Side1st, BtlSideEffect.Reflector).IsEffective());
         }
+
+        // The server's parties handed over as bytes (no unit factory) come back member by member.
+        var pokecon = server.Ctx.BattleEnv.GetPokeCon();
+        var bytes = new byte[pokecon.GetSerializedDataSize()];
+        pokecon.Serialize(bytes);
+        var restored = CreateBattle();
+        Assert.Equal(bytes.Length, restored.Ctx.BattleEnv.GetPokeCon().Deserialize(bytes));
+        Assert.Equal(PokeType.Water, restored.Player.GetPokeType().Type1);
+        Assert.Equal(server.Player.GetMaxHP() - 7, restored.Player.GetHP());
+        Assert.Equal(8, restored.Player.GetValue(ValueID.AttackRank));
+        Assert.Equal(34, restored.Player.WAZA_GetPP(0));
+        Assert.True(restored.Enemy.CheckSick(WazaSick.Paralysis));
+        Assert.Equal(server.Enemy.GetMaxHP() - 10, restored.Enemy.GetHP());
     }
 
     [Fact]

@@ -552,7 +552,7 @@ namespace BattleEngine.Daldedor.Party
             {
                 return _battleUnitFactory.CreateUnitSourceParameter(DaldedorTypeHash);
             }
-            return null;
+            return new DaldedorSource();
         }
     }
 }
