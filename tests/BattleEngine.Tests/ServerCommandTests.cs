@@ -118,6 +118,26 @@ public class ServerCommandTests
     }
 
     [Fact]
+    public void Unaware_HitCheckIgnoresTheOpponentsAccuracyAndEvasion()
+    {
+        var unaware = BattleFlowTests.Mon(BattleFlowTests.Zenigame, 50, WazaNo.Hataku);
+        unaware.Ability = TokuseiNo.Tennen;
+        var b = BattleFlowTests.NewBattle(BattleCompetitor.Trainer, 5,
+            new[] { unaware }, new[] { BattleFlowTests.Mon(BattleFlowTests.Zenigame, 50, WazaNo.Hataku) });
+        b.Start();
+        BattleUnit player = b.Front(0), enemy = b.Front(1);
+        enemy.RankUp(ValueID.AvoidRatio, 6);
+        enemy.RankDown(ValueID.HitRatio, 6);
+        for (int turn = 0; turn < 4; turn++)
+        {
+            ushort playerHp = player.GetHP(), enemyHp = enemy.GetHP();
+            b.Turn(BattleFlowTests.Use(WazaNo.Hataku, PokePosition.Pos2nd0), BattleFlowTests.Use(WazaNo.Hataku, PokePosition.Pos1st0));
+            Assert.True(enemy.GetHP() < enemyHp);    // the foe's raised evasion is ignored
+            Assert.True(player.GetHP() < playerHp);  // and so is its lowered accuracy
+        }
+    }
+
+    [Fact]
     public void FaintingDamage_KeepsCauseOnBothSides_AndRankResetsReportChange()
     {
         Battle server = CreateBattle(), client = CreateBattle();

@@ -839,11 +839,11 @@ public static partial class EventHandlerTokusei
         // is on.
         if (HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdAtk) == (int)pokeID)
         {
-            HandlerCommon.RewriteEventVar(args, EventVarLabel.AtkRank, 6);
+            HandlerCommon.RewriteEventVar(args, EventVarLabel.DefRank, 6);
         }
         else if (HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdDef) == (int)pokeID)
         {
-            HandlerCommon.RewriteEventVar(args, EventVarLabel.DefRank, 6);
+            HandlerCommon.RewriteEventVar(args, EventVarLabel.AtkRank, 6);
         }
     }
 
