@@ -138,6 +138,19 @@ public class ServerCommandTests
     }
 
     [Fact]
+    public void DefeatedFoe_GivesTheTrainingPointsOfItsYield()
+    {
+        var b = BattleFlowTests.NewBattle(BattleCompetitor.Trainer, 3,
+            new[] { BattleFlowTests.Mon(BattleFlowTests.Zenigame, 50, BattleFlowTests.WaterGun) },
+            new[] { BattleFlowTests.Mon(DevNo.Pikachu, 3, BattleFlowTests.Growl) });
+        b.Start();
+        b.Turn(BattleFlowTests.Use(BattleFlowTests.WaterGun, PokePosition.Pos2nd0), BattleFlowTests.Use(BattleFlowTests.Growl, PokePosition.Pos1st0));
+        var effort = Assert.Single(b.Records(ServerCommandType.OpSetDoryoku));
+        // hp, attack, defense, sp. attack, sp. defense, speed: Pikachu yields two speed points.
+        Assert.Equal(new[] { (int)b.Front(0).GetID(), 0, 0, 0, 0, 0, 2 }, effort.Args);
+    }
+
+    [Fact]
     public void FaintingDamage_KeepsCauseOnBothSides_AndRankResetsReportChange()
     {
         Battle server = CreateBattle(), client = CreateBattle();

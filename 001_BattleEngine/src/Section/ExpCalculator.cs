@@ -452,8 +452,8 @@ public static class ExpCalculator
         (StatId.Hp, 294),
         (StatId.Pow, 289),
         (StatId.Def, 290),
-        (StatId.Sp_Def, 293),
-        (StatId.Agi, 291),
-        (StatId.Sp_Pow, 292),
+        (StatId.Agi, 293),
+        (StatId.Sp_Pow, 291),
+        (StatId.Sp_Def, 292),
     };
 }
