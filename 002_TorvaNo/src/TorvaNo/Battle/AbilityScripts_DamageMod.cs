@@ -40,11 +40,10 @@ public static class AbilityScripts_DamageMod
             }
         });
 
-        // Applied with no check on the hit, so every damage roll from this holder is multiplied by
-        // 1.5.
+        // Only critical hits from this holder are multiplied by 1.5.
         AbilityScriptRegistry.Register(Data.AbilityId.Sniper, new AbilityScript
         {
-            OnSourceModifyDamage = (damage, ctx) => damage * 1.5f
+            OnSourceModifyDamage = (damage, ctx) => ctx.IsCritical ? damage * 1.5f : damage
         });
 
         // Returns whether the move lands: status moves always pass, damaging moves only when
