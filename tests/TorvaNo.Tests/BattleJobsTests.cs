@@ -56,6 +56,20 @@ public class BattleJobsTests
     }
 
     [Fact]
+    public void HeldItem_MentalHerbFreesTheHolderFromAttract()
+    {
+        var engine = Wild(Mon(16, 3, "Growl"), Mon(7, 10, "Tackle"));
+        var holder = engine.State.PlayerActive;
+        holder.SetBattleItem(((int)ItemId.MentalHerb).ToString());
+        holder.AddVolatile(VolatileId.Attract);
+
+        new ItemProcessor(engine.State).OnVolatileAdded(holder, VolatileId.Attract, new List<BattleEvent>());
+
+        Assert.False(holder.HasVolatile(VolatileId.Attract));
+        Assert.Null(holder.HeldItemString);
+    }
+
+    [Fact]
     public void Switch_BringsInThePartyMember()
     {
         var first = Mon(4, 10, "Scratch");

@@ -464,6 +464,7 @@ namespace ItemEffects2
             holder.DisableMoveIndex = -1;
             holder.DisableTurns = 0;
             holder.RemoveVolatile(VolatileId.Torment);
+            holder.RemoveVolatile(VolatileId.Attract);
             holder.HealBlockTurns = 0;
             ConsumeItem(ctx, holder.DisplayName + "'s Choice Band broke free from the restricting effect!");
         }
