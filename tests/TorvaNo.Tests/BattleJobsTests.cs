@@ -47,12 +47,16 @@ public class BattleJobsTests
     {
         var player = Mon(7, 10, "Tackle");
         player.CurrentHp = 1;
-        var engine = Wild(Mon(16, 3, "Growl"), player);
+        var wild = Mon(16, 3, "Growl");
+        wild.Status = StatusCondition.Poison;
+        var engine = Wild(wild, player);
 
         var events = engine.ProcessItem("potion", 0);
 
         Assert.Equal(21, player.CurrentHp);
         Assert.Contains(events, e => e is MoveUsedEvent { IsPlayer: false });
+        // The turn ends as a fight turn does: the poisoned foe is hurt.
+        Assert.True(wild.CurrentHp < wild.MaxHp);
     }
 
     [Fact]

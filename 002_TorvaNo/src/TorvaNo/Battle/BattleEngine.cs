@@ -499,6 +499,12 @@ namespace TorvaNo.Battle
                 events.AddRange(CheckFaints());
             }
 
+            if (State.Result == BattleResultType.Ongoing)
+            {
+                events.AddRange(_endOfTurn.Process());
+                events.AddRange(CheckFaints());
+            }
+
             return events;
         }
 
@@ -551,6 +557,12 @@ namespace TorvaNo.Battle
                     events.AddRange(ExecuteAction(enemyAction, State.EnemyActive));
                     events.AddRange(CheckFaints());
                 }
+            }
+
+            if (State.Result == BattleResultType.Ongoing)
+            {
+                events.AddRange(_endOfTurn.Process());
+                events.AddRange(CheckFaints());
             }
 
             return events;
@@ -622,6 +634,12 @@ namespace TorvaNo.Battle
                 enemyAction.Side = 1;
                 enemyAction.User = State.EnemyActive;
                 events.AddRange(ExecuteAction(enemyAction, State.EnemyActive));
+                events.AddRange(CheckFaints());
+            }
+
+            if (State.Result == BattleResultType.Ongoing)
+            {
+                events.AddRange(_endOfTurn.Process());
                 events.AddRange(CheckFaints());
             }
 
