@@ -219,6 +219,12 @@ public class BattleRulesTests
             new MoveEffects.ForceTargetSwitch().OnAfterHit(forced);
             Assert.Equal(2, forced.Events.OfType<ForceSwitchEvent>().Single().PartyIndex);
         }
+        // Whirlwind on the foe in slot 1 replaces that foe, and the one in slot 0 stays.
+        var onSlot1 = new MoveContext { Attacker = engine.State.PlayerActive, Defender = engine.State.Sides[1].ActiveSlots[1], State = engine.State, Events = new List<BattleEvent>() };
+        new MoveScripts3.ForceSwitchMove().OnHit(onSlot1);
+        var switchEvent = onSlot1.Events.OfType<ForceSwitchEvent>().Single();
+        engine.ExecuteForceSwitch(switchEvent.IsPlayer, switchEvent.PartyIndex, switchEvent.SlotIndex);
+        Assert.Equal(new[] { 16, 1 }, engine.State.Sides[1].ActiveSlots.Select(s => s.Instance.SpeciesDexNumber));
     }
 
     [Fact]

@@ -649,10 +649,10 @@ namespace TorvaNo.Battle
         /// <summary>
         /// Execute a forced switch (from Roar, etc.)
         /// </summary>
-        public List<BattleEvent> ExecuteForceSwitch(bool isPlayer, int partyIndex)
+        public List<BattleEvent> ExecuteForceSwitch(bool isPlayer, int partyIndex, int slotIndex = 0)
         {
             int side = isPlayer ? 0 : 1;
-            return _switchHandler.PerformSwitch(side, 0, partyIndex, false);
+            return _switchHandler.PerformSwitch(side, slotIndex, partyIndex, false);
         }
 
         // =====================================================================

@@ -91,7 +91,7 @@ namespace TorvaNo.UI
                     if (evt.IsPlayer) RefreshMoveMenu();
                     break;
                 case ForceSwitchEvent fs when fs.PartyIndex >= 0:
-                    await ProcessEventList(_engine.ExecuteForceSwitch(fs.IsPlayer, fs.PartyIndex));
+                    await ProcessEventList(_engine.ExecuteForceSwitch(fs.IsPlayer, fs.PartyIndex, fs.SlotIndex));
                     break;
                 case PivotSwitchEvent:
                 case BatonPassEvent:
