@@ -65,7 +65,8 @@ public class BattleJobsTests
         var engine = Wild(Mon(16, 3, "Growl"), Mon(7, 10, "Tackle"));
         var holder = engine.State.PlayerActive;
         holder.SetBattleItem(((int)ItemId.MentalHerb).ToString());
-        holder.AddVolatile(VolatileId.Attract);
+        new MoveScripts.AttractMove().OnHit(new MoveContext { Attacker = engine.State.EnemyActive, Defender = holder, State = engine.State, Events = new List<BattleEvent>() });
+        Assert.True(holder.HasVolatile(VolatileId.Attract));
 
         new ItemProcessor(engine.State).OnVolatileAdded(holder, VolatileId.Attract, new List<BattleEvent>());
 

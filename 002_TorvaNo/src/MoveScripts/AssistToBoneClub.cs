@@ -170,7 +170,7 @@ public class AttractMove : MoveScript
 			return;
 		}
 		// An already infatuated target is not stacked again.
-		if (target.HasVolatile("DEBUG_TEXT"))
+		if (target.HasVolatile(VolatileId.Attract))
 		{
 			ctx.Events.Add(new MessageEvent
 			{
@@ -179,7 +179,7 @@ public class AttractMove : MoveScript
 			});
 			return;
 		}
-		target.AddVolatile("DEBUG_TEXT");
+		target.AddVolatile(VolatileId.Attract);
 		ctx.Events.Add(new MessageEvent
 		{
 			IsPlayer = target.SideIndex == 0,
