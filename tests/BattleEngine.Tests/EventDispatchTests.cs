@@ -289,6 +289,16 @@ public class EventDispatchTests
         }
         Assert.NotEqual(5, Hits(0));
         Assert.Equal(5, Hits(TokuseiNo.Sukirurinku));
+
+        // Curse aims at its user unless the user is a ghost (TargetType in the move parameters);
+        // Curse's own data is not shipped, so the parameters are those of Pound with Curse's handlers.
+        var c = NewBattle(BattleCompetitor.Trainer, 5, new[] { Mon(DevNo.Pikachu, 30, WazaNo.Hataku) }, new[] { Mon(Zenigame, 30, Growl) });
+        c.Start();
+        var curseLauncher = new EventLauncher(c.Ctx.MainModule, c.Ctx.BattleEnv, new Context(), c.Ctx.WazaData, null!);
+        EventHandlerWaza.Add(curseLauncher.Sys, c.Front(0), WazaNo.Noroi, 0);
+        var curse = new WazaParam();
+        curseLauncher.Event_GetWazaParam(WazaNo.Hataku, WazaNo.Hataku, 0, c.Front(0), ref curse);
+        Assert.Equal((WazaNo.Hataku, WazaTarget.Self), (curse.WazaId, curse.TargetType));
     }
 
     [Fact]

@@ -902,7 +902,7 @@ public static partial class EventHandlerWaza
 
 	/// <summary>
 	/// Rewrites the move's target type depending on the user, using GetNoroiTargetType. The value
-	/// is written through the WazaID label as a byte.
+	/// is written through the TargetType label as a byte.
 	/// </summary>
 	private static void Handler_Noroi_WazaParam(EventHandlerArgs args, uint pokeID)
 	{
@@ -910,7 +910,7 @@ public static partial class EventHandlerWaza
 		{
 			BattleUnit unitParam = HandlerCommon.GetUnitParam(args, pokeID);
 			WazaTarget noroiTargetType = HandlerCommon.GetBattleCalc(args).GetNoroiTargetType(unitParam);
-			HandlerCommon.RewriteEventVar(args, EventVarLabel.WazaID, (int)(byte)noroiTargetType);
+			HandlerCommon.RewriteEventVar(args, EventVarLabel.TargetType, (int)(byte)noroiTargetType);
 		}
 	}
 }
