@@ -156,6 +156,15 @@ public class EventDispatchTests
         Assert.Equal(MoveFailCause.Gravity, launcher.Event_CheckWazaExecute(attacker, WazaNo.Mamoru, EventID.WazaExecuteCheck3rd, wazaParam, null));
         Assert.Equal(MoveFailCause.None, launcher.Event_CheckWazaExecute(attacker, WazaNo.Mamoru, EventID.WazaExecuteCheck1st, wazaParam, null));
         Assert.True(launcher.Sys.EventVarCheckStackCleared());
+
+        // Metronome calls only a move whose data permits it (ExecFailSet otherwise): the shipped
+        // data permits none, so its call fails instead of running whatever number was drawn.
+        var b = NewBattle(BattleCompetitor.Trainer, 5, new[] { Mon(DevNo.Pikachu, 30, WazaNo.Hataku) }, new[] { Mon(Zenigame, 30, Growl) });
+        b.Start();
+        var callLauncher = new EventLauncher(b.Ctx.MainModule, b.Ctx.BattleEnv, new Context(), b.Ctx.WazaData, null!);
+        callLauncher.SetSectionObjects(b.Ctx.Driver.GetSectionContainer(), null!, null!, null);
+        EventHandlerWaza.Add(callLauncher.Sys, b.Front(0), WazaNo.Yubiwohuru, 0);
+        Assert.False(callLauncher.Event_GetReqWazaParam(b.Front(0), WazaNo.Yubiwohuru, PokePosition.Pos2nd0, out _));
     }
     [Fact]
     public void AbilitiesAndMovesAnswerThroughTheLabelsTheirHandlersWrite()

@@ -374,10 +374,20 @@ public static partial class EventHandlerWaza
             return;
 
         var mainModule = (IHandlerMainModule)args.MainModule;
-        // GetRand(500) is taken to be 0..499, which gives a move number of 1..500. Number 0 is
-        // never drawn. Nothing here excludes the calling move itself or other restricted moves.
-        var randValue = mainModule.GetRand(500u) + 1;
-        var subWaza = (WazaNo)(ushort)randValue;
+        // Any move number from 1 to the last one WazaNo names can be drawn, but only a move whose
+        // data permits it: that leaves out this move itself, the other calling moves and the
+        // restricted ones. With no such move in the data the call fails.
+        var candidates = new System.Collections.Generic.List<WazaNo>();
+        for (ushort no = 1; no <= (ushort)WazaNo.Bukiminazyumon; no++)
+        {
+            if (WazaDataSystem.IsYubiWoHuruPermit((WazaNo)no)) candidates.Add((WazaNo)no);
+        }
+        if (candidates.Count == 0)
+        {
+            HandlerCommon.RewriteEventVar(args, EventVarLabel.ExecFailSet, true);
+            return;
+        }
+        var subWaza = candidates[(int)mainModule.GetRand((uint)candidates.Count)];
         var targetPos = HandlerCommon.DecideWazaTargetAutoPos(args, pokeID, subWaza);
         HandlerCommon.RewriteEventVar(args, EventVarLabel.ExecWazaId, (ushort)subWaza);
         HandlerCommon.RewriteEventVar(args, EventVarLabel.PokePos, (byte)targetPos);
