@@ -308,6 +308,20 @@ public class EventDispatchTests
         var curse = new WazaParam();
         curseLauncher.Event_GetWazaParam(WazaNo.Hataku, WazaNo.Hataku, 0, c.Front(0), ref curse);
         Assert.Equal((WazaNo.Hataku, WazaTarget.Self), (curse.WazaId, curse.TargetType));
+
+        // Sacred Sword ignores the target's defence rank (DefRankMinus): a raised defence takes
+        // nothing off its damage (the parameters of Pound again, without the random roll).
+        var swordLauncher = new EventLauncher(c.Ctx.MainModule, c.Ctx.BattleEnv, new Context(), c.Ctx.WazaData, new BattleSectionUtilAdapter(c.Ctx.MainModule, c.Ctx.BattleEnv));
+        EventHandlerWaza.Add(swordLauncher.Sys, c.Front(0), WazaNo.Seinaruturugi, 0);
+        var sword = new WazaParam { WazaId = WazaNo.Hataku, WazaPower = 40, WazaType = PokeType.Normal, DamageType = WazaDamageType.Physic };
+        ushort SwordDamage()
+        {
+            swordLauncher.Event_CalcDamage(c.Front(0), c.Front(1), sword, BattleTypeAffinity.Times1, Fx32.One, false, true, false, BattleWeather.None, out var damage);
+            return damage;
+        }
+        ushort neutralRank = SwordDamage();
+        c.Front(1).RankUp(ValueID.DefenceRank, 2);
+        Assert.Equal(neutralRank, SwordDamage());
     }
 
     [Fact]

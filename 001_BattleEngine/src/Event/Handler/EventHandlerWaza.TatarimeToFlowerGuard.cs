@@ -535,9 +535,9 @@ namespace BattleEngine.Event.Handler
             if (HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdAtk) != (int)pokeID)
                 return;
 
-            // Setting this flag only affects the accuracy check. The substitute is handled by the
-            // other handler, on the defender-guard event.
-            HandlerCommon.RewriteEventVar(args, EventVarLabel.SpecialHit, true);
+            // The target's evasion rank is read as neutral for the accuracy check. Its defence
+            // rank is ignored by the other handler, on the defender-guard event.
+            HandlerCommon.RewriteEventVar(args, EventVarLabel.DefRank, BattleUnitDefConstants.RankStatusDefault);
         }
 
         /// <summary>ダメージ計算時の補正処理</summary>
@@ -546,9 +546,9 @@ namespace BattleEngine.Event.Handler
             if (HandlerCommon.GetEventVar(args, EventVarLabel.PokeIdAtk) != (int)pokeID)
                 return;
 
-            // Cutting through the substitute is set during damage calculation, apart from the
-            // accuracy flag.
-            HandlerCommon.RewriteEventVar(args, EventVarLabel.CutMigawari, true);
+            // The target's defence rank is ignored during damage calculation, apart from the
+            // accuracy check.
+            HandlerCommon.RewriteEventVar(args, EventVarLabel.DefRankMinus, true);
         }
 
         // =================================================================
